@@ -1,0 +1,306 @@
+using AlnoZa.AppFx;
+using AlnoZa.AppFxApi;
+using AlnoZa.Utils;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using AlnoZa.Controls;
+namespace FreeAllDownload
+{
+	public partial class Main : DvsMain
+	{
+		private void RefreshSettingsMenu(object sender, EventArgs e)
+		{
+			// Checkmarks are reread from the provider each time this runs, so they always reflect
+			// the saved values.
+			this.menuItemAutoDownload.Checked = GetProvider().getBool(PreferenceKeys.AutoDownload.ToString());
+			this.menuItemShutDown.Checked = GetProvider().getBool(Defs.PN.ShutDown.ToString());
+			this.menuItemDownloadSubtitles.Checked = GetProvider().getBool(PreferenceKeys.DownloadSubtitles.ToString());
+			this.menuItemFullDetection.Checked = GetProvider().getBool(PreferenceKeys.FullDetection.ToString());
+			this.YcingDac59.Checked = GetProvider().getBool(PreferenceKeys.SkipDownloading.ToString());
+		}
+
+		private void OpenStorePage(object sender, EventArgs e)
+		{
+			// A nonzero result means the store page did not open, and only a log entry is written.
+			if (NetUtils.OpenStoreUrl() != 0)
+			{
+				Log.Error(StringTable.Get(21650));
+			}
+		}
+
+		private void OpenHomePage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(21722), false, false, false, false, false);
+		}
+
+		private void ResetRefreshFlag(object sender, EventArgs e)
+		{
+			// The refresh flag is cleared before exiting so no pending refresh is carried into
+			// shutdown.
+			isRefreshPending = false;
+			ExitApplication();
+		}
+
+		private void OpenOutputFolder(object sender, EventArgs e)
+		{
+			FileUtils.OpenDirectory(getOutputFolder());
+		}
+
+		private void UpdateMenuEnabled(object sender, EventArgs e)
+		{
+			// After activation the item stays checked but disabled, so it cannot be chosen again.
+			this.menuItemActivated.Enabled = !m_bActivated;
+			this.menuItemActivated.Checked = m_bActivated;
+			this.fyonoSVpZA.Visible = !m_bActivated;
+			// Enabled only while the view holds at least one item.
+			this.menuItemHasItems.Enabled = this.downloadView.Items.Count > 0;
+		}
+
+		private void RemoveSelectedItems(object sender, EventArgs e)
+		{
+			DliItem dliItem;
+			// Each selected item is cancelled one at a time through CancelDownload.
+			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					dliItem = enumerator.Current;
+					CancelDownload(dliItem);
+				}
+			}
+		}
+
+		private void StopSelectedItems(object sender, EventArgs e)
+		{
+			DliItem dliItem;
+			// Each selected item is paused one at a time; nothing is removed from the view.
+			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					dliItem = enumerator.Current;
+					PauseItem2(dliItem);
+				}
+			}
+		}
+
+		private bool AreAnySelectedItemsInCompletedState()
+		{
+			// Stops at the first completed item. An empty selection returns false.
+			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
+			{
+				DliItem dliItem;
+				while (enumerator.MoveNext())
+				{
+					dliItem = enumerator.Current;
+					if (dliItem.State == DliItem.ItemState.Completed)
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+		}
+
+		private void UpdateSelectionMenus(object sender, EventArgs e)
+		{
+			UpdateMenuStates();
+			// Delete needs active items, and the selection item needs at least one selected row.
+			// Folder and history follow the queue's state.
+			this.menuItemDelete.Enabled = HasActiveItems();
+			this.menuItemHasSelection.Enabled = this.downloadView.SelectedItems.Count > 0;
+			this.menuItemOpenFolder.Enabled = this.downloadQueue.HasItems;
+			this.menuItemHistory.Enabled = this.downloadQueue.HasHistory;
+		}
+
+		private void OnMenuDropDownClosing(object sender, ToolStripDropDownClosingEventArgs e)
+		{
+			// Closing the drop-down tells the view its parent is active again.
+			this.downloadView.NotifyParentEvent(Dl2View.ParentEvent.Activated);
+		}
+
+		private void ShowDownloadHistory(object sender, EventArgs e)
+		{
+			// The queue is refreshed before CompletedItems is read, so downloads that just
+			// finished are included.
+			this.downloadQueue.Refresh();
+			List<DliItem> historyList = new List<DliItem>();
+			// Older history entries come first and the queue's completed items follow. Both are
+			// copied into a new list, so the dialog never holds the live collections.
+			foreach (DliItem dliItem in this.historyItems)
+			{
+				historyList.Add(dliItem);
+			}
+			foreach (DliItem dliItem in this.downloadQueue.CompletedItems)
+			{
+				historyList.Add(dliItem);
+			}
+			GetHistoryForm().FormClosing += this.OnHistoryFormClosing;
+			GetHistoryForm().ShowHistory(historyList, GetProvider());
+		}
+
+		private void OpenFeaturedPage(object sender, EventArgs e)
+		{
+			// Unlike the tab handlers below, these three pass true as the fourth flag.
+			AddUrlsToQueue(StringTable.Get(21794), false, false, true, false, false);
+		}
+
+		private void OpenWeeklyTopPage(object sender, EventArgs e)
+		{
+			// The list URL is the table string with the current top-list date string appended.
+			AddUrlsToQueue(StringTable.Get(21880) + YouTubeHelper.GetYouTubeTopListsDateString(YouTubeHelper.YoutubeTopListType.WeeklyTop), false, false, true, false, false);
+		}
+
+		private void OpenBillboardPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(21968) + YouTubeHelper.GetYouTubeTopListsDateString(YouTubeHelper.YoutubeTopListType.Billboard20), false, false, true, false, false);
+		}
+
+		private void RunTroubleshooter(object sender, EventArgs e)
+		{
+			AlnoZa.Troubleshooter.Troubleshooter troubleshooter;
+			troubleshooter = new AlnoZa.Troubleshooter.Troubleshooter(GetProvider(), DvsMain.Log);
+			// When a custom setting is checked, the proxy values are written to the registry
+			// before the running proxy settings are updated.
+			troubleshooter.CustomSettingChecked += new VoidDelegate(this.ApplyProxySettings);
+			troubleshooter.Run(this);
+		}
+
+		private void ApplyProxySettings()
+		{
+			WriteProxySettingsToRegistry();
+			UpdateProxySettings();
+		}
+
+		private void OpenSupportLink(object sender, EventArgs e)
+		{
+			string text;
+			string text2;
+			string text3;
+			string text4;
+			// The culture name is read twice: one copy is compared against the table, and the
+			// other is the default that goes into the URL.
+			text = Thread.CurrentThread.CurrentUICulture.Name;
+			text4 = Thread.CurrentThread.CurrentUICulture.Name;
+			if (text4 != null)
+			{
+				// Three culture names share one substitute name in the URL. Every other culture,
+				// and a null name, goes into the URL unchanged.
+				if (StringTable.Get(22050).Equals(text4) || StringTable.Get(22064).Equals(text4) || StringTable.Get(22078).Equals(text4))
+				{
+					text = StringTable.Get(22092);
+				}
+			}
+			text2 = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.CompanyWwwRootUrlLangTemplate, text, false, 0);
+			// The page path is appended below, so a separator is added first if the formatted root
+			// lacks one.
+			if (!text2.EndsWith(StringTable.Get(22106)))
+			{
+				text2 = text2 + StringTable.Get(22112);
+			}
+			text3 = text2 + StringTable.Get(22118);
+			// A nonzero result means the browser could not be opened. It is only logged, and the
+			// user sees no message.
+			if (NetUtils.OpenUrlInBrowser(text3) != 0)
+			{
+				DvsMain.Log.Error(StringTable.Get(22136) + text3 + StringTable.Get(22178));
+			}
+		}
+
+		private void OpenHelpLink(object sender, EventArgs e)
+		{
+			string text;
+			string text2;
+			string text3;
+			string text4;
+			// Same culture mapping and URL building as the support link, but it uses a different
+			// page path and log text.
+			text = Thread.CurrentThread.CurrentUICulture.Name;
+			text4 = Thread.CurrentThread.CurrentUICulture.Name;
+			if (text4 != null)
+			{
+				if (StringTable.Get(22206).Equals(text4) || StringTable.Get(22220).Equals(text4) || StringTable.Get(22234).Equals(text4))
+				{
+					text = StringTable.Get(22248);
+				}
+			}
+			text2 = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.CompanyWwwRootUrlLangTemplate, text, false, 0);
+			if (!text2.EndsWith(StringTable.Get(22262)))
+			{
+				text2 = text2 + StringTable.Get(22268);
+			}
+			text3 = text2 + StringTable.Get(22274);
+			if (NetUtils.OpenUrlInBrowser(text3) != 0)
+			{
+				DvsMain.Log.Error(StringTable.Get(22350) + text3 + StringTable.Get(22392));
+			}
+		}
+
+		private void EditSelectedTitle(object sender, EventArgs e)
+		{
+			this.downloadView.SelectedItems[0].EditTitle();
+		}
+
+		private void OpenPlaylistPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22420), false, false, false, false, false);
+		}
+
+		private void OpenWeeklyTopsTab(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22506) + YouTubeHelper.GetYouTubeTopListsDateString(YouTubeHelper.YoutubeTopListType.WeeklyTop), false, false, false, false, false);
+		}
+
+		private void OpenBillboardTab(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22594) + YouTubeHelper.GetYouTubeTopListsDateString(YouTubeHelper.YoutubeTopListType.Billboard20), false, false, false, false, false);
+		}
+
+		private void OpenTrendingPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22676), false, false, false, false, false);
+		}
+
+		private void OpenPopularPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22738), false, false, false, false, false);
+		}
+
+		private void OpenNewReleasesPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22844), false, false, false, false, false);
+		}
+
+		private void OpenChartsPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(22938), false, false, false, false, false);
+		}
+
+		private void OpenGenresPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(23020), false, false, false, false, false);
+		}
+
+		private void OpenArtistsPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(23116), false, false, false, false, false);
+		}
+
+		private void OpenAlbumsPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(23222), false, false, false, false, false);
+		}
+
+		private void OpenVideosPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(23316), false, false, false, false, false);
+		}
+
+		private void OpenChannelsPage(object sender, EventArgs e)
+		{
+			AddUrlsToQueue(StringTable.Get(23412), false, false, false, false, false);
+		}
+	}
+}

@@ -1,0 +1,429 @@
+using System.Windows.Forms;
+using System.Collections.Generic;
+using AlnoZa.AppFx;
+using AlnoZa.VideoUtils;
+using AlnoZa.Controls;
+using System.Threading;
+using AlnoZa.Properties;
+using System.Drawing;
+using AndroidMediaDownloader;
+using RtmpDownloader;
+using Newtonsoft.Json.Linq;
+
+namespace FreeAllDownload 
+{
+	public partial class PlaylistForm : LocalizableForm, IPlaylist
+	{
+    /// <summary>
+    /// Builds the dialog's controls and wires their events; every text, size and layout value comes
+    /// from resource keys.
+    /// </summary>
+    private void InitializeComponent()
+    {
+      this.components = new System.ComponentModel.Container();
+      System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PlaylistForm));
+      this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+      this.copyTitlesMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.openMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.openUrlsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator1 = new System.Windows.Forms.ToolStripSeparator();
+      this.sortMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.sortByIdMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.sortByTitleMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.sortByDurationMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.sortBySizeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.sortByUploadDateMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator2 = new System.Windows.Forms.ToolStripSeparator();
+      this.deleteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator3 = new System.Windows.Forms.ToolStripSeparator();
+      this.notifyUrlMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.moveDownMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.removeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.reloadMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator4 = new System.Windows.Forms.ToolStripSeparator();
+      this.openFolderMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator5 = new System.Windows.Forms.ToolStripSeparator();
+      this.exportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator6 = new System.Windows.Forms.ToolStripSeparator();
+      this.checkSelectedMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator7 = new System.Windows.Forms.ToolStripSeparator();
+      this.selectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.selectAllItemsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.checkAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.deselectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator8 = new System.Windows.Forms.ToolStripSeparator();
+      this.selectSelectedMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.deselectSelectedMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.separator9 = new System.Windows.Forms.ToolStripSeparator();
+      this.invertSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.timer = new System.Windows.Forms.Timer(this.components);
+      this.listViewMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+      this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+      this.optionCheckBox = new System.Windows.Forms.CheckBox();
+      this.infoLabel = new System.Windows.Forms.Label();
+      this.lineLabel = new System.Windows.Forms.Label();
+      this.confirmButton = new System.Windows.Forms.Button();
+      this.playlistView = new AlnoZa.Controls.Dl2View();
+      this.searchBox = new AlnoZa.Controls.SearchTextBox();
+      this.itemListView = new AlnoZa.Controls.SkinListView();
+      this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
+      this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
+      this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
+      this.columnHeader4 = new System.Windows.Forms.ColumnHeader();
+      this.contextMenu.SuspendLayout();
+      this.SuspendLayout();
+      // 
+      // contextMenu
+      // 
+      this.contextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.copyTitlesMenuItem,
+            this.openMenuItem,
+            this.openUrlsMenuItem,
+            this.separator1,
+            this.sortMenuItem,
+            this.separator2,
+            this.deleteMenuItem,
+            this.separator3,
+            this.notifyUrlMenuItem,
+            this.moveDownMenuItem,
+            this.removeMenuItem,
+            this.reloadMenuItem,
+            this.separator4,
+            this.openFolderMenuItem,
+            this.separator5,
+            this.exportMenuItem,
+            this.separator6,
+            this.checkSelectedMenuItem,
+            this.separator7,
+            this.selectAllMenuItem,
+            this.selectAllItemsMenuItem,
+            this.checkAllMenuItem,
+            this.deselectAllMenuItem,
+            this.separator8,
+            this.selectSelectedMenuItem,
+            this.deselectSelectedMenuItem,
+            this.separator9,
+            this.invertSelectionMenuItem});
+      this.contextMenu.Name = "m_PopupMenu";
+      resources.ApplyResources(this.contextMenu, "aZTA8dbrmD");
+      this.contextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
+      // 
+      // copyTitlesMenuItem
+      // 
+      this.copyTitlesMenuItem.Name = "m_mnuOpen";
+      resources.ApplyResources(this.copyTitlesMenuItem, "wrhAGbGb9c");
+      this.copyTitlesMenuItem.Click += new System.EventHandler(this.CopySelectedTitles);
+      // 
+      // openMenuItem
+      // 
+      this.openMenuItem.Name = "m_mnuOpen";
+      resources.ApplyResources(this.openMenuItem, "wkZAInNJxr");
+      this.openMenuItem.Click += new System.EventHandler(this.OnOpenMenuClick);
+      // 
+      // openUrlsMenuItem
+      // 
+      this.openUrlsMenuItem.Name = "m_mnuOpenFolder";
+      resources.ApplyResources(this.openUrlsMenuItem, "KmlAQbdOn8");
+      this.openUrlsMenuItem.Click += new System.EventHandler(this.OpenSelectedUrls);
+      // 
+      // separator1
+      // 
+      this.separator1.Name = "m_mnuOpenSeparator";
+      resources.ApplyResources(this.separator1, "CQPApqJnHK");
+      // 
+      // sortMenuItem
+      // 
+      this.sortMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.sortByIdMenuItem,
+            this.sortByTitleMenuItem,
+            this.sortByDurationMenuItem,
+            this.sortBySizeMenuItem,
+            this.sortByUploadDateMenuItem});
+      this.sortMenuItem.Name = "m_mnuFormat";
+      resources.ApplyResources(this.sortMenuItem, "TU1AR72orq");
+      this.sortMenuItem.DropDownOpening += new System.EventHandler(this.OnSortMenuOpening);
+      // 
+      // sortByIdMenuItem
+      // 
+      this.sortByIdMenuItem.Name = "m_mnuCut";
+      resources.ApplyResources(this.sortByIdMenuItem, "BjQVNXClDJ");
+      this.sortByIdMenuItem.Click += new System.EventHandler(this.OnSortById);
+      // 
+      // sortByTitleMenuItem
+      // 
+      this.sortByTitleMenuItem.Name = "m_mnuPaste";
+      resources.ApplyResources(this.sortByTitleMenuItem, "GwOVKsS3yl");
+      this.sortByTitleMenuItem.Click += new System.EventHandler(this.OnSortByTitle);
+      // 
+      // sortByDurationMenuItem
+      // 
+      this.sortByDurationMenuItem.Name = "m_mnuCopy";
+      resources.ApplyResources(this.sortByDurationMenuItem, "CesArMXHbN");
+      this.sortByDurationMenuItem.Click += new System.EventHandler(this.OnSortByDuration);
+      // 
+      // sortBySizeMenuItem
+      // 
+      this.sortBySizeMenuItem.Name = "m_mnuCopySelected";
+      resources.ApplyResources(this.sortBySizeMenuItem, "sulAzD95y3");
+      this.sortBySizeMenuItem.Click += new System.EventHandler(this.OnSortBySize);
+      // 
+      // sortByUploadDateMenuItem
+      // 
+      this.sortByUploadDateMenuItem.Name = "m_mnuSelectAll";
+      resources.ApplyResources(this.sortByUploadDateMenuItem, "kgjVb95I79");
+      this.sortByUploadDateMenuItem.Click += new System.EventHandler(this.OnSortByUploadDate);
+      // 
+      // separator2
+      // 
+      this.separator2.Name = "m_mnuFormatSeparator";
+      resources.ApplyResources(this.separator2, "qi2VLjA5mZ");
+      // 
+      // deleteMenuItem
+      // 
+      this.deleteMenuItem.Name = "m_mnuDelete";
+      resources.ApplyResources(this.deleteMenuItem, "qwKVasyQYg");
+      this.deleteMenuItem.Click += new System.EventHandler(this.OnDeleteMenuClick);
+      // 
+      // separator3
+      // 
+      this.separator3.Name = "m_mnuDeleteSeparator";
+      resources.ApplyResources(this.separator3, "RDxV32dPDq");
+      // 
+      // notifyUrlMenuItem
+      // 
+      this.notifyUrlMenuItem.Name = "m_mnuMoveUp";
+      resources.ApplyResources(this.notifyUrlMenuItem, "f8BAH5XFvD");
+      this.notifyUrlMenuItem.Click += new System.EventHandler(this.NotifySelectedUrl);
+      // 
+      // moveDownMenuItem
+      // 
+      this.moveDownMenuItem.Name = "m_mnuMoveDown";
+      resources.ApplyResources(this.moveDownMenuItem, "ipEVcll51n");
+      this.moveDownMenuItem.Click += new System.EventHandler(this.OnMoveDownMenuClick);
+      // 
+      // removeMenuItem
+      // 
+      resources.ApplyResources(this.removeMenuItem, "D5aA22RCPO");
+      this.removeMenuItem.Name = "m_mnuConvertingFormat";
+      this.removeMenuItem.Click += new System.EventHandler(this.RemoveSelectedVideos);
+      // 
+      // reloadMenuItem
+      // 
+      resources.ApplyResources(this.reloadMenuItem, "hloAWWbuaI");
+      this.reloadMenuItem.Name = "m_mnuConvert";
+      this.reloadMenuItem.Click += new System.EventHandler(this.ReloadVideoItems);
+      // 
+      // separator4
+      // 
+      this.separator4.Name = "m_mnuConvertSeparator";
+      resources.ApplyResources(this.separator4, "HAjA1Vwjpp");
+      // 
+      // openFolderMenuItem
+      // 
+      this.openFolderMenuItem.Name = "m_mnuStop";
+      resources.ApplyResources(this.openFolderMenuItem, "KjbAfs1FnL");
+      this.openFolderMenuItem.Click += new System.EventHandler(this.OpenSelectedFolder);
+      // 
+      // separator5
+      // 
+      this.separator5.Name = "m_mnuStop";
+      resources.ApplyResources(this.separator5, "BmcA7bki9C");
+      // 
+      // exportMenuItem
+      // 
+      this.exportMenuItem.Name = "m_mnuSelectAll";
+      resources.ApplyResources(this.exportMenuItem, "rolVks77f7");
+      this.exportMenuItem.Click += new System.EventHandler(this.ExportPlaylist);
+      // 
+      // separator6
+      // 
+      this.separator6.Name = "m_mnuSelectAll";
+      resources.ApplyResources(this.separator6, "yY2VAgJk2i");
+      // 
+      // checkSelectedMenuItem
+      // 
+      this.checkSelectedMenuItem.Name = "m_mnuCheckSelected";
+      resources.ApplyResources(this.checkSelectedMenuItem, "M2XVt0Kere");
+      this.checkSelectedMenuItem.Click += new System.EventHandler(this.OnCheckSelectedMenuClick);
+      // 
+      // separator7
+      // 
+      this.separator7.Name = "m_mnuCheckSeparator";
+      resources.ApplyResources(this.separator7, "sVQV96B9Ur");
+      // 
+      // selectAllMenuItem
+      // 
+      this.selectAllMenuItem.Name = "m_mnuTryAgain";
+      resources.ApplyResources(this.selectAllMenuItem, "WohAT615lx");
+      this.selectAllMenuItem.Click += new System.EventHandler(this.OnSelectAllMenu);
+      // 
+      // selectAllItemsMenuItem
+      // 
+      this.selectAllItemsMenuItem.Name = "m_mnuEditFileName";
+      resources.ApplyResources(this.selectAllItemsMenuItem, "poPV6riGRr");
+      this.selectAllItemsMenuItem.Click += new System.EventHandler(this.SelectAllItems);
+      // 
+      // checkAllMenuItem
+      // 
+      this.checkAllMenuItem.Name = "m_mnuOpenConvertingFolder";
+      resources.ApplyResources(this.checkAllMenuItem, "XoEVJSRUJA");
+      this.checkAllMenuItem.Click += new System.EventHandler(this.OnCheckAllMenuClick);
+      // 
+      // deselectAllMenuItem
+      // 
+      this.deselectAllMenuItem.Name = "m_mnuProperties";
+      resources.ApplyResources(this.deselectAllMenuItem, "FHHA4dj7Eu");
+      this.deselectAllMenuItem.Click += new System.EventHandler(this.OnDeselectAllMenu);
+      // 
+      // separator8
+      // 
+      this.separator8.Name = "m_mnuUseFolderSeparator";
+      resources.ApplyResources(this.separator8, "EYmV5ndJul");
+      // 
+      // selectSelectedMenuItem
+      // 
+      this.selectSelectedMenuItem.Name = "m_mnuUseFolder";
+      resources.ApplyResources(this.selectSelectedMenuItem, "YfVVwDgatp");
+      this.selectSelectedMenuItem.Click += new System.EventHandler(this.OnSelectSelectedItems);
+      // 
+      // deselectSelectedMenuItem
+      // 
+      this.deselectSelectedMenuItem.Name = "m_mnuOpenFolder";
+      resources.ApplyResources(this.deselectSelectedMenuItem, "IRnVSI9iEF");
+      this.deselectSelectedMenuItem.Click += new System.EventHandler(this.OnDeselectSelectedItems);
+      // 
+      // separator9
+      // 
+      this.separator9.Name = "m_mnuCheckSeparator";
+      resources.ApplyResources(this.separator9, "HBoVCK4MLf");
+      // 
+      // invertSelectionMenuItem
+      // 
+      this.invertSelectionMenuItem.Name = "m_mnuReconvert";
+      resources.ApplyResources(this.invertSelectionMenuItem, "Aq6Vl0JiWS");
+      this.invertSelectionMenuItem.Click += new System.EventHandler(this.InvertSelection);
+      // 
+      // timer
+      // 
+      this.timer.Tick += new System.EventHandler(this.OnTimerTick);
+      // 
+      // listViewMenu
+      // 
+      this.listViewMenu.Name = "SkinListViewMenu";
+      resources.ApplyResources(this.listViewMenu, "QwVVhKK1C3");
+      this.listViewMenu.Closing += new System.Windows.Forms.ToolStripDropDownClosingEventHandler(this.OnMenuClosing);
+      // 
+      // saveFileDialog
+      // 
+      this.saveFileDialog.DefaultExt = "";
+      // 
+      // optionCheckBox
+      // 
+      resources.ApplyResources(this.optionCheckBox, "I6QViHKvyb");
+      this.optionCheckBox.Name = "I6QViHKvyb";
+      this.optionCheckBox.UseVisualStyleBackColor = true;
+      this.optionCheckBox.Click += new System.EventHandler(this.ToggleOption);
+      // 
+      // infoLabel
+      // 
+      resources.ApplyResources(this.infoLabel, "oOEVj1M0dX");
+      this.infoLabel.Name = "oOEVj1M0dX";
+      // 
+      // lineLabel
+      // 
+      resources.ApplyResources(this.lineLabel, "AMcVnyD22F");
+      this.lineLabel.BackColor = System.Drawing.Color.FromArgb(211, 211, 212);
+      this.lineLabel.Name = "AMcVnyD22F";
+      // 
+      // confirmButton
+      // 
+      resources.ApplyResources(this.confirmButton, "XtmVyrUJD7");
+      this.confirmButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+      this.confirmButton.Name = "XtmVyrUJD7";
+      this.confirmButton.UseVisualStyleBackColor = true;
+      this.confirmButton.Click += new System.EventHandler(this.OnConfirmClick);
+      // 
+      // playlistView
+      // 
+      resources.ApplyResources(this.playlistView, "uvSAOKCZuD");
+      this.playlistView.BackColor = System.Drawing.Color.White;
+      this.playlistView.Blind = false;
+      this.playlistView.CheckingMode = true;
+      this.playlistView.ContextMenuStrip = this.contextMenu;
+      this.playlistView.DisplayProgressInStatus = true;
+      this.playlistView.ForeColor = System.Drawing.Color.Black;
+      this.playlistView.HistoryMode = false;
+      this.playlistView.ItemBackgroundImage = ((System.Drawing.Image)(resources.GetObject("dKKVdcR4wW.ItemBackgroundImage")));
+      this.playlistView.Name = "uvSAOKCZuD";
+      this.playlistView.Position = 0F;
+      this.playlistView.RefreshUpdateOnItemCountChanged = true;
+      this.playlistView.TabStop = false;
+      this.playlistView.RowAction += new System.EventHandler<AlnoZa.Controls.Dl2View.RowActionEventArgs>(this.OnRowAction);
+      // 
+      // searchBox
+      // 
+      resources.ApplyResources(this.searchBox, "FMBVBZEiO6");
+      this.searchBox.BackColor = System.Drawing.Color.White;
+      this.searchBox.Name = "FMBVBZEiO6";
+      // 
+      // itemListView
+      // 
+      resources.ApplyResources(this.itemListView, "dKKVdcR4wW");
+      this.itemListView.BorderStyle = System.Windows.Forms.BorderStyle.None;
+      this.itemListView.CheckBoxes = true;
+      this.itemListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
+            this.columnHeader1,
+            this.columnHeader2,
+            this.columnHeader3,
+            this.columnHeader4});
+      this.itemListView.ContextMenuStrip = this.contextMenu;
+      this.itemListView.DrawBackgroundImage = true;
+      this.itemListView.FullRowSelect = true;
+      this.itemListView.Name = "dKKVdcR4wW";
+      this.itemListView.UseCompatibleStateImageBehavior = false;
+      this.itemListView.View = System.Windows.Forms.View.Details;
+      this.itemListView.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.OnColumnClick);
+      this.itemListView.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.OnItemCheck);
+      // 
+      // columnHeader1
+      // 
+      resources.ApplyResources(this.columnHeader1, "e5PVvXIT5E");
+      // 
+      // columnHeader2
+      // 
+      resources.ApplyResources(this.columnHeader2, "ahLVFG6Fb1");
+      // 
+      // columnHeader3
+      // 
+      resources.ApplyResources(this.columnHeader3, "RZFVPxW5Ok");
+      // 
+      // columnHeader4
+      // 
+      resources.ApplyResources(this.columnHeader4, "iSqVDwmwc6");
+      // 
+      // PlaylistForm
+      // 
+      this.AcceptButton = this.confirmButton;
+      this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
+      this.CancelButton = this.confirmButton;
+      resources.ApplyResources(this, "$this");
+      this.Controls.Add(this.itemListView);
+      this.Controls.Add(this.searchBox);
+      this.Controls.Add(this.optionCheckBox);
+      this.Controls.Add(this.infoLabel);
+      this.Controls.Add(this.lineLabel);
+      this.Controls.Add(this.confirmButton);
+      this.Controls.Add(this.playlistView);
+      this.Name = "PlaylistForm";
+      this.ShowInTaskbar = false;
+      this.Activated += new System.EventHandler(this.OnViewActivated);
+      this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnFormClosing);
+      this.Shown += new System.EventHandler(this.OnFormShown);
+      this.Resize += new System.EventHandler(this.OnFormResize);
+      this.contextMenu.ResumeLayout(false);
+      this.ResumeLayout(false);
+      this.PerformLayout();
+
+    }
+	}
+}
