@@ -14,6 +14,16 @@ namespace RtmpDownload
         /// </summary>
         public const string DllName = "nxplib.dll";
 
+        /// <summary>
+        /// Results of the engine's exports; the values are RtmpDownloadException's codes.
+        /// </summary>
+        public enum RETURN_CODES
+        {
+            RETCODE_SUCCESS = RtmpDownloadException.success,
+            RETCODE_BUFFER_TOO_SMALL = RtmpDownloadException.overflowCapacity,
+            RETCODE_LIBRARY_NOT_LOADED = RtmpDownloadException.dllNotLoaded
+        };
+
         public enum ChangeItemDetails
         {
             Unknown = 0,
@@ -59,7 +69,7 @@ namespace RtmpDownload
         /// array is marshalled as a plain pointer and sized by responseBufferSize.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate Int32 SendRtmpPacket_EventHandler([MarshalAs(UnmanagedType.LPArray)] SByte[] response,
+        public delegate Int32 SendRtmpPacket_EventHandler([MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 6)] SByte[] response,
                                                           UInt64 downloadId, Int32 socket, Int32 packetType,
                                                           Int32 requestSize, IntPtr request,
                                                           Int32 responseBufferSize);

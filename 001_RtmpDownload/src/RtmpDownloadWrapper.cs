@@ -673,6 +673,7 @@ namespace RtmpDownload
 				private delegate int TGetDownloadElapsedTime(UInt64 downloadId, ref float time);
 
 				//typedef int (*GET_DOWNLOAD_OUTPUT)(unsigned __int64 downloadId, const _TCHAR* buffer, int& bufferSize);
+				[UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
 				private delegate int TGetDownloadOutput(UInt64 downloadId, [MarshalAs(UnmanagedType.LPArray)]
             char[] buffer, ref int bufferSize);
 
@@ -686,11 +687,13 @@ namespace RtmpDownload
 				private delegate int TGetDownloadState(UInt64 downloadId, ref int state);
 
 				//typedef int (*GET_DOWNLOAD_TITLE)(unsigned __int64 downloadId, const _TCHAR* buffer, int& bufferSize);
+				[UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
 				private delegate int TGetDownloadTitle(UInt64 downloadId,
             [MarshalAs(UnmanagedType.LPArray)]
             char[] buffer, ref int bufferSize);
 
 				//typedef int (*GET_DOWNLOAD_URL)(unsigned __int64 downloadId, const _TCHAR* buffer, int& bufferSize);
+				[UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
 				private delegate int TGetDownloadUrl(UInt64 downloadId,
             [MarshalAs(UnmanagedType.LPArray)]
             char[] buffer, ref int bufferSize);
