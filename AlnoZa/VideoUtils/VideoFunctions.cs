@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+
+namespace AlnoZa.VideoUtils
+{
+    public static class VideoFunctions
+    {
+        /// <summary>
+        /// Saves the first picture embedded in a media file to a new temporary file (named with the
+        /// picture's extension, .png when unknown) and returns its path. On failure (no picture, unreadable file) returns null and hands the
+        /// error out in ex.
+        /// </summary>
+        public static string CreateArtWork(string fileName, out Exception ex)
+        {
+            ex = null;
+            try
+            {
+                using (TagLib.File file = TagLib.File.Create(fileName))
+                {
+                    if (file.Tag.Pictures.Length == 0) { throw new InvalidDataException("No picture in " + fileName); }
+                    TagLib.ByteVector data = file.Tag.Pictures[0].Data;
+                    string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + (TagLib.Picture.GetExtensionFromData(data) ?? ".png"));
+                    File.WriteAllBytes(path, data.Data);
+                    return path;
+                }
+            }
+            catch (Exception e)
+            {
+                ex = e;
+                return null;
+            }
+        }
+    }
+}
