@@ -6,9 +6,11 @@ using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Presets;
 using AlnoZa.Utils;
+using BrareniaMain = AlnoZa.AppFx.DvsMain;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class Main : BrareniaMain
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

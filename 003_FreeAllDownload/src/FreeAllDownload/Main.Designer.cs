@@ -1,0 +1,238 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using AlnoZa.AppFx;
+using AlnoZa.Controls;
+using AlnoZa.Presets;
+using AlnoZa.Utils;
+
+namespace FreeAllDownload
+{
+	public partial class Main : DvsMain
+	{
+		#region Settings names
+
+		/// <summary>Names of the program's own settings (the family's shared ones are Defs.PN).</summary>
+		public enum PreferenceKeys
+		{
+			AddArtWork, AddToFFCtxMenu, AddToIECtxMenu, AskAboutItunesUnsupportedFiles, AskToPasteAddedUrls, AskToPastePlaylist,
+			AudioOnlyOptimizedDetection, AutoDownload, AutoRedownloadFailedVideos, ClearHistoryIndex, ConversionAfterDownload,
+			ConversionNeeded, ConversionPriority, CreateFolderForPlaylist, DateFormat, DontShow3rdPartyWarning, DownloadMaxSpeed,
+			DownloadSubtitles, EnableAcceleratedDownload, EnableExtraDebugLogs, EnableTestLogs, EnumerateOutputFileNames,
+			FIFOProcessing, FullDetection, HistoryFormHeight, HistoryFormLocation, IncludeAuthorName, IncludeResolutionStandard,
+			LastClearHistoryTme, LimitDownloadTo3threads, LimitTitleSize, MaxTitleLength, MaxVideoCountForPlaylist,
+			MinimizeToSystemTray, MoreYTPrograms, NameFormatOrder, NeedAccount, NicoVideoLogin, NicoVideoPasswd,
+			NonVisualAccessSupport, NotifyAboutRunningAvg, NumberOfConnections, NumberOfConnectionsThroughProxy,
+			OverrideExistingFiles, ParseDMPlaylists, PasteAddedUrls, PasteVideoAsPlaylist, PreferMP4, ReplaceUmlauts,
+			ReverseEnumeration, SaveCover, SaveDownloadList, SaveHistory, SeparateEnumeration, Show3DFormats, ShowPopularMenu,
+			SimplifiedPlaylist, SkipDownloading, SlotsForContentDownload, SlotsForConversion, SlotsForInfoDownload,
+			StartViewMode, UseYTTitle
+		}
+
+		public const string DEFAULT_DATE_FORMAT = "yyyy-MM-dd";
+		public const int DEFAULT_MAX_TITLE_SIZE = 100;
+		public const int DEFAULT_MAX_VIDEO_COUNT_FOR_PLAYLIST = 200;
+		public const int DEFAULT_NR_OF_CONNECTIONS = 4;
+		public const int DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY = 1;
+
+		#endregion
+
+		#region State
+
+		/// <summary>A link passed on the command line; it is added to the list once the window shows.</summary>
+		internal string m_sUrlFromTheCommandLine;
+
+		AlnoZa.Utils.Programs.ID appId;
+		int defaultSlots, defaultConnections, slotsForInfoDownload, slotsForConversion;
+		LicenseHelper.LicenseState cachedLicenseState;
+		PresetCollection presets, presets2;
+		/// <summary>Layout numbers: 0 the normal client width, 1 the widest the window gets when maximised.</summary>
+		LayoutStore layoutStore = new LayoutStore(800, 1024);
+		int MaximizedModeMaxWidth, MaximizedModeLeft, DefaultHeight;
+		StartupControl startupControl;
+		IntPtr clipboardNext;
+
+		#endregion
+
+		public Main()
+		{
+			InitializeComponent();
+			appId = AlnoZa.Utils.Programs.GetProgramID(Id);
+			presets = new PresetCollection();
+			presets2 = new PresetCollection();
+			// LoadSettings sets the slot and connection counts that SaveSettings registers as defaults.
+			LoadSettings();
+			SaveSettings();
+			InitializeMainView();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+				components.Dispose();
+			base.Dispose(disposing);
+		}
+
+		#region Controls
+
+		IContainer components;
+		MenuStrip mainMenu;
+		ToolStripMenuItem downloadsMenu, settingsMenu, helpMenu, moreProgramsMenu, popularMenu, formatMenu, footerMenuItem;
+		ToolStripSeparator popularMenuSeparator;
+		ToolStripMenuItem ProgramMenuItem01, ProgramMenuItem02, ProgramMenuItem03, ProgramMenuItem04, ProgramMenuItem05,
+			ProgramMenuItem07, ProgramMenuItem08, ProgramMenuItem11, ProgramMenuItem12, ProgramMenuItem13, ProgramMenuItem14,
+			ProgramMenuItem15, ProgramMenuItem16, ProgramMenuItem17, ProgramMenuItem18, ProgramMenuItem19, ProgramMenuItem20,
+			ProgramMenuItem21, ProgramMenuItem22, ProgramMenuItem23, ProgramMenuItem24, ProgramMenuItem25, ProgramMenuItem26,
+			ProgramMenuItem27, ProgramMenuItem28, Afly0BIGMA, M7Vy8FLisi, PrlyO2rDSC;
+		ToolStripMenuItem startMenuItem2, pauseMenuItem, stopMenuItem, resumeMenuItem2, removeMenuItem2, retryMenuItem,
+			openFolderMenuItem2, menuItemHistory, menuItemHasItems, menuItemDelete, menuItemHasSelection, menuItemOpenFolder;
+		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, YcingDac59;
+		ToolStripMenuItem menuItemActivated, fyonoSVpZA;
+		ContextMenuStrip itemMenu, contextMenu;
+		ToolStripMenuItem startMenuItem, retryAllMenuItem, moveUpMenuItem, moveDownMenuItem, resumeMenuItem, clearMenuItem,
+			removeMenuItem, deleteMenuItem, cancelMenuItem, Haxy6q70Eg, formatMenuItem, playMenuItem, queueMenuItem,
+			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem;
+		PictureBox logoPictureBox;
+		Button downloadButton, actionButton, pauseButton;
+		ComboBox BephyQi9j9;
+		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
+		LinkLabel helpLink, helpLink2, accountLink;
+		Dl2View downloadView;
+		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
+		Label emptyLabel, titleLabel, statusLabel;
+		ProgressBar progressBar;
+		Timer refreshTimer, refreshTimer2, refreshTimer3, cleanupTimer;
+		NotifyIcon trayIcon;
+		SaveFileDialog saveDialog;
+		OpenFileDialog openDialog;
+
+		/// <summary>Main.cs calls the preset combo by this name.</summary>
+		ComboBox comboBoxPresets { get { return BephyQi9j9; } }
+
+		static ToolStripMenuItem NewItem(string text, params ToolStripItem[] items)
+		{
+			ToolStripMenuItem item = new ToolStripMenuItem(text);
+			item.DropDownItems.AddRange(items);
+			return item;
+		}
+
+		private void InitializeComponent()
+		{
+			this.components = new Container();
+			this.SuspendLayout();
+
+			this.ProgramMenuItem01 = NewItem("Program 1"); this.ProgramMenuItem02 = NewItem("Program 2");
+			this.ProgramMenuItem03 = NewItem("Program 3"); this.ProgramMenuItem04 = NewItem("Program 4");
+			this.ProgramMenuItem05 = NewItem("Program 5"); this.Afly0BIGMA = NewItem("Program 6");
+			this.ProgramMenuItem07 = NewItem("Program 7"); this.ProgramMenuItem08 = NewItem("Program 8");
+			this.M7Vy8FLisi = NewItem("Program 9"); this.PrlyO2rDSC = NewItem("Program 10");
+			this.ProgramMenuItem11 = NewItem("Program 11"); this.ProgramMenuItem12 = NewItem("Program 12");
+			this.ProgramMenuItem13 = NewItem("Program 13"); this.ProgramMenuItem14 = NewItem("Program 14");
+			this.ProgramMenuItem15 = NewItem("Program 15"); this.ProgramMenuItem16 = NewItem("Program 16");
+			this.ProgramMenuItem17 = NewItem("Program 17"); this.ProgramMenuItem18 = NewItem("Program 18");
+			this.ProgramMenuItem19 = NewItem("Program 19"); this.ProgramMenuItem20 = NewItem("Program 20");
+			this.ProgramMenuItem21 = NewItem("Program 21"); this.ProgramMenuItem22 = NewItem("Program 22");
+			this.ProgramMenuItem23 = NewItem("Program 23"); this.ProgramMenuItem24 = NewItem("Program 24");
+			this.ProgramMenuItem25 = NewItem("Program 25"); this.ProgramMenuItem26 = NewItem("Program 26");
+			this.ProgramMenuItem27 = NewItem("Program 27"); this.ProgramMenuItem28 = NewItem("Program 28");
+			this.moreProgramsMenu = NewItem("More programs", this.ProgramMenuItem01, this.ProgramMenuItem02, this.ProgramMenuItem03,
+				this.ProgramMenuItem04, this.ProgramMenuItem05, this.Afly0BIGMA, this.ProgramMenuItem07, this.ProgramMenuItem08,
+				this.M7Vy8FLisi, this.PrlyO2rDSC, this.ProgramMenuItem11, this.ProgramMenuItem12, this.ProgramMenuItem13,
+				this.ProgramMenuItem14, this.ProgramMenuItem15, this.ProgramMenuItem16, this.ProgramMenuItem17, this.ProgramMenuItem18,
+				this.ProgramMenuItem19, this.ProgramMenuItem20, this.ProgramMenuItem21, this.ProgramMenuItem22, this.ProgramMenuItem23,
+				this.ProgramMenuItem24, this.ProgramMenuItem25, this.ProgramMenuItem26, this.ProgramMenuItem27, this.ProgramMenuItem28);
+
+			this.startMenuItem2 = NewItem("Start"); this.pauseMenuItem = NewItem("Pause"); this.stopMenuItem = NewItem("Stop");
+			this.resumeMenuItem2 = NewItem("Resume"); this.removeMenuItem2 = NewItem("Remove"); this.retryMenuItem = NewItem("Retry failed");
+			this.openFolderMenuItem2 = NewItem("Open folder"); this.menuItemHistory = NewItem("History");
+			this.menuItemHasItems = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
+			this.menuItemHasSelection = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
+			this.downloadsMenu = NewItem("Downloads", this.startMenuItem2, this.pauseMenuItem, this.stopMenuItem, this.resumeMenuItem2,
+				this.removeMenuItem2, this.retryMenuItem, new ToolStripSeparator(), this.openFolderMenuItem2, this.menuItemOpenFolder,
+				this.menuItemHasSelection, this.menuItemHasItems, this.menuItemDelete, this.menuItemHistory);
+
+			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
+			this.menuItemDownloadSubtitles = NewItem("Download subtitles"); this.menuItemFullDetection = NewItem("Full detection");
+			this.YcingDac59 = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
+			this.settingsMenu = NewItem("Settings", this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles,
+				this.menuItemFullDetection, this.YcingDac59, new ToolStripSeparator(), this.formatMenu);
+
+			this.footerMenuItem = NewItem("Edit list");
+			this.popularMenuSeparator = new ToolStripSeparator();
+			this.popularMenu = NewItem("Popular", this.popularMenuSeparator, this.footerMenuItem);
+
+			this.menuItemActivated = NewItem("Activate"); this.fyonoSVpZA = NewItem("Buy");
+			this.helpMenu = NewItem("Help", this.menuItemActivated, this.fyonoSVpZA);
+
+			this.mainMenu = new MenuStrip();
+			this.mainMenu.Items.AddRange(new ToolStripItem[] { this.downloadsMenu, this.settingsMenu, this.popularMenu, this.moreProgramsMenu, this.helpMenu });
+			this.MainMenuStrip = this.mainMenu;
+
+			this.startMenuItem = NewItem("Start"); this.retryAllMenuItem = NewItem("Retry failed");
+			this.moveUpMenuItem = NewItem("Move up"); this.moveDownMenuItem = NewItem("Move down");
+			this.resumeMenuItem = NewItem("Resume"); this.cancelMenuItem = NewItem("Cancel");
+			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
+			this.Haxy6q70Eg = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Play");
+			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
+			this.itemMenu = new ContextMenuStrip(this.components);
+			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.resumeMenuItem, this.cancelMenuItem,
+				this.retryAllMenuItem, this.Haxy6q70Eg, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
+				this.formatMenuItem, this.presetsMenuItem, new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
+				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
+			this.contextMenu = new ContextMenuStrip(this.components);
+
+			this.logoPictureBox = new PictureBox { Location = new Point(12, 32), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
+			this.downloadButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
+			this.actionButton = new Button { Text = "Download", Location = new Point(166, 40), Size = new Size(90, 30) };
+			this.pauseButton = new Button { Text = "Pause", Location = new Point(166, 40), Size = new Size(90, 30), Visible = false };
+			this.BephyQi9j9 = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+
+			AnchorStyles topRight = AnchorStyles.Top | AnchorStyles.Right;
+			this.helpLink2 = new LinkLabel { Text = "Help", Location = new Point(740, 48), AutoSize = true, Anchor = topRight };
+			this.helpButton = new ImageButton { Text = "?", Location = new Point(697, 40), Size = new Size(30, 30), Anchor = topRight };
+			this.downloadButton2 = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
+			this.iTmymtid3E = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
+
+			this.downloadView = new Dl2View { Location = new Point(12, 88), Size = new Size(776, 350),
+				Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, ContextMenuStrip = this.itemMenu };
+			this.closeButton = new ImageButton { Text = "×", Location = new Point(750, 2), Size = new Size(22, 22), Anchor = topRight };
+			this.emptyLabel = new Label { Text = "Copy a link to a video, then press Paste.", Location = new Point(0, 10), Size = new Size(400, 20),
+				TextAlign = ContentAlignment.MiddleCenter };
+			this.u8tyJRTyig = new Panel { Location = new Point(188, 145), Size = new Size(400, 40), Anchor = AnchorStyles.None };
+			this.u8tyJRTyig.Controls.Add(this.emptyLabel);
+			this.titleLabel = new Label { Location = new Point(4, 4), Size = new Size(500, 20) };
+			this.progressBar = new ProgressBar { Location = new Point(510, 4), Size = new Size(250, 18), Visible = false };
+			this.contentPanel = new Panel { Dock = DockStyle.Top, Height = 28, Visible = false };
+			this.contentPanel.Controls.AddRange(new Control[] { this.titleLabel, this.progressBar });
+			this.downloadView.Controls.AddRange(new Control[] { this.closeButton, this.u8tyJRTyig, this.contentPanel });
+
+			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
+			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
+			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
+			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Height = 30 };
+			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink });
+
+			this.refreshTimer = new Timer(this.components);
+			this.refreshTimer2 = new Timer(this.components);
+			this.refreshTimer3 = new Timer(this.components);
+			this.cleanupTimer = new Timer(this.components);
+			this.trayIcon = new NotifyIcon(this.components) { Icon = Properties.Resources.main_icon };
+			this.saveDialog = new SaveFileDialog();
+			this.openDialog = new OpenFileDialog();
+
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.ClientSize = new Size(800, 470);
+			this.MinimumSize = new Size(640, 360);
+			this.Icon = Properties.Resources.main_icon;
+			this.StartPosition = FormStartPosition.CenterScreen;
+			this.Controls.AddRange(new Control[] { this.downloadView, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
+				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
+				this.helpLink2, this.mainMenu });
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,15 @@
+namespace StringTable
+{
+	/// <summary>
+	/// The obfuscator's hidden-string accessor. Its string data is not in the repository, so every id gives an opaque
+	/// placeholder made from the id ("s" + id); no text is held and nothing is decoded.
+	/// </summary>
+	public static class StringTable
+	{
+		public static string Rxx9ut6beS(int id) { return "s" + id; }
+
+		public static string Get(int id) { return Rxx9ut6beS(id); }
+
+		public static string GetString(int id) { return Rxx9ut6beS(id); }
+	}
+}

@@ -1,0 +1,21 @@
+namespace AlnoZa.AppFxApi
+{
+	public static class Defs
+	{
+		/// <summary>Names of the settings shared by the programs of the family.</summary>
+		public enum PN
+		{
+			AddArtwork, AppTitle, AutoCompleteTags, AutoNumberTracks, AutoPasteUrl, AutoStart, CheckForUpdatesIndex,
+			CreateITunesPlaylist, CreateM3UPlaylist, DefaultComment, DesiredVideoQuality, DontShowSubscriptionExpiredMsg,
+			EnableM3UOption, EnableSounds, ForbidITunesOption, FormSize, IncludeDownloadDate, IncludeOriginalFileName,
+			IncludeUploadDate, LastCategoryIndex, LastPresetIndex, NamePostfix, NamePrefix, OutputFolder, SaveOriginalFiles,
+			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags
+		}
+
+		/// <summary>Actions a program extender is asked to do.</summary>
+		public enum ACT
+		{
+			UpdateSize, OnPresetChanged, OnShown, OnMainAction
+		}
+	}
+}

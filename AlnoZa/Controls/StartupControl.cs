@@ -1,0 +1,27 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AlnoZa.Utils;
+
+namespace AlnoZa.Controls
+{
+	/// <summary>A panel shown over the download list at start; its close button raises onClose.</summary>
+	public class StartupControl : UserControl
+	{
+		public enum ViewMode { OnlyPremium }
+
+		public event VoidDelegate onClose;
+
+		readonly ViewMode mode;
+
+		public StartupControl(ViewMode mode)
+		{
+			this.mode = mode;
+			Size = new Size(360, 160);
+			BorderStyle = BorderStyle.FixedSingle;
+			Button close = new Button { Text = "×", Size = new Size(24, 24), Location = new Point(332, 2) };
+			close.Click += (s, e) => { if (onClose != null) onClose(); };
+			Controls.Add(close);
+		}
+	}
+}

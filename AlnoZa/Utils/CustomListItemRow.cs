@@ -1,0 +1,7 @@
+namespace AlnoZa.Utils
+{
+	/// <summary>The row kind of a CustomListItem.</summary>
+	public class CustomListItemRow
+	{
+	}
+}

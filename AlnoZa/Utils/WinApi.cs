@@ -1,0 +1,26 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace AlnoZa.Utils
+{
+	public static class WinApi
+	{
+		[StructLayout(LayoutKind.Sequential)]
+		public struct COPYDATASTRUCT
+		{
+			public IntPtr dwData;
+			public int cbData;
+			[MarshalAs(UnmanagedType.LPStr)]
+			public string lpData;
+		}
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, ref COPYDATASTRUCT lParam);
+
+		[DllImport("user32.dll")]
+		public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr SetClipboardViewer(IntPtr hWndNewViewer);
+	}
+}
