@@ -59,6 +59,8 @@ namespace AlnoZa.AppFx
 		}
 
 		/// <summary>Asks for the proxy's user and password; the base has nobody to ask.</summary>
+		protected delegate bool AskAboutProxyLoginDelegate(ref bool bRememberPasswd, ref string userName, ref string passwd, string proxyServer);
+
 		protected virtual bool AskAboutProxyLogin(ref bool bRememberPasswd, ref string userName, ref string passwd, string proxyServer)
 		{
 			return false;

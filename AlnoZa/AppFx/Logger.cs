@@ -28,11 +28,14 @@ namespace AlnoZa.AppFx
 
         public bool IsDebugEnabled { get { return true; } }
         public bool IsTraceEnabled { get { return true; } }
+        public bool IsInfoEnabled { get { return true; } }
+        public bool IsWarningEnabled { get { return true; } }
         public bool IsErrorEnabled { get { return true; } }
 
         public void Debug(string message) { write("DEBUG", message); }
         public void Trace(string message) { write("TRACE", message); }
         public void Info(string message) { write("INFO", message); }
+        public void Warning(string message) { write("WARNING", message); }
         public void Error(string message) { write("ERROR", message); }
 
         private void write(string level, string message)

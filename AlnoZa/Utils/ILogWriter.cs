@@ -7,10 +7,13 @@ namespace AlnoZa.Utils
     {
         bool IsDebugEnabled { get; }
         bool IsTraceEnabled { get; }
+        bool IsInfoEnabled { get; }
+        bool IsWarningEnabled { get; }
         bool IsErrorEnabled { get; }
         void Debug(string message);
         void Trace(string message);
         void Info(string message);
+        void Warning(string message);
         void Error(string message);
     }
 }

@@ -14,6 +14,12 @@ namespace AlnoZa.Utils
 			public string lpData;
 		}
 
+		/// <summary>The mouse pointer's position on the screen.</summary>
+		public static System.Drawing.Point GetCursorPos()
+		{
+			return System.Windows.Forms.Cursor.Position;
+		}
+
 		[DllImport("user32.dll")]
 		public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, ref COPYDATASTRUCT lParam);
 

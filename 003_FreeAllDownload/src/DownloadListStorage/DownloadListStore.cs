@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Xml;
-using AlnoZa.Controls.Dl2View;
+using static AlnoZa.Controls.Dl2View;
 using AlnoZa.Utils;
 using DownloadHelpers;
 using TextTable = StringTable.StringTable;
@@ -1078,6 +1078,50 @@ namespace DownloadListStorage
 			}
 
 			return true;
+		}
+
+		// The names Main calls the store by.
+
+		/// <summary>Reads the popular list.</summary>
+		public void Load()
+		{
+			LoadFromFile();
+		}
+
+		/// <summary>Writes the popular list.</summary>
+		public void Save()
+		{
+			SaveItems();
+		}
+
+		/// <summary>Reads the history file again into CompletedItems.</summary>
+		public void Refresh()
+		{
+			CompletedItems.Clear();
+			LoadFromXml();
+		}
+
+		/// <summary>Waits for a read or write of the list that is under way to end.</summary>
+		public void Stop()
+		{
+			lock (m_lock)
+			{
+			}
+		}
+
+		public bool HasItems
+		{
+			get { return HasChanges(); }
+		}
+
+		public bool HasHistory
+		{
+			get { return HasCompletedItems(); }
+		}
+
+		public bool HasFailedItems
+		{
+			get { return Items.Exists(item => item.State == DliItem.ItemState.Failed); }
 		}
 	}
 }

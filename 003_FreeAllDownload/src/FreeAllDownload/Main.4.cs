@@ -15,6 +15,7 @@ using AlnoZa.DialogForms;
 using AlnoZa.TroubleShooter;
 
 using DownloadHelpers;
+using BrareniaMain = AlnoZa.AppFx.DvsMain;
 
 namespace FreeAllDownload
 {
@@ -271,7 +272,7 @@ namespace FreeAllDownload
 
             // The message is shown only when the caller asks for it. The item is rejected either
             // way.
-            if (info.CheckedSubItems.Length == 0)
+            if (info.CheckedSubItems.Count == 0)
             {
                 if (showMessage)
                     MessageBoxEx.Show(this, string.Format("{0}\n{1}", GetNoVideoSelectedMessage(), GetSelectVideosMessage()), GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);

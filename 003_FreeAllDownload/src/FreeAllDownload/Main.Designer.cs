@@ -64,6 +64,7 @@ namespace FreeAllDownload
 			// LoadSettings sets the slot and connection counts that SaveSettings registers as defaults.
 			LoadSettings();
 			SaveSettings();
+			CreateDownloadQueue();
 			InitializeMainView();
 		}
 
@@ -92,7 +93,8 @@ namespace FreeAllDownload
 		ContextMenuStrip itemMenu, contextMenu;
 		ToolStripMenuItem startMenuItem, retryAllMenuItem, moveUpMenuItem, moveDownMenuItem, resumeMenuItem, clearMenuItem,
 			removeMenuItem, deleteMenuItem, cancelMenuItem, Haxy6q70Eg, formatMenuItem, playMenuItem, queueMenuItem,
-			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem;
+			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
+		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -148,9 +150,12 @@ namespace FreeAllDownload
 			this.openFolderMenuItem2 = NewItem("Open folder"); this.menuItemHistory = NewItem("History");
 			this.menuItemHasItems = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
 			this.menuItemHasSelection = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
+			this.clearHistoryMenuItem = NewItem("Clear history"); this.exportMenuItem = NewItem("Export list...");
+			this.importMenuItem = NewItem("Import list..."); this.exitMenuItem = NewItem("Exit");
 			this.downloadsMenu = NewItem("Downloads", this.startMenuItem2, this.pauseMenuItem, this.stopMenuItem, this.resumeMenuItem2,
 				this.removeMenuItem2, this.retryMenuItem, new ToolStripSeparator(), this.openFolderMenuItem2, this.menuItemOpenFolder,
-				this.menuItemHasSelection, this.menuItemHasItems, this.menuItemDelete, this.menuItemHistory);
+				this.menuItemHasSelection, this.menuItemHasItems, this.menuItemDelete, this.menuItemHistory, this.clearHistoryMenuItem,
+				new ToolStripSeparator(), this.exportMenuItem, this.importMenuItem, new ToolStripSeparator(), this.exitMenuItem);
 
 			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
 			this.menuItemDownloadSubtitles = NewItem("Download subtitles"); this.menuItemFullDetection = NewItem("Full detection");
@@ -175,12 +180,34 @@ namespace FreeAllDownload
 			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
 			this.Haxy6q70Eg = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Play");
 			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
+			this.copyTitlesMenuItem = NewItem("Copy titles"); this.copyUrlsMenuItem = NewItem("Copy links");
+			this.browserMenuItem = NewItem("Open in browser");
 			this.itemMenu = new ContextMenuStrip(this.components);
 			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.resumeMenuItem, this.cancelMenuItem,
 				this.retryAllMenuItem, this.Haxy6q70Eg, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
-				this.formatMenuItem, this.presetsMenuItem, new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
+				this.formatMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
+				new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
 			this.contextMenu = new ContextMenuStrip(this.components);
+
+			// The download list's commands (Main.11).
+			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
+			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
+			this.playMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
+			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
+			this.copyTitlesMenuItem.Click += new EventHandler(this.CopySelectedTitles);
+			this.copyUrlsMenuItem.Click += new EventHandler(this.CopySelectedUrls);
+			this.removeMenuItem.Click += new EventHandler(this.HandleItemActivated);
+			this.clearMenuItem.Click += new EventHandler(this.HandleClearAllClicked);
+			this.removeMenuItem2.Click += new EventHandler(this.HandleItemActivated);
+			this.menuItemHasItems.Click += new EventHandler(this.HandleClearAllClicked);
+			this.pauseMenuItem.Click += new EventHandler(this.HandleRemoveClicked);
+			this.resumeMenuItem2.Click += new EventHandler(this.HandleSelectionChanged);
+			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleDownloadsChanged);
+			this.exportMenuItem.Click += new EventHandler(this.ExportItemList);
+			this.importMenuItem.Click += new EventHandler(this.ImportFromFile);
+			this.exitMenuItem.Click += new EventHandler(this.OnCloseRequested);
+			this.downloadsMenu.DropDownOpening += new EventHandler(this.OnViewRefreshRequested);
 
 			this.logoPictureBox = new PictureBox { Location = new Point(12, 32), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
 			this.downloadButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
@@ -229,6 +256,8 @@ namespace FreeAllDownload
 			this.Controls.AddRange(new Control[] { this.downloadView, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
+			this.Load += new EventHandler(this.HandleFormLoad);
+			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

@@ -1,0 +1,35 @@
+using System.Drawing;
+
+namespace AlnoZa.Utils
+{
+	/// <summary>One row of the download list: a link with what was found out about it.</summary>
+	public class DliItem
+	{
+		public enum ItemState { Ready, NotReady, PreReady, Opening, Enqueued, Processing, Downloading, Converting, Paused, Stopped, Completed, PartiallyCompleted, Failed, Cancelled }
+
+		public enum ItemKind { Video, OneLinkOneVideo, File, Playlist }
+
+		public DliItem(string url) { Url = url; }
+
+		public string Url { get; private set; }
+		public string Title { get; set; }
+		/// <summary>Length in seconds.</summary>
+		public int Duration { get; set; }
+		public string EstimatedSize { get; set; }
+		public string ImagePath { get; set; }
+		public string SelectedFormat { get; set; }
+		public string Status { get; set; }
+		public ItemState State { get; set; }
+		public ItemKind Kind { get; set; }
+		public bool Checked { get; set; }
+		public bool IsFailedFatally { get; set; }
+		public float Progress { get; set; }
+		public int VideoCount { get; set; }
+		public int CheckedVideoCount { get; set; }
+		public Image Thumbnail { get; set; }
+		/// <summary>The program's own data on the item (a DliItemInfo once the link is opened).</summary>
+		public object UserData { get; set; }
+
+		public bool IsMultiItem { get { return Kind == ItemKind.Playlist; } }
+	}
+}

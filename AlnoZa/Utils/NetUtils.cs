@@ -1,0 +1,22 @@
+using System;
+using System.Diagnostics;
+
+namespace AlnoZa.Utils
+{
+	public static class NetUtils
+	{
+		/// <summary>Opens the link in the default browser; 0 when it was handed over, 1 when that failed.</summary>
+		public static int OpenUrlInBrowser(string url)
+		{
+			try
+			{
+				Process.Start(url);
+				return 0;
+			}
+			catch (Exception)
+			{
+				return 1;
+			}
+		}
+	}
+}

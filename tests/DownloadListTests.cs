@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AlnoZa.Controls;
+using AlnoZa.Utils;
+using FreeAllDownload;
+using Xunit;
+
+/// <summary>The download list: its store as Main saves and reads it, and the item menu's commands.</summary>
+public class DownloadListTests
+{
+	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	/// <summary>A Main with settings (and so its list files) in a folder of the test's own.</summary>
+	static Main NewMain(string config = null)
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config ?? NewFolder());
+		return new Main();
+	}
+
+	static string NewFolder() { return Path.Combine(Path.GetTempPath(), "DownloadListTests." + Guid.NewGuid().ToString("N")); }
+
+	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
+
+	static Dl2View View(Main main) { return Field<Dl2View>(main, "downloadView"); }
+
+	static void Click(Main main, string menuItem) { Field<ToolStripMenuItem>(main, menuItem).PerformClick(); }
+
+	static DliItem Row(Main main, string url, string title, DliItem.ItemState state = DliItem.ItemState.Ready)
+	{
+		DliItem item = new DliItem(url) { Title = title, State = state, Status = "", UserData = new DliItemInfo { DownloadDate = DateTime.Now } };
+		View(main).Items.Add(item);
+		return item;
+	}
+
+	/// <summary>Runs the action while a timer answers the file dialog it opens with its Save or Open button.</summary>
+	static void AnsweringDialogs(Action action)
+	{
+		Timer timer = new Timer { Interval = 300 };
+		timer.Tick += (s, e) =>
+		{
+			// The dialog opens in the folder of the file name set before; its Save or Open button takes that name.
+			foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+				foreach (Button ok in dialog.Controls.OfType<Button>().Where(b => b.Text == "Save" || b.Text == "Open"))
+					ok.PerformClick();
+		};
+		timer.Start();
+		try { action(); }
+		finally { timer.Dispose(); }
+	}
+
+	[Fact]
+	public void Rows_survive_a_restart_and_finished_ones_go_to_the_history()
+	{
+		string config = NewFolder();
+		using (Main main = NewMain(config))
+		{
+			main.Show();
+			Row(main, "file:///videos/a.mp4", "A");
+			Row(main, "file:///videos/b.mp4", "B", DliItem.ItemState.Completed);
+			main.Close();
+		}
+
+		// Twice, so the history also outlives a start that did not add to it.
+		for (int run = 0; run < 2; run++)
+		{
+			using (Main main = NewMain(config))
+			{
+				main.Show();
+				Assert.Equal(new[] { "file:///videos/a.mp4" }, View(main).Items.Select(i => i.Url));
+
+				// As the history command reads it.
+				object store = typeof(Main).GetField("downloadQueue", Private).GetValue(main);
+				store.GetType().GetMethod("Refresh").Invoke(store, null);
+				List<DliItem> history = (List<DliItem>)store.GetType().GetField("CompletedItems").GetValue(store);
+				Assert.Equal(new[] { "B" }, history.Select(i => i.Title));
+				main.Close();
+			}
+		}
+	}
+
+	[Fact]
+	public void Clear_history_empties_the_history_file()
+	{
+		string config = NewFolder();
+		using (Main main = NewMain(config))
+		{
+			main.Show();
+			Row(main, "file:///videos/b.mp4", "B", DliItem.ItemState.Completed);
+			main.Close();
+		}
+		using (Main main = NewMain(config))
+		{
+			main.Show();
+			object store = typeof(Main).GetField("downloadQueue", Private).GetValue(main);
+			List<DliItem> history = (List<DliItem>)store.GetType().GetField("CompletedItems").GetValue(store);
+			Assert.Single(history);
+			Click(main, "clearHistoryMenuItem");
+			store.GetType().GetMethod("Refresh").Invoke(store, null);
+			Assert.Empty(history);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Copy_titles_puts_the_selected_titles_on_the_clipboard()
+	{
+		using (Main main = NewMain())
+		{
+			Row(main, "file:///a.mp4", "A");
+			DliItem b = Row(main, "file:///b.mp4", "B");
+			View(main).SelectItem(b);
+			Click(main, "copyTitlesMenuItem");
+			Assert.Equal("B", Clipboard.GetText());
+
+			View(main).SelectedItems.Insert(0, View(main).Items[0]);
+			Click(main, "copyTitlesMenuItem");
+			Assert.Equal("A" + StringTable.StringTable.Rxx9ut6beS(13484) + "B", Clipboard.GetText());
+		}
+	}
+
+	[Fact]
+	public void Copy_links_puts_the_selected_links_on_the_clipboard()
+	{
+		using (Main main = NewMain())
+		{
+			Row(main, "file:///a.mp4", "A");
+			Row(main, "file:///b.mp4", "B");
+			View(main).SelectedItems.Add(View(main).Items[0]);
+			View(main).SelectedItems.Add(View(main).Items[1]);
+			Click(main, "copyUrlsMenuItem");
+			Assert.Equal("file:///a.mp4" + StringTable.StringTable.Rxx9ut6beS(13492) + "file:///b.mp4", Clipboard.GetText());
+		}
+	}
+
+	[Fact]
+	public void Remove_takes_the_selected_rows_off_the_list()
+	{
+		using (Main main = NewMain())
+		{
+			Row(main, "file:///a.mp4", "A");
+			DliItem b = Row(main, "file:///b.mp4", "B");
+			View(main).SelectItem(b);
+			Click(main, "removeMenuItem");
+			Assert.Equal(new[] { "A" }, View(main).Items.Select(i => i.Title));
+			Assert.Empty(View(main).SelectedItems);
+		}
+	}
+
+	[Fact]
+	public void Clear_empties_the_list()
+	{
+		using (Main main = NewMain())
+		{
+			Row(main, "file:///a.mp4", "A");
+			Row(main, "file:///b.mp4", "B", DliItem.ItemState.Completed);
+			Click(main, "clearMenuItem");
+			Assert.Empty(View(main).Items);
+		}
+	}
+
+	[Fact]
+	public void Export_writes_one_entry_per_row_and_import_adds_the_links_of_a_file()
+	{
+		string folder = NewFolder();
+		Directory.CreateDirectory(folder);
+		using (Main main = NewMain())
+		{
+			Row(main, "file:///a.mp4", "A");
+			Row(main, "file:///b.mp4", "B");
+			string exported = Path.Combine(folder, "list.txt");
+			Field<SaveFileDialog>(main, "saveDialog").FileName = exported;
+			AnsweringDialogs(() => Click(main, "exportMenuItem"));
+			// Each row goes through the hidden format, which here is its placeholder.
+			Assert.Equal(string.Concat(Enumerable.Repeat(StringTable.StringTable.Rxx9ut6beS(13570), 2)), File.ReadAllText(exported));
+
+			string imported = Path.Combine(folder, "links.txt");
+			File.WriteAllText(imported, "file:///c.mp4\nfile:///a.mp4\n");
+			Field<OpenFileDialog>(main, "openDialog").FileName = imported;
+			AnsweringDialogs(() => Click(main, "importMenuItem"));
+			Assert.Equal(new[] { "file:///a.mp4", "file:///b.mp4", "file:///c.mp4" }, View(main).Items.Select(i => i.Url));
+		}
+	}
+}
