@@ -9,7 +9,13 @@ namespace AlnoZa.AppFxApi
 			CreateITunesPlaylist, CreateM3UPlaylist, DefaultComment, DesiredVideoQuality, DontShowSubscriptionExpiredMsg,
 			EnableM3UOption, EnableSounds, ForbidITunesOption, FormSize, IncludeDownloadDate, IncludeOriginalFileName,
 			IncludeUploadDate, LastCategoryIndex, LastPresetIndex, NamePostfix, NamePrefix, OutputFolder, SaveOriginalFiles,
-			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags
+			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags, ProxyAddress, IsActivated
+		}
+
+		/// <summary>Names of the settings kept for the whole family in the shared registry key.</summary>
+		public enum CommonPN
+		{
+			UseCookies, UseProxy
 		}
 
 		/// <summary>Actions a program extender is asked to do.</summary>

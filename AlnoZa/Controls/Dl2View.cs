@@ -60,14 +60,25 @@ namespace AlnoZa.Controls
 		/// <summary>When false, adding or removing rows does not redraw the list.</summary>
 		public bool RefreshUpdateOnItemCountChanged { get; set; }
 
+		/// <summary>Scroll position of the list, 0 the top and 1 the end.</summary>
+		public float Position
+		{
+			get { return position; }
+			set { position = value < 0 ? 0 : value > 1 ? 1 : value; }
+		}
+		float position;
+
 		public bool IsEditing { get; private set; }
 
 		public int FocusedIndex { get; private set; }
 
-		/// <summary>Redraws; with updateLayout the scroll range and the selection are fitted to the rows first.</summary>
+		/// <summary>
+		/// Redraws; with updateLayout the scroll range and the selection are fitted to the rows first. While the rows
+		/// are hidden (ShowItems(false), a batch change) nothing is fitted until they show again.
+		/// </summary>
 		public void Refresh(bool updateLayout)
 		{
-			if (updateLayout)
+			if (updateLayout && showItems)
 			{
 				selectedItems.RemoveAll(i => !items.Contains(i));
 				if (FocusedIndex >= items.Count)

@@ -4,5 +4,11 @@ namespace AlnoZa.Resources
 	public static class CommonData
 	{
 		public static string SystemError { get { return "System error"; } }
+		public static string Information { get { return "Information"; } }
+		public static string RegistrationIsComplete { get { return AppFx.Strings.GetString("RegistrationIsComplete"); } }
+		public static string RegLimitExceeded { get { return AppFx.Strings.GetString("RegLimitExceeded"); } }
+		public static string LicenseHasExpired { get { return AppFx.Strings.GetString("LicenseHasExpired"); } }
+		public static string WrongActivationKey { get { return AppFx.Strings.GetString("WrongActivationKey"); } }
+		public static string PremiumMembership { get { return AppFx.Strings.GetString("PremiumMembership"); } }
 	}
 }

@@ -5,6 +5,9 @@ namespace AlnoZa.Utils
     /// </summary>
     public enum ArtworkType
     {
-        Front
+        Front,
+        Original,
+        FromYoutube,
+        FrameAsArtwork
     }
 }

@@ -11,8 +11,13 @@ namespace AlnoZa.Utils
 
 		public DliItem(string url) { Url = url; }
 
-		public string Url { get; private set; }
+		public string Url { get; set; }
 		public string Title { get; set; }
+		/// <summary>Who put the media up.</summary>
+		public string User { get; set; }
+		public string ThumbnailUrl { get; set; }
+		/// <summary>The cover picture file that came with the media.</summary>
+		public string YTArtworkPath { get; set; }
 		/// <summary>Length in seconds.</summary>
 		public int Duration { get; set; }
 		public string EstimatedSize { get; set; }
@@ -29,6 +34,25 @@ namespace AlnoZa.Utils
 		public Image Thumbnail { get; set; }
 		/// <summary>The program's own data on the item (a DliItemInfo once the link is opened).</summary>
 		public object UserData { get; set; }
+
+		/// <summary>Loads the picture at ThumbnailUrl into Thumbnail on a worker thread; a picture that can't be had leaves none.</summary>
+		public void LoadThumbnailAsync()
+		{
+			string url = ThumbnailUrl;
+			if (string.IsNullOrEmpty(url))
+				return;
+			System.Threading.ThreadPool.QueueUserWorkItem(delegate
+			{
+				try
+				{
+					using (var client = new System.Net.WebClient())
+					using (var stream = new System.IO.MemoryStream(client.DownloadData(url)))
+					using (Image image = Image.FromStream(stream))
+						Thumbnail = image.AdjustYouTubeThumbnail(70, 40);
+				}
+				catch (System.Exception) { }
+			});
+		}
 
 		public bool IsMultiItem { get { return Kind == ItemKind.Playlist; } }
 	}

@@ -12,6 +12,9 @@ namespace AlnoZa.Utils
 
 		public new void Insert(int index, DliItem item) { base.Insert(index, item); OnChanged(); }
 
+		/// <summary>Puts the item at the top of the list.</summary>
+		public void Insert(DliItem item) { Insert(0, item); }
+
 		public new void Clear() { base.Clear(); OnChanged(); }
 
 		public bool Remove(DliItem item, bool isBatch)

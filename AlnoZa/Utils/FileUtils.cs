@@ -67,5 +67,30 @@ namespace AlnoZa.Utils
                     return candidate;
             }
         }
+    
+        /// <summary>The path, its file name cut so that the whole stays within the 259 characters a path may have.</summary>
+        public static string MakeCorrectPathLenght(string path)
+        {
+            const int max = 259;
+            if (string.IsNullOrEmpty(path) || path.Length <= max)
+                return path;
+            string folder = Path.GetDirectoryName(path), name = Path.GetFileNameWithoutExtension(path), ext = Path.GetExtension(path);
+            int keep = max - path.Length + name.Length;
+            return keep > 0 ? Path.Combine(folder, name.Substring(0, keep) + ext) : path;
+        }
+
+        /// <summary>A path in the folder for a temporary file named after the title, not yet taken.</summary>
+        public static string GetTempFileName(string title, string folder, string ext)
+        {
+            string path = Path.Combine(string.IsNullOrEmpty(folder) ? Path.GetTempPath() : folder, MakeSafeName(title) + ".tmp" + ext);
+            return File.Exists(path) ? AppendIndexToFileName(path) : path;
+        }
+    
+        /// <summary>Free bytes on the drive of the folder; 0 when the drive can't be read.</summary>
+        public static ulong GetFreeSpaceOnDriveEx(string folder)
+        {
+            try { return (ulong)new DriveInfo(Path.GetPathRoot(Path.GetFullPath(folder))).AvailableFreeSpace; }
+            catch (Exception) { return 0; }
+        }
     }
 }

@@ -13,5 +13,13 @@ namespace AlnoZa.Utils
 				return number != 0;
 			return value == "true" || value == "yes" || value == "on";
 		}
+	
+		/// <summary>The text with German umlauts and sharp s written out (ä as ae, ß as ss).</summary>
+		public static string ReplaceUmlauts(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+				return text;
+			return text.Replace("ä", "ae").Replace("ö", "oe").Replace("ü", "ue").Replace("Ä", "Ae").Replace("Ö", "Oe").Replace("Ü", "Ue").Replace("ß", "ss");
+		}
 	}
 }

@@ -22,5 +22,19 @@ namespace AlnoZa.Utils
             }
             using (square) { square.Save(path, format); }
         }
+    
+        /// <summary>A copy of a video thumbnail scaled to fit width x height, centred on a black ground.</summary>
+        public static Image AdjustYouTubeThumbnail(this Image image, uint width, uint height)
+        {
+            Bitmap thumb = new Bitmap((int)width, (int)height);
+            float scale = System.Math.Min((float)width / image.Width, (float)height / image.Height);
+            int w = (int)(image.Width * scale), h = (int)(image.Height * scale);
+            using (Graphics g = Graphics.FromImage(thumb))
+            {
+                g.Clear(Color.Black);
+                g.DrawImage(image, ((int)width - w) / 2, ((int)height - h) / 2, w, h);
+            }
+            return thumb;
+        }
     }
 }

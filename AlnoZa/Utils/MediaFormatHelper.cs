@@ -20,5 +20,27 @@ namespace AlnoZa.Utils
 			public PopularListCategory Category { get; private set; }
 			public string ImageResourceName { get; private set; }
 		}
+	
+		static readonly string[] extensions = { "", "flv", "mp4", "webm", "3gp", "m4a", "mp4", "jpg" };
+
+		/// <summary>The file extension (no dot) of a stream format; empty for an unknown one.</summary>
+		public static string fileExtensionByFormat(dlhpr_extern.WebMediaFormatType format)
+		{
+			int i = (int)format;
+			return i >= 0 && i < extensions.Length ? extensions[i] : "";
+		}
+
+		/// <summary>The stream format of a file extension (with or without its dot); unknown for others.</summary>
+		public static dlhpr_extern.WebMediaFormatType GetFormatByExt(string ext)
+		{
+			ext = (ext ?? "").TrimStart('.').ToLowerInvariant();
+			switch (ext)
+			{
+				case "mp3": case "m4a": case "aac": case "ogg": case "wav": case "wma": case "flac": return dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO;
+				case "jpeg": return dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_JPEG;
+			}
+			int i = System.Array.IndexOf(extensions, ext);
+			return i > 0 ? (dlhpr_extern.WebMediaFormatType)i : dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_UNKNOWN;
+		}
 	}
 }

@@ -10,13 +10,25 @@ namespace AlnoZa.Utils
 		public enum ID
 		{
 			FreeDailymotionDownload, FreeNicoVideoDownload, FreeInstagramDownload, FreeCoubDownload, FreeYTVDownloaderClassic,
-			FreeYouTubeToiPhoneConverter, FreeYouTubeToiPodConverter, FreeYouTubeToMP3ConverterClassic, FreeStudio, Unknown
+			FreeYouTubeToiPhoneConverter, FreeYouTubeToiPodConverter, FreeYouTubeToMP3ConverterClassic, FreeYouTubeToDVDConverter, FreeStudio, Unknown
 		}
 
 		public static ID GetProgramID(string id)
 		{
 			ID result;
 			return Enum.TryParse(id, out result) ? result : ID.Unknown;
+		}
+
+		/// <summary>The family's registry key; a program's settings are below it, under its id.</summary>
+		public const string DVS_REG_ROOT = @"Software\AlnoZa\";
+
+		/// <summary>Names of the values an installed program keeps in the family's key.</summary>
+		public enum RVN { Version }
+
+		/// <summary>The registry key of a program's settings (under the current user).</summary>
+		public static string GetRegKey(ID id)
+		{
+			return DVS_REG_ROOT + id;
 		}
 
 		/// <summary>The id with its words apart, e.g. "FreeStudio" gives "Free Studio".</summary>

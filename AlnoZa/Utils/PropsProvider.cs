@@ -16,6 +16,13 @@ namespace AlnoZa.Utils
 
 		public string FilePath { get; private set; }
 
+		/// <summary>Values that live only in memory, filled by a reader (none: an empty set).</summary>
+		public PropsProvider(IPropsReader reader)
+		{
+			if (reader != null)
+				reader.ReadInto(this);
+		}
+
 		public PropsProvider(string filePath)
 		{
 			FilePath = filePath;
@@ -47,6 +54,8 @@ namespace AlnoZa.Utils
 		public void set(string key, object value) { values[key] = value; }
 
 		public bool containsKey(string key) { return values.ContainsKey(key); }
+
+		public bool ContainsKey(string key) { return containsKey(key); }
 
 		public T get<T>(string key) { return get(key, default(T)); }
 

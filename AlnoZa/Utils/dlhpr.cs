@@ -43,6 +43,13 @@ namespace AlnoZa.Utils
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         public static extern int normalizePlaylistUrl(uint jobId, string url, ref int urlType, ref int urlSubtype, StringBuilder normalizedUrl, uint bufferChars);
 
+        /// <summary>
+        /// Reads the entries of a playlist job: its title, user and thumbnail lines go to info, the entries' addresses
+        /// to content (both separated as the program's playlist texts are); an error leaves content empty.
+        /// </summary>
+        [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int parsePlaylist(uint jobId, string url, int urlType, int urlSubtype, StringBuilder info, uint infoChars, StringBuilder content, uint contentChars);
+
         /// <summary>Stops the parsing of the playlist at the address (null: of any playlist).</summary>
         [DllImport(Lib, CallingConvention = CallingConvention.Cdecl)]
         public static extern int stopParsingPlaylist(string url);

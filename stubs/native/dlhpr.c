@@ -353,6 +353,15 @@ int normalizePlaylistUrl(uint32_t id, const char *url, int32_t *urlType, int32_t
     return E_NOT_SUPPORTED; /* no playlists */
 }
 
+int parsePlaylist(uint32_t id, const char *url, int32_t urlType, int32_t urlSubtype, char *info, uint32_t infoChars,
+                  char *content, uint32_t contentChars)
+{
+    (void)id; (void)url; (void)urlType; (void)urlSubtype;
+    put(info, infoChars, "");
+    put(content, contentChars, "");
+    return E_NOT_SUPPORTED; /* no playlists */
+}
+
 int stopParsingPlaylist(const char *url)
 {
     (void)url;

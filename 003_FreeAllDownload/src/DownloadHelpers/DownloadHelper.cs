@@ -15,6 +15,7 @@ namespace DownloadHelpers {
     using AlnoZa.SubscriptionMgr2;
     using AlnoZa.Utils;
     using FreeAllDownload;
+    using PreferenceKeys = FreeAllDownload.Main.PreferenceKeys;
 
     internal class DownloadHelper {
         #region Methods

@@ -7,14 +7,14 @@ using System.Text;
 using System.Windows.Forms;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
-using AlnoZa.AppFxApi.Defs;
+using static AlnoZa.AppFxApi.Defs;
 using AlnoZa.Controls;
 using AlnoZa.DialogForms;
 using AlnoZa.Resources;
 using AlnoZa.TroubleShooter;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
-using RtmpDownloader;
+using RtmpDownload;
 namespace FreeAllDownload
 {
     public partial class Main : AlnoZa.AppFx.DvsMain
@@ -342,7 +342,7 @@ namespace FreeAllDownload
             // the whole input is replaced by SecondaryLabel. For example, with length 50, a pair
             // of length 10 and indexOf 38, the gap is 50 - 10 - 38 = 2, which is at most 3.
             if (indexOf != -1 && strFileName.Length - indexOfString.Length - indexOf <= 3)
-                strFileName = DownloadHelpers.DownloadHelper.SecondaryLabel;
+                strFileName = (string)DownloadHelpers.DownloadHelper.SecondaryLabel;
             string outerLink = "";
 
             // A fixed buffer of 28000 characters. The same size is passed to the native parser as

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using DownloadHelpers;
 using AlnoZa.AppFx;
 using AlnoZa.Controls;
-using AlnoZa.dlhpr_extern;
+using static AlnoZa.dlhpr_extern;
 using AlnoZa.Presets;
 using AlnoZa.Resources;
 using AlnoZa.Utils;

@@ -141,7 +141,7 @@ namespace FreeAllDownload
             {
                 Log.Debug(StringTable.StringTable.Rxx9ut6beS(17194));
             }
-            num2 = QOhKX5HxyY().PauseItem(e);
+            num2 = GetVideoDownloadHelper().PauseItem(e);
             // Sub item states change only when PauseItem returns 0; any other result leaves them
             // as they were.
             if (num2 == 0)
@@ -212,7 +212,7 @@ namespace FreeAllDownload
                 Log.Debug(StringTable.StringTable.Rxx9ut6beS(17366));
             }
             // RequeueItem runs whatever ResumeItem returns; a nonzero result is only logged.
-            num = QOhKX5HxyY().ResumeItem(e);
+            num = GetVideoDownloadHelper().ResumeItem(e);
             RequeueItem(e);
             if (num != 0)
             {

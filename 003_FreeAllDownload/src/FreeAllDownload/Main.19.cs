@@ -74,7 +74,7 @@ namespace FreeAllDownload
       {
         Log.Debug(StringTable.StringTable.Get(17630));
       }
-      GetDownloadManager().RemoveTask(item, false);
+      GetVideoDownloadHelper().RemoveTask(item, false);
       if(item.IsMultiItem)
       {
         foreach(DliItem subItem in (item.UserData as DliItemInfo).CheckedSubItems)

@@ -286,7 +286,7 @@ namespace FreeAllDownload
 						buffer = null;
 						if (Log != null) {
 							UpdateEmptyState();
-							RefreshToolbar();
+							RefreshToolbarState();
 						}
 						else
 							CloseForm(this);

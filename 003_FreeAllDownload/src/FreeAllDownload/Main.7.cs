@@ -9,11 +9,8 @@ using Newtonsoft.Json;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.DialogForms;
-using AlnoZa.Localization;
 using AlnoZa.VideoUtils;
-using AlnoZa.TroubleshooterClient;
 using AlnoZa.Resources;
-using AlnoZa.RockIdHelper;
 using AlnoZa.Utils;
 using AlnoZa.Controls;
 using AlnoZa.Presets;
@@ -42,7 +39,7 @@ namespace FreeAllDownload
 
             downloadView.Refresh(true);
             UpdateEmptyState();
-            UpdateStatus();
+            UpdateItemStatus();
         }
 
         private void DownloadSubtitles(DliItem e)
@@ -302,6 +299,7 @@ namespace FreeAllDownload
                 secondaryHelper.detectCompletedEventHandler = new VideoDownloadHelper.OnDetectCompletedEventHandler(HandleDetectCompleted);
                 secondaryHelper.playlistDetectCompletedEventHandler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(ProcessPlaylistCompleted);
                 secondaryHelper.errorEventHandler = new VideoDownloadHelper.OnErrorEventHandler(HandleItemError);
+                WireDownloadEvents(secondaryHelper);
             }
 
             return secondaryHelper;

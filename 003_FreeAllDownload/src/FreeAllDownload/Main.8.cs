@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using AlnoZa.VideoUtils.YouTubeApi;
 using System.Threading;
 using DownloadHelpers;
 
@@ -195,7 +194,7 @@ namespace FreeAllDownload
 
         private void QueueDownload(DliItem item, bool startNow = false)
         {
-            GetVideoDownloader().AddTask(item, VideoDownloadHelper.Mode.Download, -1);
+            GetVideoDownloadHelper().AddTask(item, VideoDownloadHelper.Mode.Download, -1);
         }
 
         private void AssignOutputIndexes()
@@ -312,7 +311,7 @@ namespace FreeAllDownload
             }
             else
             {
-                GetVideoDownloader().RemoveAllTasks();
+                GetVideoDownloadHelper().RemoveAllTasks();
                 GetMediaConverter().removeAllTasks();
                 // Pauses after removing the download and conversion tasks before deleting their
                 // output files.

@@ -9,6 +9,7 @@ namespace FreeAllDownload {
 	using AlnoZa.Utils;
 	using DownloadHelpers;
 
+	using BrareniaMain = AlnoZa.AppFx.DvsMain;
 	using LItemInfo = AlnoZa.Utils.DliItemInfo;
 	using LConversionInfo = AlnoZa.Utils.ConversionInfo;
 
@@ -34,7 +35,7 @@ namespace FreeAllDownload {
 
 			// Runs only after every active item has been refreshed, so the playlist helper is
 			// stopped last.
-			GetPlaylistHelper().Stop();
+			GetPlaylistDownloadHelper().Stop();
 
 			if (Log.IsDebugEnabled) {
 				Log.Debug(StringTable.StringTable.GetString(12412));
@@ -116,8 +117,8 @@ namespace FreeAllDownload {
 			// In batch mode the caller has already cleared the helper and converter queues, so
 			// per-task removal is skipped.
 			if (!isBatch) {
-				if (!GetPlaylistHelper().IsFinished) {
-					GetPlaylistHelper().RemoveTask(item, false);
+				if (!GetPlaylistDownloadHelper().IsFinished) {
+					GetPlaylistDownloadHelper().RemoveTask(item, false);
 				}
 
 				if (!GetVideoDownloadHelper().IsFinished) {
@@ -166,7 +167,7 @@ namespace FreeAllDownload {
 
 			// Conversion only resumes when the playlist helper is finished, the feature is enabled
 			// and conversion after download is switched on.
-			if (!GetPlaylistHelper().IsFinished) {
+			if (!GetPlaylistDownloadHelper().IsFinished) {
 				return;
 			}
 
@@ -191,8 +192,8 @@ namespace FreeAllDownload {
 			// first, then every shown item that is not waiting in the download queue is collected.
 			if (itemsToRemove == null) {
 				LogItemMessage(StringTable.StringTable.GetString(12658), null);
-				if (!GetPlaylistHelper().IsFinished) {
-					GetPlaylistHelper().RemoveAllTasks();
+				if (!GetPlaylistDownloadHelper().IsFinished) {
+					GetPlaylistDownloadHelper().RemoveAllTasks();
 				}
 
 				if (!GetVideoDownloadHelper().IsFinished) {
@@ -258,7 +259,7 @@ namespace FreeAllDownload {
 
 			this.UpdateEmptyState();
 
-			this.UpdateStatusInfo();
+			this.UpdateItemStatus();
 
 			if (downloadView.Items.Count == 0) {
 				refreshTimer2.Enabled = true;

@@ -35,6 +35,7 @@ namespace FreeAllDownload
 		public const int DEFAULT_MAX_VIDEO_COUNT_FOR_PLAYLIST = 200;
 		public const int DEFAULT_NR_OF_CONNECTIONS = 4;
 		public const int DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY = 1;
+		public const int DEFAULT_NR_OF_CONNECTIONS_WITH_ACCELERATION = 8;
 
 		#endregion
 
@@ -256,6 +257,16 @@ namespace FreeAllDownload
 			this.Controls.AddRange(new Control[] { this.downloadView, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
+			// Adding links, detection and download (Main.8, Main.9, Main.13).
+			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
+			this.actionButton.Click += new EventHandler(this.OnFormLoad);
+			this.startMenuItem2.Click += new EventHandler(this.OnFormLoad);
+			this.stopMenuItem.Click += new EventHandler(this.OnDownloadFinished);
+			this.retryMenuItem.Click += new EventHandler(this.OnRetryClick);
+			this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.OnRowAction);
+			this.refreshTimer.Tick += new EventHandler(this.OnTimerTick2);
+			this.refreshTimer2.Tick += new EventHandler(this.OnTimerTick);
+
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
 			this.ResumeLayout(false);

@@ -6,13 +6,16 @@ namespace FreeAllDownload
 {
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
-	/// LayoutControls2, UpdateProgramUi and HandleFormLoad with Main.12, RebuildPresetMenu, UpdateMenuState and
-	/// AddUrlToQueue with Main.10, SetComboEnabled with Main.14, LayoutControls with MainForm.cs,
-	/// UpdateEmptyState and UpdateMenuStates with MainForm_Behavior.cs, CloseDialog with Main.15, ReleaseResources with
-	/// Main.21, AddUrlsToQueue with Main.5, ExportItemList() with Main.CleanCode, RemoveItems, RemoveItem,
-	/// CancelDownload and PauseItem2 with Main.9, ResumePausedItems with Main.Download, RemoveSelectedItems and
-	/// StopSelectedItems with Main.22, CanStartNextItem and ProcessNextItem with the download files.
-	/// Those that do something do only the download list's part of their file's work.
+	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12, RebuildPresetMenu, UpdateMenuState
+	/// and AddUrlToQueue with Main.10 (HasActiveItems too), SetComboEnabled with Main.14, LayoutControls, UpdateProgress
+	/// and OnOpenOutputClick with MainForm.cs, UpdateEmptyState, UpdateMenuStates, RefreshToolbarState and
+	/// UpdateItemStatus with MainForm_Behavior.cs, CloseDialog with Main.15, ReleaseResources, AssignTrackNumbers and
+	/// QueryCancelState with Main.21, ExportItemList() and PrepareItemFolder with Main.CleanCode, ResumePausedItems,
+	/// UpdateItemState, ApplyDownloadProgress and ProcessPlaylistUrls with Main.Download, RemoveSelectedItems,
+	/// StopSelectedItems and OpenOutputFolder with Main.22, UpdateItemCounts and ShowItemContextMenu with main.16, AreAllItemsFinished and the
+	/// converter's callbacks with Main.3, CanStartNextItem and ProcessNextItem with the download files, and
+	/// the PlaylistForm stand-in below with PlaylistForm's files.
+	/// Those that do something do only the download list's or the download's part of their file's work.
 	/// </summary>
 	public partial class Main
 	{
@@ -32,39 +35,39 @@ namespace FreeAllDownload
 
 		void UpdateMenuStates() { }
 
-		/// <summary>Start: the popular list and the saved download list are read back.</summary>
+		/// <summary>Start: the popular list and the saved download list are read back, then a link from the command line is added.</summary>
 		void HandleFormLoad(object sender, EventArgs e)
 		{
 			downloadQueue.Load();
 			if (GetProvider().getBool(PreferenceKeys.SaveHistory.ToString()))
 				UpdateItemsView(true);
 			UpdateEmptyState();
+			if (!String.IsNullOrEmpty(m_sUrlFromTheCommandLine))
+				AddUrlsToQueue(m_sUrlFromTheCommandLine, true, false, true, false, false);
 		}
 
 		void CloseDialog(object sender, EventArgs e) { ReleaseResources(); }
 
-		/// <summary>Exit: the download list and the popular list are written.</summary>
+		/// <summary>Exit: the download helper stops, the download list and the popular list are written.</summary>
 		void ReleaseResources()
 		{
+			if (secondaryHelper != null)
+				secondaryHelper.Close();
 			downloadQueue.Stop();
 			SaveDownloadList();
 			downloadQueue.Save();
 		}
 
-		/// <summary>Each link of the saved list goes back into the view.</summary>
+		/// <summary>
+		/// Each link of the saved list goes back into the view as a ready row (detected again when it is downloaded).
+		/// Main.CleanCode's own version hands the list to AddUrlsToQueue, where the hidden address checks stop it.
+		/// </summary>
 		void ExportItemList()
 		{
 			foreach (string url in downloadQueue.GetKnownTags())
-				AddUrlsToQueue(url, true, false, true, true, false);
-		}
-
-		/// <summary>Each link of the text (one a line) not yet shown goes into the view as a ready row (no detection yet).</summary>
-		void AddUrlsToQueue(string text, bool isNested, bool forceVideo = false, bool checkDuplicates = true, bool trackProcessing = false, bool appendToEnd = false)
-		{
-			foreach (string url in (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				if (!downloadView.Items.Exists(item => item.Url == url.Trim()))
-					downloadView.Items.Add(new DliItem(url.Trim()) { Title = url.Trim(), UserData = new DliItemInfo() });
+				if (!downloadView.Items.Exists(item => item.Url == url))
+					downloadView.Items.Add(new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() });
 			}
 			UpdateEmptyState();
 		}
@@ -75,32 +78,6 @@ namespace FreeAllDownload
 			AddUrlsToQueue(System.IO.File.ReadAllText(theUrl), browser, showUi, true, false, false);
 		}
 
-		/// <summary>The rows leave the view and the list; null means all rows not waiting in the queue.</summary>
-		void RemoveItems(IList<DliItem> itemsToRemove)
-		{
-			if (itemsToRemove == null)
-				itemsToRemove = downloadView.Items.FindAll(item => !downloadQueue.Items.Contains(item));
-			foreach (DliItem item in new List<DliItem>(itemsToRemove))
-				RemoveItem(item, true);
-			downloadView.Refresh(true);
-			UpdateEmptyState();
-		}
-
-		void RemoveItem(DliItem item, bool isBatch = false)
-		{
-			ReleaseItem(item);
-			downloadView.Items.Remove(item, isBatch);
-			downloadView.Refresh(true);
-			downloadQueue.Items.Remove(item);
-			downloadQueue.CompletedItems.Remove(item);
-			downloadItems.Remove(item);
-			historyItems.Remove(item);
-		}
-
-		void CancelDownload(DliItem item) { }
-
-		void PauseItem2(DliItem item) { }
-
 		void ResumePausedItems() { }
 
 		void RemoveSelectedItems(object sender, EventArgs e) { }
@@ -109,6 +86,62 @@ namespace FreeAllDownload
 
 		bool CanStartNextItem() { return false; }
 
+		// Main.12: Retry queues each failed item again, to download what failed.
+		void OnRetryClick(object sender, EventArgs e)
+		{
+			foreach (DliItem dlItem in downloadView.Items)
+				if (!dlItem.IsMultiItem && dlItem.State == DliItem.ItemState.Failed)
+					GetVideoDownloadHelper().AddTask(dlItem, VideoDownloadHelper.Mode.ReDownloadOnlyFailed, -1);
+		}
+
+		// Main.13's calls into main.16, Main.21, Main.22, Main.CleanCode and MainForm.cs.
+		void UpdateItemCounts(DliItem item) { }
+
+		void ShowItemContextMenu(DliItem item) { }
+
+		void QueryCancelState(out bool cancel) { cancel = false; }
+
+		void PrepareItemFolder(DliItem item, string folder) { }
+
+		void OpenOutputFolder() { }
+
+		void OnOpenOutputClick(object sender, EventArgs e) { }
+
+		// Main.Download, MainForm.cs, MainForm_Behavior.cs, Main.3, Main.10, Main.13, Main.21.
+		void UpdateItemState(DliItem e) { }
+
+		void ApplyDownloadProgress(DliItem e) { }
+
+		void ProcessPlaylistUrls(DliItem e, IList<string> urls, System.Drawing.Image m) { }
+
+		void UpdateProgress(bool needInvoke = false) { downloadView.Refresh(true); }
+
+		void RefreshToolbarState() { }
+
+		void UpdateItemStatus() { }
+
+		bool AreAllItemsFinished() { return downloadView.Items.TrueForAll(i => DownloadHelpers.DownloadHelper.IsItemFinished(i) || i.State == DliItem.ItemState.Ready); }
+
+		bool HasActiveItems() { return downloadView.Items.Exists(i => DownloadHelpers.DownloadHelper.IsItemActive(i)); }
+
+		void AssignTrackNumbers() { }
+
+		// The converter's callbacks (conversion, with Main.3).
+		void converterCompletedCallback(ulong id, object userData) { }
+
+		void OnProgress(ulong id, object userData, double progress) { }
+
+		void OnError(ulong id, object userData, int error) { }
+
 		void ProcessNextItem() { }
+	}
+}
+
+namespace FreeAllDownload
+{
+	/// <summary>Stand-in for PlaylistForm, whose files are still out: the member Main.7 calls.</summary>
+	public partial class PlaylistForm : System.Windows.Forms.Form
+	{
+		public void DisableControls(ulong itemId) { }
 	}
 }

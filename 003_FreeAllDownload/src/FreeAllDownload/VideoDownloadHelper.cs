@@ -9,7 +9,7 @@ using AlnoZa.VideoUtils;
 
 namespace FreeAllDownload
 {
-    public class PlaylistDownloadHelper
+    public class VideoDownloadHelper
     {
         public enum State
         {
@@ -28,7 +28,7 @@ namespace FreeAllDownload
         {
             Detect,
             Download,
-            DownloadOnlyFailed,
+            ReDownloadOnlyFailed,
             ReDetect
         }
 
@@ -56,20 +56,25 @@ namespace FreeAllDownload
         private List<DliItem> items;    //Videos in the list
         private object m_Lock;
         private System.Threading.Timer m_timer;
-        public delegate void OnProgressEventHandler(ulong taskID, double progress, uint index);
-        public delegate void OnCompletedEventHandler(ulong taskID, uint index);
-        public delegate void OnErrorEventHandler(ulong taskID, int error, uint index);
-        public delegate void OnDetectCompletedEventHandler(ulong taskID, uint index, object data);
+        /// <summary>The mode each queued item was added with; the running item's is in mode.</summary>
+        private Dictionary<DliItem, Mode> taskModes = new Dictionary<DliItem, Mode>();
+        // The events name the item by its id and the sub-item (a playlist's video) by its id, 0 for none.
+        public delegate void OnProgressEventHandler(ulong taskID, ulong subID, object progress);
+        public delegate void OnCalcDownloadSpeedEventHandler(ulong taskID, ulong subID, double speed);
+        public delegate void OnCompletedEventHandler(ulong taskID, ulong subID);
+        public delegate void OnErrorEventHandler(ulong taskID, ulong subID, int error);
+        public delegate void OnDetectCompletedEventHandler(ulong taskID, ulong subID, object data);
         public delegate void OnPlaylistCompletedEventHandler(ulong taskID);
         public delegate void OnFullCompleteEventHandler();
         public OnErrorEventHandler errorEventHandler;
         public OnProgressEventHandler progressEventHandler;
+        public OnCalcDownloadSpeedEventHandler calcDownloadSpeedEventHandler;
         public OnCompletedEventHandler downloadCompletedEventHandler;
         public OnDetectCompletedEventHandler detectCompletedEventHandler;
-        public OnPlaylistCompletedEventHandler playlistCompletedEventHandler;
+        public OnPlaylistCompletedEventHandler playlistDetectCompletedEventHandler;
         public OnFullCompleteEventHandler fullCompleteEventHandler;
 
-        public PlaylistDownloadHelper(PropsProvider provider, string sExtention, ILogWriter log, bool bIsConversionNeeded)
+        public VideoDownloadHelper(PropsProvider provider, string sExtention, ILogWriter log, bool bIsConversionNeeded = false)
         {
             isFinished = true;
             propsProvider = provider;
@@ -87,10 +92,11 @@ namespace FreeAllDownload
             stop = false;
         }
 
-        public void AddTask(DliItem data, int position = -1)
+        public void AddTask(DliItem data, Mode taskMode, int position = -1)
         {
             lock (m_Lock)
             {
+                taskModes[data] = taskMode;
                 if (position < 0)
                     items.Add(data);
                 else
@@ -122,7 +128,8 @@ namespace FreeAllDownload
                 isFinished = true;
         }
 
-        public void RemoveTask(DliItem it)
+        /// <summary>Takes the item out of the queue; a running one stops and its engine job goes unless keepJob.</summary>
+        public void RemoveTask(DliItem it, bool keepJob = false)
         {
             // The thread is created before the lock is taken but is only started after the lock is
             // released, so the wait in startDownloadingThread does not happen while the lock is
@@ -137,10 +144,12 @@ namespace FreeAllDownload
                     DliItemInfo info = it.UserData as DliItemInfo;
                     // The helper clears info.Id only in detection. Here the native job is removed
                     // together with the current task.
-                    dlhpr.dlhpr_removeJob(info.Id);
+                    if (!keepJob)
+                        dlhpr.dlhpr_removeJob(info.Id);
                     curTask = null;
                 }
                 items.Remove(it);
+                taskModes.Remove(it);
             }
             t.Start(it);
         }
@@ -159,8 +168,16 @@ namespace FreeAllDownload
                 }
                 curTask = null;
                 items.Clear();
+                taskModes.Clear();
             }
             isFinished = true;
+        }
+
+        /// <summary>Ends the helper's work at exit: the queue is emptied and the running item stopped.</summary>
+        public void Close()
+        {
+            RemoveAllTasks();
+            m_timer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         public bool IsFinished
@@ -257,7 +274,7 @@ namespace FreeAllDownload
             int iRet = 0;
             // The item is put at the head of the queue. ProcessItem then resumes it because its
             // Progress is above zero.
-            AddTask(it, 0);
+            AddTask(it, Mode.Download, 0);
             return iRet;
         }
 
@@ -299,6 +316,10 @@ namespace FreeAllDownload
                 {
                     it = items[0];
                     items.Remove(it);
+                    Mode taskMode;
+                    if (taskModes.TryGetValue(it, out taskMode))
+                        mode = taskMode;
+                    taskModes.Remove(it);
                 }
                 else
                 {
@@ -371,9 +392,9 @@ namespace FreeAllDownload
                         // after a stop in the middle of a playlist.
                         if (stop)
                             return;
-                        // In DownloadOnlyFailed mode, failed sub-items run even if they are
+                        // In ReDownloadOnlyFailed mode, failed sub-items run even if they are
                         // unchecked.
-                        if (it.Checked || (it.State == DliItem.ItemState.Failed && mode == Mode.DownloadOnlyFailed))
+                        if (it.Checked || (it.State == DliItem.ItemState.Failed && mode == Mode.ReDownloadOnlyFailed))
                         {
                             curItemIndex = (uint)curData.SubItems.IndexOf(it);
                             ProcessItem(it);
@@ -381,8 +402,8 @@ namespace FreeAllDownload
                     }
                 }
 
-                if (!stop && playlistCompletedEventHandler != null)
-                    playlistCompletedEventHandler(curTaskID);
+                if (!stop && playlistDetectCompletedEventHandler != null)
+                    playlistDetectCompletedEventHandler(curTaskID);
             }
 
             isFinished = true;
@@ -392,6 +413,16 @@ namespace FreeAllDownload
                     fullCompleteEventHandler();
             }
             curTask = null;
+        }
+
+        /// <summary>The id of the playlist video being processed; 0 for a single item.</summary>
+        private ulong CurSubId()
+        {
+            DliItem task = curTask;
+            DliItemInfo data = task == null ? null : task.UserData as DliItemInfo;
+            if (data == null || !task.IsMultiItem || data.SubItems == null || curItemIndex >= data.SubItems.Count)
+                return 0;
+            return (data.SubItems[(int)curItemIndex].UserData as DliItemInfo).Id;
         }
 
         private bool IsDetectMode()
@@ -428,7 +459,7 @@ namespace FreeAllDownload
             if (errorEventHandler != null)
             {
                 if (!stop)
-                    errorEventHandler(curTaskID, iCode, curItemIndex);
+                    errorEventHandler(curTaskID, CurSubId(), iCode);
             }
             // Every error sets the state to DetectionFailed, even when it happens during a
             // download. IsFailedState then blocks the completion event.
@@ -513,7 +544,7 @@ namespace FreeAllDownload
 
                 uint ccBufferLength = 4096;
                 StringBuilder sb = new StringBuilder((int)ccBufferLength);
-                if (propsProvider.GetBool(Main.PN.DownloadSubtitles.ToString()))
+                if (propsProvider.getBool(Main.PreferenceKeys.DownloadSubtitles.ToString()))
                 {
                     int ret = dlhpr.getCcUrls(info.Id, sb, ccBufferLength);
                     if (ret == 0) info.CcUrls = sb.ToString().Split("$".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -569,7 +600,7 @@ namespace FreeAllDownload
                 if (vssProps.ContainsKey("achievedTime_pn")) sLastUploadDate = vssProps.Get<string>("achievedTime_pn", "");
 
                 DateTime dtLastUploadDate;
-                if (DownloadHelpers.TryParseUploadDate(sLastUploadDate, out dtLastUploadDate))
+                if (DownloadHelpers.DownloadHelper.TryParseDate(sLastUploadDate, out dtLastUploadDate))
                 {
                     info.UploadDate = dtLastUploadDate;
                 }
@@ -611,7 +642,7 @@ namespace FreeAllDownload
                     item.LoadThumbnailAsync();
 
                 if (detectCompletedEventHandler != null && !stop)
-                    detectCompletedEventHandler(curTaskID, curItemIndex, item);
+                    detectCompletedEventHandler(curTaskID, CurSubId(), item);
             }
 
             m_timer.Change(30000, -1);
@@ -643,7 +674,7 @@ namespace FreeAllDownload
             {
                 log.Debug("ResumeItem " + jobId + " with " + iRet);
                 if (!stop && errorEventHandler != null)
-                    errorEventHandler(curTaskID, iRet, curItemIndex);
+                    errorEventHandler(curTaskID, CurSubId(), iRet);
                 return;
             }
 
@@ -668,7 +699,7 @@ namespace FreeAllDownload
             }
 
             if (!stop && !IsFailedState(state) && downloadCompletedEventHandler != null && iRet == 0)
-                downloadCompletedEventHandler(curTaskID, curItemIndex);
+                downloadCompletedEventHandler(curTaskID, CurSubId());
         }
 
         private void StartVideoDownloading(DliItem e)
@@ -748,7 +779,7 @@ namespace FreeAllDownload
             iRet = mmconv.uniteStreams(strVideoFilename, strAudioFilename, info.OutputFileNameAfterDownloading);
             log.Debug("uniteStreams finished");
             if (iRet != 0 && !stop && errorEventHandler != null)
-                errorEventHandler(curTaskID, iRet, curItemIndex);
+                errorEventHandler(curTaskID, CurSubId(), iRet);
 
             try
             {
@@ -801,7 +832,7 @@ namespace FreeAllDownload
                 if (log != null)
                     log.Error("audioConv error: " + iRet);
                 if (!stop && errorEventHandler != null)
-                    errorEventHandler(curTaskID, iRet, curItemIndex);
+                    errorEventHandler(curTaskID, CurSubId(), iRet);
             }
 
             try
@@ -823,7 +854,7 @@ namespace FreeAllDownload
             DliItemInfo info = e.UserData as DliItemInfo;
 
             // File name
-            strBuffer = DownloadHelpers.CreateFilename(
+            strBuffer = DownloadHelpers.DownloadHelper.BuildOutputFileName(
                 propsProvider,
                 e,
                 fileExtension,
@@ -833,7 +864,7 @@ namespace FreeAllDownload
             // An empty folder falls back to the configured default. So does a folder that cannot
             // be created.
             if (String.IsNullOrEmpty(info.OutputFolder))
-                info.OutputFolder = propsProvider.GetString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString());
+                info.OutputFolder = propsProvider.getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString());
 
             if (!Directory.Exists(info.OutputFolder))
             {
@@ -844,13 +875,13 @@ namespace FreeAllDownload
                 catch (Exception ex)
                 {
                     log.Debug("Cannot create directory: " + info.OutputFolder + " " + ex.ToString());
-                    info.OutputFolder = propsProvider.GetString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString());
+                    info.OutputFolder = propsProvider.getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString());
                 }
             }
 
             strBuffer = Path.Combine(info.OutputFolder, strBuffer);
 
-            string strConvertedBuffer = DownloadHelpers.CreateFilename(
+            string strConvertedBuffer = DownloadHelpers.DownloadHelper.BuildOutputFileName(
                 propsProvider,
                 e,
                 fileExtension,
@@ -858,12 +889,12 @@ namespace FreeAllDownload
                 true);
             strConvertedBuffer = Path.Combine(info.OutputFolder, strConvertedBuffer);
 
-            if (propsProvider.GetBool(Main.PN.SkipDownloading.ToString()) && File.Exists(strConvertedBuffer))
+            if (propsProvider.getBool(Main.PreferenceKeys.SkipDownloading.ToString()) && File.Exists(strConvertedBuffer))
             {
                 info.OutputFileNameAfterDownloading = strConvertedBuffer;
                 info.OutputFileNameAfterConversion = strConvertedBuffer;
                 if (!stop && downloadCompletedEventHandler != null)
-                    downloadCompletedEventHandler(curTaskID, curItemIndex);
+                    downloadCompletedEventHandler(curTaskID, CurSubId());
                 // Returns -1 when a converted file already exists and skipping is on. The item is
                 // reported complete without downloading.
                 return -1;
@@ -871,7 +902,7 @@ namespace FreeAllDownload
 
             // Unless overwriting is allowed, an index is added to the name so an existing file is
             // kept.
-            if (!propsProvider.GetBool(Main.PN.OverrideExistingFiles.ToString()) && File.Exists(strBuffer))
+            if (!propsProvider.getBool(Main.PreferenceKeys.OverrideExistingFiles.ToString()) && File.Exists(strBuffer))
                 strBuffer = FileUtils.AppendIndexToFileName(strBuffer);
             strBuffer = FileUtils.MakeCorrectPathLenght(strBuffer);
             info.OutputFileNameAfterDownloading = strBuffer;
@@ -881,28 +912,28 @@ namespace FreeAllDownload
         private bool CheckNetworkParameters()
         {
             AlnoZa.Utils.NetUtils.ProxyConfiguration proxyMode =
-                (AlnoZa.Utils.NetUtils.ProxyConfiguration)(propsProvider.GetInt(AlnoZa.AppFxApi.Defs.CommonPN.UseProxy.ToString()));
+                (AlnoZa.Utils.NetUtils.ProxyConfiguration)(propsProvider.getInt(AlnoZa.AppFxApi.Defs.CommonPN.UseProxy.ToString()));
             return proxyMode != AlnoZa.Utils.NetUtils.ProxyConfiguration.DoNotUseProxy
-                && !String.IsNullOrEmpty(propsProvider.GetString(AlnoZa.AppFxApi.Defs.PN.ProxyAddress.ToString()));
+                && !String.IsNullOrEmpty(propsProvider.getString(AlnoZa.AppFxApi.Defs.PN.ProxyAddress.ToString()));
         }
 
         private int GetNumberOfConnections()
         {
             int iConnections = 0;
             if (CheckNetworkParameters())
-                return propsProvider.Get<int>(Main.PN.NumberOfConnectionsThroughProxy.ToString(),
+                return propsProvider.Get<int>(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(),
                     Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY);
 
-            iConnections = propsProvider.Get<int>(Main.PN.NumberOfConnections.ToString(), 0);
+            iConnections = propsProvider.Get<int>(Main.PreferenceKeys.NumberOfConnections.ToString(), 0);
             // A configured value is used only when it is above 0 and below the default. Otherwise
             // the activation state chooses the default.
             if (iConnections < Main.DEFAULT_NR_OF_CONNECTIONS && iConnections > 0)
                 return iConnections;
 
-            if (!propsProvider.GetBool(AlnoZa.AppFxApi.Defs.PN.IsActivated.ToString()))
+            if (!propsProvider.getBool(AlnoZa.AppFxApi.Defs.PN.IsActivated.ToString()))
                 return Main.DEFAULT_NR_OF_CONNECTIONS;
 
-            return propsProvider.Get<int>(Main.PN.NumberOfConnections.ToString(),
+            return propsProvider.Get<int>(Main.PreferenceKeys.NumberOfConnections.ToString(),
                 Main.DEFAULT_NR_OF_CONNECTIONS_WITH_ACCELERATION);
         }
 
@@ -912,7 +943,7 @@ namespace FreeAllDownload
             try
             {
                 // The setting is passed through as is. GetNumberOfConnections is not used here.
-                int iConnections = propsProvider.GetInt(Main.PN.NumberOfConnections.ToString());
+                int iConnections = propsProvider.getInt(Main.PreferenceKeys.NumberOfConnections.ToString());
                 dlmgr.dlmgr_setDownloadThreadCount((uint)iConnections);
                 DliItemInfo info = e.UserData as DliItemInfo;
                 if (info.StreamDefs == null || info.StreamDefs.Count <= 0)
@@ -945,7 +976,7 @@ namespace FreeAllDownload
                 // Completion is reported only when nothing failed, no stop was requested and the
                 // last step returned 0.
                 if (!stop && !IsFailedState(state) && downloadCompletedEventHandler != null && iRet == 0)
-                    downloadCompletedEventHandler(curTaskID, curItemIndex);
+                    downloadCompletedEventHandler(curTaskID, CurSubId());
             }
             catch (Exception ex)
             {
@@ -988,6 +1019,8 @@ namespace FreeAllDownload
             // Once the video step has succeeded, the audio job is polled. Otherwise the video job
             // is polled.
             uint jobId = state == State.DownloadVideoSuccessful ? data.DownloadAudioId : data.DownloadVideoId;
+            DateTime lastPoll = DateTime.Now;
+            long lastSize = 0;
 
             while (item != null)
             {
@@ -1008,11 +1041,19 @@ namespace FreeAllDownload
                 long currSize = 0;
                 bool isMerged = false;
                 dlhpr.getProgress(jobId, ref currSize, ref error, ref isMerged);
+                // Bytes a second since the last poll.
+                DateTime now = DateTime.Now;
+                double seconds = (now - lastPoll).TotalSeconds;
+                double speed = seconds > 0 ? (currSize - lastSize) / seconds : 0;
+                lastPoll = now;
+                lastSize = currSize;
+                if (!stop && calcDownloadSpeedEventHandler != null && speed > 0)
+                    calcDownloadSpeedEventHandler(curTaskID, CurSubId(), speed);
 
                 if (error != 0)
                 {
                     if (!stop && errorEventHandler != null)
-                        errorEventHandler(curTaskID, error, curItemIndex);
+                        errorEventHandler(curTaskID, CurSubId(), error);
                     // The step that failed is read from the state on entry. DetectionSucceeded
                     // means the video step was running. Any other state counts as the audio step.
                     state = state == State.DetectionSucceeded ? State.DownloadVideoFailed : State.DownloadAudioFailed;
@@ -1035,7 +1076,7 @@ namespace FreeAllDownload
                         currDownloadProgress = (double)currSize / (double)vSize * 100d;
 
                     if (!stop && progressEventHandler != null)
-                        progressEventHandler(curTaskID, currDownloadProgress, curItemIndex);
+                        progressEventHandler(curTaskID, CurSubId(), new DownloadProgressData(currDownloadProgress, speed));
                 }
 
                 if (isMerged)
@@ -1043,7 +1084,7 @@ namespace FreeAllDownload
                     // With a separate audio stream, 100% is sent only after the audio step, so the
                     // bar does not jump to full between the two downloads.
                     if (!stop && (isAudioStep || !hasVideoStreamOnly) && progressEventHandler != null)
-                        progressEventHandler(curTaskID, 100d, curItemIndex);
+                        progressEventHandler(curTaskID, CurSubId(), 100d);
                     // Moves the state forward one step. The callers check for
                     // DownloadVideoSuccessful or DownloadAudioSucceeded to decide whether to
                     // convert, fetch audio or report completion.

@@ -1,0 +1,9 @@
+namespace AlnoZa.Utils
+{
+	/// <summary>Addresses of the family's web pages; the real ones are not in the repository, these are neutral.</summary>
+	public static class DvsUrls
+	{
+		/// <summary>Where the list of the programs' latest versions is published.</summary>
+		public static string UpdateDirectoryUrl = BrareniaUrls.CompanyWwwRoot + "updates/";
+	}
+}

@@ -1,0 +1,28 @@
+using System.Text;
+
+namespace AlnoZa.Utils
+{
+	public static class Functions
+	{
+		/// <summary>Text whose characters are the bytes of UTF-8 text, decoded; text that is already decoded stays as it is.</summary>
+		public static string Utf8ToUnicode(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+				return text;
+			byte[] bytes = new byte[text.Length];
+			for (int i = 0; i < text.Length; i++)
+			{
+				if (text[i] > 0xFF)
+					return text;
+				bytes[i] = (byte)text[i];
+			}
+			return Encoding.UTF8.GetString(bytes);
+		}
+
+		/// <summary>The text as UTF-16 bytes (how the engine takes file paths).</summary>
+		public static byte[] UnicodeToByteArray(string text)
+		{
+			return Encoding.Unicode.GetBytes(text ?? "");
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace AlnoZa.Utils
+{
+	/// <summary>
+	/// Values of the family's registry keys. Here they are kept in ~/.config/AlnoZa/registry.txt, one "key\name=value" a
+	/// line, for the user (the machine-wide flag is kept alike).
+	/// </summary>
+	public static class Regedit
+	{
+		static string FilePath { get { return Path.Combine(FileUtils.GetDvsPath(FileUtils.DvsFolderType.AppData), "registry.txt"); } }
+
+		static Dictionary<string, string> Read()
+		{
+			var values = new Dictionary<string, string>();
+			if (File.Exists(FilePath))
+				foreach (string line in File.ReadAllLines(FilePath))
+				{
+					int eq = line.IndexOf('=');
+					if (eq > 0)
+						values[line.Substring(0, eq)] = line.Substring(eq + 1);
+				}
+			return values;
+		}
+
+		public static int ReadInt(bool machine, string key, string name, int def)
+		{
+			string value;
+			int result;
+			return Read().TryGetValue(key + "\\" + name, out value) && int.TryParse(value, out result) ? result : def;
+		}
+
+		public static string ReadString(bool machine, string key, string name, string def)
+		{
+			string value;
+			return Read().TryGetValue(key + "\\" + name, out value) ? value : def;
+		}
+
+		public static void WriteValue(bool machine, string key, string name, object value)
+		{
+			Dictionary<string, string> values = Read();
+			values[key + "\\" + name] = Convert.ToString(value);
+			var lines = new List<string>();
+			foreach (var kv in values)
+				lines.Add(kv.Key + "=" + kv.Value);
+			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+			File.WriteAllLines(FilePath, lines.ToArray());
+		}
+	}
+}

@@ -1,0 +1,316 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AlnoZa.Controls;
+using AlnoZa.Utils;
+using FreeAllDownload;
+using Xunit;
+
+/// <summary>Adding links, detection and download through the download helper and the engine (its stand-in).</summary>
+public class DownloadTests
+{
+	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	static string NewFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "DownloadTests." + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		return folder;
+	}
+
+	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there.</summary>
+	static Main NewMain(string folder)
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+		Main main = new Main();
+		main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), Path.Combine(folder, "out"));
+		main.Show();
+		return main;
+	}
+
+	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
+
+	static Dl2View View(Main main) { return Field<Dl2View>(main, "downloadView"); }
+
+	/// <summary>A row as the store gives it back at start: a link, ready, not yet detected.</summary>
+	static DliItem Row(Main main, string url)
+	{
+		DliItem item = new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };
+		View(main).Items.Add(item);
+		return item;
+	}
+
+	static string MediaFile(string folder, int size)
+	{
+		string path = Path.Combine(folder, "clip.mp4");
+		byte[] data = new byte[size];
+		new Random(1).NextBytes(data);
+		File.WriteAllBytes(path, data);
+		return path;
+	}
+
+	/// <summary>Lets the window handle its messages (the helper's events come through them) until the test holds.</summary>
+	static bool WaitFor(Func<bool> done, int seconds = 20)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.Elapsed.TotalSeconds < seconds)
+		{
+			Application.DoEvents();
+			System.Threading.Thread.Sleep(20);
+		}
+		return done();
+	}
+
+	static void RowAction(Main main, ListItemActionType action, DliItem item)
+	{
+		typeof(Main).GetMethod("OnRowAction", Private).Invoke(main, new object[] { View(main), new Dl2View.RowActionEventArgs(action, item) });
+	}
+
+	[Fact]
+	public void Download_detects_a_restored_row_and_copies_the_file_to_the_output_folder()
+	{
+		string folder = NewFolder();
+		string media = MediaFile(folder, 300000);
+		using (Main main = NewMain(folder))
+		{
+			DliItem item = Row(main, new Uri(media).AbsoluteUri);
+			float progress = 0;
+			Field<Button>(main, "actionButton").PerformClick();
+			Assert.True(WaitFor(() => { progress = Math.Max(progress, item.Progress); return item.State == DliItem.ItemState.Completed; }));
+
+			DliItemInfo info = (DliItemInfo)item.UserData;
+			Assert.Equal("clip", item.Title);
+			Assert.Equal(100f, progress);
+			// The file name comes from a hidden format: here its placeholder.
+			Assert.Equal(Path.Combine(folder, "out", StringTable.StringTable.Rxx9ut6beS(59114)), info.OutputFileNameAfterDownloading);
+			Assert.Equal(File.ReadAllBytes(media), File.ReadAllBytes(info.OutputFileNameAfterDownloading));
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void The_engines_failure_shows_as_the_items_error()
+	{
+		string folder = NewFolder();
+		using (Main main = NewMain(folder))
+		{
+			DliItem item = Row(main, "http://example.com/video.mp4");
+			Field<Button>(main, "actionButton").PerformClick();
+			Assert.True(WaitFor(() => item.State == DliItem.ItemState.Failed));
+
+			DliItemInfo info = (DliItemInfo)item.UserData;
+			Assert.Equal(1005u, info.LastError);
+			Assert.Equal("address not supported", info.LastErrorMessage);
+			Assert.Equal(AlnoZa.YouTubeResources.Strings.DownloadingError, item.Status);
+			main.Close();
+		}
+	}
+
+	/// <summary>Runs the test with the engine copying at most 100 KB a second, so that a download takes a while.</summary>
+	static void Slowly(Action test)
+	{
+		dlhpr.setProperty(dlhpr.s_pszConfig_maxDownloadSpeed, "100");
+		try { test(); }
+		finally { dlhpr.setProperty(dlhpr.s_pszConfig_maxDownloadSpeed, "0"); }
+	}
+
+	[Fact]
+	public void Pause_holds_the_download_and_resume_finishes_it()
+	{
+		Slowly(() =>
+		{
+			string folder = NewFolder();
+			string media = MediaFile(folder, 400000);
+			using (Main main = NewMain(folder))
+			{
+				DliItem item = Row(main, new Uri(media).AbsoluteUri);
+				Field<Button>(main, "actionButton").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
+
+				RowAction(main, ListItemActionType.PauseButtonClicked, item);
+				Assert.Equal(DliItem.ItemState.Paused, item.State);
+				string output = ((DliItemInfo)item.UserData).OutputFileNameAfterDownloading;
+				WaitFor(() => false, 1);
+				long held = new FileInfo(output).Length;
+				WaitFor(() => false, 1);
+				Assert.Equal(held, new FileInfo(output).Length);
+				Assert.Equal(DliItem.ItemState.Paused, item.State);
+
+				// Resume with nothing selected resumes every paused row.
+				Field<ToolStripMenuItem>(main, "resumeMenuItem2").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
+				Assert.Equal(File.ReadAllBytes(media), File.ReadAllBytes(output));
+				main.Close();
+			}
+		});
+	}
+
+	[Fact]
+	public void Stop_ends_the_download_and_drops_its_output()
+	{
+		Slowly(() =>
+		{
+			string folder = NewFolder();
+			using (Main main = NewMain(folder))
+			{
+				DliItem item = Row(main, new Uri(MediaFile(folder, 400000)).AbsoluteUri);
+				Field<Button>(main, "actionButton").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
+
+				RowAction(main, ListItemActionType.StopButtonClicked, item);
+				string output = ((DliItemInfo)item.UserData).OutputFileNameAfterDownloading;
+				Assert.Equal(DliItem.ItemState.Ready, item.State);
+				Assert.Equal(0f, item.Progress);
+				Assert.False(File.Exists(output));
+				WaitFor(() => false, 1);
+				Assert.Equal(DliItem.ItemState.Ready, item.State);
+				main.Close();
+			}
+		});
+	}
+
+	[Fact]
+	public void Remove_takes_a_downloading_row_off_the_list_and_out_of_the_helper()
+	{
+		Slowly(() =>
+		{
+			string folder = NewFolder();
+			using (Main main = NewMain(folder))
+			{
+				DliItem item = Row(main, new Uri(MediaFile(folder, 400000)).AbsoluteUri);
+				Field<Button>(main, "actionButton").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
+
+				RowAction(main, ListItemActionType.RemoveButtonClicked, item);
+				Assert.Empty(View(main).Items);
+				float progress = item.Progress;
+				WaitFor(() => false, 1);
+				Assert.Equal(progress, item.Progress);
+				main.Close();
+			}
+		});
+	}
+
+	[Fact]
+	public void Retry_downloads_a_failed_row_again()
+	{
+		string folder = NewFolder();
+		string media = Path.Combine(folder, "later.mp4");
+		using (Main main = NewMain(folder))
+		{
+			DliItem item = Row(main, new Uri(media).AbsoluteUri);
+			Field<Button>(main, "actionButton").PerformClick();
+			Assert.True(WaitFor(() => item.State == DliItem.ItemState.Failed));
+
+			File.WriteAllBytes(media, new byte[5000]);
+			Field<ToolStripMenuItem>(main, "retryMenuItem").PerformClick();
+			Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
+			Assert.Equal(5000, new FileInfo(((DliItemInfo)item.UserData).OutputFileNameAfterDownloading).Length);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Paste_runs_the_link_through_AddUrlsToQueue_to_its_hidden_address_check()
+	{
+		string folder = NewFolder();
+		using (Main main = NewMain(folder))
+		{
+			Clipboard.SetText(new Uri(MediaFile(folder, 1000)).AbsoluteUri);
+			string message = null;
+			Timer answer = new Timer { Interval = 200 };
+			answer.Tick += (s, e) =>
+			{
+				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+				{
+					message = box.Text;
+					box.Close();
+				}
+			};
+			answer.Start();
+			try { Field<Button>(main, "downloadButton").PerformClick(); }
+			finally { answer.Dispose(); }
+
+			// The separator an address must hold is a hidden string; with its placeholder no link passes, and the
+			// "no valid links" notice (captioned Confirm) is shown.
+			Assert.Equal("Confirm", message);
+			Assert.Empty(View(main).Items);
+			main.Close();
+		}
+	}
+
+	static VideoDownloadHelper NewHelper(string folder)
+	{
+		PropsProvider props = new PropsProvider(Path.Combine(folder, "settings.txt"));
+		props.set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), folder);
+		props.set(Main.PreferenceKeys.NameFormatOrder.ToString(), "");
+		return new VideoDownloadHelper(props, "mp4", AlnoZa.AppFx.DvsMain.Log);
+	}
+
+	[Fact]
+	public void Helper_in_detect_mode_reads_the_media_info_and_downloads_nothing()
+	{
+		string folder = NewFolder();
+		string media = MediaFile(folder, 2000);
+		VideoDownloadHelper helper = NewHelper(Path.Combine(folder, "out"));
+		DliItem detected = null;
+		bool downloaded = false;
+		helper.detectCompletedEventHandler = (id, sub, data) => detected = (DliItem)data;
+		helper.downloadCompletedEventHandler = (id, sub) => downloaded = true;
+		DliItem item = new DliItem(media) { UserData = new DliItemInfo() };
+
+		helper.AddTask(item, VideoDownloadHelper.Mode.Detect, 0);
+		Assert.True(WaitFor(() => detected != null && helper.IsFinished));
+		DliItemInfo info = (DliItemInfo)item.UserData;
+		Assert.Equal("clip", detected.Title);
+		Assert.True(info.ItemsReadyToDownload);
+		Assert.Equal(2000ul, info.StreamDefs.Single().Size);
+		Assert.Equal(AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_MP4, info.StreamDefs[0].VideoFormat);
+		Assert.False(downloaded);
+		Assert.False(Directory.Exists(Path.Combine(folder, "out")));
+	}
+
+	[Fact]
+	public void Helper_reports_the_engines_failure_with_its_code_and_message()
+	{
+		VideoDownloadHelper helper = NewHelper(NewFolder());
+		int error = 0;
+		bool detected = false;
+		helper.errorEventHandler = (id, sub, code) => error = code;
+		helper.detectCompletedEventHandler = (id, sub, data) => detected = true;
+		DliItem item = new DliItem("http://example.com/v.mp4") { UserData = new DliItemInfo() };
+
+		helper.AddTask(item, VideoDownloadHelper.Mode.Download, -1);
+		Assert.True(WaitFor(() => error != 0 && helper.IsFinished));
+		Assert.Equal(1005, error);
+		Assert.Equal("address not supported", ((DliItemInfo)item.UserData).LastErrorMessage);
+		Assert.False(detected);
+	}
+
+	[Fact]
+	public void Helper_stops_a_running_download_when_all_tasks_go()
+	{
+		Slowly(() =>
+		{
+			string folder = NewFolder();
+			VideoDownloadHelper helper = NewHelper(Path.Combine(folder, "out"));
+			double progress = 0;
+			bool completed = false;
+			helper.progressEventHandler = (id, sub, data) => progress = data is DownloadProgressData ? ((DownloadProgressData)data).dProgress : (double)data;
+			helper.downloadCompletedEventHandler = (id, sub) => completed = true;
+			DliItem item = new DliItem(MediaFile(folder, 400000)) { Title = "clip", UserData = new DliItemInfo() };
+
+			helper.AddTask(item, VideoDownloadHelper.Mode.Download, -1);
+			Assert.True(WaitFor(() => progress > 0));
+			helper.RemoveAllTasks();
+			Assert.True(WaitFor(() => helper.IsFinished, 5));
+			double stoppedAt = progress;
+			WaitFor(() => false, 1);
+			Assert.Equal(stoppedAt, progress);
+			Assert.False(completed);
+		});
+	}
+}
