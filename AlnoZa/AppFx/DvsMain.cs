@@ -30,6 +30,11 @@ namespace AlnoZa.AppFx
 			propman = new PropMan(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), Id + ".props"));
 			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Id);
 			provider = new PropsProvider(Path.Combine(folder, "settings.txt"));
+			// The family's common settings (the proxy) and the converter's GPU option are kept between runs too.
+			provider.addStorableValue(Defs.CommonPN.UseProxy.ToString(), 0);
+			foreach (Defs.PN key in new[] { Defs.PN.ProxyAddress, Defs.PN.ProxyPort, Defs.PN.ProxyUserName, Defs.PN.ProxyPassword })
+				provider.addStorableValue(key.ToString(), "");
+			provider.addStorableValue(Defs.PN.AccelerateEncoding.ToString(), false);
 		}
 
 		/// <summary>The program id: the name of the program's assembly.</summary>

@@ -9,7 +9,15 @@ namespace AlnoZa.AppFxApi
 			CreateITunesPlaylist, CreateM3UPlaylist, DefaultComment, DesiredVideoQuality, DontShowSubscriptionExpiredMsg,
 			EnableM3UOption, EnableSounds, ForbidITunesOption, FormSize, IncludeDownloadDate, IncludeOriginalFileName,
 			IncludeUploadDate, LastCategoryIndex, LastPresetIndex, NamePostfix, NamePrefix, OutputFolder, SaveOriginalFiles,
+			AccelerateEncoding, ExpiryDate, ForbidAccelerateEncodingOption, IsActivated, ProxyAddress, ProxyPassword, ProxyPort,
+			ProxyUserName, TranscoderAvailability, TranscoderAvailableType,
 			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags
+		}
+
+		/// <summary>Names of the settings common to all programs of the family.</summary>
+		public enum CommonPN
+		{
+			UseProxy
 		}
 
 		/// <summary>Actions a program extender is asked to do.</summary>

@@ -4,5 +4,11 @@ namespace AlnoZa.Utils
 	{
 		/// <summary>Root of the maker's web site. The real address is not in the repository; this one is neutral.</summary>
 		public static string CompanyWwwRoot = "http://www.example.com/";
+
+		/// <summary>The site root with a place ({0}) for the language part, e.g. "de/"; see LocaleUtils.</summary>
+		public static string CompanyWwwRootUrlLangTemplate = "http://www.example.com/{0}";
+
+		/// <summary>Path of the guides below the site root.</summary>
+		public static string GuidesUrlPart = "guides/";
 	}
 }

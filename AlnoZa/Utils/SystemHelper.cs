@@ -5,6 +5,11 @@ namespace AlnoZa.Utils
 {
 	public static class SystemHelper
 	{
+		/// <summary>Whether the GPU transcoder can be used (stored as an int); 0 means it can.</summary>
+		public enum ETranscoderAvailability
+		{
+		}
+
 		/// <summary>
 		/// Installs the crash handler: unhandled exceptions of the process and of the UI thread are written to the
 		/// framework log. The handle stays zero, as no native handler is created.

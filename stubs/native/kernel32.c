@@ -1,10 +1,12 @@
 /* Stand-in for the kernel32 calls of WinSysUtils (001), which Mono lacks: LoadLibrary, GetProcAddress,
- * FreeLibrary and SetDllDirectory over dlopen/dlsym. Built as libkernel32.so beside the program. */
+ * FreeLibrary and SetDllDirectory over dlopen/dlsym; and GetVolumeInformationW of SysUtils (the volume serial,
+ * here the file system id). Built as libkernel32.so beside the program. */
 #include <dlfcn.h>
 #include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
+#include <sys/statvfs.h>
 
 static char dll_directory[4096];
 
@@ -54,4 +56,22 @@ void *GetProcAddress(void *module, const char *procName)
     if (!proc)
         errno = 127; /* ERROR_PROC_NOT_FOUND */
     return proc;
+}
+
+/* Only the serial number is answered: the file system id of the path ("/" for none). */
+int GetVolumeInformationW(const uint16_t *rootPath, uint16_t *volumeName, uint32_t volumeNameSize, uint32_t *serialNumber,
+                          uint32_t *maxComponentLength, uint32_t *fileSystemFlags, uint16_t *fileSystemName, uint32_t fileSystemNameSize)
+{
+    char path[4096] = "/";
+    struct statvfs st;
+    if (rootPath && *rootPath)
+        to_utf8(rootPath, path, sizeof path);
+    if (statvfs(path, &st) != 0)
+        return 0;
+    if (serialNumber) *serialNumber = (uint32_t)st.f_fsid;
+    if (maxComponentLength) *maxComponentLength = (uint32_t)st.f_namemax;
+    if (fileSystemFlags) *fileSystemFlags = 0;
+    if (volumeName && volumeNameSize) *volumeName = 0;
+    if (fileSystemName && fileSystemNameSize) *fileSystemName = 0;
+    return 1;
 }

@@ -1,0 +1,10 @@
+namespace AlnoZa.Utils
+{
+	/// <summary>Addresses of the family's web pages; the real ones are not in the repository, these are neutral.</summary>
+	public static class DvsUrls
+	{
+		public static string AboutCuda = BrareniaUrls.CompanyWwwRoot + "guides/gpu-nvidia";
+		public static string AboutAti = BrareniaUrls.CompanyWwwRoot + "guides/gpu-amd";
+		public static string StoreUrl = BrareniaUrls.CompanyWwwRoot + "store";
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+using static AlnoZa.dlhpr_extern;
+
+namespace AlnoZa.Utils
+{
+	public static class MediaFormatHelper
+	{
+		/// <summary>The media format of a file extension (with or without the dot, any case); unknown for others.</summary>
+		public static WebMediaFormatType GetFormatByExt(string ext)
+		{
+			switch ((ext ?? "").TrimStart('.').ToLowerInvariant())
+			{
+				case "mp4": case "m4v": return WebMediaFormatType.MEDIA_FORMAT_TYPE_MP4;
+				case "flv": return WebMediaFormatType.MEDIA_FORMAT_TYPE_FLV;
+				case "webm": return WebMediaFormatType.MEDIA_FORMAT_TYPE_WEBM;
+				case "3gp": return WebMediaFormatType.MEDIA_FORMAT_TYPE_3GP;
+				case "mp3": case "m4a": case "aac": case "ogg": return WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO;
+				case "jpg": case "jpeg": return WebMediaFormatType.MEDIA_FORMAT_TYPE_JPEG;
+				default: return WebMediaFormatType.MEDIA_FORMAT_TYPE_UNKNOWN;
+			}
+		}
+	}
+}
