@@ -1,0 +1,14 @@
+// Stand-in for the subscription manager's helper: the licence server's address (a neutral one, which the
+// stand-in never calls) and the text of an error code.
+namespace AlnoZa.SubscriptionMgr2
+{
+    public static class SubscriptionHelper
+    {
+        public static string ActivationAddress = "https://licence.example.com/activate";
+
+        public static string GetRegistrationResultString(int errorCode)
+        {
+            return errorCode == 0 ? "No error" : "Activation failed (error " + errorCode + ")";
+        }
+    }
+}
