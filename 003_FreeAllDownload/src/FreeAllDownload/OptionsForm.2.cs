@@ -163,7 +163,7 @@ namespace FreeAllDownload
 			}
 
 			activationUrl = activationUrl + BrareniaUrls.GuidesUrlPart
-				+ provider.getString( Defs.PN.AppTitle.ToString( ) ).Replace( StringTable.StringTable.GetString( 45756 ), StringTable.StringTable.GetString( 45762 ) )
+				+ ( provider.getString( Defs.PN.AppTitle.ToString( ) ) ?? "" ).Replace( StringTable.StringTable.GetString( 45756 ), StringTable.StringTable.GetString( 45762 ) )
 				+ StringTable.StringTable.GetString( 45768 );
 
 			activationLinkLabel.Links.Add( 0, activationUrl.Length, activationUrl );

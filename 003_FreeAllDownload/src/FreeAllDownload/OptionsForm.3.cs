@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AlnoZa.AppFxApi;
 using AlnoZa.DialogForms;
-using AlnoZa.dlhpr_extern;
+using static AlnoZa.dlhpr_extern;
 using AlnoZa.SubscriptionMgr2;
 using AlnoZa.Utils;
 using AlnoZa.VideoFileToIPOD_EXTERN;
@@ -338,8 +338,10 @@ namespace FreeAllDownload
 		/// <param name="e"></param>
 		private void UpdateFormatInfo( object sender, EventArgs e )
 		{
-			// The checkbox is disabled for the preset at index 0.
+			// The checkbox is disabled for the preset at index 0. With no preset selected there is no format to name.
 			presetCheckBox.Enabled		= presetCombo.SelectedIndex > 0;
+			if( presetCombo.SelectedIndex < 0 )
+				return;
 
 			WebMediaFormatType format	= MediaFormatHelper.GetFormatByExt( presets[presetCombo.SelectedIndex].Extension );
 

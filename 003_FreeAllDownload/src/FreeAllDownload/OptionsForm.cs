@@ -20,8 +20,8 @@ namespace FreeAllDownload
 		/// </summary>
 		private void LoadSettings()
 		{
-            AccelerationConnectionsUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
-            SecondaryConnectionsUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
+            AccelerationConnectionsUpDown.Value = Math.Min(this.provider.get<int>(Main.PreferenceKeys.NumberOfConnections.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS), AccelerationConnectionsUpDown.Maximum);
+            SecondaryConnectionsUpDown.Value = Math.Min(this.provider.get<int>(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY), SecondaryConnectionsUpDown.Maximum);
 
             // All three must hold: the option is not forbidden, availability reads exactly 0 (a
             // missing value defaults to -1 and fails), and the transcoder type is not kGpu_None.

@@ -6,6 +6,9 @@ namespace FreeAllDownload.Properties
 	{
 		static Icon s_mainIcon;
 
+		/// <summary>Text of the convert-after-download option; {0} is the format's name.</summary>
+		internal static string ConvertToFormat { get { return "Convert to {0} after downloading"; } }
+
 		/// <summary>The program icon: a blank placeholder, as the original image is not in the repository.</summary>
 		internal static Icon main_icon
 		{
