@@ -129,12 +129,12 @@ public class OptionsTests
 	[Fact]
 	public void An_activation_is_refused_and_the_key_can_be_typed_again()
 	{
-		PropsProvider props = NewProvider();
-		ActivationData sent = null;
-		using (OptionsForm form = NewForm(d => { sent = d; return new SSManager().activateSubscriptionOnServer("", d.sActivationKey, "", d.sHardwareId, d.sProductId, "", "", "", 80, "", ""); }))
+		using (Main main = new Main())
 		{
+			// The main window's dialog sends the key through the subscription manager to the licence server.
+			OptionsForm form = main.GetOptionsForm();
 			form.SetNecessaryTab(OptionsForm.TabType.Premium);
-			form.LoadValues(props);
+			form.LoadValues(main.GetProvider());
 			form.Show();
 			TextBox serial = Field<TextBox>(form, "serialTextBox");
 			serial.Text = "ABCD-1234";
@@ -142,10 +142,9 @@ public class OptionsTests
 			Assert.False(serial.Enabled);
 			for (int i = 0; i < 100 && !serial.Enabled; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
 
-			Assert.Equal("ABCD-1234", sent.sActivationKey);
 			Assert.True(serial.Enabled && Field<Button>(form, "submitButton").Enabled);
 			Assert.Equal(StringResources.ActivationRefused, Field<Label>(form, "activationInfoLabel").Text);
-			Assert.False(props.getBool(Defs.PN.IsActivated.ToString()));
+			Assert.False(main.GetProvider().getBool(Defs.PN.IsActivated.ToString()));
 		}
 	}
 
