@@ -12,5 +12,8 @@ namespace AlnoZa.Presets
 		{
 			return string.Format("audio {0} kbit/s, video {1} kbit/s", AudioBitrate, VideoBitrate);
 		}
+
+		/// <summary>Extension of the files the preset makes, e.g. "mp4".</summary>
+		public string Extension;
 	}
 }

@@ -5,7 +5,15 @@ namespace AlnoZa.Utils
 {
 	public static class NetUtils
 	{
-		/// <summary>Opens the link in the default browser; 0 when it was handed over, 1 when that failed.</summary>
+		/// <summary>How the programs reach the network (the UseProxy setting).</summary>
+		public enum ProxyConfiguration
+		{
+			DoNotUseProxy,
+			SystemProxy,
+			CustomProxy
+		}
+
+		/// <summary>Opens the address in the default browser: 0 on success, 1 when it can't be started.</summary>
 		public static int OpenUrlInBrowser(string url)
 		{
 			try
@@ -17,6 +25,12 @@ namespace AlnoZa.Utils
 			{
 				return 1;
 			}
+		}
+
+		/// <summary>Opens the store page; 0 on success.</summary>
+		public static int OpenStoreUrl()
+		{
+			return OpenUrlInBrowser(DvsUrls.StoreUrl);
 		}
 	}
 }
