@@ -27,6 +27,8 @@ namespace AlnoZa.Controls
 			public RowActionEventArgs(ListItemActionType actionType, DliItem item) { ActionType = actionType; Item = item; }
 			public ListItemActionType ActionType { get; private set; }
 			public DliItem Item { get; private set; }
+			/// <summary>For CheckClicked, the row's new check state (a bool).</summary>
+			public object Param { get; set; }
 		}
 
 		const int RowHeight = 48, ButtonSize = 20;
@@ -61,6 +63,15 @@ namespace AlnoZa.Controls
 		public bool RefreshUpdateOnItemCountChanged { get; set; }
 
 		public bool IsEditing { get; private set; }
+
+		/// <summary>With CheckingMode each row has a check box (a click on it is told as CheckClicked).</summary>
+		public bool CheckingMode { get; set; }
+		// Settings the dialogs give the list; this view draws the same way with any of them.
+		public bool Blind { get; set; }
+		public bool DisplayProgressInStatus { get; set; }
+		public bool HistoryMode { get; set; }
+		public Image ItemBackgroundImage { get; set; }
+		public float Position { get; set; }
 
 		public int FocusedIndex { get; private set; }
 
@@ -125,6 +136,11 @@ namespace AlnoZa.Controls
 			return new Rectangle(row.Right - ButtonSize - 6, row.Top + (RowHeight - ButtonSize) / 2, ButtonSize, ButtonSize);
 		}
 
+		Rectangle CheckBoxBounds(Rectangle row) { return new Rectangle(row.Left + 4, row.Top + (RowHeight - 14) / 2, 14, 14); }
+
+		/// <summary>The format button: the size or format text at the row's top right.</summary>
+		Rectangle FormatButtonBounds(Rectangle row) { return new Rectangle(row.Right - ButtonSize - 12 - 86, row.Top + 4, 86, 16); }
+
 		DliItem ItemAt(Point p)
 		{
 			int index = (p.Y - AutoScrollPosition.Y) / RowHeight;
@@ -149,6 +165,17 @@ namespace AlnoZa.Controls
 				if (!selectedItems.Contains(item))
 					SelectItem(item);
 				OnRowAction(ListItemActionType.MouseRightButtonClicked, item);
+				return;
+			}
+			if (CheckingMode && CheckBoxBounds(RowBounds(items.IndexOf(item))).Contains(e.Location))
+			{
+				RowAction?.Invoke(this, new RowActionEventArgs(ListItemActionType.CheckClicked, item) { Param = !item.Checked });
+				Invalidate();
+				return;
+			}
+			if (FormatButtonBounds(RowBounds(items.IndexOf(item))).Contains(e.Location))
+			{
+				OnRowAction(ListItemActionType.FormatButtonClicked, item);
 				return;
 			}
 			if (RemoveButtonBounds(RowBounds(items.IndexOf(item))).Contains(e.Location))
@@ -192,7 +219,9 @@ namespace AlnoZa.Controls
 				bool selected = selectedItems.Contains(item);
 				g.FillRectangle(selected ? SystemBrushes.Highlight : SystemBrushes.Window, row);
 				Brush text = selected ? SystemBrushes.HighlightText : SystemBrushes.WindowText;
-				Rectangle thumb = new Rectangle(row.Left + 4, row.Top + 4, 64, RowHeight - 8);
+				if (CheckingMode)
+					ControlPaint.DrawCheckBox(g, CheckBoxBounds(row), item.Checked ? ButtonState.Checked : ButtonState.Normal);
+				Rectangle thumb = new Rectangle(row.Left + 4 + (CheckingMode ? 20 : 0), row.Top + 4, 64, RowHeight - 8);
 				if (item.Thumbnail != null)
 					g.DrawImage(item.Thumbnail, thumb);
 				else
@@ -200,6 +229,7 @@ namespace AlnoZa.Controls
 				int x = thumb.Right + 8, right = row.Right - ButtonSize - 12;
 				g.DrawString(item.Title ?? item.Url, Font, text, new RectangleF(x, row.Top + 4, right - x - 90, 16));
 				g.DrawString(item.EstimatedSize ?? "", Font, text, new RectangleF(right - 86, row.Top + 4, 86, 16));
+				g.DrawRectangle(SystemPens.ControlDark, FormatButtonBounds(row));
 				string state = string.IsNullOrEmpty(item.Status) ? item.State.ToString() : item.Status;
 				g.DrawString(state, Font, text, new RectangleF(x, row.Top + 26, 200, 16));
 				Rectangle bar = new Rectangle(x + 210, row.Top + 28, Math.Max(0, right - x - 210), 10);

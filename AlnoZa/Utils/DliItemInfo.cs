@@ -17,6 +17,24 @@ namespace AlnoZa.Utils
 		public DateTime DownloadDate { get; set; }
 		public List<DliItem> SubItems;
 		public List<DliItem> CheckedSubItems;
+		/// <summary>The video's streams, the one chosen, its place in its playlist and its upload date.</summary>
+		public List<VssHelpers.StreamDef> StreamDefs;
+		public ulong SelectedItemFileId;
+		public int VideoIndex;
+		public DateTime UploadDate;
+		public string OutputFileNameAfterConversion;
+
+		public VssHelpers.StreamDef GetSelectedFormat() { return StreamDefs == null ? null : StreamDefs.Find(s => s.Id == SelectedItemFileId); }
+
+		/// <summary>The largest audio-only stream, or null.</summary>
+		public VssHelpers.StreamDef GetBestAudioStream()
+		{
+			VssHelpers.StreamDef best = null;
+			foreach (VssHelpers.StreamDef s in StreamDefs ?? new List<VssHelpers.StreamDef>())
+				if (s.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && (best == null || s.Size > best.Size))
+					best = s;
+			return best;
+		}
 
 		public void AddSubItem(DliItem item)
 		{

@@ -67,5 +67,14 @@ namespace AlnoZa.Utils
                     return candidate;
             }
         }
+
+        /// <summary>Shows the file in the file manager (its folder is opened).</summary>
+        public static void OpenContainingFolder(string file) { OpenDirectory(Path.GetDirectoryName(file)); }
+
+        public static void OpenDirectory(string folder)
+        {
+            try { System.Diagnostics.Process.Start(folder); }
+            catch (Exception) { }
+        }
     }
 }

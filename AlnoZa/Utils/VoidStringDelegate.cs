@@ -1,0 +1,4 @@
+namespace AlnoZa.Utils
+{
+	public delegate void VoidStringDelegate(string value);
+}
