@@ -4,11 +4,7 @@ using AlnoZa.AppFx;
 using AlnoZa.VideoUtils;
 using AlnoZa.Controls;
 using System.Threading;
-using AlnoZa.Properties;
 using System.Drawing;
-using AndroidMediaDownloader;
-using RtmpDownloader;
-using Newtonsoft.Json.Linq;
 
 namespace FreeAllDownload 
 {

@@ -34,7 +34,7 @@ namespace FreeAllDownload
                 item.Checked = !item.Checked;
             }
 
-            this.RefreshControl(this.ActiveListControl());
+            this.RefreshControl(this.ActiveListControl);
 
             this.UpdateVideosInfo();
 
@@ -52,7 +52,7 @@ namespace FreeAllDownload
                 item.Checked = true;
             }
 
-            this.RefreshControl(this.ActiveListControl());
+            this.RefreshControl(this.ActiveListControl);
 
             this.UpdateVideosInfo();
 
@@ -80,7 +80,7 @@ namespace FreeAllDownload
                     item.Checked = isChecked;
             }
 
-            this.RefreshControl(this.ActiveListControl());
+            this.RefreshControl(this.ActiveListControl);
 
             if (this.IsControlShown(this.itemListView))
                 this.itemListView.ItemChecked += new ItemCheckedEventHandler(this.uxYnRaw7aM);

@@ -24,35 +24,35 @@ namespace FreeAllDownload
             this.playlistView.SelectItemAtPoint(WinApi.GetCursorPos());
             int selectedCount = this.GetSelectedVideoItems().Count;
 
-            this.disabledMenuItem1.Enabled = false;
-            this.disabledMenuItem2.Enabled = false;
-            this.selectionMenuItem1.Enabled = selectedCount > 0;
-            this.retryFailedMenuItem.Enabled = !this.IsValidValue(this.currentItem) && this.HasFailedItems();
-            this.processingMenuItem.Enabled = this.currentItem.State == DliItem.ItemState.Processing;
-            this.selectionMenuItem2.Enabled = selectedCount > 0;
-            this.selectionMenuItem3.Enabled = selectedCount > 0;
-            this.selectionMenuItem4.Enabled = selectedCount > 0;
-            this.playlistMenuItem.Enabled = this.playlistInfo.SubItems.Count > 0;
-            this.searchMenuItem.Enabled = this.playlistInfo.SubItems.Count > 0 && !string.IsNullOrEmpty(this.searchBox.Text);
-            this.completedItemMenuItem.Enabled = this.IsSingleItemCompleted();
+            this.moveDownMenuItem.Enabled = false;
+            this.checkAllMenuItem.Enabled = false;
+            this.copyTitlesMenuItem.Enabled = selectedCount > 0;
+            this.deleteMenuItem.Enabled = !this.IsValidValue(this.currentItem) && this.HasFailedItems();
+            this.reloadMenuItem.Enabled = this.currentItem.State == DliItem.ItemState.Processing;
+            this.openUrlsMenuItem.Enabled = selectedCount > 0;
+            this.notifyUrlMenuItem.Enabled = selectedCount > 0;
+            this.openFolderMenuItem.Enabled = selectedCount > 0;
+            this.exportMenuItem.Enabled = this.playlistInfo.SubItems.Count > 0;
+            this.selectAllItemsMenuItem.Enabled = this.playlistInfo.SubItems.Count > 0 && !string.IsNullOrEmpty(this.searchBox.Text);
+            this.openMenuItem.Enabled = this.IsSingleItemCompleted();
 
             // The count check is always true, so readiness depends only on the current item's
             // state.
             bool ready = this.currentItem.State == DliItem.ItemState.Ready && this.playlistInfo.SubItems.Count >= 0;
-            this.readyMenuItem3.Enabled = ready;
-            this.readyMenuItem2.Enabled = ready;
-            this.readyMenuItem1.Enabled = ready;
+            this.invertSelectionMenuItem.Enabled = ready;
+            this.deselectAllMenuItem.Enabled = ready;
+            this.selectAllMenuItem.Enabled = ready;
 
-            this.currentItemMenuItem.Enabled = !this.IsValidValue(this.currentItem);
+            this.sortMenuItem.Enabled = !this.IsValidValue(this.currentItem);
 
             // Pending is derived from the ready flag set just above, so it can only be true when
             // the current item is Ready; this must stay after that assignment.
-            bool pending = this.readyMenuItem2.Enabled && this.SelectedItemsArePending();
-            this.pendingMenuItem3.Enabled = pending;
-            this.pendingMenuItem2.Enabled = pending;
-            this.pendingMenuItem1.Enabled = pending;
+            bool pending = this.deselectAllMenuItem.Enabled && this.SelectedItemsArePending();
+            this.removeMenuItem.Enabled = pending;
+            this.deselectSelectedMenuItem.Enabled = pending;
+            this.selectSelectedMenuItem.Enabled = pending;
 
-            this.selectionMenuItem5.Enabled = selectedCount > 0;
+            this.checkSelectedMenuItem.Enabled = selectedCount > 0;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -235,9 +235,11 @@ namespace FreeAllDownload
                             // SubItems, so both must share the same order.
                             int index = this.playlistInfo.SubItems.IndexOf(this.GetSelectedVideoItems()[i]);
                             this.itemListView.Items.RemoveAt(index);
+                            this.playlistInfo.SubItems.RemoveAt(index);
                         }
                         else
                         {
+                            this.playlistInfo.SubItems.Remove(this.GetSelectedVideoItems()[i]);
                             this.playlistView.Items.Remove(this.GetSelectedVideoItems()[i], false);
                         }
                     }
@@ -255,10 +257,12 @@ namespace FreeAllDownload
                 {
                     if (this.IsSimplifiedPlaylist())
                     {
+                        this.playlistInfo.SubItems.Remove((DliItem)this.itemListView.Items[focused].Tag);
                         this.itemListView.Items.RemoveAt(focused);
                     }
                     else
                     {
+                        this.playlistInfo.SubItems.Remove(this.playlistView.Items[focused]);
                         this.playlistView.Items.Remove(this.playlistView.Items[focused], false);
                     }
                 }
@@ -358,7 +362,7 @@ namespace FreeAllDownload
         private void ToggleOption(object sender, EventArgs e)
         {
             // The select-all check box state is applied to every item.
-            this.SetItemsChecked(this.selectAllCheckBox.Checked, false);
+            this.SetItemsChecked(this.optionCheckBox.Checked, false);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
