@@ -166,6 +166,26 @@ public class PlaylistFormTests
 	}
 
 	[Fact]
+	public void In_the_simple_list_checks_and_removals_follow_the_rows()
+	{
+		DliItem playlist = Playlist("a", "b", "c", "d");
+		PropsProvider settings = new PropsProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.txt"));
+		settings.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), true);
+		using (PlaylistForm form = new PlaylistForm(settings))
+			Show(form, playlist, f =>
+			{
+				ListView list = Field<ListView>(f, "itemListView");
+				Assert.True(list.Visible);
+				list.Items[0].Checked = false;
+				list.Items[1].Selected = list.Items[3].Selected = true;
+				Call(f, "RemoveSelectedVideos");
+				Assert.Equal(new[] { "a", "c" }, list.Items.Cast<ListViewItem>().Select(r => r.Text));
+			});
+		Assert.Equal(new[] { "a", "c" }, Videos(playlist).Select(v => v.Title));
+		Assert.Equal(new[] { "c" }, ((DliItemInfo)playlist.UserData).CheckedSubItems.Select(v => v.Title));
+	}
+
+	[Fact]
 	public void The_format_button_lists_the_streams_and_the_chosen_one_becomes_the_videos_format()
 	{
 		DliItem playlist = Playlist("a");
