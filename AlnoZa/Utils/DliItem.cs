@@ -31,5 +31,7 @@ namespace AlnoZa.Utils
 		public object UserData { get; set; }
 
 		public bool IsMultiItem { get { return Kind == ItemKind.Playlist; } }
+		/// <summary>Being downloaded or converted.</summary>
+		public bool IsInProgress { get { return State == ItemState.Downloading || State == ItemState.Converting || State == ItemState.Processing; } }
 	}
 }

@@ -59,8 +59,8 @@ namespace FreeAllDownload
 		{
 			InitializeComponent();
 			appId = AlnoZa.Utils.Programs.GetProgramID(Id);
-			presets = new PresetCollection();
-			presets2 = new PresetCollection();
+			presets = PresetCollection.Load("Conversion");
+			presets2 = PresetCollection.Load("Quality");
 			// LoadSettings sets the slot and connection counts that SaveSettings registers as defaults.
 			LoadSettings();
 			SaveSettings();

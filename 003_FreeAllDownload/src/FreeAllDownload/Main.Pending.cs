@@ -7,8 +7,8 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi and HandleFormLoad with Main.12, RebuildPresetMenu, UpdateMenuState and
-	/// AddUrlToQueue with Main.10, SetComboEnabled with Main.14, LayoutControls with MainForm.cs,
-	/// UpdateEmptyState and UpdateMenuStates with MainForm_Behavior.cs, CloseDialog with Main.15, ReleaseResources with
+	/// AddUrlToQueue with Main.10, SetComboEnabled and SyncPresetSelection with Main.14, LayoutControls and
+	/// UpdateProgress with MainForm.cs, autoDownloadPending with Main.6, CloseDialog with Main.15, ReleaseResources with
 	/// Main.21, AddUrlsToQueue with Main.5, ExportItemList() with Main.CleanCode, RemoveItems, RemoveItem,
 	/// CancelDownload and PauseItem2 with Main.9, ResumePausedItems with Main.Download, RemoveSelectedItems and
 	/// StopSelectedItems with Main.22, CanStartNextItem and ProcessNextItem with the download files.
@@ -24,13 +24,24 @@ namespace FreeAllDownload
 
 		void SetComboEnabled(bool enabled = true) { BephyQi9j9.Enabled = enabled; }
 
-		void LayoutControls() { }
+		/// <summary>The preset combo is filled as LayoutControls fills it.</summary>
+		void LayoutControls()
+		{
+			if (appExtender is AlnoZa.AppFxApi.DummyExtender)
+				LoadPresetSelection();
+		}
 
-		void UpdateEmptyState() { u8tyJRTyig.Visible = downloadView.Items.Count == 0; }
+		/// <summary>The chosen row is kept as the last preset.</summary>
+		void SyncPresetSelection(object sender, EventArgs e)
+		{
+			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
+		}
+
+		void UpdateProgress(bool needInvoke = false) { }
+
+		bool autoDownloadPending;
 
 		void UpdateMenuState() { }
-
-		void UpdateMenuStates() { }
 
 		/// <summary>Start: the popular list and the saved download list are read back.</summary>
 		void HandleFormLoad(object sender, EventArgs e)
