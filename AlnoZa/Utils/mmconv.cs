@@ -12,5 +12,13 @@ namespace AlnoZa.Utils
         /// <summary>Converts an audio file into the format the output's extension names.</summary>
         [DllImport("mmconv", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
         public static extern int audioConvRaw(string inputPath, string outputPath);
+
+        /// <summary>Told the percentage of the input converted so far.</summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void ProgressCallback(int percent);
+
+        /// <summary>Converts a media file into the format the output's extension names, telling the progress as it goes.</summary>
+        [DllImport("mmconv", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
+        public static extern int convertFile(string inputPath, string outputPath, ProgressCallback progress);
     }
 }

@@ -1,6 +1,7 @@
 /* Stand-in for mmconv.dll, the native media converter behind AlnoZa.Utils.mmconv. It does no transcoding: it
  * writes the output from the input as a plain copy under the name (and so the extension) it is given, measuring
- * the bytes it copies, and prints one line per call to standard error. uniteStreams keeps the video file's data
+ * the bytes it copies (convertFile reports them as a percentage to its callback), and prints one line per call to
+ * standard error. uniteStreams keeps the video file's data
  * (the audio file is only checked to be readable). Built as libmmconv.so beside the program. */
 #include <stdint.h>
 #include <stdio.h>
@@ -8,6 +9,9 @@
 #include <unistd.h>
 
 enum { OK = 0, E_INPUT = 1, E_OUTPUT = 2 };
+
+/* Told the percentage of the input copied so far. */
+typedef void (*progress_fn)(int percent);
 
 /* UTF-16 (as the declarations marshal it) to UTF-8. */
 static char *to_utf8(const uint16_t *s, char *out, size_t size)
@@ -25,7 +29,7 @@ static char *to_utf8(const uint16_t *s, char *out, size_t size)
     return out;
 }
 
-static int copy(const char *call, const char *in_path, const char *out_path)
+static int copy(const char *call, const char *in_path, const char *out_path, progress_fn progress)
 {
     char chunk[65536];
     struct stat st;
@@ -34,8 +38,11 @@ static int copy(const char *call, const char *in_path, const char *out_path)
     FILE *in = fopen(in_path, "rb"), *out = in ? fopen(out_path, "wb") : NULL;
     if (!in) ret = E_INPUT;
     else if (!out) ret = E_OUTPUT;
-    for (size_t n; ret == OK && (n = fread(chunk, 1, sizeof chunk, in)) > 0; done += n)
+    for (size_t n; ret == OK && (n = fread(chunk, 1, sizeof chunk, in)) > 0;) {
         if (fwrite(chunk, 1, n, out) != n) ret = E_OUTPUT;
+        done += n;
+        if (progress && total) progress((int)(done * 100 / total));
+    }
     if (ret == OK && ferror(in)) ret = E_INPUT;
     if (in) fclose(in);
     if (out && fclose(out) && ret == OK) ret = E_OUTPUT;
@@ -53,11 +60,17 @@ int uniteStreams(const uint16_t *video, const uint16_t *audio, const uint16_t *o
         fprintf(stderr, "mmconv uniteStreams: cannot read %s, result %d\n", a, E_INPUT);
         return E_INPUT;
     }
-    return copy("uniteStreams", v, o);
+    return copy("uniteStreams", v, o, NULL);
 }
 
 int audioConvRaw(const uint16_t *input, const uint16_t *output)
 {
     char i[4096], o[4096];
-    return copy("audioConvRaw", to_utf8(input, i, sizeof i), to_utf8(output, o, sizeof o));
+    return copy("audioConvRaw", to_utf8(input, i, sizeof i), to_utf8(output, o, sizeof o), NULL);
+}
+
+int convertFile(const uint16_t *input, const uint16_t *output, progress_fn progress)
+{
+    char i[4096], o[4096];
+    return copy("convertFile", to_utf8(input, i, sizeof i), to_utf8(output, o, sizeof o), progress);
 }
