@@ -10,6 +10,9 @@ namespace AlnoZa.Utils
 		public ulong Id, ConversionId;
 		public bool InfoDetectedSuccessfully, BelongsToPlaylist, ItemsReadyToDownload;
 		public string OutputFileNameAfterDownloading, OutputFolder, LastErrorMessage;
+		/// <summary>The converted file, and the tags to write into it.</summary>
+		public string OutputFileNameAfterConversion;
+		public ConversionItem ConvItem;
 		public uint LastError;
 		public int DefaultFormatForPlaylist;
 		/// <summary>Seconds of a playlist's checked videos.</summary>

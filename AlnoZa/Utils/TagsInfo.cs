@@ -5,6 +5,15 @@ namespace AlnoZa.Utils
     /// </summary>
     public class TagsInfo
     {
+        public TagsInfo() { }
+
+        /// <summary>A copy of the other's text tags, track, picture choice and artwork file.</summary>
+        public TagsInfo(TagsInfo other)
+        {
+            Title = other.Title; Artist = other.Artist; Album = other.Album; Year = other.Year; Genre = other.Genre;
+            Comment = other.Comment; Track = other.Track; AttachPicture = other.AttachPicture; ArtworkFileName = other.ArtworkFileName;
+        }
+
         public string Title { get; set; }
         public string Artist { get; set; }
         public string Album { get; set; }
