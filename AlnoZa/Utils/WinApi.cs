@@ -28,5 +28,10 @@ namespace AlnoZa.Utils
 
 		[DllImport("user32.dll")]
 		public static extern IntPtr SetClipboardViewer(IntPtr hWndNewViewer);
+
+		public const uint EWX_SHUTDOWN = 0x1, EWX_REBOOT = 0x2, EWX_FORCE = 0x4, EWX_POWEROFF = 0x8;
+
+		[DllImport("user32.dll")]
+		public static extern bool ExitWindowsEx(uint flags, uint reason);
 	}
 }
