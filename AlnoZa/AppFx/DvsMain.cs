@@ -23,6 +23,8 @@ namespace AlnoZa.AppFx
 		protected bool m_bActivated;
 		readonly PropsProvider provider;
 		Form splash;
+		/// <summary>The language of the program's texts.</summary>
+		protected readonly LocalizationManager locMgr;
 
 		public DvsMain()
 		{
@@ -30,6 +32,7 @@ namespace AlnoZa.AppFx
 			propman = new PropMan(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), Id + ".props"));
 			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Id);
 			provider = new PropsProvider(Path.Combine(folder, "settings.txt"));
+			locMgr = new LocalizationManager(provider);
 		}
 
 		/// <summary>The program id: the name of the program's assembly.</summary>

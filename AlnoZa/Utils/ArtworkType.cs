@@ -5,6 +5,8 @@ namespace AlnoZa.Utils
     /// </summary>
     public enum ArtworkType
     {
-        Front
+        Front,
+        /// <summary>The cover found by the tag look-up.</summary>
+        Original
     }
 }

@@ -10,6 +10,7 @@ using AlnoZa.DialogForms;
 using AlnoZa.RockIdHelper;
 using AlnoZa.RockId_EXTERN;
 using AlnoZa.Utils;
+using BrareniaMain = AlnoZa.AppFx.DvsMain;
 
 namespace FreeAllDownload
 {

@@ -79,7 +79,7 @@ namespace FreeAllDownload
 
 		IContainer components;
 		MenuStrip mainMenu;
-		ToolStripMenuItem downloadsMenu, settingsMenu, helpMenu, moreProgramsMenu, popularMenu, formatMenu, footerMenuItem;
+		ToolStripMenuItem downloadsMenu, settingsMenu, helpMenu, moreProgramsMenu, footerMenuItem;
 		ToolStripSeparator popularMenuSeparator;
 		ToolStripMenuItem ProgramMenuItem01, ProgramMenuItem02, ProgramMenuItem03, ProgramMenuItem04, ProgramMenuItem05,
 			ProgramMenuItem07, ProgramMenuItem08, ProgramMenuItem11, ProgramMenuItem12, ProgramMenuItem13, ProgramMenuItem14,
@@ -100,7 +100,6 @@ namespace FreeAllDownload
 		ComboBox BephyQi9j9;
 		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
-		Dl2View downloadView;
 		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
 		Label emptyLabel, titleLabel, statusLabel;
 		ProgressBar progressBar;
