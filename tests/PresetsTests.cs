@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AlnoZa.AppFxApi;
+using AlnoZa.DialogForms;
+using AlnoZa.Presets;
+using AlnoZa.TagAdapter;
+using AlnoZa.Utils;
+using AlnoZa.VideoUtils;
+using FreeAllDownload;
+using Xunit;
+
+/// <summary>The preset combo, the conversion after download with the tags entered in the tags dialog, and the tag look-up.</summary>
+public class PresetsTests
+{
+	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	static string NewFolder() { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PresetsTests." + Guid.NewGuid().ToString("N"))).FullName; }
+
+	static Main NewMain(string config)
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+		return new Main();
+	}
+
+	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
+
+	static object Call(Main main, string method, params object[] args) { return typeof(Main).GetMethod(method, Private).Invoke(main, args); }
+
+	static TDelegate Handler<TDelegate>(Main main, string method) where TDelegate : class
+	{
+		return Delegate.CreateDelegate(typeof(TDelegate), main, typeof(Main).GetMethod(method, Private)) as TDelegate;
+	}
+
+	/// <summary>Runs the action while a timer hands each modal window other than the main one to answer.</summary>
+	static void Answering(Action<Form> answer, Action action)
+	{
+		Timer timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) =>
+		{
+			foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !(f is Main)).ToList())
+				answer(dialog);
+		};
+		timer.Start();
+		try { action(); }
+		finally { timer.Dispose(); }
+	}
+
+	/// <summary>Four silent MPEG-1 layer III frames: a file the tags can be written into.</summary>
+	static string Mp3Data(string path)
+	{
+		File.WriteAllBytes(path, Enumerable.Range(0, 4).SelectMany(i => new byte[] { 0xFF, 0xFB, 0x90, 0x64 }.Concat(new byte[413])).ToArray());
+		return path;
+	}
+
+	[Fact]
+	public void The_combo_holds_the_shipped_presets_and_the_chosen_one_comes_back_after_a_restart()
+	{
+		string config = NewFolder();
+		using (Main main = NewMain(config))
+		{
+			main.Show();
+			ComboBox combo = Field<ComboBox>(main, "BephyQi9j9");
+			Assert.Equal(PresetCollection.Load("Conversion").Presets.Select(p => p.Name),
+				combo.Items.Cast<ComboBoxItem<Preset>>().Select(i => i.Value.Name));
+			Assert.Equal(0, combo.SelectedIndex);
+			combo.SelectedIndex = 2;
+			Assert.Equal(".mp4", ((Preset)Call(main, "GetSelectedPreset")).Extension);
+			main.Close();
+		}
+		using (Main main = NewMain(config))
+		{
+			main.Show();
+			Assert.Equal(2, Field<ComboBox>(main, "BephyQi9j9").SelectedIndex);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void A_saved_preset_row_past_the_end_of_the_list_falls_back_to_the_first()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			ComboBox combo = Field<ComboBox>(main, "BephyQi9j9");
+			combo.SelectedIndex = -1;
+			main.GetProvider().set(Defs.PN.LastPresetIndex.ToString(), 5);
+			Call(main, "LoadPresetSelection");
+			Assert.Equal(0, combo.SelectedIndex);
+		}
+	}
+
+	[Fact]
+	public void A_downloaded_item_is_converted_to_the_chosen_preset_with_the_tags_entered_in_the_tags_dialog()
+	{
+		string output = NewFolder();
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.Show();
+			main.GetProvider().set(Defs.PN.OutputFolder.ToString(), output);
+			Field<ComboBox>(main, "BephyQi9j9").SelectedIndex = 0;
+			Preset preset = (Preset)Call(main, "GetSelectedPreset");
+
+			// A downloaded item with the default tags that Main.9 gives it.
+			ConversionInfo tags = new ConversionInfo { Title = "Song", Track = 1 };
+			DliItemInfo info = new DliItemInfo { OutputFileNameAfterDownloading = Mp3Data(Path.Combine(NewFolder(), "Song.download")),
+				ConvItem = new ConversionItem("", "", tags, null, new TagsFormStateData()) };
+			DliItem item = new DliItem("file:///videos/song.webm") { Title = "Song", State = DliItem.ItemState.Downloading, UserData = info };
+			Field<AlnoZa.Controls.Dl2View>(main, "downloadView").Items.Add(item);
+
+			// The tags dialog: an artist and an album are typed in.
+			TagsFormStateData state;
+			bool ok = false;
+			Answering(dialog =>
+			{
+				dialog.Controls.Find("artistBox", false)[0].Text = "Band";
+				dialog.Controls.Find("albumBox", false)[0].Text = "Album";
+				((Button)dialog.Controls.Find("okButton", false)[0]).PerformClick();
+			}, () => ok = ((TagsForm)Call(main, "GetTagsForm")).ShowModal(main, new List<ConversionInfo> { tags }, out state, null, true));
+			Assert.True(ok);
+
+			// The converter as Main.5 sets it up and Main.7 makes it and gives it the task.
+			MediaConverter.setAudioPreset(preset.AudioFormat, preset.AudioBitrate, preset.AudioSampleRate, preset.AudioChannels);
+			MediaConverter.setVideoPreset(preset.VideoCodec, preset.Container, preset.VideoFrameRate, preset.VideoBitrate, preset.VideoWidth, preset.VideoHeight, true);
+			MediaConverter converter = new MediaConverter(AlnoZa.AppFx.DvsMain.Log);
+			converter.completedEventHandler = Handler<MediaConverter.OnCompletedEventHandler>(main, "converterCompletedCallback");
+			converter.progressEventHandler = Handler<MediaConverter.OnProgressEventHandler>(main, "OnProgress");
+			converter.errorEventHandler = Handler<MediaConverter.OnErrorEventHandler>(main, "OnError");
+			converter.outputNameChanged = (data, name) => ((DliItemInfo)data).OutputFileNameAfterConversion = name;
+			converter.conversionStartEventHandler = (id, data) => ((DliItemInfo)data).ConversionId = id;
+			info.OutputFileNameAfterConversion = Path.Combine(output, item.Title + preset.Extension);
+			converter.addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, preset.AudioFormat == -2, true);
+
+			for (DateTime end = DateTime.Now.AddSeconds(20); item.State != DliItem.ItemState.Completed && DateTime.Now < end;)
+				Application.DoEvents();
+			Assert.Equal(DliItem.ItemState.Completed, item.State);
+			Assert.True(converter.isFinished);
+			Assert.Equal(new[] { Path.Combine(output, "Song.mp3") }, Directory.GetFiles(output));
+
+			using (TagLib.File file = TagLib.File.Create(Path.Combine(output, "Song.mp3")))
+			{
+				Assert.Equal("Song", file.Tag.Title);
+				Assert.Equal(new[] { "Band" }, file.Tag.Performers);
+				Assert.Equal("Album", file.Tag.Album);
+			}
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Getting_the_tags_of_a_converted_file_tells_that_none_were_found()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.Show();
+			string file = Mp3Data(Path.Combine(NewFolder(), "Song.mp3"));
+			ConversionInfo tags = new ConversionInfo { Title = "Song" };
+			ConversionItem convItem = new ConversionItem("", file, tags, null, new TagsFormStateData());
+
+			List<string> messages = new List<string>();
+			Answering(dialog =>
+			{
+				// The wait window closes by itself; the message is read and closed.
+				if (dialog is GettingTagsForm)
+					return;
+				messages.Add(string.Join("|", new[] { dialog.Text }.Concat(MessageText(dialog))));
+				dialog.Close();
+			}, () => Call(main, "StartTagAnalysis", convItem));
+
+			Assert.Equal(new[] { "Information|TagsNotFound" }, messages);
+			Assert.Equal("Song", tags.Title);
+			main.Close();
+		}
+	}
+
+	/// <summary>The text of a message box window.</summary>
+	static IEnumerable<string> MessageText(Form box)
+	{
+		FieldInfo text = box.GetType().GetField("msgbox_text", Private);
+		return text == null ? box.Controls.OfType<Label>().Select(l => l.Text) : new[] { (string)text.GetValue(box) };
+	}
+}
