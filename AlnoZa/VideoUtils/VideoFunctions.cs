@@ -30,5 +30,18 @@ namespace AlnoZa.VideoUtils
                 return null;
             }
         }
+
+        /// <summary>The automation object of iTunes.</summary>
+        public const string ITunesProgId = "iTunes.Application";
+
+        /// <summary>Makes an iTunes playlist with the name and adds the files to it through iTunes' automation object.</summary>
+        public static void CreateITunesPlaylist(System.Collections.Generic.IList<string> files, string name)
+        {
+            Type type = Type.GetTypeFromProgID(ITunesProgId, true);
+            object app = Activator.CreateInstance(type);
+            object playlist = type.InvokeMember("CreatePlaylist", System.Reflection.BindingFlags.InvokeMethod, null, app, new object[] { name });
+            foreach (string file in files)
+                playlist.GetType().InvokeMember("AddFile", System.Reflection.BindingFlags.InvokeMethod, null, playlist, new object[] { file });
+        }
     }
 }
