@@ -100,8 +100,9 @@ public class PresetsTests
 		{
 			main.Show();
 			main.GetProvider().set(Defs.PN.OutputFolder.ToString(), output);
-			Field<ComboBox>(main, "BephyQi9j9").SelectedIndex = 0;
+			// The combo's first row, chosen at start: its preset has gone to the converter.
 			Preset preset = (Preset)Call(main, "GetSelectedPreset");
+			Assert.Equal("MP3 audio", preset.Name);
 
 			// A downloaded item with the default tags that Main.9 gives it.
 			ConversionInfo tags = new ConversionInfo { Title = "Song", Track = 1 };
@@ -121,16 +122,15 @@ public class PresetsTests
 			}, () => ok = ((TagsForm)Call(main, "GetTagsForm")).ShowModal(main, new List<ConversionInfo> { tags }, out state, null, true));
 			Assert.True(ok);
 
-			// The converter as Main.5 sets it up and Main.7 makes it and gives it the task.
-			MediaConverter.setAudioPreset(preset.AudioFormat, preset.AudioBitrate, preset.AudioSampleRate, preset.AudioChannels);
-			MediaConverter.setVideoPreset(preset.VideoCodec, preset.Container, preset.VideoFrameRate, preset.VideoBitrate, preset.VideoWidth, preset.VideoHeight, true);
+			// The converter as Main.7 makes it and gives it the downloaded file.
 			MediaConverter converter = new MediaConverter(AlnoZa.AppFx.DvsMain.Log);
 			converter.completedEventHandler = Handler<MediaConverter.OnCompletedEventHandler>(main, "converterCompletedCallback");
 			converter.progressEventHandler = Handler<MediaConverter.OnProgressEventHandler>(main, "OnProgress");
 			converter.errorEventHandler = Handler<MediaConverter.OnErrorEventHandler>(main, "OnError");
 			converter.outputNameChanged = (data, name) => ((DliItemInfo)data).OutputFileNameAfterConversion = name;
 			converter.conversionStartEventHandler = (id, data) => ((DliItemInfo)data).ConversionId = id;
-			info.OutputFileNameAfterConversion = Path.Combine(output, item.Title + preset.Extension);
+			// The name Main.7 builds comes from hidden formats here; it is given without extension and gets the preset's.
+			info.OutputFileNameAfterConversion = Path.Combine(output, item.Title);
 			converter.addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, preset.AudioFormat == -2, true);
 
 			for (DateTime end = DateTime.Now.AddSeconds(20); item.State != DliItem.ItemState.Completed && DateTime.Now < end;)
@@ -138,6 +138,7 @@ public class PresetsTests
 			Assert.Equal(DliItem.ItemState.Completed, item.State);
 			Assert.True(converter.isFinished);
 			Assert.Equal(new[] { Path.Combine(output, "Song.mp3") }, Directory.GetFiles(output));
+			Assert.Equal(Path.Combine(output, "Song.mp3"), info.OutputFileNameAfterConversion);
 
 			using (TagLib.File file = TagLib.File.Create(Path.Combine(output, "Song.mp3")))
 			{

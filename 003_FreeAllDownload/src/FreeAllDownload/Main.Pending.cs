@@ -9,10 +9,10 @@ namespace FreeAllDownload
 	/// LayoutControls2, UpdateProgramUi and HandleFormLoad with Main.12, RebuildPresetMenu, UpdateMenuState and
 	/// AddUrlToQueue with Main.10, SetComboEnabled and SyncPresetSelection with Main.14, LayoutControls and
 	/// UpdateProgress with MainForm.cs, autoDownloadPending with Main.6, CloseDialog with Main.15, ReleaseResources with
-	/// Main.21, AddUrlsToQueue with Main.5, ExportItemList() with Main.CleanCode, RemoveItems, RemoveItem,
+	/// Main.21, AddUrlsToQueue and ApplyConverterPresets with Main.5, ExportItemList() with Main.CleanCode, RemoveItems, RemoveItem,
 	/// CancelDownload and PauseItem2 with Main.9, ResumePausedItems with Main.Download, RemoveSelectedItems and
 	/// StopSelectedItems with Main.22, CanStartNextItem and ProcessNextItem with the download files.
-	/// Those that do something do only the download list's part of their file's work.
+	/// Those that do something do only the download list's or the preset combo's part of their file's work.
 	/// </summary>
 	public partial class Main
 	{
@@ -31,10 +31,20 @@ namespace FreeAllDownload
 				LoadPresetSelection();
 		}
 
-		/// <summary>The chosen row is kept as the last preset.</summary>
+		/// <summary>The chosen row's preset goes to the converter and the row is kept as the last preset.</summary>
 		void SyncPresetSelection(object sender, EventArgs e)
 		{
+			ApplyConverterPresets();
 			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
+		}
+
+		void ApplyConverterPresets()
+		{
+			AlnoZa.Presets.Preset p = GetSelectedPreset();
+			if (p == null)
+				return;
+			AlnoZa.VideoUtils.MediaConverter.setAudioPreset(p.AudioFormat, p.AudioBitrate, p.AudioSampleRate, p.AudioChannels);
+			AlnoZa.VideoUtils.MediaConverter.setVideoPreset(p.VideoCodec, p.Container, p.VideoFrameRate, p.VideoBitrate, p.VideoWidth, p.VideoHeight, true);
 		}
 
 		void UpdateProgress(bool needInvoke = false) { }
