@@ -23,6 +23,8 @@ namespace AlnoZa.AppFx
 		protected bool m_bActivated;
 		readonly PropsProvider provider;
 		Form splash;
+		/// <summary>The language of the program's texts.</summary>
+		protected readonly LocalizationManager locMgr;
 
 		public DvsMain()
 		{
@@ -35,6 +37,7 @@ namespace AlnoZa.AppFx
 			foreach (Defs.PN key in new[] { Defs.PN.ProxyAddress, Defs.PN.ProxyPort, Defs.PN.ProxyUserName, Defs.PN.ProxyPassword })
 				provider.addStorableValue(key.ToString(), "");
 			provider.addStorableValue(Defs.PN.AccelerateEncoding.ToString(), false);
+			locMgr = new LocalizationManager(provider);
 		}
 
 		/// <summary>The program id: the name of the program's assembly.</summary>

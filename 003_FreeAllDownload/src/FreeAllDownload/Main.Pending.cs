@@ -7,12 +7,12 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi and HandleFormLoad with Main.12, RebuildPresetMenu, UpdateMenuState and
-	/// AddUrlToQueue with Main.10, SetComboEnabled with Main.14, LayoutControls with MainForm.cs,
-	/// UpdateEmptyState and UpdateMenuStates with MainForm_Behavior.cs, CloseDialog with Main.15, ReleaseResources with
-	/// Main.21, AddUrlsToQueue with Main.5, ExportItemList() with Main.CleanCode, RemoveItems, RemoveItem,
+	/// AddUrlToQueue with Main.10, SetComboEnabled and SyncPresetSelection with Main.14, LayoutControls and
+	/// UpdateProgress with MainForm.cs, autoDownloadPending with Main.6, CloseDialog with Main.15, ReleaseResources with
+	/// Main.21, AddUrlsToQueue and ApplyConverterPresets with Main.5, ExportItemList() with Main.CleanCode, RemoveItems, RemoveItem,
 	/// CancelDownload and PauseItem2 with Main.9, ResumePausedItems with Main.Download, RemoveSelectedItems and
 	/// StopSelectedItems with Main.22, CanStartNextItem and ProcessNextItem with the download files.
-	/// Those that do something do only the download list's part of their file's work.
+	/// Those that do something do only the download list's or the preset combo's part of their file's work.
 	/// </summary>
 	public partial class Main
 	{
@@ -24,13 +24,34 @@ namespace FreeAllDownload
 
 		void SetComboEnabled(bool enabled = true) { BephyQi9j9.Enabled = enabled; }
 
-		void LayoutControls() { }
+		/// <summary>The preset combo is filled as LayoutControls fills it.</summary>
+		void LayoutControls()
+		{
+			if (appExtender is AlnoZa.AppFxApi.DummyExtender)
+				LoadPresetSelection();
+		}
 
-		void UpdateEmptyState() { u8tyJRTyig.Visible = downloadView.Items.Count == 0; }
+		/// <summary>The chosen row's preset goes to the converter and the row is kept as the last preset.</summary>
+		void SyncPresetSelection(object sender, EventArgs e)
+		{
+			ApplyConverterPresets();
+			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
+		}
+
+		void ApplyConverterPresets()
+		{
+			AlnoZa.Presets.Preset p = GetSelectedPreset();
+			if (p == null)
+				return;
+			AlnoZa.VideoUtils.MediaConverter.setAudioPreset(p.AudioFormat, p.AudioBitrate, p.AudioSampleRate, p.AudioChannels);
+			AlnoZa.VideoUtils.MediaConverter.setVideoPreset(p.VideoCodec, p.Container, p.VideoFrameRate, p.VideoBitrate, p.VideoWidth, p.VideoHeight, true);
+		}
+
+		void UpdateProgress(bool needInvoke = false) { }
+
+		bool autoDownloadPending;
 
 		void UpdateMenuState() { }
-
-		void UpdateMenuStates() { }
 
 		/// <summary>Start: the popular list and the saved download list are read back.</summary>
 		void HandleFormLoad(object sender, EventArgs e)
