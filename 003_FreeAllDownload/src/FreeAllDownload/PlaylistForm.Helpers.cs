@@ -126,9 +126,9 @@ namespace FreeAllDownload
 
 		void WriteTextLine(StreamWriter writer, string text) { writer.WriteLine(text); }
 
-		string GetUrlIsProcessingString() { return "The video is being downloaded."; }
+		string GetUrlIsProcessingString() { return AlnoZa.AppFx.Strings.GetString("UrlIsProcessing"); }
 
-		string GetStopProcessQuestion() { return "Stop it?"; }
+		string GetStopProcessQuestion() { return AlnoZa.AppFx.Strings.GetString("StopProcessQuestion"); }
 
 		/// <summary>The item is being detected, queued, downloaded, converted or is paused.</summary>
 		bool IsValidValue(DliItem item)
