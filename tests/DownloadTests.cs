@@ -139,7 +139,9 @@ public class DownloadTests
 				Assert.Equal(held, new FileInfo(output).Length);
 				Assert.Equal(DliItem.ItemState.Paused, item.State);
 
-				// Resume with nothing selected resumes every paused row.
+				// Resume acts on the selected rows: the Downloads menu enables it, as it opens, for a selected paused row.
+				View(main).SelectedItems.Add(item);
+				Field<ToolStripMenuItem>(main, "downloadsMenu").ShowDropDown();
 				Field<ToolStripMenuItem>(main, "resumeMenuItem2").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
 				Assert.Equal(File.ReadAllBytes(media), File.ReadAllBytes(output));

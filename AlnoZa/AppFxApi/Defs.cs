@@ -9,7 +9,9 @@ namespace AlnoZa.AppFxApi
 			CreateITunesPlaylist, CreateM3UPlaylist, DefaultComment, DesiredVideoQuality, DontShowSubscriptionExpiredMsg,
 			EnableM3UOption, EnableSounds, ForbidITunesOption, FormSize, IncludeDownloadDate, IncludeOriginalFileName,
 			IncludeUploadDate, LastCategoryIndex, LastPresetIndex, NamePostfix, NamePrefix, OutputFolder, SaveOriginalFiles,
-			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags, ProxyAddress, IsActivated
+			AccelerateEncoding, ExpiryDate, ForbidAccelerateEncodingOption, IsActivated, ProxyAddress, ProxyPassword, ProxyPort,
+			ProxyUserName, TranscoderAvailability, TranscoderAvailableType,
+			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags
 		}
 
 		/// <summary>Names of the settings kept for the whole family in the shared registry key.</summary>

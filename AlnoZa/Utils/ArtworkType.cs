@@ -6,6 +6,7 @@ namespace AlnoZa.Utils
     public enum ArtworkType
     {
         Front,
+        /// <summary>The cover found by the tag look-up.</summary>
         Original,
         FromYoutube,
         FrameAsArtwork

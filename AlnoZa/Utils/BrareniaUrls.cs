@@ -6,5 +6,11 @@ namespace AlnoZa.Utils
 		public static string CompanyWwwRoot = "http://www.example.com/";
 		public static string CompanyRootUrl = CompanyWwwRoot;
 		public static string ForumsUrlPart = "forums/";
+
+		/// <summary>The site root with a place ({0}) for the language part, e.g. "de/"; see LocaleUtils.</summary>
+		public static string CompanyWwwRootUrlLangTemplate = "http://www.example.com/{0}";
+
+		/// <summary>Path of the guides below the site root.</summary>
+		public static string GuidesUrlPart = "guides/";
 	}
 }

@@ -1,18 +1,17 @@
 namespace AlnoZa.Utils
 {
-	/// <summary>A file to convert, with the tags to write into it and the tags dialog's state for it.</summary>
+	/// <summary>A file's conversion: the file it writes and the tags (a ConversionInfo) to write into it.</summary>
 	public class ConversionItem
 	{
-		public ConversionItem(string sourcePath, string outputPath, ConversionInfo info, TrackSet tracks, TagsFormStateData stateData)
+		public ConversionItem(string inFilePath, string outFilePath, ConversionInfo info, TrackSet tracks, TagsFormStateData stateData)
 		{
-			SourcePath = sourcePath; OutputPath = outputPath; Info = info; Tracks = tracks; StateData = stateData;
+			OutFilePath = outFilePath;
+			Info = info;
+			StateData = stateData;
 		}
 
-		public string SourcePath { get; set; }
-		public string OutputPath { get; set; }
-		public ConversionInfo Info { get; set; }
-		/// <summary>The tracks found for the file by song recognition; null when none was asked.</summary>
-		public TrackSet Tracks { get; set; }
+		public string OutFilePath { get; set; }
+		public object Info { get; set; }
 		public TagsFormStateData StateData { get; set; }
 	}
 }

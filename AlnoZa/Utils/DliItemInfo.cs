@@ -10,6 +10,9 @@ namespace AlnoZa.Utils
 		public ulong Id, ConversionId;
 		public bool InfoDetectedSuccessfully, BelongsToPlaylist, ItemsReadyToDownload;
 		public string OutputFileNameAfterDownloading, OutputFolder, LastErrorMessage;
+		/// <summary>The converted file, and the tags to write into it.</summary>
+		public string OutputFileNameAfterConversion;
+		public ConversionItem ConvItem;
 		public uint LastError;
 		public int DefaultFormatForPlaylist;
 		/// <summary>Seconds of a playlist's checked videos.</summary>
@@ -19,7 +22,7 @@ namespace AlnoZa.Utils
 		public List<DliItem> CheckedSubItems;
 		/// <summary>What the engine answered on opening the link: its kind and subtype (see dlhpr.addJob_raw).</summary>
 		public int UrlType, UrlSubtype, OriginalUrlSubtype;
-		public string OriginalUrl, OutputFileNameAfterConversion, Cookies, UploadDateStr;
+		public string OriginalUrl, Cookies, UploadDateStr;
 		public DateTime UploadDate;
 		/// <summary>Bytes a second of the running download.</summary>
 		public double DownloadSpeed;
@@ -31,10 +34,11 @@ namespace AlnoZa.Utils
 		public uint DownloadVideoId, DownloadAudioId;
 		public bool FullDownloadMode;
 		public string[] CcUrls;
-		public ConversionItem ConvItem { get; set; }
 		/// <summary>The streams the engine offers, and the Id of the one to download.</summary>
 		public List<VssHelpers.StreamDef> StreamDefs;
 		public ulong SelectedItemFileId;
+		/// <summary>The video's place in its playlist.</summary>
+		public int VideoIndex;
 
 		public VssHelpers.StreamDef GetSelectedFormat()
 		{

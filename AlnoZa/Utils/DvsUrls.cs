@@ -5,5 +5,8 @@ namespace AlnoZa.Utils
 	{
 		/// <summary>Where the list of the programs' latest versions is published.</summary>
 		public static string UpdateDirectoryUrl = BrareniaUrls.CompanyWwwRoot + "updates/";
+		public static string AboutCuda = BrareniaUrls.CompanyWwwRoot + "guides/gpu-nvidia";
+		public static string AboutAti = BrareniaUrls.CompanyWwwRoot + "guides/gpu-amd";
+		public static string StoreUrl = BrareniaUrls.CompanyWwwRoot + "store";
 	}
 }

@@ -92,5 +92,14 @@ namespace AlnoZa.Utils
             try { return (ulong)new DriveInfo(Path.GetPathRoot(Path.GetFullPath(folder))).AvailableFreeSpace; }
             catch (Exception) { return 0; }
         }
+
+        /// <summary>Shows the file in the file manager (its folder is opened).</summary>
+        public static void OpenContainingFolder(string file) { OpenDirectory(Path.GetDirectoryName(file)); }
+
+        public static void OpenDirectory(string folder)
+        {
+            try { System.Diagnostics.Process.Start(folder); }
+            catch (Exception) { }
+        }
     }
 }

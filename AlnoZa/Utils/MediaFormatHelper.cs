@@ -1,3 +1,6 @@
+using System;
+using static AlnoZa.dlhpr_extern;
+
 namespace AlnoZa.Utils
 {
 	public class MediaFormatHelper

@@ -1,16 +1,24 @@
 namespace AlnoZa.Utils
 {
-	/// <summary>What the tags dialog keeps between its openings for one item.</summary>
+	/// <summary>The choices of the tags dialog that apply to a whole playlist.</summary>
 	public class TagsFormStateData
 	{
 		public TagsFormStateData() { }
 
 		public TagsFormStateData(TagsFormStateData other)
 		{
-			if (other != null)
-				SelectedTrack = other.SelectedTrack;
+			if (other == null)
+				return;
+			AutoNumberTracks = other.AutoNumberTracks;
+			UseYear = other.UseYear;
+			UseTitle = other.UseTitle;
 		}
 
-		public int SelectedTrack { get; set; }
+		/// <summary>Tracks are numbered in list order.</summary>
+		public bool AutoNumberTracks { get; set; }
+		/// <summary>The current year goes into the year tag.</summary>
+		public bool UseYear { get; set; }
+		/// <summary>The video's title goes into the title tag.</summary>
+		public bool UseTitle { get; set; }
 	}
 }

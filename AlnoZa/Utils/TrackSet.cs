@@ -1,10 +1,7 @@
-using System.Collections.Generic;
-
 namespace AlnoZa.Utils
 {
-	/// <summary>The tracks that song recognition found for one file.</summary>
+	/// <summary>The tracks of a source that holds several; the program converts single files and passes none.</summary>
 	public class TrackSet
 	{
-		public List<TagsInfo> Tracks { get; } = new List<TagsInfo>();
 	}
 }

@@ -60,8 +60,8 @@ namespace FreeAllDownload
 		{
 			InitializeComponent();
 			appId = AlnoZa.Utils.Programs.GetProgramID(Id);
-			presets = new PresetCollection();
-			presets2 = new PresetCollection();
+			presets = PresetCollection.Load("Conversion");
+			presets2 = PresetCollection.Load("Quality");
 			// LoadSettings sets the slot and connection counts that SaveSettings registers as defaults.
 			LoadSettings();
 			SaveSettings();
@@ -80,7 +80,7 @@ namespace FreeAllDownload
 
 		IContainer components;
 		MenuStrip mainMenu;
-		ToolStripMenuItem downloadsMenu, settingsMenu, helpMenu, moreProgramsMenu, popularMenu, formatMenu, footerMenuItem;
+		ToolStripMenuItem downloadsMenu, settingsMenu, helpMenu, moreProgramsMenu, footerMenuItem;
 		ToolStripSeparator popularMenuSeparator;
 		ToolStripMenuItem ProgramMenuItem01, ProgramMenuItem02, ProgramMenuItem03, ProgramMenuItem04, ProgramMenuItem05,
 			ProgramMenuItem07, ProgramMenuItem08, ProgramMenuItem11, ProgramMenuItem12, ProgramMenuItem13, ProgramMenuItem14,
@@ -101,7 +101,6 @@ namespace FreeAllDownload
 		ComboBox BephyQi9j9;
 		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
-		Dl2View downloadView;
 		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
 		Label emptyLabel, titleLabel, statusLabel;
 		ProgressBar progressBar;

@@ -7,15 +7,13 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12, RebuildPresetMenu, UpdateMenuState
-	/// and AddUrlToQueue with Main.10 (HasActiveItems too), SetComboEnabled with Main.14, LayoutControls, UpdateProgress
-	/// and OnOpenOutputClick with MainForm.cs, UpdateEmptyState, UpdateMenuStates, RefreshToolbarState and
-	/// UpdateItemStatus with MainForm_Behavior.cs, CloseDialog with Main.15, ReleaseResources, AssignTrackNumbers and
-	/// QueryCancelState with Main.21, ExportItemList() and PrepareItemFolder with Main.CleanCode, ResumePausedItems,
-	/// UpdateItemState, ApplyDownloadProgress and ProcessPlaylistUrls with Main.Download, RemoveSelectedItems,
-	/// StopSelectedItems and OpenOutputFolder with Main.22, UpdateItemCounts and ShowItemContextMenu with main.16, AreAllItemsFinished and the
-	/// converter's callbacks with Main.3, CanStartNextItem and ProcessNextItem with the download files, and
-	/// the PlaylistForm stand-in below with PlaylistForm's files.
-	/// Those that do something do only the download list's or the download's part of their file's work.
+	/// and AddUrlToQueue with Main.10 (HasActiveItems too), SetComboEnabled and SyncPresetSelection with Main.14,
+	/// LayoutControls, UpdateProgress and OnOpenOutputClick with MainForm.cs, CloseDialog with Main.15, ReleaseResources,
+	/// AssignTrackNumbers and QueryCancelState with Main.21, ExportItemList() and PrepareItemFolder with Main.CleanCode,
+	/// ResumePausedItems, UpdateItemState, ApplyDownloadProgress and ProcessPlaylistUrls with Main.Download,
+	/// RemoveSelectedItems, StopSelectedItems and OpenOutputFolder with Main.22, UpdateItemCounts and ShowItemContextMenu
+	/// with main.16, AreAllItemsFinished with Main.3, CanStartNextItem and ProcessNextItem with the download files.
+	/// Those that do something do only the download list's, the download's or the preset combo's part of their file's work.
 	/// </summary>
 	public partial class Main
 	{
@@ -27,13 +25,21 @@ namespace FreeAllDownload
 
 		void SetComboEnabled(bool enabled = true) { BephyQi9j9.Enabled = enabled; }
 
-		void LayoutControls() { }
+		/// <summary>The preset combo is filled as LayoutControls fills it.</summary>
+		void LayoutControls()
+		{
+			if (appExtender is AlnoZa.AppFxApi.DummyExtender)
+				LoadPresetSelection();
+		}
 
-		void UpdateEmptyState() { u8tyJRTyig.Visible = downloadView.Items.Count == 0; }
+		/// <summary>The chosen row's preset goes to the converter and the row is kept as the last preset.</summary>
+		void SyncPresetSelection(object sender, EventArgs e)
+		{
+			ApplyConverterPresets();
+			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
+		}
 
 		void UpdateMenuState() { }
-
-		void UpdateMenuStates() { }
 
 		/// <summary>Start: the popular list and the saved download list are read back, then a link from the command line is added.</summary>
 		void HandleFormLoad(object sender, EventArgs e)
@@ -82,7 +88,12 @@ namespace FreeAllDownload
 
 		void RemoveSelectedItems(object sender, EventArgs e) { }
 
-		void StopSelectedItems(object sender, EventArgs e) { }
+		/// <summary>Resume of the selected rows (the Resume menu item, enabled for a selected paused row): each is resumed.</summary>
+		void StopSelectedItems(object sender, EventArgs e)
+		{
+			foreach (DliItem item in downloadView.SelectedItems)
+				PauseItem2(item);
+		}
 
 		bool CanStartNextItem() { return false; }
 
@@ -116,32 +127,12 @@ namespace FreeAllDownload
 
 		void UpdateProgress(bool needInvoke = false) { downloadView.Refresh(true); }
 
-		void RefreshToolbarState() { }
-
-		void UpdateItemStatus() { }
-
 		bool AreAllItemsFinished() { return downloadView.Items.TrueForAll(i => DownloadHelpers.DownloadHelper.IsItemFinished(i) || i.State == DliItem.ItemState.Ready); }
 
 		bool HasActiveItems() { return downloadView.Items.Exists(i => DownloadHelpers.DownloadHelper.IsItemActive(i)); }
 
 		void AssignTrackNumbers() { }
 
-		// The converter's callbacks (conversion, with Main.3).
-		void converterCompletedCallback(ulong id, object userData) { }
-
-		void OnProgress(ulong id, object userData, double progress) { }
-
-		void OnError(ulong id, object userData, int error) { }
-
 		void ProcessNextItem() { }
-	}
-}
-
-namespace FreeAllDownload
-{
-	/// <summary>Stand-in for PlaylistForm, whose files are still out: the member Main.7 calls.</summary>
-	public partial class PlaylistForm : System.Windows.Forms.Form
-	{
-		public void DisableControls(ulong itemId) { }
 	}
 }
