@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AlnoZa.AppFxApi;
@@ -138,9 +139,23 @@ public class OptionsTests
 			form.Show();
 			TextBox serial = Field<TextBox>(form, "serialTextBox");
 			serial.Text = "ABCD-1234";
+			// The refusal is also told in a message (Main.21), which is read and closed.
+			string message = null;
+			Timer closer = new Timer { Interval = 200 };
+			closer.Tick += (s, e) =>
+			{
+				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && f != form).ToList())
+				{
+					message = box.Text;
+					box.Close();
+				}
+			};
+			closer.Start();
 			Field<Button>(form, "submitButton").PerformClick();
 			Assert.False(serial.Enabled);
 			for (int i = 0; i < 100 && !serial.Enabled; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
+			closer.Dispose();
+			Assert.Equal(AlnoZa.Resources.CommonData.PremiumMembership, message);
 
 			Assert.True(serial.Enabled && Field<Button>(form, "submitButton").Enabled);
 			Assert.Equal(StringResources.ActivationRefused, Field<Label>(form, "activationInfoLabel").Text);

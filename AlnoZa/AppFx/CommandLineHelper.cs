@@ -4,6 +4,6 @@ namespace AlnoZa.AppFx
 	public static class CommandLineHelper
 	{
 		public static string Urls, UrlsFilePath;
-		public static bool AutoDownload, RemoveUrlAfterProcessing, Exit;
+		public static bool AutoDownload, RemoveUrlAfterProcessing, Exit, Fast;
 	}
 }

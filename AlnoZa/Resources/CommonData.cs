@@ -9,6 +9,7 @@ namespace AlnoZa.Resources
 		public static string RegLimitExceeded { get { return AppFx.Strings.GetString("RegLimitExceeded"); } }
 		public static string LicenseHasExpired { get { return AppFx.Strings.GetString("LicenseHasExpired"); } }
 		public static string WrongActivationKey { get { return AppFx.Strings.GetString("WrongActivationKey"); } }
+		public static string BeAbleSetTagsAfterDownloadComplete { get { return AppFx.Strings.GetString("BeAbleSetTagsAfterDownloadComplete"); } }
 		public static string PremiumMembership { get { return AppFx.Strings.GetString("PremiumMembership"); } }
 	}
 }

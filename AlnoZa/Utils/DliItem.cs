@@ -11,6 +11,8 @@ namespace AlnoZa.Utils
 
 		public DliItem(string url) { Url = url; }
 
+		public DliItem(ItemKind kind) { Kind = kind; }
+
 		public string Url { get; set; }
 		public string Title { get; set; }
 		/// <summary>Who put the media up.</summary>

@@ -7,7 +7,7 @@ namespace AlnoZa.Utils
 	public class DliItemInfo
 	{
 		/// <summary>The engine's ids of the item's download and of its conversion.</summary>
-		public ulong Id, ConversionId;
+		public ulong Id, ConversionId, ParentId;
 		public bool InfoDetectedSuccessfully, BelongsToPlaylist, ItemsReadyToDownload;
 		public string OutputFileNameAfterDownloading, OutputFolder, LastErrorMessage;
 		/// <summary>The converted file, and the tags to write into it.</summary>
@@ -17,6 +17,8 @@ namespace AlnoZa.Utils
 		public int DefaultFormatForPlaylist;
 		/// <summary>Seconds of a playlist's checked videos.</summary>
 		public double SelectedVideosDuration;
+		/// <summary>The length of the downloaded file in seconds (0 when not known).</summary>
+		public double TotalDuration;
 		public DateTime DownloadDate { get; set; }
 		public List<DliItem> SubItems;
 		public List<DliItem> CheckedSubItems;

@@ -7,6 +7,9 @@ namespace AlnoZa.Utils
 		public static string UpdateDirectoryUrl = BrareniaUrls.CompanyWwwRoot + "updates/";
 		public static string AboutCuda = BrareniaUrls.CompanyWwwRoot + "guides/gpu-nvidia";
 		public static string AboutAti = BrareniaUrls.CompanyWwwRoot + "guides/gpu-amd";
+		public static string CompanyWwwRoot = BrareniaUrls.CompanyWwwRoot;
+		/// <summary>The part of a site address that tells the page was opened from a program.</summary>
+		public static string FromDvsAppPart = "?from=app";
 		public static string StoreUrl = BrareniaUrls.CompanyWwwRoot + "store";
 	}
 }

@@ -4,6 +4,9 @@ namespace AlnoZa.Utils
 {
 	public static class LocaleUtils
 	{
+		/// <summary>The cultures the site has pages in besides English.</summary>
+		public static readonly System.Collections.Generic.ICollection<string> CulturesSupportedOnSite = new[] { "de", "es", "fr", "it", "ja", "pt", "ru" };
+
 		/// <summary>The template's language part for the current UI culture; see FormatBrareniaStringWithCultureID.</summary>
 		public static string FormatBrareniaStringWithCultureName(string template, bool english, int index)
 		{

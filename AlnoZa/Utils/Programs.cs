@@ -22,6 +22,12 @@ namespace AlnoZa.Utils
 		/// <summary>The family's registry key; a program's settings are below it, under its id.</summary>
 		public const string DVS_REG_ROOT = @"Software\AlnoZa\";
 
+		/// <summary>The family's own values (e.g. a recent activation).</summary>
+		public const string DVS_REG_KEY = DVS_REG_ROOT + "Common";
+
+		/// <summary>The programs started with the system, one value a program.</summary>
+		public const string STARTUP_REG_KEY = @"Software\Microsoft\Windows\CurrentVersion\Run";
+
 		/// <summary>Names of the values an installed program keeps in the family's key.</summary>
 		public enum RVN { Version }
 

@@ -8,8 +8,25 @@ namespace AlnoZa.Utils
 	/// Values of the family's registry keys. Here they are kept in ~/.config/AlnoZa/registry.txt, one "key\name=value" a
 	/// line, for the user (the machine-wide flag is kept alike).
 	/// </summary>
-	public static class Regedit
+	public class Regedit
 	{
+		readonly string key;
+
+		/// <summary>A key of the user's, to set and delete its values.</summary>
+		public Regedit(string key) { this.key = key; }
+
+		public void Open(bool writable) { }
+
+		public void SetValue(string name, string value) { WriteValue(false, key, name, value); }
+
+		public void DeleteValue(string name, bool throwIfMissing)
+		{
+			Dictionary<string, string> values = Read();
+			if (!values.Remove(key + "\\" + name) && throwIfMissing)
+				throw new ArgumentException("No value " + name + " in " + key);
+			Write(values);
+		}
+
 		static string FilePath { get { return Path.Combine(FileUtils.GetDvsPath(FileUtils.DvsFolderType.AppData), "registry.txt"); } }
 
 		static Dictionary<string, string> Read()
@@ -42,6 +59,11 @@ namespace AlnoZa.Utils
 		{
 			Dictionary<string, string> values = Read();
 			values[key + "\\" + name] = Convert.ToString(value);
+			Write(values);
+		}
+
+		static void Write(Dictionary<string, string> values)
+		{
 			var lines = new List<string>();
 			foreach (var kv in values)
 				lines.Add(kv.Key + "=" + kv.Value);

@@ -14,6 +14,8 @@ namespace AlnoZa.Utils
 			public dlhpr_extern.WebMediaFormatType VideoFormat;
 			public ulong Size;
 			public int FrameWidth, FrameHeight;
+			/// <summary>The stream's resolution standard (see GetDRStandard).</summary>
+			public uint DRStandard { get { return GetDRStandard((uint)FrameHeight); } }
 		}
 
 		public static StreamDef GetStreamDefById(List<StreamDef> streams, ulong id)
@@ -25,6 +27,9 @@ namespace AlnoZa.Utils
 					return sd;
 			return streams.Count > 0 ? streams[0] : null;
 		}
+
+		/// <summary>The resolution standard of a frame height: the height itself (0 for none).</summary>
+		public static uint GetDRStandard(uint frameHeight) { return frameHeight; }
 
 		/// <summary>The resolution standard of a video stream ("720p"); empty without a frame size.</summary>
 		public static string GetStreamDRStandardStr(this StreamDef sd)

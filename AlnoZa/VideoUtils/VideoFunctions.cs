@@ -31,6 +31,17 @@ namespace AlnoZa.VideoUtils
             }
         }
 
+        /// <summary>True when the media file has a video stream (an unreadable file has none).</summary>
+        public static bool containsVideoStream(string fileName)
+        {
+            try
+            {
+                using (TagLib.File file = TagLib.File.Create(fileName))
+                    return (file.Properties.MediaTypes & TagLib.MediaTypes.Video) != 0;
+            }
+            catch (Exception) { return false; }
+        }
+
         /// <summary>The automation object of iTunes.</summary>
         public const string ITunesProgId = "iTunes.Application";
 

@@ -6,6 +6,9 @@ namespace AlnoZa.SubscriptionMgr2
     {
         public static string ActivationAddress = "https://licence.example.com/activate";
 
+        /// <summary>The name of the local subscription file, in the program data folder.</summary>
+        public static string NewSubscriptionFileName = "subscription.dat";
+
         public static string GetRegistrationResultString(int errorCode)
         {
             return errorCode == 0 ? "No error" : "Activation failed (error " + errorCode + ")";

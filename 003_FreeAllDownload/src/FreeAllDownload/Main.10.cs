@@ -8,6 +8,7 @@ using AlnoZa.Utils;
 using AlnoZa.Controls;
 using AlnoZa.AppFx;
 using AlnoZa.Presets;
+using AlnoZa.VideoUtils;
 using DownloadHelpers;
 
 namespace FreeAllDownload

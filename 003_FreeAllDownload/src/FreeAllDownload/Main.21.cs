@@ -13,7 +13,7 @@ using AlnoZa.DialogForms;
 using AlnoZa.Resources;
 using AlnoZa.SubscriptionMgr2;
 using AlnoZa.Controls;
-using TagAdapter;
+using AlnoZa.TagAdapter;
 using DownloadHelpers;
 
 namespace FreeAllDownload
@@ -103,7 +103,7 @@ namespace FreeAllDownload
       // Silent activation still runs the full server exchange and file handling. Only the result
       // dialog is skipped.
       if (!IsSilentActivation())
-        ShowActivationResult(l_activationResult);
+        DownloadHelper.ShowActivationResult(l_activationResult, this);
 
       Log.Info("RESULT:  " + l_activationResult.ErrorCode + "   " + l_activationResult.ExtendedErrorCode + "    " + l_activationResult.WebServerActivationState + "   " + l_activationResult.WebServerActivationInfo + "   " + l_activationResult.WebServerErrorCode);
 

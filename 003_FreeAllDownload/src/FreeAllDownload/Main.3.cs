@@ -1,5 +1,6 @@
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     using AlnoZa.AppFx;
     using AlnoZa.AppFxApi;
     using AlnoZa.DialogForms;

@@ -265,6 +265,10 @@ namespace FreeAllDownload
 			this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.OnRowAction);
 			this.refreshTimer.Tick += new EventHandler(this.OnTimerTick2);
 			this.refreshTimer2.Tick += new EventHandler(this.OnTimerTick);
+			// The selected row's folder and the help (MainForm.cs).
+			this.openFolderMenuItem2.Click += new EventHandler(this.OnOpenOutputClick);
+			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
+			this.helpLink2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);

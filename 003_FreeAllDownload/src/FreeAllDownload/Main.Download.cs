@@ -91,7 +91,7 @@ namespace FreeAllDownload
 
                 // Sub-items are marked as already detected and ready so that they can be queued
                 // without waiting for a per-video parse.
-                DliItemInfo itemInfo = new DliItemInfo(0, null);
+                DliItemInfo itemInfo = new DliItemInfo();
                 di.UserData = itemInfo;
                 di.Checked = true;
                 itemInfo.BelongsToPlaylist = true;
@@ -389,7 +389,7 @@ namespace FreeAllDownload
             // at all.
             foreach (DliItem di in downloadView.Items)
             {
-                if (IsItemActive(di) && di.State != DliItem.ItemState.Paused)
+                if (DownloadHelpers.DownloadHelper.IsItemActive(di) && di.State != DliItem.ItemState.Paused)
                 {
                     return;
                 }

@@ -19,21 +19,5 @@ namespace FreeAllDownload
 				optionsForm = new OptionsForm(this, presets2.Presets, ActivateSubscription, null);
 			return optionsForm;
 		}
-
-		#region Stand-ins until Main.21 comes in
-
-		/// <summary>Hands the activation to the subscription manager, whose licence server (a stand-in) refuses it.</summary>
-		ActivationResult ActivateSubscription(ActivationData e)
-		{
-			return new SSManager().activateSubscriptionOnServer(SubscriptionHelper.ActivationAddress, e.sActivationKey, "", e.sHardwareId,
-				e.sProductId, "", "", "", 80, "", "");
-		}
-
-		public string GetDefaultOutputFolder()
-		{
-			return AlnoZa.Utils.FileUtils.GetMyVideoFolderPath();
-		}
-
-		#endregion
 	}
 }

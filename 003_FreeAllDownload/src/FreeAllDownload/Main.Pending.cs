@@ -6,13 +6,12 @@ namespace FreeAllDownload
 {
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
-	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12, RebuildPresetMenu, UpdateMenuState
-	/// and AddUrlToQueue with Main.10 (HasActiveItems too), SetComboEnabled and SyncPresetSelection with Main.14,
-	/// LayoutControls, UpdateProgress and OnOpenOutputClick with MainForm.cs, CloseDialog with Main.15, ReleaseResources,
-	/// AssignTrackNumbers and QueryCancelState with Main.21, ExportItemList() and PrepareItemFolder with Main.CleanCode,
-	/// ResumePausedItems, UpdateItemState, ApplyDownloadProgress and ProcessPlaylistUrls with Main.Download,
-	/// RemoveSelectedItems, StopSelectedItems and OpenOutputFolder with Main.22, UpdateItemCounts and ShowItemContextMenu
-	/// with main.16, AreAllItemsFinished with Main.3, CanStartNextItem and ProcessNextItem with the download files.
+	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12,
+	/// SetComboEnabled and SyncPresetSelection with Main.14,
+	/// CloseDialog with Main.15,
+	/// ExportItemList(), GetStatistics and PrepareItemFolder with Main.CleanCode, ApplyActivationResult with Main.20,
+	/// RemoveSelectedItems, StopSelectedItems and OpenOutputFolder with Main.22,
+	/// CanStartNextItem and ProcessNextItem with the download files.
 	/// Those that do something do only the download list's, the download's or the preset combo's part of their file's work.
 	/// </summary>
 	public partial class Main
@@ -21,16 +20,7 @@ namespace FreeAllDownload
 
 		void UpdateProgramUi() { }
 
-		void RebuildPresetMenu() { }
-
 		void SetComboEnabled(bool enabled = true) { BephyQi9j9.Enabled = enabled; }
-
-		/// <summary>The preset combo is filled as LayoutControls fills it.</summary>
-		void LayoutControls()
-		{
-			if (appExtender is AlnoZa.AppFxApi.DummyExtender)
-				LoadPresetSelection();
-		}
 
 		/// <summary>The chosen row's preset goes to the converter and the row is kept as the last preset.</summary>
 		void SyncPresetSelection(object sender, EventArgs e)
@@ -38,8 +28,6 @@ namespace FreeAllDownload
 			ApplyConverterPresets();
 			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
 		}
-
-		void UpdateMenuState() { }
 
 		/// <summary>Start: the popular list and the saved download list are read back, then a link from the command line is added.</summary>
 		void HandleFormLoad(object sender, EventArgs e)
@@ -54,16 +42,6 @@ namespace FreeAllDownload
 
 		void CloseDialog(object sender, EventArgs e) { ReleaseResources(); }
 
-		/// <summary>Exit: the download helper stops, the download list and the popular list are written.</summary>
-		void ReleaseResources()
-		{
-			if (secondaryHelper != null)
-				secondaryHelper.Close();
-			downloadQueue.Stop();
-			SaveDownloadList();
-			downloadQueue.Save();
-		}
-
 		/// <summary>
 		/// Each link of the saved list goes back into the view as a ready row (detected again when it is downloaded).
 		/// Main.CleanCode's own version hands the list to AddUrlsToQueue, where the hidden address checks stop it.
@@ -77,14 +55,6 @@ namespace FreeAllDownload
 			}
 			UpdateEmptyState();
 		}
-
-		/// <summary>The links of a text file go into the list.</summary>
-		void AddUrlToQueue(string theUrl, bool browser = false, bool showUi = false)
-		{
-			AddUrlsToQueue(System.IO.File.ReadAllText(theUrl), browser, showUi, true, false, false);
-		}
-
-		void ResumePausedItems() { }
 
 		void RemoveSelectedItems(object sender, EventArgs e) { }
 
@@ -105,33 +75,20 @@ namespace FreeAllDownload
 					GetVideoDownloadHelper().AddTask(dlItem, VideoDownloadHelper.Mode.ReDownloadOnlyFailed, -1);
 		}
 
-		// Main.13's calls into main.16, Main.21, Main.22, Main.CleanCode and MainForm.cs.
-		void UpdateItemCounts(DliItem item) { }
-
-		void ShowItemContextMenu(DliItem item) { }
-
-		void QueryCancelState(out bool cancel) { cancel = false; }
-
+		// Main.13's calls into Main.22 and Main.CleanCode.
 		void PrepareItemFolder(DliItem item, string folder) { }
 
 		void OpenOutputFolder() { }
 
-		void OnOpenOutputClick(object sender, EventArgs e) { }
+		// MainForm.cs's statistics (Main.CleanCode): the single and playlist items in the list and in the queue.
+		AlnoZa.DialogForms.DownloadStatistics GetStatistics()
+		{
+			return new AlnoZa.DialogForms.DownloadStatistics(downloadView.Items.FindAll(i => !i.IsMultiItem).Count, downloadQueue.Items.FindAll(i => !i.IsMultiItem).Count,
+				downloadView.Items.FindAll(i => i.IsMultiItem).Count, downloadQueue.Items.FindAll(i => i.IsMultiItem).Count);
+		}
 
-		// Main.Download, MainForm.cs, MainForm_Behavior.cs, Main.3, Main.10, Main.13, Main.21.
-		void UpdateItemState(DliItem e) { }
-
-		void ApplyDownloadProgress(DliItem e) { }
-
-		void ProcessPlaylistUrls(DliItem e, IList<string> urls, System.Drawing.Image m) { }
-
-		void UpdateProgress(bool needInvoke = false) { downloadView.Refresh(true); }
-
-		bool AreAllItemsFinished() { return downloadView.Items.TrueForAll(i => DownloadHelpers.DownloadHelper.IsItemFinished(i) || i.State == DliItem.ItemState.Ready); }
-
-		bool HasActiveItems() { return downloadView.Items.Exists(i => DownloadHelpers.DownloadHelper.IsItemActive(i)); }
-
-		void AssignTrackNumbers() { }
+		// Main.21's call after a successful activation (Main.20); the licence server stand-in never answers so.
+		void ApplyActivationResult(AlnoZa.SubscriptionMgr2.ActivationResult result) { }
 
 		void ProcessNextItem() { }
 	}

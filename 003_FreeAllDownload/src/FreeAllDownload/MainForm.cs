@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
+using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 
 
@@ -82,7 +83,7 @@ namespace FreeAllDownload
 
 			AlnoZa.Utils.TagsFormStateData newTagFormData;
 			// If the user cancels the conversion dialog, nothing is applied and no thread starts.
-			if (!EUA9BC9nM().ShowModal(this, convInfos, out newTagFormData, tagFormData, true))
+			if (!GetTagsForm().ShowModal(this, convInfos, out newTagFormData, tagFormData, true))
 			{
 				return;
 			}
@@ -229,7 +230,7 @@ namespace FreeAllDownload
 			// and 1 failed give 2 of 3.
 			foreach (DliItem current in downloadView.Items)
 			{
-				if (dN1y5VW62WN9SLcsM5q(current) || downloadItems.Contains(current))
+				if (IsItemSelected(current) || downloadItems.Contains(current))
 				{
 					if (current.IsMultiItem)
 					{
@@ -341,14 +342,14 @@ namespace FreeAllDownload
 
 			if (AlnoZa.Utils.LocaleUtils.CulturesSupportedOnSite.Contains(locMgr.CurrentCulture))
 			{
-				caption = (string)l9lPOrUDJJ8aBP8CmV(caption, AlnoZa.Utils.LocaleUtils.FormatDvsStringWithCultureID(@"", (string)CeQ64qW2X8KlDyHncVw(cbrN72WeBJN4Tc6yDCV(VfhRrNWqxNDMPdvj7ew())), false, 0, false));
+				caption = (string)l9lPOrUDJJ8aBP8CmV(caption, AlnoZa.Utils.LocaleUtils.FormatBrareniaStringWithCultureID(@"", (string)CeQ64qW2X8KlDyHncVw(cbrN72WeBJN4Tc6yDCV(VfhRrNWqxNDMPdvj7ew())), false, 0, false));
 			}
 
-			string url = (string)ConcatThreeStrings(AlnoZa.Utils.DvsUrls.CompanyWwwRoot, caption, AlnoZa.Utils.DvsUrls.FromDvsAppPart);
+			string url = (string)DownloadHelpers.DownloadHelper.ConcatThreeStrings(AlnoZa.Utils.DvsUrls.CompanyWwwRoot, caption, AlnoZa.Utils.DvsUrls.FromDvsAppPart);
 
-			if (AlnoZa.Utils.NetUtils.OpenUrlInBrowser(url) == false)
+			if (AlnoZa.Utils.NetUtils.OpenUrlInBrowser(url) != 0)
 			{
-				AlnoZa.AppFx.DvsMain.Log.Error((string)ConcatThreeStrings(@"Could not open URL: '", url, @"'"));
+				AlnoZa.AppFx.DvsMain.Log.Error((string)DownloadHelpers.DownloadHelper.ConcatThreeStrings(@"Could not open URL: '", url, @"'"));
 			}
 		}
 	}

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using AlnoZa.AppFx;
+using AlnoZa.Resources;
+using AlnoZa.SubscriptionMgr2;
+using AlnoZa.Utils;
+using AlnoZa.VideoUtils;
+
+namespace FreeAllDownload
+{
+	/// <summary>
+	/// Main members that no partial declares, called by Main.3 (playlists and shutdown after download), Main.10 (the item
+	/// menu), Main.21 (activation and exit), main.16 (the playlist dialog), Main.Download and MainForm.cs, whose
+	/// obfuscated one-line helpers are written here from their callers.
+	/// </summary>
+	public partial class Main : DvsMain
+	{
+		// Main.3: the items of earlier batches, the M3U playlist, the lock of the iTunes playlist worker.
+		readonly List<DliItem> handledItems = new List<DliItem>();
+		M3U playlist;
+		readonly object lockObject = new object();
+		// Main.Download: the lock of the playlist detection threads.
+		readonly object pendingState = new object();
+		// Main.21: set once the program is closing; the update-check thread; the subscription manager.
+		bool isStopRequested;
+		Thread workerThread;
+		SSManager ssManager;
+		/// <summary>The other download helper of the builds that have two; this one downloads with secondaryHelper only.</summary>
+		VideoDownloadHelper primaryHelper;
+		UpdateChecker updateChecker { get { return new UpdateChecker(this); } }
+		/// <summary>The program's name in the list of programs started with the system.</summary>
+		string appAsmName { get { return Id; } }
+		// Main.10: the names of the preset menu's items, numbered from 1.
+		const string partLabelFormat = "presetMenuItem{0}";
+
+		object GetFileNameFromPath(string path) { return Path.GetFileName(path); }
+
+		void StartThread(Thread thread, object argument) { thread.Start(argument); }
+
+		void AppendFormatted(StringBuilder builder, string format, object value) { builder.AppendFormat(format, value); }
+
+		object GetUnsupportedItunesFilesMessage() { return Strings.GetString("UnsupportedItunesFiles"); }
+
+		object GetDontAskAgainText() { return Strings.GetString("DontAskAgain"); }
+
+		// Main.10: the format command's caption for a video file and for an audio file; the text of a links file.
+		object tRvu6EIkbF4IIanvD0D() { return Strings.GetString("ConvertVideo"); }
+
+		object m4ywuDImS8KtBOkldca() { return Strings.GetString("ConvertAudio"); }
+
+		object sjS86CIUuxTw60dTFSM(string path) { return File.ReadAllText(path); }
+
+		/// <summary>The links read are kept as the last pasted text, so the clipboard watcher doesn't offer them again.</summary>
+		void cwpnPxESc5pddwDhEY(string text) { RememberClipboardText(text); }
+
+		// Main.21.
+		/// <summary>Activation is asked for in the options dialog, never silently, so its result is shown.</summary>
+		bool IsSilentActivation() { return false; }
+
+		SSManager getSSManager() { return ssManager ?? (ssManager = new SSManager()); }
+
+		/// <summary>The services that run beside the downloads: the converter's tasks stop.</summary>
+		void ReleaseServices()
+		{
+			if (mediaConverter != null)
+				mediaConverter.removeAllTasks();
+		}
+
+		// main.16.
+		/// <summary>The premium offer is the store's page.</summary>
+		void LaunchPremiumMembershipOffer()
+		{
+			if (NetUtils.OpenStoreUrl() != 0)
+				Log.Error("Could not open the store page");
+		}
+
+		// Main.Download: ResumePausedItems' call once no item is downloading: the toolbar shows it.
+		void OnNoActiveItems() { RefreshToolbarState(); }
+
+		// MainForm.cs.
+		int GetDliItemCount(IList<DliItem> items) { return items.Count; }
+
+		bool WBpfd9AJATZHGsY7IE(string path) { return File.Exists(path); }
+
+		DialogResult QE6t8PIob8rdf3XWdJq(string text, string caption, MessageBoxButtons buttons) { return MessageBoxEx.Show(this, text, caption, buttons); }
+
+		string TygxNSI8H7PB5hN0jEr() { return CommonData.BeAbleSetTagsAfterDownloadComplete; }
+
+		/// <summary>Row 0 of the preset combo: its own text.</summary>
+		void DRJJiaIX02EwLaom19X(DrawItemEventArgs e)
+		{
+			e.Graphics.DrawString(BephyQi9j9.Items.Count > 0 ? BephyQi9j9.Items[0].ToString() : "", e.Font, new SolidBrush(e.ForeColor), e.Bounds);
+		}
+
+		object GetControlFont(Control control) { return control.Font; }
+
+		/// <summary>The help: the site's guides.</summary>
+		void MDuS7DnKSG()
+		{
+			if (NetUtils.OpenUrlInBrowser(BrareniaUrls.CompanyWwwRoot + BrareniaUrls.GuidesUrlPart) != 0)
+				Log.Error("Could not open the help");
+		}
+
+		/// <summary>The progress of the downloading and converting items together, in percent; -1 when none is.</summary>
+		float j7nKllN0vF()
+		{
+			float sum = 0;
+			int count = 0;
+			foreach (DliItem item in downloadView.Items)
+			{
+				if (item.State == DliItem.ItemState.Downloading || item.State == DliItem.ItemState.Converting || item.State == DliItem.ItemState.Processing)
+				{
+					sum += item.Progress;
+					count++;
+				}
+			}
+			return count == 0 ? -1 : sum / count;
+		}
+
+		/// <summary>The task bar's progress; there is no task bar button here, so its state is kept.</summary>
+		void displayProgress(float percent, int done, int total) { progressState = UIProgressState.Normal; }
+
+		bool chPyjeYHUQPtU3sIQf(Control control) { return control.Visible; }
+
+		void SetControlLocation(Control control, Point location) { control.Location = location; }
+
+		Point ihI6XtIFH6CdFR8RIoo(Control control) { return control.Location; }
+
+		void QpD2fnIxK4WHFDuOnf6(Control control, int left) { control.Left = left; }
+
+		int Gra3qxIDVBQiGtonjFa(Control control) { return control.Left; }
+
+		int GetControlWidth(Control control) { return control.Width; }
+
+		int GetControlTop(Control control) { return control.Top; }
+
+		void rO6p58INIY7YDWJxiqW(Control control, int top) { control.Top = top; }
+
+		Size GetFormClientSize(Form form) { return form.ClientSize; }
+
+		Thread VfhRrNWqxNDMPdvj7ew() { return Thread.CurrentThread; }
+
+		CultureInfo cbrN72WeBJN4Tc6yDCV(object thread) { return ((Thread)thread).CurrentUICulture; }
+
+		object CeQ64qW2X8KlDyHncVw(object culture) { return ((CultureInfo)culture).Name; }
+
+		object l9lPOrUDJJ8aBP8CmV(object a, object b) { return string.Concat(a, b); }
+
+		/// <summary>The "check for updates" command: Main.19's check, on a thread of its own.</summary>
+		class UpdateChecker
+		{
+			readonly Main main;
+
+			public UpdateChecker(Main main) { this.main = main; }
+
+			public void checkForUpdate(bool showResult, bool force)
+			{
+				main.workerThread = new Thread(main.CheckForUpdates) { IsBackground = true };
+				main.workerThread.Start(!showResult);
+			}
+		}
+	}
+}
