@@ -11,7 +11,8 @@ namespace AlnoZa.AppFxApi
 			IncludeUploadDate, LastCategoryIndex, LastPresetIndex, NamePostfix, NamePrefix, OutputFolder, SaveOriginalFiles,
 			AccelerateEncoding, ExpiryDate, ForbidAccelerateEncodingOption, IsActivated, ProxyAddress, ProxyPassword, ProxyPort,
 			ProxyUserName, TranscoderAvailability, TranscoderAvailableType,
-			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags
+			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags,
+			AppTitleWithVersion, CheckUpdateResult, Logger, LogLevel
 		}
 
 		/// <summary>Names of the settings kept for the whole family in the shared registry key.</summary>

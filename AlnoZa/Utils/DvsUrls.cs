@@ -8,5 +8,12 @@ namespace AlnoZa.Utils
 		public static string AboutCuda = BrareniaUrls.CompanyWwwRoot + "guides/gpu-nvidia";
 		public static string AboutAti = BrareniaUrls.CompanyWwwRoot + "guides/gpu-amd";
 		public static string StoreUrl = BrareniaUrls.CompanyWwwRoot + "store";
+		public static string SupportUrl = BrareniaUrls.CompanyWwwRoot + "support";
+		public static string DonateUrl = BrareniaUrls.CompanyWwwRoot + "donate";
+		/// <summary>The site's pages that lead on to its social pages, with a place ({0}) for the language part.</summary>
+		public static string TwitterRedirectUrlTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate + "go/twitter";
+		public static string FacebookRedirectUrlTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate + "go/facebook";
+		public static string GooglePlusRedirectUrlTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate + "go/googleplus";
+		public static string CompanyWwwRootUrlLangTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate;
 	}
 }

@@ -31,5 +31,20 @@ namespace AlnoZa.Utils
 			uint flags = (restart ? WinApi.EWX_REBOOT : WinApi.EWX_SHUTDOWN | WinApi.EWX_POWEROFF) | (force ? WinApi.EWX_FORCE : 0);
 			return WinApi.ExitWindowsEx(flags, 0);
 		}
+	
+		/// <summary>Whether the AVG antivirus runs (a process whose name starts with "avg").</summary>
+		public static bool checkForAVG()
+		{
+			foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+			{
+				try
+				{
+					if (process.ProcessName.StartsWith("avg", System.StringComparison.OrdinalIgnoreCase))
+						return true;
+				}
+				catch (System.Exception) { }
+			}
+			return false;
+		}
 	}
 }

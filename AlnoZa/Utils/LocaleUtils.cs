@@ -20,5 +20,17 @@ namespace AlnoZa.Utils
 			string lang = string.IsNullOrEmpty(cultureName) ? "" : cultureName.Split('-')[0].ToLowerInvariant();
 			return string.Format(template, english || lang == "" || lang == "en" ? "" : lang + "/");
 		}
+	
+		/// <summary>The template's language part for the current UI culture (english: none).</summary>
+		public static string FormatDvsStringWithCultureName(string template, bool english)
+		{
+			return FormatBrareniaStringWithCultureName(template, english, 0);
+		}
+
+		/// <summary>The template's language part for the named culture; see FormatBrareniaStringWithCultureID.</summary>
+		public static string FormatDvsStringWithCultureName(string template, string cultureName, bool english, int index)
+		{
+			return FormatBrareniaStringWithCultureID(template, cultureName, english, index, false);
+		}
 	}
 }

@@ -53,6 +53,16 @@ namespace AlnoZa.Utils
 
 		public void set(string key, object value) { values[key] = value; }
 
+		/// <summary>The keys that are saved, in the order they were registered.</summary>
+		public IList<string> StorableKeys { get { return storable; } }
+
+		/// <summary>The value as text (empty for none).</summary>
+		public string getAsString(string key)
+		{
+			object value;
+			return values.TryGetValue(key, out value) && value != null ? Convert.ToString(value, CultureInfo.InvariantCulture) : "";
+		}
+
 		public bool containsKey(string key) { return values.ContainsKey(key); }
 
 		public bool ContainsKey(string key) { return containsKey(key); }

@@ -76,7 +76,7 @@ namespace FreeAllDownload
             new StringBuilder(DumpProviderSettings(GetProvider()), 5000);
             new StringBuilder(5000);
 
-            DialogResult dialogResult = CreateSettingsDialog().ShowModal(GetProvider());
+            DialogResult dialogResult = GetOptionsForm().ShowModal(GetProvider());
 
             if (dialogResult == DialogResult.OK)
             {

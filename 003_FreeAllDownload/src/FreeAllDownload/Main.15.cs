@@ -13,7 +13,7 @@ using AlnoZa.AppFxApi;
 using AlnoZa.Controls;
 using AlnoZa.Resources;
 using AlnoZa.RockIdHelper;
-using AlnoZa.AdsHelper;
+using static AlnoZa.Utils.AdsHelper;
 
 namespace FreeAllDownload
 {
@@ -176,9 +176,9 @@ namespace FreeAllDownload
         {
             // The tab and focus are set before the options are opened, so the window shows the
             // proxy settings when it appears.
-            GetOptionsView().SetNecessaryTab(OptionsForm.TabType.Advanced);
-            GetOptionsView().SetFocusToProxyOptions();
-            OptionsClicked(this, null);
+            GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Proxy);
+            GetOptionsForm().SetFocusToProxyOptions();
+            OnSettingsClick(this, null);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnLinkOpenUrlClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -203,7 +203,7 @@ namespace FreeAllDownload
             if (File.Exists(sRtmpDumpLocatedFolder))
             {
                 ProcessStartInfo psi = new ProcessStartInfo(sRtmpDumpLocatedFolder);
-                StartProcess(psi);
+                DownloadHelpers.DownloadHelper.StartProcess(psi);
             }
         }
     }

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace FreeAllDownload
 {
-	public partial class Main : AlnoZa.AppFx.BrareniaMain
+	public partial class Main : AlnoZa.AppFx.DvsMain
 	{
 		private void OpenLink01(object sender, EventArgs e)
 		{

@@ -10,7 +10,7 @@ using AlnoZa.Controls;
 using AlnoZa.DialogForms;
 using AlnoZa.RockIdHelper;
 using AlnoZa.Utils;
-using AlnoZa.Utils.AdsHelper;
+using static AlnoZa.Utils.AdsHelper;
 
 namespace FreeAllDownload
 {

@@ -7,7 +7,7 @@ using System.IO;
 using System.Diagnostics;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using RtmpDownloadEngine.Utils;
+using RtmpDownload;
 using AlnoZa.AppFx;
 using AlnoZa.Controls;
 using AlnoZa.DialogForms;

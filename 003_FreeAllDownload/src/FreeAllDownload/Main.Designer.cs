@@ -66,6 +66,7 @@ namespace FreeAllDownload
 			LoadSettings();
 			SaveSettings();
 			CreateDownloadQueue();
+			updateChecker = new UpdateChecker(this);
 			InitializeMainView();
 		}
 
@@ -96,6 +97,8 @@ namespace FreeAllDownload
 			removeMenuItem, deleteMenuItem, cancelMenuItem, Haxy6q70Eg, formatMenuItem, playMenuItem, queueMenuItem,
 			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
+		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
+		LinkLabel proxyLink;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -265,6 +268,27 @@ namespace FreeAllDownload
 			this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.OnRowAction);
 			this.refreshTimer.Tick += new EventHandler(this.OnTimerTick2);
 			this.refreshTimer2.Tick += new EventHandler(this.OnTimerTick);
+
+			// The options dialog (Main.14, Main.15) and the web pages of the Help menu (Main.14).
+			this.optionsMenuItem = NewItem("Options...");
+			this.settingsMenu.DropDownItems.Insert(0, this.optionsMenuItem);
+			this.settingsMenu.DropDownItems.Insert(1, new ToolStripSeparator());
+			this.optionsMenuItem.Click += new EventHandler(this.OnSettingsClick);
+			this.proxyLink = new LinkLabel { Text = "Proxy settings", Location = new Point(430, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right };
+			this.KamyBTsZ1B.Controls.Add(this.proxyLink);
+			this.proxyLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnProxySettingsLinkClicked);
+			this.homePageMenuItem = NewItem("Home page"); this.supportMenuItem = NewItem("Support");
+			this.twitterMenuItem = NewItem("Twitter"); this.facebookMenuItem = NewItem("Facebook");
+			this.googlePlusMenuItem = NewItem("Google+"); this.donateMenuItem = NewItem("Donate");
+			this.helpMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripSeparator(), this.homePageMenuItem, this.supportMenuItem,
+				this.twitterMenuItem, this.facebookMenuItem, this.googlePlusMenuItem, this.donateMenuItem });
+			this.homePageMenuItem.Click += new EventHandler(this.OnHomePageLinkClick);
+			this.supportMenuItem.Click += new EventHandler(this.OnSupportLinkClick);
+			this.twitterMenuItem.Click += new EventHandler(this.OnTwitterClick);
+			this.facebookMenuItem.Click += new EventHandler(this.OnFacebookClick);
+			this.googlePlusMenuItem.Click += new EventHandler(this.OnGooglePlusClick);
+			this.donateMenuItem.Click += new EventHandler(this.OnDonateClick);
+			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnSupportLinkClicked2);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);

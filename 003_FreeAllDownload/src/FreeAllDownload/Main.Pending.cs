@@ -23,20 +23,11 @@ namespace FreeAllDownload
 
 		void RebuildPresetMenu() { }
 
-		void SetComboEnabled(bool enabled = true) { BephyQi9j9.Enabled = enabled; }
-
 		/// <summary>The preset combo is filled as LayoutControls fills it.</summary>
 		void LayoutControls()
 		{
 			if (appExtender is AlnoZa.AppFxApi.DummyExtender)
 				LoadPresetSelection();
-		}
-
-		/// <summary>The chosen row's preset goes to the converter and the row is kept as the last preset.</summary>
-		void SyncPresetSelection(object sender, EventArgs e)
-		{
-			ApplyConverterPresets();
-			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
 		}
 
 		void UpdateMenuState() { }
@@ -51,8 +42,6 @@ namespace FreeAllDownload
 			if (!String.IsNullOrEmpty(m_sUrlFromTheCommandLine))
 				AddUrlsToQueue(m_sUrlFromTheCommandLine, true, false, true, false, false);
 		}
-
-		void CloseDialog(object sender, EventArgs e) { ReleaseResources(); }
 
 		/// <summary>Exit: the download helper stops, the download list and the popular list are written.</summary>
 		void ReleaseResources()
@@ -132,6 +121,13 @@ namespace FreeAllDownload
 		bool HasActiveItems() { return downloadView.Items.Exists(i => DownloadHelpers.DownloadHelper.IsItemActive(i)); }
 
 		void AssignTrackNumbers() { }
+
+		// Main.14's calls into MainForm.cs (SetOutputFolder), Main.Download (CollectDownloadableItems) and Main.21 (ApplyTagsToItems).
+		void SetOutputFolder(IList<DliItem> items, string folder) { }
+
+		void CollectDownloadableItems() { }
+
+		void ApplyTagsToItems() { }
 
 		void ProcessNextItem() { }
 	}
