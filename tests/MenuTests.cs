@@ -79,4 +79,36 @@ public class MenuTests
 			Assert.Same(Field<TabPage>(shown, "proxyTabPage"), selected);
 		}
 	}
+
+
+	/// <summary>What the program's log gains while the action runs.</summary>
+	static string Logged(Action action)
+	{
+		string log = Directory.GetFiles(Path.GetTempPath(), "*.log").Select(f => new FileInfo(f)).OrderByDescending(f => f.LastWriteTime).First().FullName;
+		long start = new FileInfo(log).Length;
+		action();
+		using (FileStream stream = new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+		{
+			stream.Seek(start, SeekOrigin.Begin);
+			return new StreamReader(stream).ReadToEnd();
+		}
+	}
+
+	[Fact]
+	public void Web_page_link_hands_its_hidden_address_to_the_browser_call()
+	{
+		using (Main main = new Main())
+		{
+			// The address is a hidden string: its placeholder reaches the browser call, which can't open it.
+			string logged = Logged(() => Field<ToolStripMenuItem>(main, "webPageMenuItem").PerformClick());
+			Assert.Contains("s25340", logged);
+		}
+	}
+
+	[Fact]
+	public void Report_log_runs_the_log_report_tool_which_is_not_installed()
+	{
+		using (Main main = new Main())
+			Assert.Contains("BRARENIALogReport", Logged(() => Field<ToolStripMenuItem>(main, "reportLogMenuItem").PerformClick()));
+	}
 }

@@ -46,5 +46,29 @@ namespace AlnoZa.Utils
 			}
 			return false;
 		}
+	
+		/// <summary>
+		/// Starts one of the family's tools from the common bin folder with the arguments (and waits for it when
+		/// asked). A tool that is not installed is not started: false.
+		/// </summary>
+		public static bool LaunchTool(Programs.ToolID tool, string arguments, bool wait)
+		{
+			string path = System.IO.Path.Combine(FileUtils.GetDvsPath(FileUtils.DvsFolderType.CommonBin), tool.ToString() + ".exe");
+			if (!System.IO.File.Exists(path))
+			{
+				AlnoZa.AppFx.DvsMain.Log.Error("Tool not installed: " + path);
+				return false;
+			}
+			System.Diagnostics.Process process = System.Diagnostics.Process.Start(path, arguments);
+			if (wait)
+				process.WaitForExit();
+			return true;
+		}
+
+		/// <summary>Sends the program's log through the log report tool.</summary>
+		public static void RunLogReport()
+		{
+			LaunchTool(Programs.ToolID.BRARENIALogReport, "", false);
+		}
 	}
 }

@@ -25,6 +25,9 @@ namespace AlnoZa.Utils
 		/// <summary>Names of the values an installed program keeps in the family's key.</summary>
 		public enum RVN { Version }
 
+		/// <summary>The family's tools, kept in the common bin folder under these names.</summary>
+		public enum ToolID { BRARENIASysReport, BRARENIALogReport, SettingsHelper, insthpr }
+
 		/// <summary>The registry key of a program's settings (under the current user).</summary>
 		public static string GetRegKey(ID id)
 		{

@@ -99,6 +99,7 @@ namespace FreeAllDownload
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
 		LinkLabel proxyLink;
+		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -289,6 +290,15 @@ namespace FreeAllDownload
 			this.googlePlusMenuItem.Click += new EventHandler(this.OnGooglePlusClick);
 			this.donateMenuItem.Click += new EventHandler(this.OnDonateClick);
 			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnSupportLinkClicked2);
+			// Export of the links, the web page and the reports (Main.23).
+			this.exportUrlsMenuItem = NewItem("Export links...");
+			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.importMenuItem), this.exportUrlsMenuItem);
+			this.exportUrlsMenuItem.Click += (sender, e) => this.ExportUrlList();
+			this.webPageMenuItem = NewItem("Web page"); this.reportLogMenuItem = NewItem("Send log report"); this.sysReportMenuItem = NewItem("System report");
+			this.helpMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripSeparator(), this.webPageMenuItem, this.reportLogMenuItem, this.sysReportMenuItem });
+			this.webPageMenuItem.Click += new EventHandler(this.OpenWebPage);
+			this.reportLogMenuItem.Click += new EventHandler(this.OnReportLogClick);
+			this.sysReportMenuItem.Click += new EventHandler(this.OnSysReportClick);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);

@@ -129,6 +129,9 @@ namespace FreeAllDownload
 
 		void ApplyTagsToItems() { }
 
+		// Main.23's thread body from Main.24.
+		void ScanDownloadedItems(object items) { }
+
 		void ProcessNextItem() { }
 	}
 }
