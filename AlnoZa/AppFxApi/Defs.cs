@@ -12,7 +12,8 @@ namespace AlnoZa.AppFxApi
 			AccelerateEncoding, ExpiryDate, ForbidAccelerateEncodingOption, IsActivated, ProxyAddress, ProxyPassword, ProxyPort,
 			ProxyUserName, TranscoderAvailability, TranscoderAvailableType,
 			SeparatorIndex, ShutDown, TagsEditingEnabled, WriteCurrentYearToTags,
-			Cancel, RecentlyActivated, SystemProxyAddress, SystemProxyPassword, SystemProxyPort, SystemProxyUserName
+			Cancel, RecentlyActivated, SystemProxyAddress, SystemProxyPassword, SystemProxyPort, SystemProxyUserName,
+			AppTitleWithVersion, CheckUpdateResult, Logger, LogLevel
 		}
 
 		/// <summary>Names of the settings kept for the whole family in the shared registry key.</summary>

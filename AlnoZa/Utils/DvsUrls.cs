@@ -11,5 +11,12 @@ namespace AlnoZa.Utils
 		/// <summary>The part of a site address that tells the page was opened from a program.</summary>
 		public static string FromDvsAppPart = "?from=app";
 		public static string StoreUrl = BrareniaUrls.CompanyWwwRoot + "store";
+		public static string SupportUrl = BrareniaUrls.CompanyWwwRoot + "support";
+		public static string DonateUrl = BrareniaUrls.CompanyWwwRoot + "donate";
+		/// <summary>The site's pages that lead on to its social pages, with a place ({0}) for the language part.</summary>
+		public static string TwitterRedirectUrlTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate + "go/twitter";
+		public static string FacebookRedirectUrlTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate + "go/facebook";
+		public static string GooglePlusRedirectUrlTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate + "go/googleplus";
+		public static string CompanyWwwRootUrlLangTemplate = BrareniaUrls.CompanyWwwRootUrlLangTemplate;
 	}
 }

@@ -31,5 +31,44 @@ namespace AlnoZa.Utils
 			uint flags = (restart ? WinApi.EWX_REBOOT : WinApi.EWX_SHUTDOWN | WinApi.EWX_POWEROFF) | (force ? WinApi.EWX_FORCE : 0);
 			return WinApi.ExitWindowsEx(flags, 0);
 		}
+	
+		/// <summary>Whether the AVG antivirus runs (a process whose name starts with "avg").</summary>
+		public static bool checkForAVG()
+		{
+			foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+			{
+				try
+				{
+					if (process.ProcessName.StartsWith("avg", System.StringComparison.OrdinalIgnoreCase))
+						return true;
+				}
+				catch (System.Exception) { }
+			}
+			return false;
+		}
+	
+		/// <summary>
+		/// Starts one of the family's tools from the common bin folder with the arguments (and waits for it when
+		/// asked). A tool that is not installed is not started: false.
+		/// </summary>
+		public static bool LaunchTool(Programs.ToolID tool, string arguments, bool wait)
+		{
+			string path = System.IO.Path.Combine(FileUtils.GetDvsPath(FileUtils.DvsFolderType.CommonBin), tool.ToString() + ".exe");
+			if (!System.IO.File.Exists(path))
+			{
+				AlnoZa.AppFx.DvsMain.Log.Error("Tool not installed: " + path);
+				return false;
+			}
+			System.Diagnostics.Process process = System.Diagnostics.Process.Start(path, arguments);
+			if (wait)
+				process.WaitForExit();
+			return true;
+		}
+
+		/// <summary>Sends the program's log through the log report tool.</summary>
+		public static void RunLogReport()
+		{
+			LaunchTool(Programs.ToolID.BRARENIALogReport, "", false);
+		}
 	}
 }

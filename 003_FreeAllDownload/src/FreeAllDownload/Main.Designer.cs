@@ -66,6 +66,7 @@ namespace FreeAllDownload
 			LoadSettings();
 			SaveSettings();
 			CreateDownloadQueue();
+			updateChecker = new UpdateChecker(this);
 			InitializeMainView();
 		}
 
@@ -96,6 +97,9 @@ namespace FreeAllDownload
 			removeMenuItem, deleteMenuItem, cancelMenuItem, Haxy6q70Eg, formatMenuItem, playMenuItem, queueMenuItem,
 			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
+		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
+		LinkLabel proxyLink;
+		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -269,6 +273,36 @@ namespace FreeAllDownload
 			this.openFolderMenuItem2.Click += new EventHandler(this.OnOpenOutputClick);
 			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
 			this.helpLink2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
+
+			// The options dialog (Main.14, Main.15) and the web pages of the Help menu (Main.14).
+			this.optionsMenuItem = NewItem("Options...");
+			this.settingsMenu.DropDownItems.Insert(0, this.optionsMenuItem);
+			this.settingsMenu.DropDownItems.Insert(1, new ToolStripSeparator());
+			this.optionsMenuItem.Click += new EventHandler(this.OnSettingsClick);
+			this.proxyLink = new LinkLabel { Text = "Proxy settings", Location = new Point(430, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right };
+			this.KamyBTsZ1B.Controls.Add(this.proxyLink);
+			this.proxyLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnProxySettingsLinkClicked);
+			this.homePageMenuItem = NewItem("Home page"); this.supportMenuItem = NewItem("Support");
+			this.twitterMenuItem = NewItem("Twitter"); this.facebookMenuItem = NewItem("Facebook");
+			this.googlePlusMenuItem = NewItem("Google+"); this.donateMenuItem = NewItem("Donate");
+			this.helpMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripSeparator(), this.homePageMenuItem, this.supportMenuItem,
+				this.twitterMenuItem, this.facebookMenuItem, this.googlePlusMenuItem, this.donateMenuItem });
+			this.homePageMenuItem.Click += new EventHandler(this.OnHomePageLinkClick);
+			this.supportMenuItem.Click += new EventHandler(this.OnSupportLinkClick);
+			this.twitterMenuItem.Click += new EventHandler(this.OnTwitterClick);
+			this.facebookMenuItem.Click += new EventHandler(this.OnFacebookClick);
+			this.googlePlusMenuItem.Click += new EventHandler(this.OnGooglePlusClick);
+			this.donateMenuItem.Click += new EventHandler(this.OnDonateClick);
+			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnSupportLinkClicked2);
+			// Export of the links, the web page and the reports (Main.23).
+			this.exportUrlsMenuItem = NewItem("Export links...");
+			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.importMenuItem), this.exportUrlsMenuItem);
+			this.exportUrlsMenuItem.Click += (sender, e) => this.ExportUrlList();
+			this.webPageMenuItem = NewItem("Web page"); this.reportLogMenuItem = NewItem("Send log report"); this.sysReportMenuItem = NewItem("System report");
+			this.helpMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripSeparator(), this.webPageMenuItem, this.reportLogMenuItem, this.sysReportMenuItem });
+			this.webPageMenuItem.Click += new EventHandler(this.OpenWebPage);
+			this.reportLogMenuItem.Click += new EventHandler(this.OnReportLogClick);
+			this.sysReportMenuItem.Click += new EventHandler(this.OnSysReportClick);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);

@@ -33,7 +33,6 @@ namespace FreeAllDownload
 		SSManager ssManager;
 		/// <summary>The other download helper of the builds that have two; this one downloads with secondaryHelper only.</summary>
 		VideoDownloadHelper primaryHelper;
-		UpdateChecker updateChecker { get { return new UpdateChecker(this); } }
 		/// <summary>The program's name in the list of programs started with the system.</summary>
 		string appAsmName { get { return Id; } }
 		// Main.10: the names of the preset menu's items, numbered from 1.
@@ -151,19 +150,5 @@ namespace FreeAllDownload
 		object CeQ64qW2X8KlDyHncVw(object culture) { return ((CultureInfo)culture).Name; }
 
 		object l9lPOrUDJJ8aBP8CmV(object a, object b) { return string.Concat(a, b); }
-
-		/// <summary>The "check for updates" command: Main.19's check, on a thread of its own.</summary>
-		class UpdateChecker
-		{
-			readonly Main main;
-
-			public UpdateChecker(Main main) { this.main = main; }
-
-			public void checkForUpdate(bool showResult, bool force)
-			{
-				main.workerThread = new Thread(main.CheckForUpdates) { IsBackground = true };
-				main.workerThread.Start(!showResult);
-			}
-		}
 	}
 }

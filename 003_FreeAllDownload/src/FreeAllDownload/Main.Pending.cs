@@ -7,8 +7,6 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12,
-	/// SetComboEnabled and SyncPresetSelection with Main.14,
-	/// CloseDialog with Main.15,
 	/// ExportItemList(), GetStatistics and PrepareItemFolder with Main.CleanCode, ApplyActivationResult with Main.20,
 	/// RemoveSelectedItems, StopSelectedItems and OpenOutputFolder with Main.22,
 	/// CanStartNextItem and ProcessNextItem with the download files.
@@ -20,15 +18,6 @@ namespace FreeAllDownload
 
 		void UpdateProgramUi() { }
 
-		void SetComboEnabled(bool enabled = true) { BephyQi9j9.Enabled = enabled; }
-
-		/// <summary>The chosen row's preset goes to the converter and the row is kept as the last preset.</summary>
-		void SyncPresetSelection(object sender, EventArgs e)
-		{
-			ApplyConverterPresets();
-			GetProvider().set(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0);
-		}
-
 		/// <summary>Start: the popular list and the saved download list are read back, then a link from the command line is added.</summary>
 		void HandleFormLoad(object sender, EventArgs e)
 		{
@@ -39,8 +28,6 @@ namespace FreeAllDownload
 			if (!String.IsNullOrEmpty(m_sUrlFromTheCommandLine))
 				AddUrlsToQueue(m_sUrlFromTheCommandLine, true, false, true, false, false);
 		}
-
-		void CloseDialog(object sender, EventArgs e) { ReleaseResources(); }
 
 		/// <summary>
 		/// Each link of the saved list goes back into the view as a ready row (detected again when it is downloaded).
@@ -89,6 +76,9 @@ namespace FreeAllDownload
 
 		// Main.21's call after a successful activation (Main.20); the licence server stand-in never answers so.
 		void ApplyActivationResult(AlnoZa.SubscriptionMgr2.ActivationResult result) { }
+
+		// Main.23's thread body from Main.24.
+		void ScanDownloadedItems(object items) { }
 
 		void ProcessNextItem() { }
 	}
