@@ -29,7 +29,7 @@ public class MenuTests
 		Timer timer = new Timer { Interval = 200 };
 		timer.Tick += (s, e) =>
 		{
-			shown = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+			shown = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal && f.Visible);
 			if (shown == null)
 				return;
 			timer.Stop();

@@ -130,10 +130,10 @@ public class OptionsTests
 	[Fact]
 	public void An_activation_is_refused_and_the_key_can_be_typed_again()
 	{
+		// The main window's dialog sends the key through the subscription manager to the licence server.
 		using (Main main = new Main())
+		using (OptionsForm form = main.GetOptionsForm())
 		{
-			// The main window's dialog sends the key through the subscription manager to the licence server.
-			OptionsForm form = main.GetOptionsForm();
 			form.SetNecessaryTab(OptionsForm.TabType.Premium);
 			form.LoadValues(main.GetProvider());
 			form.Show();
