@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AlnoZa.AppFxApi;
+using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using FreeAllDownload;
@@ -110,5 +112,93 @@ public class MenuTests
 	{
 		using (Main main = new Main())
 			Assert.Contains("BRARENIALogReport", Logged(() => Field<ToolStripMenuItem>(main, "reportLogMenuItem").PerformClick()));
+	}
+
+	/// <summary>A menu's items are brought up to date as the program does it, when the menu opens.</summary>
+	static void Open(Main main, string menu)
+	{
+		typeof(ToolStripMenuItem).GetMethod("OnDropDownShow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field<ToolStripMenuItem>(main, menu), new object[] { EventArgs.Empty });
+	}
+
+	[Fact]
+	public void Opening_the_menus_shows_the_saved_settings_and_what_the_list_allows()
+	{
+		using (Main main = new Main())
+		{
+			main.GetProvider().set(Main.PreferenceKeys.AutoDownload.ToString(), true);
+			main.GetProvider().set(Main.PreferenceKeys.FullDetection.ToString(), false);
+			Open(main, "settingsMenu");
+			Assert.True(Field<ToolStripMenuItem>(main, "menuItemAutoDownload").Checked);
+			Assert.False(Field<ToolStripMenuItem>(main, "menuItemFullDetection").Checked);
+
+			// Not activated: Activate can be chosen and Buy shows; Clear list needs rows.
+			Open(main, "helpMenu");
+			Assert.True(Field<ToolStripMenuItem>(main, "menuItemActivated").Enabled);
+			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHasItems").Enabled);
+			Field<AlnoZa.Controls.Dl2View>(main, "downloadView").Items.Add(new DliItem("http://localhost/a") { Title = "a", UserData = new DliItemInfo() });
+			Open(main, "helpMenu");
+			Assert.True(Field<ToolStripMenuItem>(main, "menuItemHasItems").Enabled);
+
+			// Nothing selected, nothing downloaded: the selection and history items are off.
+			Open(main, "downloadsMenu");
+			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHasSelection").Enabled);
+			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHistory").Enabled);
+		}
+	}
+
+	[Fact]
+	public void History_shows_the_finished_downloads_and_closing_it_only_hides_it()
+	{
+		using (Main main = new Main())
+		{
+			main.Show();
+			DliItem done = new DliItem("http://localhost/done") { Title = "Done", State = DliItem.ItemState.Completed, UserData = new DliItemInfo() };
+			Field<List<DliItem>>(main, "historyItems").Add(done);
+			Field<ToolStripMenuItem>(main, "menuItemHistory").PerformClick();
+			using (HistoryForm history = Application.OpenForms.OfType<HistoryForm>().Single())
+			{
+				Assert.True(history.Visible);
+				Assert.Contains(done, history.HistoryView.Items);
+				history.Close();
+				Assert.False(history.Visible || history.IsDisposed);
+			}
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Rename_sets_the_title_typed_for_the_selected_row()
+	{
+		using (Main main = new Main())
+		{
+			main.Show();
+			AlnoZa.Controls.Dl2View view = Field<AlnoZa.Controls.Dl2View>(main, "downloadView");
+			DliItem item = new DliItem("http://localhost/a") { Title = "Old", UserData = new DliItemInfo() };
+			view.Items.Add(item);
+			view.SelectItem(item);
+			Form shown = WhileShowing<Form>(() => Field<ToolStripMenuItem>(main, "renameMenuItem").PerformClick(), f =>
+			{
+				f.Controls.OfType<TextBox>().Single().Text = " New title ";
+				f.AcceptButton.PerformClick();
+			});
+			Assert.Equal("Old", shown.Text);
+			Assert.Equal("New title", item.Title);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Troubleshooter_opens_its_dialog_from_the_help_menu()
+	{
+		using (Main main = new Main())
+		{
+			Form shown = WhileShowing<Form>(() => Field<ToolStripMenuItem>(main, "troubleshooterMenuItem").PerformClick(), f =>
+			{
+				f.Controls.OfType<CheckBox>().Single().Checked = true;
+				f.AcceptButton.PerformClick();
+			});
+			Assert.NotNull(shown);
+			Assert.False(shown.Visible);
+		}
 	}
 }

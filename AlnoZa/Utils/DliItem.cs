@@ -56,6 +56,21 @@ namespace AlnoZa.Utils
 			});
 		}
 
+		/// <summary>Asks for a new title in a small dialog; OK with a non-empty text sets it.</summary>
+		public void EditTitle()
+		{
+			using (var form = new System.Windows.Forms.Form { Text = Title, Width = 400, Height = 110, FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog, StartPosition = System.Windows.Forms.FormStartPosition.CenterParent })
+			{
+				var box = new System.Windows.Forms.TextBox { Text = Title, Dock = System.Windows.Forms.DockStyle.Top };
+				var ok = new System.Windows.Forms.Button { Text = "OK", DialogResult = System.Windows.Forms.DialogResult.OK, Dock = System.Windows.Forms.DockStyle.Bottom };
+				form.Controls.Add(box);
+				form.Controls.Add(ok);
+				form.AcceptButton = ok;
+				if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK && box.Text.Trim().Length > 0)
+					Title = box.Text.Trim();
+			}
+		}
+
 		public bool IsMultiItem { get { return Kind == ItemKind.Playlist; } }
 		/// <summary>Being downloaded or converted.</summary>
 		public bool IsInProgress { get { return State == ItemState.Downloading || State == ItemState.Converting || State == ItemState.Processing; } }

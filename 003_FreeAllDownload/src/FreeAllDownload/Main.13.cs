@@ -139,7 +139,7 @@ namespace FreeAllDownload
 				}
 				return;
 			case ListItemActionType.OutputFolderButtonClicked:
-				this.OpenOutputFolder();
+				this.OpenOutputFolder(this, EventArgs.Empty);
 				return;
 			case ListItemActionType.CancelOpeningClick:
 				{

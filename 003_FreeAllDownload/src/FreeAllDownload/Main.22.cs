@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using AlnoZa.Controls;
 namespace FreeAllDownload
 {
+	using StringTable = global::StringTable.StringTable;
 	public partial class Main : DvsMain
 	{
 		private void RefreshSettingsMenu(object sender, EventArgs e)

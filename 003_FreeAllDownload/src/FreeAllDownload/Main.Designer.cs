@@ -100,6 +100,7 @@ namespace FreeAllDownload
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
 		LinkLabel proxyLink;
 		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
+		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -303,6 +304,20 @@ namespace FreeAllDownload
 			this.webPageMenuItem.Click += new EventHandler(this.OpenWebPage);
 			this.reportLogMenuItem.Click += new EventHandler(this.OnReportLogClick);
 			this.sysReportMenuItem.Click += new EventHandler(this.OnSysReportClick);
+			// History, folder, store page, troubleshooter, rename and the menus' states (Main.22).
+			this.menuItemHistory.Click += new EventHandler(this.ShowDownloadHistory);
+			this.menuItemOpenFolder.Click += new EventHandler(this.OpenOutputFolder);
+			this.fyonoSVpZA.Click += new EventHandler(this.OpenStorePage);
+			this.settingsMenu.DropDownOpening += new EventHandler(this.RefreshSettingsMenu);
+			this.helpMenu.DropDownOpening += new EventHandler(this.UpdateMenuEnabled);
+			this.downloadsMenu.DropDownOpening += new EventHandler(this.UpdateSelectionMenus);
+			this.downloadsMenu.DropDown.Closing += new ToolStripDropDownClosingEventHandler(this.OnMenuDropDownClosing);
+			this.troubleshooterMenuItem = NewItem("Troubleshooter");
+			this.helpMenu.DropDownItems.Add(this.troubleshooterMenuItem);
+			this.troubleshooterMenuItem.Click += new EventHandler(this.RunTroubleshooter);
+			this.renameMenuItem = NewItem("Rename");
+			this.itemMenu.Items.Insert(this.itemMenu.Items.IndexOf(this.copyTitlesMenuItem), this.renameMenuItem);
+			this.renameMenuItem.Click += new EventHandler(this.EditSelectedTitle);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);

@@ -141,6 +141,9 @@ namespace FreeAllDownload
 
 		void UpdateProxySettings() { }
 
+		/// <summary>No proxy is set up here, so there are no proxy values to write.</summary>
+		void WriteProxySettingsToRegistry() { }
+
 		void getBannerParamsAndShowBannerInThread(int delay) { }
 
 		/// <summary>Writes an item's result to the self-test log when test logs are on.</summary>

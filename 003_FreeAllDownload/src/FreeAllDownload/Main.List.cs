@@ -17,6 +17,26 @@ namespace FreeAllDownload
 		/// <summary>Finished items shown in the history, and the items handed to the downloader.</summary>
 		List<DliItem> historyItems = new List<DliItem>(), downloadItems = new List<DliItem>();
 
+		AlnoZa.DialogForms.HistoryForm historyForm;
+
+		/// <summary>The history window, made once and kept.</summary>
+		AlnoZa.DialogForms.HistoryForm GetHistoryForm()
+		{
+			if (historyForm == null || historyForm.IsDisposed)
+				historyForm = new AlnoZa.DialogForms.HistoryForm();
+			return historyForm;
+		}
+
+		/// <summary>Closing the history by the user only hides it, so the kept window can be shown again.</summary>
+		void OnHistoryFormClosing(object sender, FormClosingEventArgs e)
+		{
+			if (e.CloseReason == CloseReason.UserClosing)
+			{
+				e.Cancel = true;
+				historyForm.Hide();
+			}
+		}
+
 		void CreateDownloadQueue()
 		{
 			downloadQueue = new DownloadListStore(downloadView.Items, Path.GetDirectoryName(GetProvider().FilePath));

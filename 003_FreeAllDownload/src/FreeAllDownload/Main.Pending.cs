@@ -8,7 +8,6 @@ namespace FreeAllDownload
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12,
 	/// ExportItemList(), GetStatistics and PrepareItemFolder with Main.CleanCode, ApplyActivationResult with Main.20,
-	/// RemoveSelectedItems, StopSelectedItems and OpenOutputFolder with Main.22,
 	/// CanStartNextItem and ProcessNextItem with the download files.
 	/// Those that do something do only the download list's, the download's or the preset combo's part of their file's work.
 	/// </summary>
@@ -43,15 +42,6 @@ namespace FreeAllDownload
 			UpdateEmptyState();
 		}
 
-		void RemoveSelectedItems(object sender, EventArgs e) { }
-
-		/// <summary>Resume of the selected rows (the Resume menu item, enabled for a selected paused row): each is resumed.</summary>
-		void StopSelectedItems(object sender, EventArgs e)
-		{
-			foreach (DliItem item in downloadView.SelectedItems)
-				PauseItem2(item);
-		}
-
 		bool CanStartNextItem() { return false; }
 
 		// Main.12: Retry queues each failed item again, to download what failed.
@@ -62,10 +52,8 @@ namespace FreeAllDownload
 					GetVideoDownloadHelper().AddTask(dlItem, VideoDownloadHelper.Mode.ReDownloadOnlyFailed, -1);
 		}
 
-		// Main.13's calls into Main.22 and Main.CleanCode.
+		// Main.13's call into Main.CleanCode.
 		void PrepareItemFolder(DliItem item, string folder) { }
-
-		void OpenOutputFolder() { }
 
 		// MainForm.cs's statistics (Main.CleanCode): the single and playlist items in the list and in the queue.
 		AlnoZa.DialogForms.DownloadStatistics GetStatistics()
