@@ -35,7 +35,7 @@ public class DownloadTests
 
 	static Dl2View View(Main main) { return Field<Dl2View>(main, "downloadView"); }
 
-	/// <summary>A row as the store gives it back at start: a link, ready, not yet detected.</summary>
+	/// <summary>A row as a link is listed: ready, not yet detected.</summary>
 	static DliItem Row(Main main, string url)
 	{
 		DliItem item = new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };

@@ -353,9 +353,9 @@ namespace FreeAllDownload
                 return;
             }
 
-            // The whole queue is serialized to JSON and passed back to AddUrlsToQueue as the link
-            // text.
-            string links = JsonConvert.SerializeObject(downloadQueue);
+            // The known tags (the saved list's links) are joined and passed back to AddUrlsToQueue
+            // as the link text.
+            string links = downloadQueue.JoinKnownTags();
             AddUrlsToQueue(links, true, false, true, true, false);
         }
         #endregion

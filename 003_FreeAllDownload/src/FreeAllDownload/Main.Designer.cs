@@ -50,7 +50,9 @@ namespace FreeAllDownload
 		PresetCollection presets, presets2;
 		/// <summary>Layout numbers: 0 the normal client width, 1 the widest the window gets when maximised.</summary>
 		LayoutStore layoutStore = new LayoutStore(800, 1024);
-		int MaximizedModeMaxWidth, MaximizedModeLeft, DefaultHeight;
+		// Static: the WM_GETMINMAXINFO routine (Main.CleanCode) is static.
+		static int MaximizedModeMaxWidth, MaximizedModeLeft;
+		int DefaultHeight;
 		StartupControl startupControl;
 		IntPtr clipboardNext;
 

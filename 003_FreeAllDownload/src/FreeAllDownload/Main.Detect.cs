@@ -119,6 +119,13 @@ namespace FreeAllDownload
 
 		string getOutputFolder() { return GetProvider().getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString()); }
 
+		/// <summary>Main.CleanCode's PrepareItemFolder: the output folder is made when it is not there yet.</summary>
+		void CheckFolder(string folder)
+		{
+			try { Directory.CreateDirectory(folder); }
+			catch (Exception ex) { Log.Error("Output folder " + folder + ": " + ex.Message); }
+		}
+
 		/// <summary>Whether the output folder's drive holds the checked items' estimated size.</summary>
 		bool HasEnoughDiskSpace(DliItem item, out ulong requiredSpace)
 		{
