@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AlnoZa.Controls;
+using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
@@ -84,6 +85,34 @@ public class DownloadListTests
 				Assert.Equal(new[] { "B" }, history.Select(i => i.Title));
 				main.Close();
 			}
+		}
+	}
+
+	[Fact]
+	public void Statistics_count_the_videos_and_playlists_of_the_list()
+	{
+		using (Main main = NewMain())
+		{
+			main.Show();
+			Row(main, "file:///a.mp4", "A");
+			Row(main, "file:///b.mp4", "B", DliItem.ItemState.Completed);
+			View(main).Items.Add(new DliItem(DliItem.ItemKind.Playlist) { Title = "P", Url = "file:///p", UserData = new DliItemInfo() });
+			string shown = null;
+			Timer timer = new Timer { Interval = 200 };
+			timer.Tick += (s, e) =>
+			{
+				StatisticsForm form = Application.OpenForms.OfType<StatisticsForm>().FirstOrDefault(f => f.Modal && f.Visible);
+				if (form == null)
+					return;
+				timer.Stop();
+				shown = form.Controls.OfType<Label>().Single().Text;
+				form.Close();
+			};
+			timer.Start();
+			try { typeof(Main).GetMethod("OnStatisticsClick", Private).Invoke(main, new object[] { main, EventArgs.Empty }); }
+			finally { timer.Dispose(); }
+			// No file in the build puts a row into the store's queue (downloadQueue.Items), so none counts as queued.
+			Assert.Equal("Videos: 2\nVideos in the queue: 0\nPlaylists: 1\nPlaylists in the queue: 0", shown);
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -314,5 +315,26 @@ public class DownloadTests
 			Assert.Equal(stoppedAt, progress);
 			Assert.False(completed);
 		});
+	}
+
+	[Fact]
+	public void A_renamed_playlist_row_gets_a_folder_of_its_title_under_the_output_folder()
+	{
+		string folder = NewFolder();
+		using (Main main = NewMain(folder))
+		{
+			DliItem detected = new DliItem("file:///a.mp4") { UserData = new DliItemInfo { InfoDetectedSuccessfully = true, OutputFolder = "old" } };
+			DliItem undetected = new DliItem("file:///b.mp4") { UserData = new DliItemInfo { OutputFolder = "old" } };
+			DliItemInfo info = new DliItemInfo { SubItems = new List<DliItem> { detected, undetected } };
+			DliItem playlist = new DliItem(DliItem.ItemKind.Playlist) { Title = "My: List", State = DliItem.ItemState.Ready, UserData = info };
+			View(main).Items.Add(playlist);
+			// CreateFolderForPlaylist is on by default; the title is made a safe folder name.
+			RowAction(main, ListItemActionType.TitleChanged, playlist);
+			string expected = Path.Combine(Path.Combine(folder, "out"), "My_ List");
+			Assert.Equal(expected, info.OutputFolder);
+			// Only the detected videos follow the playlist's folder.
+			Assert.Equal(expected, ((DliItemInfo)detected.UserData).OutputFolder);
+			Assert.Equal("old", ((DliItemInfo)undetected.UserData).OutputFolder);
+		}
 	}
 }
