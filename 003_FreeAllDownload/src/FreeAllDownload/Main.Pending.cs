@@ -7,7 +7,7 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12,
-	/// ExportItemList(), GetStatistics and PrepareItemFolder with Main.CleanCode, ApplyActivationResult with Main.20,
+	/// ApplyActivationResult with Main.20,
 	/// CanStartNextItem and ProcessNextItem with the download files.
 	/// Those that do something do only the download list's, the download's or the preset combo's part of their file's work.
 	/// </summary>
@@ -28,20 +28,6 @@ namespace FreeAllDownload
 				AddUrlsToQueue(m_sUrlFromTheCommandLine, true, false, true, false, false);
 		}
 
-		/// <summary>
-		/// Each link of the saved list goes back into the view as a ready row (detected again when it is downloaded).
-		/// Main.CleanCode's own version hands the list to AddUrlsToQueue, where the hidden address checks stop it.
-		/// </summary>
-		void ExportItemList()
-		{
-			foreach (string url in downloadQueue.GetKnownTags())
-			{
-				if (!downloadView.Items.Exists(item => item.Url == url))
-					downloadView.Items.Add(new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() });
-			}
-			UpdateEmptyState();
-		}
-
 		bool CanStartNextItem() { return false; }
 
 		// Main.12: Retry queues each failed item again, to download what failed.
@@ -50,16 +36,6 @@ namespace FreeAllDownload
 			foreach (DliItem dlItem in downloadView.Items)
 				if (!dlItem.IsMultiItem && dlItem.State == DliItem.ItemState.Failed)
 					GetVideoDownloadHelper().AddTask(dlItem, VideoDownloadHelper.Mode.ReDownloadOnlyFailed, -1);
-		}
-
-		// Main.13's call into Main.CleanCode.
-		void PrepareItemFolder(DliItem item, string folder) { }
-
-		// MainForm.cs's statistics (Main.CleanCode): the single and playlist items in the list and in the queue.
-		AlnoZa.DialogForms.DownloadStatistics GetStatistics()
-		{
-			return new AlnoZa.DialogForms.DownloadStatistics(downloadView.Items.FindAll(i => !i.IsMultiItem).Count, downloadQueue.Items.FindAll(i => !i.IsMultiItem).Count,
-				downloadView.Items.FindAll(i => i.IsMultiItem).Count, downloadQueue.Items.FindAll(i => i.IsMultiItem).Count);
 		}
 
 		// Main.21's call after a successful activation (Main.20); the licence server stand-in never answers so.
