@@ -109,7 +109,7 @@ public class DownloadListTests
 				form.Close();
 			};
 			timer.Start();
-			try { typeof(Main).GetMethod("OnStatisticsClick", Private).Invoke(main, new object[] { main, EventArgs.Empty }); }
+			try { Click(main, "statisticsMenuItem"); }
 			finally { timer.Dispose(); }
 			// No file in the build puts a row into the store's queue (downloadQueue.Items), so none counts as queued.
 			Assert.Equal("Videos: 2\nVideos in the queue: 0\nPlaylists: 1\nPlaylists in the queue: 0", shown);

@@ -102,7 +102,7 @@ namespace FreeAllDownload
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
 		LinkLabel proxyLink;
 		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
-		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem;
+		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -320,6 +320,10 @@ namespace FreeAllDownload
 			this.renameMenuItem = NewItem("Rename");
 			this.itemMenu.Items.Insert(this.itemMenu.Items.IndexOf(this.copyTitlesMenuItem), this.renameMenuItem);
 			this.renameMenuItem.Click += new EventHandler(this.EditSelectedTitle);
+			// The list's statistics (MainForm.cs).
+			this.statisticsMenuItem = NewItem("Statistics");
+			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.clearHistoryMenuItem) + 1, this.statisticsMenuItem);
+			this.statisticsMenuItem.Click += new EventHandler(this.OnStatisticsClick);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
