@@ -23,5 +23,11 @@ namespace AlnoZa.Controls
 			close.Click += (s, e) => { if (onClose != null) onClose(); };
 			Controls.Add(close);
 		}
+
+		/// <summary>The mouse moved over the panel's parent: the panel is drawn again, so no button keeps a hover look.</summary>
+		public void OnMouseMove()
+		{
+			Invalidate(true);
+		}
 	}
 }

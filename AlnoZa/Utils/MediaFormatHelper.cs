@@ -5,7 +5,7 @@ namespace AlnoZa.Utils
 {
 	public class MediaFormatHelper
 	{
-		public enum PopularListCategory { Latest, LatestFunny }
+		public enum PopularListCategory { Popular, Latest, LatestFunny }
 
 		public enum SortType { ById, ByTitle, ByDuration, BySize, ByUploadDate, ByDownloadDate }
 

@@ -12,8 +12,15 @@ namespace AlnoZa.Utils
 	{
 		readonly string key;
 
+		public enum HKEY { HKEY_CURRENT_USER, HKEY_LOCAL_MACHINE }
+
 		/// <summary>A key of the user's, to set and delete its values.</summary>
 		public Regedit(string key) { this.key = key; }
+
+		/// <summary>A key under the root given (kept alike here).</summary>
+		public Regedit(HKEY root, string key, bool writable) { this.key = key; }
+
+		public bool ValueExists(string name) { return Read().ContainsKey(key + "\\" + name); }
 
 		public void Open(bool writable) { }
 

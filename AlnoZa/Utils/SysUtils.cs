@@ -26,6 +26,9 @@ namespace AlnoZa.Utils
 			return 0;
 		}
 
+		/// <summary>Turns off the click sound of the system's web browser control; there is none here, so there is nothing to turn off.</summary>
+		public static void DisableClickSounds() { }
+
 		public static bool IsSystemSleepBlocked { get { return sleepBlocked; } }
 
 		/// <summary>The serial number of the volume holding the path (the current one for no path); 0 when unknown.</summary>

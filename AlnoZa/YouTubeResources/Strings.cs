@@ -23,6 +23,9 @@ namespace AlnoZa.YouTubeResources
 		public static string RequesetedVideoNotAvailable { get { return AppFx.Strings.GetString("RequesetedVideoNotAvailable"); } }
 		public static string VideoHasBeenRemovedByUser { get { return AppFx.Strings.GetString("VideoHasBeenRemovedByUser"); } }
 		public static string VideoNotAvailableInCountry { get { return AppFx.Strings.GetString("VideoNotAvailableInCountry"); } }
+		/// <summary>Popular-menu captions: formats with the list's title as {0}.</summary>
+		public static string LatestFrom { get { return AppFx.Strings.GetString("LatestFrom"); } }
+		public static string LatestFunnyFrom { get { return AppFx.Strings.GetString("LatestFunnyFrom"); } }
 		public static string YouTubeLoginIsRequired { get { return AppFx.Strings.GetString("YouTubeLoginIsRequired"); } }
 	}
 }
