@@ -71,7 +71,6 @@ namespace FreeAllDownload
 				|| appId == AlnoZa.Utils.Programs.ID.FreeNicoVideoDownload
 				|| appId == AlnoZa.Utils.Programs.ID.FreeInstagramDownload)
 				this.mainMenu.Items.Remove(this.popularMenu);
-			this.mainMenu.Items.Remove(this.popularMenu);
 
 			// The preset menu, the program list and the item images are filled before the final
 			// LayoutControls, so layout sees the finished menus.

@@ -203,7 +203,7 @@ namespace FreeAllDownload
 
 				// Every built item has group 0 and the default category. As a result, a freshly
 				// built menu shows no separators and no "latest" captions.
-				items.Add(new MediaFormatHelper.PopularListItem(titles[i], urls[i], 0u, default(MediaFormatHelper.PopularListCategory), imageNames[i]));
+				items.Add(new MediaFormatHelper.PopularListItem(urls[i], titles[i], 0u, default(MediaFormatHelper.PopularListCategory), imageNames[i]));
 			}
 			return items;
 		}

@@ -108,7 +108,7 @@ namespace FreeAllDownload
 
                         tagIndex = rockIdHelper.Analyze(outputFile, tagsDictionary);
 
-                        MatchTokensToTags((curSel.UserData as DliItemInfo).ConvItem.Info as TagsInfo,
+                        UpdateTagsInfoData((curSel.UserData as DliItemInfo).ConvItem.Info as TagsInfo,
                             tagIndex, tagsDictionary, true);
 
                         // One dictionary is reused for every file, so it is emptied after each
@@ -156,7 +156,7 @@ namespace FreeAllDownload
             // This program opens its own page instead of the update request page.
             if (Programs.GetProgramID(this.Id) == Programs.ID.FreeDailymotionDownload)
             {
-                if (NetUtils.OpenUrlInBrowser(DownloadHelper.SecondaryLabel) != 0)
+                if (NetUtils.OpenUrlInBrowser((string)DownloadHelper.SecondaryLabel) != 0)
                     Log.Error("Cannot open url " + DownloadHelper.SecondaryLabel + " in browser");
                 return;
             }

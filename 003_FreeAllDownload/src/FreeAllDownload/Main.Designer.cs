@@ -68,6 +68,8 @@ namespace FreeAllDownload
 			CreateDownloadQueue();
 			updateChecker = new UpdateChecker(this);
 			InitializeMainView();
+			SetTimerClearHistory();
+			cleanupTimer.Start();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -112,6 +114,10 @@ namespace FreeAllDownload
 		NotifyIcon trayIcon;
 		SaveFileDialog saveDialog;
 		OpenFileDialog openDialog;
+		AdsHelper.WebBanner webBanner;
+		Timer bannerTimer;
+		ToolStripMenuItem updatesMenuItem;
+		LinkLabel updateLink;
 
 		/// <summary>Main.cs calls the preset combo by this name.</summary>
 		ComboBox comboBoxPresets { get { return BephyQi9j9; } }
@@ -303,6 +309,36 @@ namespace FreeAllDownload
 			this.webPageMenuItem.Click += new EventHandler(this.OpenWebPage);
 			this.reportLogMenuItem.Click += new EventHandler(this.OnReportLogClick);
 			this.sysReportMenuItem.Click += new EventHandler(this.OnSysReportClick);
+
+			// The popular list (Main.20, Main.24): its menu's last item edits it, each item added queues its link.
+			this.footerMenuItem.Click += new EventHandler(this.ShowPopularListDialog);
+			// The history clean-up, the end of the loading look, the tray icon and the start-up panel (Main.24).
+			this.cleanupTimer.Tick += new EventHandler(this.OnCleanupTimerTick);
+			this.refreshTimer3.Tick += new EventHandler(this.ResetLoadingState);
+			this.trayIcon.MouseClick += new MouseEventHandler(this.OnTitleMouseClick);
+			this.downloadView.MouseMove += new MouseEventHandler(this.OnStartupMouseMove);
+			// A link or a file dropped on the window (or its list) is added (Main.24).
+			this.AllowDrop = true;
+			this.downloadView.AllowDrop = true;
+			foreach (Control target in new Control[] { this, this.downloadView })
+			{
+				target.DragEnter += new DragEventHandler(this.OnDragEnter);
+				target.DragOver += new DragEventHandler(this.OnDragOver);
+				target.DragDrop += new DragEventHandler(this.OnDragDrop);
+			}
+			// The ad banner above the bottom panel and its refresh (Main.24); the ad service's stand-in serves no ads, so it stays hidden.
+			this.webBanner = new AdsHelper.WebBanner { Visible = false, Width = 800, Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
+			this.Controls.Add(this.webBanner);
+			this.bannerTimer = new Timer(this.components) { Interval = 60000 };
+			this.bannerTimer.Tick += new EventHandler(this.OnBannerRefresh);
+			this.bannerTimer.Start();
+			// The update check from the Help menu, and the notice link of a newer version (Main.24).
+			this.updatesMenuItem = NewItem("Check for updates");
+			this.helpMenu.DropDownItems.Add(this.updatesMenuItem);
+			this.updatesMenuItem.Click += new EventHandler(this.StartWorkerThread);
+			this.updateLink = new LinkLabel { Text = "A new version is available", Location = new Point(300, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right, Visible = false };
+			this.KamyBTsZ1B.Controls.Add(this.updateLink);
+			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);

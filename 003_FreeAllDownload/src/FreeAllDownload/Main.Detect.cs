@@ -179,6 +179,7 @@ namespace FreeAllDownload
 
 		void OnNewVersionAvailable()
 		{
+			updateLink.Visible = true;
 			MessageBoxEx.Show(this, Strings.GetString("NewVersionAvailable"), GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 		}
 
@@ -218,7 +219,7 @@ namespace FreeAllDownload
 
 		string lastClipboardText;
 
-		object GetClipboardText() { return Clipboard.GetText(); }
+		string GetClipboardText() { return Clipboard.GetText(); }
 
 		/// <summary>The pasted text is kept, so the clipboard watcher doesn't offer it again.</summary>
 		void RememberClipboardText(string text) { lastClipboardText = text; }

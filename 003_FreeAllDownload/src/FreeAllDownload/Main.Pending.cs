@@ -7,8 +7,8 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12,
-	/// ExportItemList(), GetStatistics and PrepareItemFolder with Main.CleanCode, ApplyActivationResult with Main.20,
-	/// RemoveSelectedItems, StopSelectedItems and OpenOutputFolder with Main.22,
+	/// ExportItemList(), GetStatistics and PrepareItemFolder with Main.CleanCode,
+	/// RemoveSelectedItems, StopSelectedItems, OpenOutputFolder and ResetRefreshFlag with Main.22,
 	/// CanStartNextItem and ProcessNextItem with the download files.
 	/// Those that do something do only the download list's, the download's or the preset combo's part of their file's work.
 	/// </summary>
@@ -74,11 +74,8 @@ namespace FreeAllDownload
 				downloadView.Items.FindAll(i => i.IsMultiItem).Count, downloadQueue.Items.FindAll(i => i.IsMultiItem).Count);
 		}
 
-		// Main.21's call after a successful activation (Main.20); the licence server stand-in never answers so.
-		void ApplyActivationResult(AlnoZa.SubscriptionMgr2.ActivationResult result) { }
-
-		// Main.23's thread body from Main.24.
-		void ScanDownloadedItems(object items) { }
+		// Main.24's OnRefreshRequested2 calls into Main.22.
+		void ResetRefreshFlag(object sender, EventArgs e) { }
 
 		void ProcessNextItem() { }
 	}

@@ -1,0 +1,25 @@
+using System.Windows.Forms;
+using AlnoZa.DialogForms;
+
+namespace FreeAllDownload
+{
+	/// <summary>Main members that no partial declares, called by Main.20 (start-up and activation) and Main.24.</summary>
+	public partial class Main
+	{
+		// Main.24: a day in milliseconds (the history clean-up timer), the popular-list dialog, the banner's forced clears.
+		const long OneDayMs = 24L * 60 * 60 * 1000;
+		ConfigurePopularListForm ytXl4Ubat1;
+		int bannerAttempts;
+
+		AVGDialogForm CreateAvgDialogForm() { return new AVGDialogForm(); }
+
+		/// <summary>
+		/// The subscription on record decides whether the copy is activated. The licence server's stand-in accepts no key, so
+		/// there is none, and the copy stays not activated.
+		/// </summary>
+		void ReadSubscriptionInfo() { m_bActivated = false; }
+
+		/// <summary>The timer started with the window (Main.12's load) that ends the loading look (ResetLoadingState).</summary>
+		Timer GetUnpackTimer() { return refreshTimer3; }
+	}
+}
