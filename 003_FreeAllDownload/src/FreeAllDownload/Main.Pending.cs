@@ -7,7 +7,6 @@ namespace FreeAllDownload
 	/// <summary>
 	/// Stand-ins for Main members whose files are still out of the build. Each one goes when its file comes in:
 	/// LayoutControls2, UpdateProgramUi, HandleFormLoad and OnRetryClick with Main.12,
-	/// ApplyActivationResult with Main.20,
 	/// CanStartNextItem and ProcessNextItem with the download files.
 	/// Those that do something do only the download list's, the download's or the preset combo's part of their file's work.
 	/// </summary>
@@ -37,12 +36,6 @@ namespace FreeAllDownload
 				if (!dlItem.IsMultiItem && dlItem.State == DliItem.ItemState.Failed)
 					GetVideoDownloadHelper().AddTask(dlItem, VideoDownloadHelper.Mode.ReDownloadOnlyFailed, -1);
 		}
-
-		// Main.21's call after a successful activation (Main.20); the licence server stand-in never answers so.
-		void ApplyActivationResult(AlnoZa.SubscriptionMgr2.ActivationResult result) { }
-
-		// Main.23's thread body from Main.24.
-		void ScanDownloadedItems(object items) { }
 
 		void ProcessNextItem() { }
 	}
