@@ -250,7 +250,7 @@ namespace FreeAllDownload
 			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
 			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
 			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
-			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Height = 30 };
+			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
 			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink });
 
 			this.refreshTimer = new Timer(this.components);
