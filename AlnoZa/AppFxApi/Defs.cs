@@ -2,6 +2,9 @@ namespace AlnoZa.AppFxApi
 {
 	public static class Defs
 	{
+		/// <summary>A window's place as it is stored: "x,y".</summary>
+		public const string FormR = "{0},{1}";
+
 		/// <summary>Names of the settings shared by the programs of the family.</summary>
 		public enum PN
 		{

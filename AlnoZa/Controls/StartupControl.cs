@@ -23,5 +23,15 @@ namespace AlnoZa.Controls
 			close.Click += (s, e) => { if (onClose != null) onClose(); };
 			Controls.Add(close);
 		}
+
+		/// <summary>The screen point of the top-left corner of the view the control sits in.</summary>
+		public Point GlobalLocation { get; private set; }
+
+		/// <summary>Told where the view is on the screen when the window moves or is laid out; the control keeps it
+		/// for what it places in screen coordinates (it has nothing so placed here).</summary>
+		public void UpdateGlobalControlsLocation(int x, int y)
+		{
+			GlobalLocation = new Point(x, y);
+		}
 	}
 }

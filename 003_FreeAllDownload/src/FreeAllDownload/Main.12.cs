@@ -4,11 +4,15 @@ using System.Threading;
 using System.Windows.Forms;
 
 using AlnoZa.AppFx;
+using AlnoZa.AppFxApi;
 using AlnoZa.Controls;
+using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
+
     public partial class Main : DvsMain
     {
         #region Constants
@@ -47,14 +51,14 @@ namespace FreeAllDownload
 
                             // A retry is queued for the whole multi-item, not the sub-item, and
                             // the break stops one parent being queued once per failed sub-item.
-                            GetTasksManager().AddTask(dlItem, refreshMode, -1);
+                            GetVideoDownloadHelper().AddTask(dlItem, refreshMode, -1);
                             break;
                         }
                     }
                 }
                 else if (dlItem.State == DliItem.ItemState.Failed && minfoItem.LastError != HaltedItemsExistError)
                 {
-                    GetTasksManager().AddTask(dlItem, refreshMode, -1);
+                    GetVideoDownloadHelper().AddTask(dlItem, refreshMode, -1);
                 }
             }
         }
@@ -188,7 +192,7 @@ namespace FreeAllDownload
             {
                 MessageBox.Show(GetAccountNoticeText(), GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Accounts);
-                ShowOptions(this, null);
+                OnSettingsClick(this, null);
             }
 
             CheckBrowserCookies();

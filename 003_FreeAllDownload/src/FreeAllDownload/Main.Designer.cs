@@ -108,6 +108,8 @@ namespace FreeAllDownload
 		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
 		Label emptyLabel, titleLabel, statusLabel;
 		ProgressBar progressBar;
+		/// <summary>The ad banner above the status bar; the ad service serves none, so it stays hidden.</summary>
+		AdsHelper.WebBanner webBanner;
 		Timer refreshTimer, refreshTimer2, refreshTimer3, cleanupTimer;
 		NotifyIcon trayIcon;
 		SaveFileDialog saveDialog;
@@ -243,6 +245,7 @@ namespace FreeAllDownload
 			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
 			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Height = 30 };
 			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink });
+			this.webBanner = new AdsHelper.WebBanner { Size = new Size(800, 60), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Visible = false };
 
 			this.refreshTimer = new Timer(this.components);
 			this.refreshTimer2 = new Timer(this.components);
@@ -257,7 +260,7 @@ namespace FreeAllDownload
 			this.MinimumSize = new Size(640, 360);
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
-			this.Controls.AddRange(new Control[] { this.downloadView, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
+			this.Controls.AddRange(new Control[] { this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.8, Main.9, Main.13).
@@ -304,7 +307,14 @@ namespace FreeAllDownload
 			this.reportLogMenuItem.Click += new EventHandler(this.OnReportLogClick);
 			this.sysReportMenuItem.Click += new EventHandler(this.OnSysReportClick);
 
+			// The window's start and layout (Main.12).
+			this.retryAllMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.Load += new EventHandler(this.HandleFormLoad);
+			this.Shown += new EventHandler(this.HandleFormShown);
+			this.HelpRequested += new HelpEventHandler(this.HandleHelpRequested);
+			this.Resize += new EventHandler(this.HandleResize);
+			this.Activated += new EventHandler(this.HandleActivated);
+			this.Move += new EventHandler(this.HandleWindowMove);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
 			this.ResumeLayout(false);
 			this.PerformLayout();

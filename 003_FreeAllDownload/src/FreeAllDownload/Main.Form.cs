@@ -46,7 +46,7 @@ namespace FreeAllDownload
 
 		object GetUnsupportedItunesFilesMessage() { return Strings.GetString("UnsupportedItunesFiles"); }
 
-		object GetDontAskAgainText() { return Strings.GetString("DontAskAgain"); }
+		string GetDontAskAgainText() { return Strings.GetString("DontAskAgain"); }
 
 		// Main.10: the format command's caption for a video file and for an audio file; the text of a links file.
 		object tRvu6EIkbF4IIanvD0D() { return Strings.GetString("ConvertVideo"); }
