@@ -232,13 +232,13 @@ namespace FreeAllDownload
 			this.closeButton = new ImageButton { Text = "×", Location = new Point(750, 2), Size = new Size(22, 22), Anchor = topRight };
 			this.emptyLabel = new Label { Text = "Copy a link to a video, then press Paste.", Location = new Point(0, 10), Size = new Size(400, 20),
 				TextAlign = ContentAlignment.MiddleCenter };
-			this.u8tyJRTyig = new Panel { Location = new Point(188, 145), Size = new Size(400, 40), Anchor = AnchorStyles.None };
+			this.u8tyJRTyig = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
 			this.u8tyJRTyig.Controls.Add(this.emptyLabel);
 			this.titleLabel = new Label { Location = new Point(4, 4), Size = new Size(500, 20) };
 			this.progressBar = new ProgressBar { Location = new Point(510, 4), Size = new Size(250, 18), Visible = false };
 			this.contentPanel = new Panel { Dock = DockStyle.Top, Height = 28, Visible = false };
 			this.contentPanel.Controls.AddRange(new Control[] { this.titleLabel, this.progressBar });
-			this.downloadView.Controls.AddRange(new Control[] { this.closeButton, this.u8tyJRTyig, this.contentPanel });
+			this.downloadView.Controls.AddRange(new Control[] { this.closeButton, this.contentPanel });
 
 			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
 			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
@@ -260,7 +260,8 @@ namespace FreeAllDownload
 			this.MinimumSize = new Size(640, 360);
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
-			this.Controls.AddRange(new Control[] { this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
+			// The hint lies over the list, centred on it by LayoutControls2 (Main.12).
+			this.Controls.AddRange(new Control[] { this.u8tyJRTyig, this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.8, Main.9, Main.13).

@@ -1,0 +1,111 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using AlnoZa.Controls;
+using AlnoZa.Utils;
+using FreeAllDownload;
+using Xunit;
+
+/// <summary>The window's start, layout and Retry (Main.12's handlers).</summary>
+public class StartTests
+{
+	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there.</summary>
+	static Main NewMain(string folder)
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+		Main main = new Main();
+		main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), Path.Combine(folder, "out"));
+		return main;
+	}
+
+	static string NewFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "StartTests." + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		return folder;
+	}
+
+	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
+
+	static bool WaitFor(Func<bool> done, int seconds = 20)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.Elapsed.TotalSeconds < seconds)
+		{
+			Application.DoEvents();
+			System.Threading.Thread.Sleep(20);
+		}
+		return done();
+	}
+
+	[Fact]
+	public void Load_gives_the_window_its_saved_height_and_the_history_window_its_place()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.FormSize.ToString(), new Size(800, 600).ToString());
+			main.Show();
+			Assert.Equal(600, main.Height);
+			Assert.Equal((main.Left + 50) + "," + (main.Top + 120), main.GetProvider().getString(Main.PreferenceKeys.HistoryFormLocation.ToString()));
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Resizing_fits_the_list_above_the_status_bar_and_centres_the_hint_on_it()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.Show();
+			main.Height += 120;
+			Dl2View view = Field<Dl2View>(main, "downloadView");
+			Panel hint = Field<Panel>(main, "u8tyJRTyig");
+			Assert.Equal(Field<Panel>(main, "KamyBTsZ1B").Top, view.Bottom);
+			Assert.Equal(view.Top + (view.Height - hint.Height) / 2, hint.Top);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Moving_the_window_tells_the_startup_panel_where_the_list_is_on_the_screen()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.Show();
+			main.Location = new Point(main.Left + 40, main.Top + 30);
+			Dl2View view = Field<Dl2View>(main, "downloadView");
+			Assert.Equal(new Point(main.Left + view.Left, main.Top + view.Top), Field<StartupControl>(main, "startupControl").GlobalLocation);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void Retry_leaves_a_row_that_failed_on_halted_items()
+	{
+		string folder = NewFolder();
+		using (Main main = NewMain(folder))
+		{
+			main.Show();
+			// 4003: a row that failed because other items were halted; it comes first, so a retry of it would start first.
+			string halted = new Uri(Path.Combine(folder, "halted.mp4")).AbsoluteUri, media = Path.Combine(folder, "clip.mp4");
+			DliItem haltedRow = new DliItem(halted) { Title = halted, State = DliItem.ItemState.Failed, UserData = new DliItemInfo { LastError = 4003 } };
+			DliItem row = new DliItem(new Uri(media).AbsoluteUri) { Title = media, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };
+			Field<Dl2View>(main, "downloadView").Items.Add(row);
+			Field<Button>(main, "actionButton").PerformClick();
+			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Failed));
+			Field<Dl2View>(main, "downloadView").Items.Insert(haltedRow);
+
+			File.WriteAllBytes(media, new byte[3000]);
+			File.WriteAllBytes(Path.Combine(folder, "halted.mp4"), new byte[3000]);
+			Field<ToolStripMenuItem>(main, "retryAllMenuItem").PerformClick();
+			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Completed));
+			Assert.Equal(DliItem.ItemState.Failed, haltedRow.State);
+			main.Close();
+		}
+	}
+}
