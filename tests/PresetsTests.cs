@@ -133,7 +133,8 @@ public class PresetsTests
 			info.OutputFileNameAfterConversion = Path.Combine(output, item.Title);
 			converter.addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, preset.AudioFormat == -2, true);
 
-			for (DateTime end = DateTime.Now.AddSeconds(20); item.State != DliItem.ItemState.Completed && DateTime.Now < end;)
+			// The converter's thread tells the completion before it ends, so both are waited for.
+			for (DateTime end = DateTime.Now.AddSeconds(20); (item.State != DliItem.ItemState.Completed || !converter.isFinished) && DateTime.Now < end;)
 				Application.DoEvents();
 			Assert.Equal(DliItem.ItemState.Completed, item.State);
 			Assert.True(converter.isFinished);
