@@ -41,6 +41,8 @@ public class DownloadTests
 	{
 		DliItem item = new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };
 		View(main).Items.Add(item);
+		// As AddUrlsToQueue does after adding a row: Download is enabled while a row can be downloaded.
+		typeof(Main).GetMethod("RefreshToolbarState", Private).Invoke(main, null);
 		return item;
 	}
 

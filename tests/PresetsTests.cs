@@ -71,12 +71,10 @@ public class PresetsTests
 			Assert.Equal(".mp4", ((Preset)Call(main, "GetSelectedPreset")).Extension);
 			main.Close();
 		}
+		// Read back as the window is made; showing it would set the first row again here, as the test host's command
+		// line has arguments (Main.20's ApplyStartupSettings does that when no preset is named there).
 		using (Main main = NewMain(config))
-		{
-			main.Show();
 			Assert.Equal(2, Field<ComboBox>(main, "BephyQi9j9").SelectedIndex);
-			main.Close();
-		}
 	}
 
 	[Fact]
@@ -133,7 +131,8 @@ public class PresetsTests
 			info.OutputFileNameAfterConversion = Path.Combine(output, item.Title);
 			converter.addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, preset.AudioFormat == -2, true);
 
-			for (DateTime end = DateTime.Now.AddSeconds(20); item.State != DliItem.ItemState.Completed && DateTime.Now < end;)
+			// The converter's thread tells the completion before it ends, so both are waited for.
+			for (DateTime end = DateTime.Now.AddSeconds(20); (item.State != DliItem.ItemState.Completed || !converter.isFinished) && DateTime.Now < end;)
 				Application.DoEvents();
 			Assert.Equal(DliItem.ItemState.Completed, item.State);
 			Assert.True(converter.isFinished);

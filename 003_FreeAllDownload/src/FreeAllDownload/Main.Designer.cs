@@ -113,11 +113,12 @@ namespace FreeAllDownload
 		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
 		Label emptyLabel, titleLabel, statusLabel;
 		ProgressBar progressBar;
+		/// <summary>The ad banner above the status bar; the ad service serves none, so it stays hidden.</summary>
+		AdsHelper.WebBanner webBanner;
 		Timer refreshTimer, refreshTimer2, refreshTimer3, cleanupTimer;
 		NotifyIcon trayIcon;
 		SaveFileDialog saveDialog;
 		OpenFileDialog openDialog;
-		AdsHelper.WebBanner webBanner;
 		Timer bannerTimer;
 		ToolStripMenuItem updatesMenuItem;
 		LinkLabel updateLink;
@@ -239,19 +240,20 @@ namespace FreeAllDownload
 			this.closeButton = new ImageButton { Text = "×", Location = new Point(750, 2), Size = new Size(22, 22), Anchor = topRight };
 			this.emptyLabel = new Label { Text = "Copy a link to a video, then press Paste.", Location = new Point(0, 10), Size = new Size(400, 20),
 				TextAlign = ContentAlignment.MiddleCenter };
-			this.u8tyJRTyig = new Panel { Location = new Point(188, 145), Size = new Size(400, 40), Anchor = AnchorStyles.None };
+			this.u8tyJRTyig = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
 			this.u8tyJRTyig.Controls.Add(this.emptyLabel);
 			this.titleLabel = new Label { Location = new Point(4, 4), Size = new Size(500, 20) };
 			this.progressBar = new ProgressBar { Location = new Point(510, 4), Size = new Size(250, 18), Visible = false };
 			this.contentPanel = new Panel { Dock = DockStyle.Top, Height = 28, Visible = false };
 			this.contentPanel.Controls.AddRange(new Control[] { this.titleLabel, this.progressBar });
-			this.downloadView.Controls.AddRange(new Control[] { this.closeButton, this.u8tyJRTyig, this.contentPanel });
+			this.downloadView.Controls.AddRange(new Control[] { this.closeButton, this.contentPanel });
 
 			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
 			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
 			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
 			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
 			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink });
+			this.webBanner = new AdsHelper.WebBanner { Size = new Size(800, 60), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Visible = false };
 
 			this.refreshTimer = new Timer(this.components);
 			this.refreshTimer2 = new Timer(this.components);
@@ -266,7 +268,8 @@ namespace FreeAllDownload
 			this.MinimumSize = new Size(640, 360);
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
-			this.Controls.AddRange(new Control[] { this.downloadView, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
+			// The hint lies over the list, centred on it by LayoutControls2 (Main.12).
+			this.Controls.AddRange(new Control[] { this.u8tyJRTyig, this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.8, Main.9, Main.13).
@@ -347,9 +350,7 @@ namespace FreeAllDownload
 				target.DragOver += new DragEventHandler(this.OnDragOver);
 				target.DragDrop += new DragEventHandler(this.OnDragDrop);
 			}
-			// The ad banner above the bottom panel and its refresh (Main.24); the ad service's stand-in serves no ads, so it stays hidden.
-			this.webBanner = new AdsHelper.WebBanner { Visible = false, Width = 800, Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
-			this.Controls.Add(this.webBanner);
+			// The ad banner's refresh (Main.24); the ad service's stand-in serves no ads, so the banner stays hidden.
 			this.bannerTimer = new Timer(this.components) { Interval = 60000 };
 			this.bannerTimer.Tick += new EventHandler(this.OnBannerRefresh);
 			this.bannerTimer.Start();
@@ -361,7 +362,14 @@ namespace FreeAllDownload
 			this.KamyBTsZ1B.Controls.Add(this.updateLink);
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
+			// The window's start and layout (Main.12).
+			this.retryAllMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.Load += new EventHandler(this.HandleFormLoad);
+			this.Shown += new EventHandler(this.HandleFormShown);
+			this.HelpRequested += new HelpEventHandler(this.HandleHelpRequested);
+			this.Resize += new EventHandler(this.HandleResize);
+			this.Activated += new EventHandler(this.HandleActivated);
+			this.Move += new EventHandler(this.HandleWindowMove);
 			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
 			this.ResumeLayout(false);
 			this.PerformLayout();
