@@ -181,4 +181,52 @@ public class PresetsTests
 		FieldInfo text = box.GetType().GetField("msgbox_text", Private);
 		return text == null ? box.Controls.OfType<Label>().Select(l => l.Text) : new[] { (string)text.GetValue(box) };
 	}
+
+	[Fact]
+	public void Get_tags_looks_up_each_downloaded_file_and_writes_its_tags_into_it()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.Show();
+			string file = Mp3Data(Path.Combine(NewFolder(), "Song.mp3"));
+			DliItemInfo info = new DliItemInfo { OutputFileNameAfterDownloading = file,
+				ConvItem = new ConversionItem("", file, new ConversionInfo { Title = "Song", Artist = "Band" }, null, new TagsFormStateData()) };
+			Field<AlnoZa.Controls.Dl2View>(main, "downloadView").Items.Add(new DliItem("file:///videos/song.webm") { Title = "Song", State = DliItem.ItemState.Completed, UserData = info });
+
+			// The wait window shows until the song-recognition service (its stand-in) has found nothing, then closes by itself.
+			Field<ToolStripMenuItem>(main, "getTagsMenuItem").PerformClick();
+			using (TagLib.File tagged = TagLib.File.Create(file))
+				Assert.Equal(new[] { "Band" }, tagged.Tag.Performers);
+			main.Close();
+		}
+	}
+
+	[Fact]
+	public void The_tags_button_writes_the_tags_entered_for_the_selected_downloaded_file()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			main.Show();
+			string file = Mp3Data(Path.Combine(NewFolder(), "Song.mp3"));
+			DliItemInfo info = new DliItemInfo { OutputFileNameAfterDownloading = file,
+				ConvItem = new ConversionItem("", file, new ConversionInfo { Title = "Song" }, null, new TagsFormStateData()) };
+			DliItem item = new DliItem("file:///videos/song.webm") { Title = "Song", State = DliItem.ItemState.Completed, UserData = info };
+			AlnoZa.Controls.Dl2View view = Field<AlnoZa.Controls.Dl2View>(main, "downloadView");
+			view.Items.Add(item);
+			view.SelectItem(item);
+
+			Answering(dialog =>
+			{
+				dialog.Controls.Find("artistBox", false)[0].Text = "Band";
+				((Button)dialog.Controls.Find("okButton", false)[0]).PerformClick();
+			}, () => Field<Button>(main, "downloadButton2").PerformClick());
+			// The tags are written on a thread of their own.
+			string[] performers = null;
+			for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end && (performers == null || performers.Length == 0); Application.DoEvents())
+				using (TagLib.File tagged = TagLib.File.Create(file))
+					performers = tagged.Tag.Performers;
+			Assert.Equal(new[] { "Band" }, performers);
+			main.Close();
+		}
+	}
 }

@@ -14,6 +14,7 @@ namespace AlnoZa.DialogForms
 		readonly Label fileLabel = new Label { Name = "fileLabel", Location = new Point(12, 40), Size = new Size(336, 20), AutoEllipsis = true };
 		readonly Button cancelButton = new Button { Name = "cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(273, 100) };
 		readonly object closeLock = new object();
+		readonly System.Threading.ManualResetEvent shown = new System.Threading.ManualResetEvent(false);
 		bool closeRequested;
 
 		public GettingTagsForm(Form owner)
@@ -27,7 +28,7 @@ namespace AlnoZa.DialogForms
 			CancelButton = cancelButton;
 			Controls.AddRange(new Control[] { new Label { Text = "Looking up the tags of", Location = new Point(12, 15), AutoSize = true }, fileLabel,
 				new ProgressBar { Style = ProgressBarStyle.Marquee, Location = new Point(12, 68), Size = new Size(336, 18) }, cancelButton });
-			Shown += (s, e) => { lock (closeLock) if (closeRequested) Close(); };
+			Shown += (s, e) => { shown.Set(); lock (closeLock) if (closeRequested) Close(); };
 		}
 
 		/// <summary>Set: the window closes only when the work is done (it has no Cancel button).</summary>
@@ -43,13 +44,14 @@ namespace AlnoZa.DialogForms
 			ShowDialog(owner);
 		}
 
-		/// <summary>Shows the name of the file looked at; may be called from any thread.</summary>
+		/// <summary>
+		/// Shows the name of the file looked at. Called by the worker thread, which waits here until the window shows,
+		/// so that the worker finds the window showing when it is done and closes it.
+		/// </summary>
 		public void SetScannedFileName(string fileName)
 		{
-			if (InvokeRequired)
-				BeginInvoke(new Action<string>(SetScannedFileName), fileName);
-			else
-				fileLabel.Text = fileName;
+			shown.WaitOne();
+			BeginInvoke(new MethodInvoker(() => fileLabel.Text = fileName));
 		}
 
 		/// <summary>Closes the window; may be called from any thread, also before the window shows.</summary>

@@ -104,7 +104,7 @@ namespace FreeAllDownload
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
 		LinkLabel proxyLink;
 		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
-		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem;
+		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem, getTagsMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox BephyQi9j9;
@@ -333,6 +333,12 @@ namespace FreeAllDownload
 			this.statisticsMenuItem = NewItem("Statistics");
 			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.clearHistoryMenuItem) + 1, this.statisticsMenuItem);
 			this.statisticsMenuItem.Click += new EventHandler(this.OnStatisticsClick);
+			// The tags of the downloaded files looked up and written (Main.23).
+			this.getTagsMenuItem = NewItem("Get tags");
+			this.helpMenu.DropDownItems.Insert(this.helpMenu.DropDownItems.IndexOf(this.sysReportMenuItem) + 1, this.getTagsMenuItem);
+			this.getTagsMenuItem.Click += new EventHandler(this.OnGetTagsClick);
+			// The tags button: the tags dialog for the selected downloaded files, then the tags written (MainForm.cs).
+			this.downloadButton2.Click += new EventHandler(this.OnDownloadClick);
 
 			// The popular list (Main.20, Main.24): its menu's last item edits it, each item added queues its link.
 			this.footerMenuItem.Click += new EventHandler(this.ShowPopularListDialog);
