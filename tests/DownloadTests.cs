@@ -56,7 +56,7 @@ public class DownloadTests
 	}
 
 	/// <summary>Lets the window handle its messages (the helper's events come through them) until the test holds.</summary>
-	static bool WaitFor(Func<bool> done, int seconds = 20)
+	internal static bool WaitFor(Func<bool> done, int seconds = 20)
 	{
 		Stopwatch watch = Stopwatch.StartNew();
 		while (!done() && watch.Elapsed.TotalSeconds < seconds)

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -31,17 +30,6 @@ public class StartTests
 	}
 
 	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
-
-	static bool WaitFor(Func<bool> done, int seconds = 20)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.Elapsed.TotalSeconds < seconds)
-		{
-			Application.DoEvents();
-			System.Threading.Thread.Sleep(20);
-		}
-		return done();
-	}
 
 	[Fact]
 	public void Load_gives_the_window_its_saved_height_and_the_history_window_its_place()
@@ -98,13 +86,13 @@ public class StartTests
 			Field<Dl2View>(main, "downloadView").Items.Add(row);
 			typeof(Main).GetMethod("RefreshToolbarState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
 			Field<Button>(main, "actionButton").PerformClick();
-			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Failed));
+			Assert.True(DownloadTests.WaitFor(() => row.State == DliItem.ItemState.Failed));
 			Field<Dl2View>(main, "downloadView").Items.Insert(haltedRow);
 
 			File.WriteAllBytes(media, new byte[3000]);
 			File.WriteAllBytes(Path.Combine(folder, "halted.mp4"), new byte[3000]);
 			Field<ToolStripMenuItem>(main, "retryAllMenuItem").PerformClick();
-			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Completed));
+			Assert.True(DownloadTests.WaitFor(() => row.State == DliItem.ItemState.Completed));
 			Assert.Equal(DliItem.ItemState.Failed, haltedRow.State);
 			main.Close();
 		}
