@@ -305,7 +305,6 @@ namespace FreeAllDownload
 			this.facebookMenuItem.Click += new EventHandler(this.OnFacebookClick);
 			this.googlePlusMenuItem.Click += new EventHandler(this.OnGooglePlusClick);
 			this.donateMenuItem.Click += new EventHandler(this.OnDonateClick);
-			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnSupportLinkClicked2);
 			// Export of the links, the web page and the reports (Main.23).
 			this.exportUrlsMenuItem = NewItem("Export links...");
 			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.importMenuItem), this.exportUrlsMenuItem);
