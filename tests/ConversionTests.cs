@@ -9,44 +9,17 @@ using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>The playlist dialog opened from a playlist row of the main list, and the tags dialog after a download.</summary>
 public class ConversionTests
 {
-	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-	static string NewFolder() { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ConversionTests." + Guid.NewGuid().ToString("N"))).FullName; }
-
 	static Main NewMain(string config)
 	{
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
 		Main main = new Main();
 		main.Show();
 		return main;
-	}
-
-	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
-
-	static void Call(Main main, string method, params object[] args)
-	{
-		try { typeof(Main).GetMethod(method, Private).Invoke(main, args); }
-		catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-	}
-
-	/// <summary>Runs the action while a timer hands each modal window other than the main one to answer (once each).</summary>
-	static void Answering(Action<Form> answer, Action action)
-	{
-		var answered = new HashSet<Form>();
-		Timer timer = new Timer { Interval = 200 };
-		timer.Tick += (s, e) =>
-		{
-			foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !(f is Main)).ToList())
-				if (answered.Add(dialog))
-					answer(dialog);
-		};
-		timer.Start();
-		try { action(); }
-		finally { timer.Dispose(); }
 	}
 
 	/// <summary>A playlist row of the main list with three checked videos of 1, 2 and 3 minutes.</summary>
@@ -71,11 +44,11 @@ public class ConversionTests
 			Answering(dialog =>
 			{
 				Assert.IsType<PlaylistForm>(dialog);
-				listed = ((Dl2View)typeof(PlaylistForm).GetField("playlistView", Private).GetValue(dialog)).Items.ToList();
+				listed = Field<Dl2View>(dialog, "playlistView").Items.ToList();
 				// The second video is unchecked in the dialog's list, then OK.
-				typeof(PlaylistForm).GetMethod("OnRowAction", Private).Invoke(dialog, new object[] { dialog,
-					new Dl2View.RowActionEventArgs(ListItemActionType.CheckClicked, listed[1]) { Param = false } });
-				((Button)typeof(PlaylistForm).GetField("confirmButton", Private).GetValue(dialog)).PerformClick();
+				Call(dialog, "OnRowAction", dialog,
+					new Dl2View.RowActionEventArgs(ListItemActionType.CheckClicked, listed[1]) { Param = false });
+				Field<Button>(dialog, "confirmButton").PerformClick();
 			}, () => Call(main, "OnRowAction", view, new Dl2View.RowActionEventArgs(ListItemActionType.DoubleClick, playlist)));
 
 			Assert.Equal(((DliItemInfo)playlist.UserData).SubItems, listed);
@@ -144,9 +117,9 @@ public class ConversionTests
 					// that it answers the tags dialog).
 					dialog.BeginInvoke(new Action(() =>
 					{
-						((Dl2View)typeof(PlaylistForm).GetField("playlistView", Private).GetValue(dialog)).SelectItem(video);
-						typeof(PlaylistForm).GetMethod("OnCheckSelectedMenuClick", Private).Invoke(dialog, new object[] { dialog, EventArgs.Empty });
-						((Button)typeof(PlaylistForm).GetField("confirmButton", Private).GetValue(dialog)).PerformClick();
+						Field<Dl2View>(dialog, "playlistView").SelectItem(video);
+						Call(dialog, "OnCheckSelectedMenuClick", dialog, EventArgs.Empty);
+						Field<Button>(dialog, "confirmButton").PerformClick();
 					}));
 					return;
 				}

@@ -9,22 +9,17 @@ using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>The download list: its store as Main saves and reads it, and the item menu's commands.</summary>
 public class DownloadListTests
 {
-	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
 	/// <summary>A Main with settings (and so its list files) in a folder of the test's own.</summary>
 	static Main NewMain(string config = null)
 	{
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config ?? NewFolder());
 		return new Main();
 	}
-
-	static string NewFolder() { return Path.Combine(Path.GetTempPath(), "DownloadListTests." + Guid.NewGuid().ToString("N")); }
-
-	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
 
 	static Dl2View View(Main main) { return Field<Dl2View>(main, "downloadView"); }
 
@@ -74,7 +69,7 @@ public class DownloadListTests
 				// The ready row's link comes back from the list file as a known tag, and ExportItemList (Main.CleanCode)
 				// hands it to AddUrlsToQueue, whose address check rests on a hidden separator: with its placeholder the
 				// link is not listed again, so the list written at that exit no longer has it.
-				object store = typeof(Main).GetField("downloadQueue", Private).GetValue(main);
+				object store = Field<object>(main, "downloadQueue");
 				IList<string> links = (IList<string>)store.GetType().GetMethod("GetKnownTags").Invoke(store, null);
 				Assert.Equal(run == 0 ? new[] { "file:///videos/a.mp4" } : new string[0], links);
 				Assert.Empty(View(main).Items);
@@ -129,7 +124,7 @@ public class DownloadListTests
 		using (Main main = NewMain(config))
 		{
 			main.Show();
-			object store = typeof(Main).GetField("downloadQueue", Private).GetValue(main);
+			object store = Field<object>(main, "downloadQueue");
 			List<DliItem> history = (List<DliItem>)store.GetType().GetField("CompletedItems").GetValue(store);
 			Assert.Single(history);
 			Click(main, "clearHistoryMenuItem");
@@ -201,7 +196,6 @@ public class DownloadListTests
 	public void Export_writes_one_entry_per_row_and_import_passes_the_links_of_a_file_on()
 	{
 		string folder = NewFolder();
-		Directory.CreateDirectory(folder);
 		using (Main main = NewMain())
 		{
 			Row(main, "file:///a.mp4", "A");

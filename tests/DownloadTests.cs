@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,19 +8,11 @@ using AlnoZa.Controls;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>Adding links, detection and download through the download helper and the engine (its stand-in).</summary>
 public class DownloadTests
 {
-	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-	static string NewFolder()
-	{
-		string folder = Path.Combine(Path.GetTempPath(), "DownloadTests." + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		return folder;
-	}
-
 	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there.</summary>
 	static Main NewMain(string folder)
 	{
@@ -32,8 +23,6 @@ public class DownloadTests
 		return main;
 	}
 
-	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
-
 	static Dl2View View(Main main) { return Field<Dl2View>(main, "downloadView"); }
 
 	/// <summary>A row as a link is listed: ready, not yet detected.</summary>
@@ -42,7 +31,7 @@ public class DownloadTests
 		DliItem item = new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };
 		View(main).Items.Add(item);
 		// As AddUrlsToQueue does after adding a row: Download is enabled while a row can be downloaded.
-		typeof(Main).GetMethod("RefreshToolbarState", Private).Invoke(main, null);
+		Call(main, "RefreshToolbarState");
 		return item;
 	}
 
@@ -55,21 +44,9 @@ public class DownloadTests
 		return path;
 	}
 
-	/// <summary>Lets the window handle its messages (the helper's events come through them) until the test holds.</summary>
-	internal static bool WaitFor(Func<bool> done, int seconds = 20)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.Elapsed.TotalSeconds < seconds)
-		{
-			Application.DoEvents();
-			System.Threading.Thread.Sleep(20);
-		}
-		return done();
-	}
-
 	static void RowAction(Main main, ListItemActionType action, DliItem item)
 	{
-		typeof(Main).GetMethod("OnRowAction", Private).Invoke(main, new object[] { View(main), new Dl2View.RowActionEventArgs(action, item) });
+		Call(main, "OnRowAction", View(main), new Dl2View.RowActionEventArgs(action, item));
 	}
 
 	[Fact]

@@ -10,6 +10,7 @@ using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>The main window's menus and links, through the handlers its menu items, links and timers are joined to.</summary>
 public class MenuTests
@@ -17,11 +18,6 @@ public class MenuTests
 	static MenuTests()
 	{
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "MenuTests." + Guid.NewGuid().ToString("N")));
-	}
-
-	static T Field<T>(object owner, string name)
-	{
-		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 	}
 
 	/// <summary>While the action runs, the timer hands the first modal dialog of type T to the user's part.</summary>

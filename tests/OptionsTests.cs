@@ -10,6 +10,7 @@ using AlnoZa.SubscriptionMgr2;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 public class OptionsTests
 {
@@ -30,16 +31,6 @@ public class OptionsTests
 	static OptionsForm NewForm(Func<ActivationData, ActivationResult> handler = null)
 	{
 		return new OptionsForm(null, presets, handler, null);
-	}
-
-	static T Field<T>(OptionsForm form, string name)
-	{
-		return (T)typeof(OptionsForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-	}
-
-	static void Call(OptionsForm form, string name, params object[] args)
-	{
-		typeof(OptionsForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
 	}
 
 	/// <summary>Shows the dialog modally as Main does; the timer does the user's part and presses the button.</summary>

@@ -10,19 +10,16 @@ using AlnoZa.Presets;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 using static AlnoZa.dlhpr_extern;
 
 /// <summary>The playlist dialog as Main opens it (ShowDialog), driven through its own handlers while it shows.</summary>
 public class PlaylistFormTests
 {
-	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-	static T Field<T>(PlaylistForm form, string name) { return (T)typeof(PlaylistForm).GetField(name, Private).GetValue(form); }
-
+	/// <summary>Runs one of the dialog's handlers, as its control's event does when no arguments are given.</summary>
 	static void Call(PlaylistForm form, string handler, params object[] args)
 	{
-		try { typeof(PlaylistForm).GetMethod(handler, Private).Invoke(form, args.Length > 0 ? args : new object[] { form, EventArgs.Empty }); }
-		catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+		TestSupport.Call(form, handler, args.Length > 0 ? args : new object[] { form, EventArgs.Empty });
 	}
 
 	static void Row(PlaylistForm form, ListItemActionType action, DliItem video, object param = null)

@@ -9,6 +9,7 @@ using AlnoZa.DialogForms;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>The popular list, drag and drop, the history clean-up, the loading look and the tray icon (Main.20, Main.24).</summary>
 public class PopularAndDropTests
@@ -25,8 +26,6 @@ public class PopularAndDropTests
 		return new Main();
 	}
 
-	static T Field<T>(object owner, string name) { return (T)owner.GetType().GetField(name, Private).GetValue(owner); }
-
 	/// <summary>A list of the download-list store (an internal class): its Items or PopularFormats.</summary>
 	static System.Collections.IList QueueList(Main main, string name)
 	{
@@ -41,26 +40,6 @@ public class PopularAndDropTests
 		declaring.GetMethod(method, Private, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
 	}
 
-	/// <summary>While the action runs, the timer hands each modal dialog that is visible to the user's part; their captions.</summary>
-	static List<string> Answering(Action action, Action<Form> user)
-	{
-		List<string> captions = new List<string>();
-		using (Timer timer = new Timer { Interval = 200 })
-		{
-			timer.Tick += (s, e) =>
-			{
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
-				{
-					captions.Add(f.Text);
-					user(f);
-				}
-			};
-			timer.Start();
-			action();
-		}
-		return captions;
-	}
-
 	static void Close(Form f) { f.Close(); }
 
 	[Fact]
@@ -69,13 +48,13 @@ public class PopularAndDropTests
 		using (Main main = NewMain())
 		{
 			main.Show();
-			Answering(() => Field<ToolStripMenuItem>(main, "footerMenuItem").PerformClick(), f =>
+			Answering(f =>
 			{
 				if (!(f is ConfigurePopularListForm))
 					return;
 				((Button)f.Controls["resetButton"]).PerformClick();
 				((Button)f.Controls["okButton"]).PerformClick();
-			});
+			}, () => Field<ToolStripMenuItem>(main, "footerMenuItem").PerformClick());
 
 			// The built-in list's titles and links are hidden strings, so the menu shows their placeholders; the footer stays last.
 			ToolStripMenuItem popular = Field<ToolStripMenuItem>(main, "popularMenu");
@@ -89,10 +68,10 @@ public class PopularAndDropTests
 			// A click hands the item's link to AddUrlsToQueue. A built-in link is a placeholder, in which the engine finds no
 			// link: nothing is added, silently. A link of a saved list (as the store gives it back) fails the hidden address
 			// check there instead, so the "no valid links" notice (captioned Confirm) is shown.
-			Assert.Empty(Answering(() => items[0].PerformClick(), Close));
-			typeof(Main).GetMethod("FillPopularMenu", Private).Invoke(main, new object[] { new List<MediaFormatHelper.PopularListItem> {
-				new MediaFormatHelper.PopularListItem("file:///tmp/clip.mp4", "Clip", 0, MediaFormatHelper.PopularListCategory.Popular, null) } });
-			Assert.Equal(new[] { "Confirm" }, Answering(() => ((ToolStripMenuItem)popular.DropDownItems[0]).PerformClick(), Close));
+			Assert.Empty(Answering(Close, () => items[0].PerformClick()));
+			Call(main, "FillPopularMenu", new List<MediaFormatHelper.PopularListItem> {
+				new MediaFormatHelper.PopularListItem("file:///tmp/clip.mp4", "Clip", 0, MediaFormatHelper.PopularListCategory.Popular, null) });
+			Assert.Equal(new[] { "Confirm" }, Answering(Close, () => ((ToolStripMenuItem)popular.DropDownItems[0]).PerformClick()));
 			Assert.Empty(Field<Dl2View>(main, "downloadView").Items);
 			main.Close();
 		}
@@ -110,7 +89,7 @@ public class PopularAndDropTests
 			Assert.Equal(DragDropEffects.Copy, drag.Effect);
 
 			// Text is split into links in AddUrlsToQueue, where the hidden address check stops this one with the notice.
-			List<string> notices = Answering(() => Raise(main, typeof(Control), "OnDragDrop", drag), Close);
+			List<string> notices = Answering(Close, () => Raise(main, typeof(Control), "OnDragDrop", drag));
 			Assert.Equal(new[] { "Confirm" }, notices);
 			Assert.Empty(Field<Dl2View>(main, "downloadView").Items);
 			main.Close();
@@ -128,7 +107,7 @@ public class PopularAndDropTests
 			Dl2View view = Field<Dl2View>(main, "downloadView");
 			DragEventArgs drag = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 10, 10, DragDropEffects.Copy, DragDropEffects.None);
 
-			List<string> notices = Answering(() => Raise(view, typeof(Control), "OnDragDrop", drag), Close);
+			List<string> notices = Answering(Close, () => Raise(view, typeof(Control), "OnDragDrop", drag));
 			// The file's text is read (and kept as the last pasted text) and added as a nested list: the hidden address
 			// check stops its links silently.
 			Assert.Empty(notices);

@@ -12,13 +12,12 @@ using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>The preset combo, the conversion after download with the tags entered in the tags dialog, and the tag look-up.</summary>
 public class PresetsTests
 {
 	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
-	static string NewFolder() { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PresetsTests." + Guid.NewGuid().ToString("N"))).FullName; }
 
 	static Main NewMain(string config)
 	{
@@ -26,27 +25,9 @@ public class PresetsTests
 		return new Main();
 	}
 
-	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
-
-	static object Call(Main main, string method, params object[] args) { return typeof(Main).GetMethod(method, Private).Invoke(main, args); }
-
 	static TDelegate Handler<TDelegate>(Main main, string method) where TDelegate : class
 	{
 		return Delegate.CreateDelegate(typeof(TDelegate), main, typeof(Main).GetMethod(method, Private)) as TDelegate;
-	}
-
-	/// <summary>Runs the action while a timer hands each modal window other than the main one to answer.</summary>
-	static void Answering(Action<Form> answer, Action action)
-	{
-		Timer timer = new Timer { Interval = 200 };
-		timer.Tick += (s, e) =>
-		{
-			foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !(f is Main)).ToList())
-				answer(dialog);
-		};
-		timer.Start();
-		try { action(); }
-		finally { timer.Dispose(); }
 	}
 
 	/// <summary>Four silent MPEG-1 layer III frames: a file the tags can be written into.</summary>

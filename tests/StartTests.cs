@@ -7,12 +7,11 @@ using AlnoZa.Controls;
 using AlnoZa.Utils;
 using FreeAllDownload;
 using Xunit;
+using static TestSupport;
 
 /// <summary>The window's start, layout and Retry (Main.12's handlers).</summary>
 public class StartTests
 {
-	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
 	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there.</summary>
 	static Main NewMain(string folder)
 	{
@@ -22,14 +21,6 @@ public class StartTests
 		return main;
 	}
 
-	static string NewFolder()
-	{
-		string folder = Path.Combine(Path.GetTempPath(), "StartTests." + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		return folder;
-	}
-
-	static T Field<T>(Main main, string name) { return (T)typeof(Main).GetField(name, Private).GetValue(main); }
 
 	[Fact]
 	public void Load_gives_the_window_its_saved_height_and_the_history_window_its_place()
@@ -86,13 +77,13 @@ public class StartTests
 			Field<Dl2View>(main, "downloadView").Items.Add(row);
 			typeof(Main).GetMethod("RefreshToolbarState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
 			Field<Button>(main, "actionButton").PerformClick();
-			Assert.True(DownloadTests.WaitFor(() => row.State == DliItem.ItemState.Failed));
+			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Failed));
 			Field<Dl2View>(main, "downloadView").Items.Insert(haltedRow);
 
 			File.WriteAllBytes(media, new byte[3000]);
 			File.WriteAllBytes(Path.Combine(folder, "halted.mp4"), new byte[3000]);
 			Field<ToolStripMenuItem>(main, "retryAllMenuItem").PerformClick();
-			Assert.True(DownloadTests.WaitFor(() => row.State == DliItem.ItemState.Completed));
+			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Completed));
 			Assert.Equal(DliItem.ItemState.Failed, haltedRow.State);
 			main.Close();
 		}
