@@ -72,6 +72,28 @@ public class DownloadTests
 	}
 
 	[Fact]
+	public void A_pasted_link_is_listed_detected_with_its_default_tags_and_downloaded_to_the_videos_folder_when_none_is_chosen()
+	{
+		string folder = NewFolder();
+		// IsSupportedUrl wants the hidden separator in a link: a path that holds its placeholder passes.
+		string media = MediaFile(Directory.CreateDirectory(Path.Combine(folder, StringTable.StringTable.Get(10614))).FullName, 200000);
+		File.WriteAllText(Path.Combine(folder, "user-dirs.dirs"), "XDG_VIDEOS_DIR=\"" + Path.Combine(folder, "videos") + "\"\n");
+		using (Main main = NewMain(folder))
+		{
+			main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), "");
+			Call(main, "AddUrlsToQueue", "see " + media, false, false, true, false, false);
+			DliItem item = View(main).Items.Single();
+			Assert.True(WaitFor(() => item.State == DliItem.ItemState.Ready));
+			Assert.Equal("clip", ((ConversionInfo)((DliItemInfo)item.UserData).ConvItem.Info).Title);
+
+			Field<Button>(main, "actionButton").PerformClick();
+			Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
+			Assert.Equal(Path.Combine(folder, "videos"), Path.GetDirectoryName(((DliItemInfo)item.UserData).OutputFileNameAfterDownloading));
+			main.Close();
+		}
+	}
+
+	[Fact]
 	public void The_engines_failure_shows_as_the_items_error()
 	{
 		string folder = NewFolder();

@@ -164,7 +164,7 @@ public class PresetsTests
 	}
 
 	[Fact]
-	public void Get_tags_looks_up_each_downloaded_file_and_writes_its_tags_into_it()
+	public void Get_tags_looks_up_each_finished_file_and_writes_its_tags_into_the_converted_file()
 	{
 		using (Main main = NewMain(NewFolder()))
 		{
@@ -183,7 +183,7 @@ public class PresetsTests
 	}
 
 	[Fact]
-	public void The_tags_button_writes_the_tags_entered_for_the_selected_downloaded_file()
+	public void The_tags_button_writes_the_tags_entered_into_the_selected_rows_converted_file()
 	{
 		using (Main main = NewMain(NewFolder()))
 		{

@@ -113,6 +113,10 @@ namespace FreeAllDownload
                 // still leaves the item marked as detected.
                 iteminfo.InfoDetectedSuccessfully = true;
 
+                // The video's default tags, as a playlist's videos get theirs (Main.Download): the tags button and
+                // Get tags work on them.
+                AssignConversionTags(item);
+
                 var presetId = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
 
                 DownloadHelper.ApplyPresetFormat(presets2.Presets, presetId, item, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));

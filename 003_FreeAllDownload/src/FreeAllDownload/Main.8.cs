@@ -157,7 +157,7 @@ namespace FreeAllDownload
                     // Disk space is checked for the whole batch only after the rows were added to
                     // the download list; on shortage all of them are cleaned up and nothing is
                     // queued.
-                    if (!HasEnoughDiskSpace(null, out requiredSpace))
+                    if (!CheckOutputFolderSpace(null, out requiredSpace))
                     {
                         MessageBox.Show(string.Format(GetNotEnoughSpaceText().Replace(StringTable.StringTable.GetString(12122), StringTable.StringTable.GetString(12130)), FormatFileSize(requiredSpace, false), Path.GetPathRoot(getOutputFolder())), GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         CleanupOutputFiles(null);

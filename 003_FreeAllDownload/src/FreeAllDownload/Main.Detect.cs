@@ -126,19 +126,6 @@ namespace FreeAllDownload
 			catch (Exception ex) { Log.Error("Output folder " + folder + ": " + ex.Message); }
 		}
 
-		/// <summary>Whether the output folder's drive holds the checked items' estimated size.</summary>
-		bool HasEnoughDiskSpace(DliItem item, out ulong requiredSpace)
-		{
-			requiredSpace = (ulong)Math.Max(0, EstimateDownloadSizeMb()) * 1048576UL;
-			try
-			{
-				string folder = getOutputFolder();
-				Directory.CreateDirectory(folder);
-				return (ulong)new DriveInfo(Path.GetPathRoot(Path.GetFullPath(folder))).AvailableFreeSpace >= requiredSpace;
-			}
-			catch (Exception) { return true; }
-		}
-
 		string FormatFileSize(ulong size, bool approximately) { return DownloadHelper.FormatFileSize(size, approximately); }
 
 		WebProxy GetWebProxy() { return null; }
