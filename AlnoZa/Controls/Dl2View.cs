@@ -36,6 +36,9 @@ namespace AlnoZa.Controls
 		readonly DliItemCollection items = new DliItemCollection();
 		readonly List<DliItem> selectedItems = new List<DliItem>();
 		bool showItems = true;
+		/// <summary>Rows change as their items are detected and downloaded (on the helpers' threads too), so the list is
+		/// drawn again twice a second.</summary>
+		readonly Timer redrawTimer = new Timer { Interval = 500 };
 
 		public event EventHandler<RowActionEventArgs> RowAction;
 
@@ -48,6 +51,15 @@ namespace AlnoZa.Controls
 			FocusedIndex = -1;
 			RefreshUpdateOnItemCountChanged = true;
 			items.Changed += (s, e) => { if (RefreshUpdateOnItemCountChanged) Refresh(true); };
+			redrawTimer.Tick += (s, e) => { if (showItems && items.Count > 0) Invalidate(); };
+			redrawTimer.Start();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				redrawTimer.Dispose();
+			base.Dispose(disposing);
 		}
 
 		public void SetLogger(ILogWriter logger) { log = logger; }
