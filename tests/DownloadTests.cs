@@ -153,6 +153,31 @@ public class DownloadTests
 	}
 
 	[Fact]
+	public void The_lists_menu_starts_cancels_resumes_and_deletes_the_selected_row()
+	{
+		Slowly(() =>
+		{
+			string folder = NewFolder();
+			using (Main main = NewMain(folder))
+			{
+				DliItem item = Row(main, new Uri(MediaFile(folder, 400000)).AbsoluteUri);
+				View(main).SelectItem(item);
+				Field<ToolStripMenuItem>(main, "startMenuItem").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
+				Field<ToolStripMenuItem>(main, "cancelMenuItem").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Paused));
+				// The helper takes a paused row off its queue on a thread of its own; resume comes after that.
+				WaitFor(() => false, 1);
+				Field<ToolStripMenuItem>(main, "resumeMenuItem").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
+				Field<ToolStripMenuItem>(main, "deleteMenuItem").PerformClick();
+				Assert.Empty(View(main).Items);
+				main.Close();
+			}
+		});
+	}
+
+	[Fact]
 	public void Stop_ends_the_download_and_drops_its_output()
 	{
 		Slowly(() =>

@@ -211,7 +211,11 @@ namespace FreeAllDownload
 			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
 			this.copyTitlesMenuItem.Click += new EventHandler(this.CopySelectedTitles);
 			this.copyUrlsMenuItem.Click += new EventHandler(this.CopySelectedUrls);
+			this.startMenuItem.Click += new EventHandler(this.OnFormLoad);
+			this.cancelMenuItem.Click += new EventHandler(this.HandleRemoveClicked);
+			this.resumeMenuItem.Click += new EventHandler(this.HandleSelectionChanged);
 			this.removeMenuItem.Click += new EventHandler(this.HandleItemActivated);
+			this.deleteMenuItem.Click += new EventHandler(this.HandleItemActivated);
 			this.clearMenuItem.Click += new EventHandler(this.HandleClearAllClicked);
 			this.removeMenuItem2.Click += new EventHandler(this.HandleItemActivated);
 			this.menuItemHasItems.Click += new EventHandler(this.HandleClearAllClicked);
