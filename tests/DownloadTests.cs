@@ -13,12 +13,10 @@ using static TestSupport;
 /// <summary>Adding links, detection and download through the download helper and the engine (its stand-in).</summary>
 public class DownloadTests
 {
-	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there.</summary>
+	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there, shown.</summary>
 	static Main NewMain(string folder)
 	{
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-		Main main = new Main();
-		main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), Path.Combine(folder, "out"));
+		Main main = NewMainWithOutputFolder(folder);
 		main.Show();
 		return main;
 	}

@@ -12,20 +12,11 @@ using static TestSupport;
 /// <summary>The window's start, layout and Retry (Main.12's handlers).</summary>
 public class StartTests
 {
-	/// <summary>A Main with its settings in a folder of the test's own and its downloads going to out/ there.</summary>
-	static Main NewMain(string folder)
-	{
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-		Main main = new Main();
-		main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), Path.Combine(folder, "out"));
-		return main;
-	}
-
 
 	[Fact]
 	public void Load_gives_the_window_its_saved_height_and_the_history_window_its_place()
 	{
-		using (Main main = NewMain(NewFolder()))
+		using (Main main = NewMainWithOutputFolder(NewFolder()))
 		{
 			main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.FormSize.ToString(), new Size(800, 600).ToString());
 			main.Show();
@@ -38,7 +29,7 @@ public class StartTests
 	[Fact]
 	public void Resizing_fits_the_list_above_the_status_bar_and_centres_the_hint_on_it()
 	{
-		using (Main main = NewMain(NewFolder()))
+		using (Main main = NewMainWithOutputFolder(NewFolder()))
 		{
 			main.Show();
 			main.Height += 120;
@@ -53,7 +44,7 @@ public class StartTests
 	[Fact]
 	public void Moving_the_window_tells_the_startup_panel_where_the_list_is_on_the_screen()
 	{
-		using (Main main = NewMain(NewFolder()))
+		using (Main main = NewMainWithOutputFolder(NewFolder()))
 		{
 			main.Show();
 			main.Location = new Point(main.Left + 40, main.Top + 30);
@@ -67,7 +58,7 @@ public class StartTests
 	public void Retry_leaves_a_row_that_failed_on_halted_items()
 	{
 		string folder = NewFolder();
-		using (Main main = NewMain(folder))
+		using (Main main = NewMainWithOutputFolder(folder))
 		{
 			main.Show();
 			// 4003: a row that failed because other items were halted; it comes first, so a retry of it would start first.

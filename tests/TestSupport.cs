@@ -27,6 +27,15 @@ static class TestSupport
 		return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Tests." + Guid.NewGuid().ToString("N"))).FullName;
 	}
 
+	/// <summary>A Main with its settings in the folder given and its downloads going to out/ there, not shown yet.</summary>
+	internal static FreeAllDownload.Main NewMainWithOutputFolder(string folder)
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+		FreeAllDownload.Main main = new FreeAllDownload.Main();
+		main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), Path.Combine(folder, "out"));
+		return main;
+	}
+
 	/// <summary>Lets the windows handle their messages (the helper's events come through them) until the test holds.</summary>
 	internal static bool WaitFor(Func<bool> done, int seconds = 20)
 	{
