@@ -78,6 +78,10 @@ public class DownloadListTests
 				store.GetType().GetMethod("Refresh").Invoke(store, null);
 				List<DliItem> history = (List<DliItem>)store.GetType().GetField("CompletedItems").GetValue(store);
 				Assert.Equal(new[] { "B" }, history.Select(i => i.Title));
+				// An empty list has no output folder to open; the history has a row.
+				Open(main, "downloadsMenu");
+				Assert.False(Field<ToolStripMenuItem>(main, "menuItemOpenFolder").Enabled);
+				Assert.True(Field<ToolStripMenuItem>(main, "menuItemHistory").Enabled);
 				main.Close();
 			}
 		}

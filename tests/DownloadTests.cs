@@ -65,7 +65,39 @@ public class DownloadTests
 			// The file name comes from a hidden format: here its placeholder.
 			Assert.Equal(Path.Combine(folder, "out", StringTable.StringTable.Rxx9ut6beS(59114)), info.OutputFileNameAfterDownloading);
 			Assert.Equal(File.ReadAllBytes(media), File.ReadAllBytes(info.OutputFileNameAfterDownloading));
+
+			// The Downloads menu now offers the history and the output folder.
+			Open(main, "downloadsMenu");
+			Assert.True(Field<ToolStripMenuItem>(main, "menuItemHistory").Enabled);
+			Assert.True(Field<ToolStripMenuItem>(main, "menuItemOpenFolder").Enabled);
 			main.Close();
+		}
+	}
+
+	[Fact]
+	public void With_shut_down_when_done_on_the_end_of_the_downloads_asks_and_OK_ends_the_program()
+	{
+		string folder = NewFolder();
+		string media = MediaFile(folder, 1000);
+		using (Main main = NewMain(folder))
+		{
+			main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.ShutDown.ToString(), true);
+			Row(main, new Uri(media).AbsoluteUri);
+			int answered = 0;
+			List<string> asked = Answering(f => { answered++; f.CancelButton.PerformClick(); }, () =>
+			{
+				Field<Button>(main, "actionButton").PerformClick();
+				Assert.True(WaitFor(() => answered == 1));
+			});
+			Assert.Equal(new[] { "Shut down" }, asked);
+			Assert.True(main.Visible);
+
+			Row(main, new Uri(media).AbsoluteUri);
+			Answering(f => f.AcceptButton.PerformClick(), () =>
+			{
+				Field<Button>(main, "actionButton").PerformClick();
+				Assert.True(WaitFor(() => main.IsDisposed || !main.Visible));
+			});
 		}
 	}
 
@@ -150,8 +182,51 @@ public class DownloadTests
 		});
 	}
 
+	/// <summary>The list's menu brought up to date for the selected rows, as it is when it opens.</summary>
+	static void UpdateItemMenu(Main main)
+	{
+		typeof(Main).GetMethod("UpdateMenuState", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(main, null);
+	}
+
 	[Fact]
-	public void The_lists_menu_starts_cancels_resumes_and_deletes_the_selected_row()
+	public void The_lists_menu_downloads_cancels_resumes_opens_and_deletes_the_selected_row()
+	{
+		Slowly(() =>
+		{
+			string folder = NewFolder();
+			using (Main main = NewMain(folder))
+			{
+				string media = Path.Combine(folder, "clip.mp4");
+				File.WriteAllText(media, "#!/bin/sh\ntouch '" + Path.Combine(folder, "opened") + "'\nexit 0\n" + new string('#', 400000) + "\n");
+				DliItem item = Row(main, new Uri(media).AbsoluteUri);
+				View(main).SelectItem(item);
+				UpdateItemMenu(main);
+				Assert.False(Field<ToolStripMenuItem>(main, "formatMenuItem").Available);
+				Field<ToolStripMenuItem>(main, "playMenuItem").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
+				Field<ToolStripMenuItem>(main, "cancelMenuItem").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Paused));
+				// The helper takes a paused row off its queue on a thread of its own; resume comes after that.
+				WaitFor(() => false, 1);
+				UpdateItemMenu(main);
+				Field<ToolStripMenuItem>(main, "retryAllMenuItem").PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
+
+				// The downloaded file is offered and opened with what opens it: here it is a script that the system runs.
+				string output = ((DliItemInfo)item.UserData).OutputFileNameAfterDownloading;
+				System.Diagnostics.Process.Start("chmod", "+x " + output).WaitForExit();
+				UpdateItemMenu(main);
+				Field<ToolStripMenuItem>(main, "formatMenuItem").PerformClick();
+				Assert.True(WaitFor(() => File.Exists(Path.Combine(folder, "opened"))));
+				Field<ToolStripMenuItem>(main, "deleteMenuItem").PerformClick();
+				Assert.Empty(View(main).Items);
+				main.Close();
+			}
+		});
+	}
+
+	[Fact]
+	public void The_Downloads_menu_pauses_the_active_rows_and_resumes_the_paused_ones()
 	{
 		Slowly(() =>
 		{
@@ -159,17 +234,20 @@ public class DownloadTests
 			using (Main main = NewMain(folder))
 			{
 				DliItem item = Row(main, new Uri(MediaFile(folder, 400000)).AbsoluteUri);
-				View(main).SelectItem(item);
-				Field<ToolStripMenuItem>(main, "startMenuItem").PerformClick();
+				Field<Button>(main, "actionButton").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
-				Field<ToolStripMenuItem>(main, "cancelMenuItem").PerformClick();
+				ToolStripMenuItem pause = Field<ToolStripMenuItem>(main, "startMenuItem2"), resume = Field<ToolStripMenuItem>(main, "pauseMenuItem");
+				Open(main, "downloadsMenu");
+				Assert.True(pause.Enabled);
+				Assert.False(resume.Enabled);
+				pause.PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Paused));
 				// The helper takes a paused row off its queue on a thread of its own; resume comes after that.
 				WaitFor(() => false, 1);
-				Field<ToolStripMenuItem>(main, "resumeMenuItem").PerformClick();
+				Open(main, "downloadsMenu");
+				Assert.False(pause.Enabled);
+				resume.PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
-				Field<ToolStripMenuItem>(main, "deleteMenuItem").PerformClick();
-				Assert.Empty(View(main).Items);
 				main.Close();
 			}
 		});

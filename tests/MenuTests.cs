@@ -60,21 +60,28 @@ public class MenuTests
 			Assert.Equal(2, restarted.GetProvider().getInt(Main.PreferenceKeys.ConversionPriority.ToString()));
 	}
 
+	/// <summary>The tab the options dialog shows first when the action opens it (the dialog is then cancelled).</summary>
+	static string OpensOptionsOn(Action action)
+	{
+		TabPage selected = null;
+		OptionsForm shown = WhileShowing<OptionsForm>(action, f =>
+		{
+			selected = Field<TabControl>(f, "tabControl").SelectedTab;
+			Field<Button>(f, "cancelButton").PerformClick();
+		});
+		Assert.NotNull(shown);
+		return selected.Text;
+	}
+
 	[Fact]
-	public void Proxy_link_opens_the_options_on_the_proxy_tab()
+	public void Proxy_link_and_Activate_open_the_options_on_the_proxy_and_premium_tabs()
 	{
 		using (Main main = new Main())
 		{
-			TabPage selected = null;
-			OptionsForm shown = WhileShowing<OptionsForm>(() =>
+			Assert.Equal("Proxy", OpensOptionsOn(() =>
 				typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field<LinkLabel>(main, "proxyLink"),
-					new object[] { new LinkLabelLinkClickedEventArgs(Field<LinkLabel>(main, "proxyLink").Links[0]) }), f =>
-			{
-				selected = Field<TabControl>(f, "tabControl").SelectedTab;
-				Field<Button>(f, "cancelButton").PerformClick();
-			});
-			Assert.NotNull(shown);
-			Assert.Same(Field<TabPage>(shown, "proxyTabPage"), selected);
+					new object[] { new LinkLabelLinkClickedEventArgs(Field<LinkLabel>(main, "proxyLink").Links[0]) })));
+			Assert.Equal("Premium", OpensOptionsOn(() => Field<ToolStripMenuItem>(main, "menuItemActivated").PerformClick()));
 		}
 	}
 
@@ -104,16 +111,21 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void The_question_mark_button_opens_the_help_which_can_not_open_its_hidden_address()
+	{
+		using (Main main = new Main())
+		{
+			main.Show();
+			Assert.Contains("Could not open the help", Logged(() => Field<AlnoZa.Controls.ImageButton>(main, "helpButton").PerformClick()));
+			main.Close();
+		}
+	}
+
+	[Fact]
 	public void Report_log_runs_the_log_report_tool_which_is_not_installed()
 	{
 		using (Main main = new Main())
 			Assert.Contains("BRARENIALogReport", Logged(() => Field<ToolStripMenuItem>(main, "reportLogMenuItem").PerformClick()));
-	}
-
-	/// <summary>A menu's items are brought up to date as the program does it, when the menu opens.</summary>
-	static void Open(Main main, string menu)
-	{
-		typeof(ToolStripMenuItem).GetMethod("OnDropDownShow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field<ToolStripMenuItem>(main, menu), new object[] { EventArgs.Empty });
 	}
 
 	[Fact]
@@ -139,6 +151,23 @@ public class MenuTests
 			Open(main, "downloadsMenu");
 			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHasSelection").Enabled);
 			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHistory").Enabled);
+		}
+	}
+
+	[Fact]
+	public void A_settings_item_clicked_turns_its_setting_over_and_shows_it_at_the_next_opening()
+	{
+		using (Main main = new Main())
+		{
+			ToolStripMenuItem shutDown = Field<ToolStripMenuItem>(main, "menuItemShutDown");
+			Open(main, "settingsMenu");
+			Assert.False(shutDown.Checked);
+			shutDown.PerformClick();
+			Assert.True(main.GetProvider().getBool(Defs.PN.ShutDown.ToString()));
+			Open(main, "settingsMenu");
+			Assert.True(shutDown.Checked);
+			shutDown.PerformClick();
+			Assert.False(main.GetProvider().getBool(Defs.PN.ShutDown.ToString()));
 		}
 	}
 

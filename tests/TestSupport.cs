@@ -36,6 +36,12 @@ static class TestSupport
 		return main;
 	}
 
+	/// <summary>A menu's items are brought up to date as the program does it, when the menu opens.</summary>
+	internal static void Open(object main, string menu)
+	{
+		typeof(ToolStripMenuItem).GetMethod("OnDropDownShow", Private).Invoke(Field<ToolStripMenuItem>(main, menu), new object[] { EventArgs.Empty });
+	}
+
 	/// <summary>Lets the windows handle their messages (the helper's events come through them) until the test holds.</summary>
 	internal static bool WaitFor(Func<bool> done, int seconds = 20)
 	{

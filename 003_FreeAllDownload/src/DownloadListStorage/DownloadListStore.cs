@@ -1109,14 +1109,16 @@ namespace DownloadListStorage
 			}
 		}
 
+		/// <summary>The list holds a row.</summary>
 		public bool HasItems
 		{
-			get { return HasChanges(); }
+			get { return m_model.Count > 0; }
 		}
 
+		/// <summary>A download has ended: a finished row on the list, or one in the history read back.</summary>
 		public bool HasHistory
 		{
-			get { return HasCompletedItems(); }
+			get { return CompletedItems.Count > 0 || m_model.Exists(item => item.State == DliItem.ItemState.Completed); }
 		}
 
 		public bool HasFailedItems

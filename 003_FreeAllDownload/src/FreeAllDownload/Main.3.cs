@@ -66,6 +66,7 @@ namespace FreeAllDownload
                     this.handledItems.Add(current);
                 }
             }
+            this.OnAllDownloadsFinished();
         }
 
         /// <summary>

@@ -186,7 +186,7 @@ namespace FreeAllDownload
                     processedCount++;
                     item.State = DliItem.ItemState.Completed;
                     RefreshItem(item);
-                    ProcessDliItem(item);
+                    ProcessDownloadedItem(id);
                     return;
                 }
 
@@ -215,7 +215,7 @@ namespace FreeAllDownload
                     item.State = DliItem.ItemState.Completed;
                     RefreshItem(item);
                     OnItemCompleted(item);
-                    ProcessDliItem(item);
+                    ProcessDownloadedItem(id);
                 }
             }
 

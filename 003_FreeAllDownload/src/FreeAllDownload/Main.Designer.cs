@@ -159,8 +159,8 @@ namespace FreeAllDownload
 				this.ProgramMenuItem19, this.ProgramMenuItem20, this.ProgramMenuItem21, this.ProgramMenuItem22, this.ProgramMenuItem23,
 				this.ProgramMenuItem24, this.ProgramMenuItem25, this.ProgramMenuItem26, this.ProgramMenuItem27, this.ProgramMenuItem28);
 
-			this.startMenuItem2 = NewItem("Start"); this.pauseMenuItem = NewItem("Pause"); this.stopMenuItem = NewItem("Stop");
-			this.resumeMenuItem2 = NewItem("Resume"); this.removeMenuItem2 = NewItem("Remove"); this.retryMenuItem = NewItem("Retry failed");
+			this.startMenuItem2 = NewItem("Pause"); this.pauseMenuItem = NewItem("Resume"); this.stopMenuItem = NewItem("Stop");
+			this.resumeMenuItem2 = NewItem("Resume selected"); this.removeMenuItem2 = NewItem("Pause selected"); this.retryMenuItem = NewItem("Retry failed");
 			this.openFolderMenuItem2 = NewItem("Open folder"); this.menuItemHistory = NewItem("History");
 			this.menuItemHasItems = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
 			this.menuItemHasSelection = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
@@ -188,17 +188,17 @@ namespace FreeAllDownload
 			this.mainMenu.Items.AddRange(new ToolStripItem[] { this.downloadsMenu, this.settingsMenu, this.popularMenu, this.moreProgramsMenu, this.helpMenu });
 			this.MainMenuStrip = this.mainMenu;
 
-			this.startMenuItem = NewItem("Start"); this.retryAllMenuItem = NewItem("Retry failed");
+			this.startMenuItem = NewItem("Paste"); this.retryAllMenuItem = NewItem("Resume");
 			this.moveUpMenuItem = NewItem("Move up"); this.moveDownMenuItem = NewItem("Move down");
-			this.resumeMenuItem = NewItem("Resume"); this.cancelMenuItem = NewItem("Cancel");
+			this.resumeMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
 			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
-			this.Haxy6q70Eg = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Play");
+			this.Haxy6q70Eg = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
 			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
 			this.copyTitlesMenuItem = NewItem("Copy titles"); this.copyUrlsMenuItem = NewItem("Copy links");
 			this.browserMenuItem = NewItem("Open in browser");
 			this.itemMenu = new ContextMenuStrip(this.components);
-			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.resumeMenuItem, this.cancelMenuItem,
-				this.retryAllMenuItem, this.Haxy6q70Eg, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
+			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.cancelMenuItem, this.retryAllMenuItem,
+				this.resumeMenuItem, this.Haxy6q70Eg, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
 				this.formatMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
 				new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
@@ -207,20 +207,22 @@ namespace FreeAllDownload
 			// The download list's commands (Main.11).
 			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
 			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
-			this.playMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
+			this.playMenuItem.Click += new EventHandler(this.OnFormLoad);
+			this.formatMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
 			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
 			this.copyTitlesMenuItem.Click += new EventHandler(this.CopySelectedTitles);
 			this.copyUrlsMenuItem.Click += new EventHandler(this.CopySelectedUrls);
-			this.startMenuItem.Click += new EventHandler(this.OnFormLoad);
+			this.startMenuItem.Click += new EventHandler(this.OnDownloadButtonClick);
 			this.cancelMenuItem.Click += new EventHandler(this.HandleRemoveClicked);
-			this.resumeMenuItem.Click += new EventHandler(this.HandleSelectionChanged);
+			this.retryAllMenuItem.Click += new EventHandler(this.HandleSelectionChanged);
 			this.removeMenuItem.Click += new EventHandler(this.HandleItemActivated);
 			this.deleteMenuItem.Click += new EventHandler(this.HandleItemActivated);
 			this.clearMenuItem.Click += new EventHandler(this.HandleClearAllClicked);
-			this.removeMenuItem2.Click += new EventHandler(this.HandleItemActivated);
+			this.removeMenuItem2.Click += new EventHandler(this.RemoveSelectedItems);
 			this.menuItemHasItems.Click += new EventHandler(this.HandleClearAllClicked);
-			this.pauseMenuItem.Click += new EventHandler(this.HandleRemoveClicked);
-			this.resumeMenuItem2.Click += new EventHandler(this.HandleSelectionChanged);
+			this.startMenuItem2.Click += new EventHandler(this.HandleRemoveClicked);
+			this.pauseMenuItem.Click += new EventHandler(this.HandleSelectionChanged);
+			this.resumeMenuItem2.Click += new EventHandler(this.StopSelectedItems);
 			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleDownloadsChanged);
 			this.exportMenuItem.Click += new EventHandler(this.ExportItemList);
 			this.importMenuItem.Click += new EventHandler(this.ImportFromFile);
@@ -241,7 +243,7 @@ namespace FreeAllDownload
 
 			this.downloadView = new Dl2View { Location = new Point(12, 88), Size = new Size(776, 350),
 				Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, ContextMenuStrip = this.itemMenu };
-			this.closeButton = new ImageButton { Text = "×", Location = new Point(750, 2), Size = new Size(22, 22), Anchor = topRight };
+			this.closeButton = new ImageButton { Text = "×", Location = new Point(774, 4), Size = new Size(22, 22), Anchor = topRight };
 			this.emptyLabel = new Label { Text = "Copy a link to a video, then press Paste.", Location = new Point(0, 10), Size = new Size(400, 20),
 				TextAlign = ContentAlignment.MiddleCenter };
 			this.u8tyJRTyig = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
@@ -250,13 +252,13 @@ namespace FreeAllDownload
 			this.progressBar = new ProgressBar { Location = new Point(510, 4), Size = new Size(250, 18), Visible = false };
 			this.contentPanel = new Panel { Dock = DockStyle.Top, Height = 28, Visible = false };
 			this.contentPanel.Controls.AddRange(new Control[] { this.titleLabel, this.progressBar });
-			this.downloadView.Controls.AddRange(new Control[] { this.closeButton, this.contentPanel });
+			this.downloadView.Controls.Add(this.contentPanel);
 
 			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
 			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
 			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
 			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
-			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink });
+			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink, this.closeButton });
 			this.webBanner = new AdsHelper.WebBanner { Size = new Size(800, 60), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Visible = false };
 
 			this.refreshTimer = new Timer(this.components);
@@ -279,16 +281,16 @@ namespace FreeAllDownload
 			// Adding links, detection and download (Main.8, Main.9, Main.13).
 			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
 			this.actionButton.Click += new EventHandler(this.OnFormLoad);
-			this.startMenuItem2.Click += new EventHandler(this.OnFormLoad);
 			this.stopMenuItem.Click += new EventHandler(this.OnDownloadFinished);
 			this.retryMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.OnRowAction);
 			this.refreshTimer.Tick += new EventHandler(this.OnTimerTick2);
 			this.refreshTimer2.Tick += new EventHandler(this.OnTimerTick);
-			// The selected row's folder and the help (MainForm.cs).
+			// The selected row's folder and the help (MainForm.cs; "?" as F1, Main.Start).
 			this.openFolderMenuItem2.Click += new EventHandler(this.OnOpenOutputClick);
 			this.helpLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
 			this.helpLink2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
+			this.helpButton.Click += (sender, e) => this.OnHelpRequested();
 
 			// The options dialog (Main.14, Main.15) and the web pages of the Help menu (Main.14).
 			this.optionsMenuItem = NewItem("Options...");
@@ -323,6 +325,17 @@ namespace FreeAllDownload
 			this.menuItemOpenFolder.Click += new EventHandler(this.OpenOutputFolder);
 			this.fyonoSVpZA.Click += new EventHandler(this.OpenStorePage);
 			this.settingsMenu.DropDownOpening += new EventHandler(this.RefreshSettingsMenu);
+			// The Settings items check themselves and write the setting named by their Tag (Main.Settings).
+			this.menuItemAutoDownload.Tag = PreferenceKeys.AutoDownload.ToString(); this.menuItemShutDown.Tag = AlnoZa.AppFxApi.Defs.PN.ShutDown.ToString();
+			this.menuItemDownloadSubtitles.Tag = PreferenceKeys.DownloadSubtitles.ToString(); this.menuItemFullDetection.Tag = PreferenceKeys.FullDetection.ToString();
+			this.YcingDac59.Tag = PreferenceKeys.SkipDownloading.ToString();
+			foreach (ToolStripMenuItem setting in new[] { this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles, this.menuItemFullDetection, this.YcingDac59 })
+			{
+				setting.CheckOnClick = true;
+				setting.Click += new EventHandler(this.OnSettingsMenuItemClick);
+			}
+			// Activate opens the options on the Premium tab, where the key is entered (Main.Settings).
+			this.menuItemActivated.Click += new EventHandler(this.OnActivateClick);
 			this.helpMenu.DropDownOpening += new EventHandler(this.UpdateMenuEnabled);
 			this.downloadsMenu.DropDownOpening += new EventHandler(this.UpdateSelectionMenus);
 			this.downloadsMenu.DropDown.Closing += new ToolStripDropDownClosingEventHandler(this.OnMenuDropDownClosing);
@@ -372,7 +385,7 @@ namespace FreeAllDownload
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
 			// The window's start and layout (Main.12).
-			this.retryAllMenuItem.Click += new EventHandler(this.OnRetryClick);
+			this.resumeMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.Shown += new EventHandler(this.HandleFormShown);
 			this.HelpRequested += new HelpEventHandler(this.HandleHelpRequested);

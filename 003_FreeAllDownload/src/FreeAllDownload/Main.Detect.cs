@@ -197,7 +197,14 @@ namespace FreeAllDownload
 		/// <summary>A downloaded item goes to the history list kept by the store.</summary>
 		void OnItemCompleted(DliItem item) { (item.UserData as DliItemInfo).DownloadDate = DateTime.Now; }
 
-		void OnAllDownloadsFinished() { isCancelled = false; SysUtils.ActivateSystemSleep(); }
+		/// <summary>Every row has ended (downloaded, cancelled or failed).</summary>
+		void OnAllDownloadsFinished()
+		{
+			isCancelled = false;
+			SysUtils.ActivateSystemSleep();
+			// After the download's own step has ended: OK in the warning ends the program.
+			BeginInvoke(new MethodInvoker(ShowShutdownWarning));
+		}
 
 		void HideRemoveALLTimer(System.Windows.Forms.Timer timer, bool show) { timer.Enabled = show; }
 

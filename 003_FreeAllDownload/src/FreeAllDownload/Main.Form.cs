@@ -48,10 +48,10 @@ namespace FreeAllDownload
 
 		string GetDontAskAgainText() { return Strings.GetString("DontAskAgain"); }
 
-		// Main.10: the format command's caption for a video file and for an audio file; the text of a links file.
-		object tRvu6EIkbF4IIanvD0D() { return Strings.GetString("ConvertVideo"); }
+		// Main.10: the caption of the command that opens one downloaded file, for a video file and for an audio file; the text of a links file.
+		object tRvu6EIkbF4IIanvD0D() { return Strings.GetString("PlayVideo"); }
 
-		object m4ywuDImS8KtBOkldca() { return Strings.GetString("ConvertAudio"); }
+		object m4ywuDImS8KtBOkldca() { return Strings.GetString("PlayAudio"); }
 
 		object sjS86CIUuxTw60dTFSM(string path) { return File.ReadAllText(path); }
 

@@ -53,6 +53,20 @@ namespace FreeAllDownload
 
 		void ApplyRuntimeSetting(object setting) { }
 
+		/// <summary>A Settings menu item, checked or unchecked by the click, writes its setting (named by its Tag).</summary>
+		void OnSettingsMenuItemClick(object sender, EventArgs e)
+		{
+			ToolStripMenuItem item = (ToolStripMenuItem)sender;
+			GetProvider().set((string)item.Tag, item.Checked);
+		}
+
+		/// <summary>Help > Activate: the options open on the Premium tab, as the proxy link opens them on the Proxy tab.</summary>
+		void OnActivateClick(object sender, EventArgs e)
+		{
+			GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Premium);
+			OnSettingsClick(this, null);
+		}
+
 		/// <summary>The settings are written to their file.</summary>
 		void WriteProviderValues()
 		{
