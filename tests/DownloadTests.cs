@@ -233,7 +233,11 @@ public class DownloadTests
 			string folder = NewFolder();
 			using (Main main = NewMain(folder))
 			{
-				DliItem item = Row(main, new Uri(MediaFile(folder, 400000)).AbsoluteUri);
+				// A row detected when its link is added, as one from the command line: its download goes on from Enqueued.
+				string media = MediaFile(Directory.CreateDirectory(Path.Combine(folder, StringTable.StringTable.Get(10614))).FullName, 400000);
+				Call(main, "AddUrlsToQueue", media, false, false, true, false, false);
+				DliItem item = View(main).Items.Single();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Ready));
 				Field<Button>(main, "actionButton").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
 				ToolStripMenuItem pause = Field<ToolStripMenuItem>(main, "startMenuItem2"), resume = Field<ToolStripMenuItem>(main, "pauseMenuItem");

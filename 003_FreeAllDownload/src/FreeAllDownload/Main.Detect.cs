@@ -67,8 +67,9 @@ namespace FreeAllDownload
 				control.BeginInvoke(method, args);
 		}
 
-		/// <summary>A control that is disabled takes no updates.</summary>
-		bool IsControlBlocked(Control control) { return !control.Enabled && control.Visible; }
+		/// <summary>A control that is gone (its window closed) takes no updates. The action button is disabled while the
+		/// rows it started download, so being disabled does not block it.</summary>
+		bool IsControlBlocked(Control control) { return control.IsDisposed; }
 
 		/// <summary>A playlist's progress from its videos'.</summary>
 		float GetNativeScaleFactor(DliItem item, bool conversionNeeded) { return DownloadHelper.ComputeProgress(item, conversionNeeded); }
