@@ -226,7 +226,7 @@ public class DownloadTests
 	}
 
 	[Fact]
-	public void The_Downloads_menu_pauses_the_active_rows_and_resumes_the_paused_ones()
+	public void The_Downloads_menu_pauses_the_active_rows_and_resumes_or_stops_the_paused_ones()
 	{
 		Slowly(() =>
 		{
@@ -251,7 +251,16 @@ public class DownloadTests
 				Open(main, "downloadsMenu");
 				Assert.False(pause.Enabled);
 				resume.PerformClick();
-				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
+				float resumedAt = item.Progress;
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > resumedAt));
+
+				// Paused again, Stop ends it: the row waits again and its output is gone.
+				pause.PerformClick();
+				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Paused));
+				Open(main, "downloadsMenu");
+				Field<ToolStripMenuItem>(main, "stopMenuItem").PerformClick();
+				Assert.Equal(DliItem.ItemState.Ready, item.State);
+				Assert.False(File.Exists(((DliItemInfo)item.UserData).OutputFileNameAfterDownloading));
 				main.Close();
 			}
 		});
