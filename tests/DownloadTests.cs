@@ -26,7 +26,7 @@ public class DownloadTests
 	/// <summary>A row as a link is listed: ready, not yet detected.</summary>
 	static DliItem Row(Main main, string url)
 	{
-		DliItem item = new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };
+		DliItem item = new DliItem(url) { Title = url, State = DliItem.ItemState.Ready, UserData = new DliItemInfo() };
 		View(main).Items.Add(item);
 		// As AddUrlsToQueue does after adding a row: Download is enabled while a row can be downloaded.
 		Call(main, "RefreshToolbarState");
@@ -40,6 +40,19 @@ public class DownloadTests
 		new Random(1).NextBytes(data);
 		File.WriteAllBytes(path, data);
 		return path;
+	}
+
+	/// <summary>
+	/// A media file's link added through AddUrlsToQueue, as a pasted or command-line link is, and its row once detected.
+	/// IsSupportedUrl wants the hidden separator in a link: a path that holds its placeholder passes.
+	/// </summary>
+	static DliItem AddedLink(Main main, string folder, int size)
+	{
+		string media = MediaFile(Directory.CreateDirectory(Path.Combine(folder, StringTable.StringTable.Get(10614))).FullName, size);
+		Call(main, "AddUrlsToQueue", "see " + media, false, false, true, false, false);
+		DliItem item = View(main).Items.Single();
+		Assert.True(WaitFor(() => item.State == DliItem.ItemState.Ready));
+		return item;
 	}
 
 	static void RowAction(Main main, ListItemActionType action, DliItem item)
@@ -105,15 +118,11 @@ public class DownloadTests
 	public void A_pasted_link_is_listed_detected_with_its_default_tags_and_downloaded_to_the_videos_folder_when_none_is_chosen()
 	{
 		string folder = NewFolder();
-		// IsSupportedUrl wants the hidden separator in a link: a path that holds its placeholder passes.
-		string media = MediaFile(Directory.CreateDirectory(Path.Combine(folder, StringTable.StringTable.Get(10614))).FullName, 200000);
 		File.WriteAllText(Path.Combine(folder, "user-dirs.dirs"), "XDG_VIDEOS_DIR=\"" + Path.Combine(folder, "videos") + "\"\n");
 		using (Main main = NewMain(folder))
 		{
 			main.GetProvider().set(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString(), "");
-			Call(main, "AddUrlsToQueue", "see " + media, false, false, true, false, false);
-			DliItem item = View(main).Items.Single();
-			Assert.True(WaitFor(() => item.State == DliItem.ItemState.Ready));
+			DliItem item = AddedLink(main, folder, 200000);
 			Assert.Equal("clip", ((ConversionInfo)((DliItemInfo)item.UserData).ConvItem.Info).Title);
 
 			Field<Button>(main, "actionButton").PerformClick();
@@ -234,10 +243,7 @@ public class DownloadTests
 			using (Main main = NewMain(folder))
 			{
 				// A row detected when its link is added, as one from the command line: its download goes on from Enqueued.
-				string media = MediaFile(Directory.CreateDirectory(Path.Combine(folder, StringTable.StringTable.Get(10614))).FullName, 400000);
-				Call(main, "AddUrlsToQueue", media, false, false, true, false, false);
-				DliItem item = View(main).Items.Single();
-				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Ready));
+				DliItem item = AddedLink(main, folder, 400000);
 				Field<Button>(main, "actionButton").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
 				ToolStripMenuItem pause = Field<ToolStripMenuItem>(main, "startMenuItem2"), resume = Field<ToolStripMenuItem>(main, "pauseMenuItem");

@@ -64,7 +64,7 @@ public class StartTests
 			// 4003: a row that failed because other items were halted; it comes first, so a retry of it would start first.
 			string halted = new Uri(Path.Combine(folder, "halted.mp4")).AbsoluteUri, media = Path.Combine(folder, "clip.mp4");
 			DliItem haltedRow = new DliItem(halted) { Title = halted, State = DliItem.ItemState.Failed, UserData = new DliItemInfo { LastError = 4003 } };
-			DliItem row = new DliItem(new Uri(media).AbsoluteUri) { Title = media, State = DliItem.ItemState.Ready, Checked = true, UserData = new DliItemInfo() };
+			DliItem row = new DliItem(new Uri(media).AbsoluteUri) { Title = media, State = DliItem.ItemState.Ready, UserData = new DliItemInfo() };
 			Field<Dl2View>(main, "downloadView").Items.Add(row);
 			typeof(Main).GetMethod("RefreshToolbarState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
 			Field<Button>(main, "actionButton").PerformClick();
