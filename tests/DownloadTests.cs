@@ -343,14 +343,14 @@ public class DownloadTests
 		string folder = NewFolder();
 		using (Main main = NewMain(folder))
 		{
-			Clipboard.SetText(new Uri(MediaFile(folder, 1000)).AbsoluteUri);
+			Clipboard.SetText("https://example.com/watch?v=1");
 			string message = null;
 			Timer answer = new Timer { Interval = 200 };
 			answer.Tick += (s, e) =>
 			{
 				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
 				{
-					message = box.Text;
+					message = box.Text + "|" + string.Join("", PresetsTests.MessageText(box));
 					box.Close();
 				}
 			};
@@ -360,7 +360,7 @@ public class DownloadTests
 
 			// The separator an address must hold is a hidden string; with its placeholder no link passes, and the
 			// "no valid links" notice (captioned Confirm) is shown.
-			Assert.Equal("Confirm", message);
+			Assert.Equal("Confirm|No link that can be downloaded was found.", message);
 			Assert.Empty(View(main).Items);
 			main.Close();
 		}

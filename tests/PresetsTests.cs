@@ -150,14 +150,14 @@ public class PresetsTests
 				dialog.Close();
 			}, () => Call(main, "StartTagAnalysis", convItem));
 
-			Assert.Equal(new[] { "Information|TagsNotFound" }, messages);
+			Assert.Equal(new[] { "Information|No tags were found for this file." }, messages);
 			Assert.Equal("Song", tags.Title);
 			main.Close();
 		}
 	}
 
 	/// <summary>The text of a message box window.</summary>
-	static IEnumerable<string> MessageText(Form box)
+	internal static IEnumerable<string> MessageText(Form box)
 	{
 		FieldInfo text = box.GetType().GetField("msgbox_text", Private);
 		return text == null ? box.Controls.OfType<Label>().Select(l => l.Text) : new[] { (string)text.GetValue(box) };

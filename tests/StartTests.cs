@@ -27,6 +27,17 @@ public class StartTests
 	}
 
 	[Fact]
+	public void The_status_line_fills_its_template_with_the_edition()
+	{
+		using (Main main = NewMainWithOutputFolder(NewFolder()))
+		{
+			main.Show();
+			Assert.Equal("Copy a link to a video on any video site and click Paste.", Field<Label>(main, "statusLabel").Text);
+			main.Close();
+		}
+	}
+
+	[Fact]
 	public void Resizing_fits_the_list_above_the_status_bar_and_centres_the_hint_on_it()
 	{
 		using (Main main = NewMainWithOutputFolder(NewFolder()))
