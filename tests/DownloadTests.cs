@@ -350,7 +350,7 @@ public class DownloadTests
 			{
 				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
 				{
-					message = box.Text + "|" + string.Join("", PresetsTests.MessageText(box));
+					message = box.Text + "|" + string.Join("", MessageText(box));
 					box.Close();
 				}
 			};

@@ -156,13 +156,6 @@ public class PresetsTests
 		}
 	}
 
-	/// <summary>The text of a message box window.</summary>
-	internal static IEnumerable<string> MessageText(Form box)
-	{
-		FieldInfo text = box.GetType().GetField("msgbox_text", Private);
-		return text == null ? box.Controls.OfType<Label>().Select(l => l.Text) : new[] { (string)text.GetValue(box) };
-	}
-
 	[Fact]
 	public void Get_tags_looks_up_each_finished_file_and_writes_its_tags_into_the_converted_file()
 	{

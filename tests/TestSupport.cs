@@ -15,6 +15,13 @@ static class TestSupport
 
 	internal static T Field<T>(object owner, string name) { return (T)owner.GetType().GetField(name, Private).GetValue(owner); }
 
+	/// <summary>The text of a message box window.</summary>
+	internal static IEnumerable<string> MessageText(Form box)
+	{
+		FieldInfo text = box.GetType().GetField("msgbox_text", Private);
+		return text == null ? box.Controls.OfType<Label>().Select(l => l.Text) : new[] { (string)text.GetValue(box) };
+	}
+
 	/// <summary>Calls a private method; what it throws comes out as it is.</summary>
 	internal static object Call(object owner, string method, params object[] args)
 	{
