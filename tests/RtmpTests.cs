@@ -78,10 +78,16 @@ namespace Tests
         {
             var mgr = new RtmpDownloadMgr();
             mgr.initialize(null);
-            ulong called = 0;
-            mgr.SendRtmpPacketEvent = (response, downloadId, socket, type, size, request, bufferSize) => { called = downloadId; return 0; };
-            ulong id = mgr.startDownload("key", "rtmp://localhost/a", "a", "a.flv", 1);
+            ulong called = 0, id = 0;
+            mgr.SendRtmpPacketEvent = (response, downloadId, socket, type, size, request, bufferSize) =>
+            {
+                called = downloadId;
+                response[0] = (sbyte)'o';
+                return 0;
+            };
+            string engine = EngineOutput(() => id = mgr.startDownload("key", "rtmp://localhost/a", "a", "a.flv", 1));
             Assert.Equal(id, called);
+            Assert.Contains("answered 0, response \"o\"", engine);
             mgr.uninitialize();
         }
 

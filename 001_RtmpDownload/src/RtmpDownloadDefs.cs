@@ -66,10 +66,11 @@ namespace RtmpDownload
         public delegate void RtmpDownloadOptionsChanged_EventHandler(UInt64 downloadId, Int32 param);
         /// <summary>
         /// The native caller owns the request buffer, so it comes in as an IntPtr; the response
-        /// array is marshalled as a plain pointer and sized by responseBufferSize.
+        /// array is marshalled as a plain pointer, sized by responseBufferSize and copied back to the
+        /// engine when the handler returns.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate Int32 SendRtmpPacket_EventHandler([MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 6)] SByte[] response,
+        public delegate Int32 SendRtmpPacket_EventHandler([In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 6)] SByte[] response,
                                                           UInt64 downloadId, Int32 socket, Int32 packetType,
                                                           Int32 requestSize, IntPtr request,
                                                           Int32 responseBufferSize);

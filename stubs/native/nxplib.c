@@ -136,8 +136,9 @@ int hrtmp_startDownload(uint64_t *downloadId, const tchar *key, const tchar *url
     if (packets.sendRtmpPacket) {
         int8_t response[256] = {0}, request[1] = {0};
         int32_t answer = packets.sendRtmpPacket(response, d->id, -1, 0, 0, request, sizeof response);
-        fprintf(stderr, "nxplib: send-packet callback of %llu answered %d%s\n", (unsigned long long)d->id,
-                answer, answer == -1 ? " (default action)" : "");
+        fprintf(stderr, "nxplib: send-packet callback of %llu answered %d%s, response \"%.*s\"\n",
+                (unsigned long long)d->id, answer, answer == -1 ? " (default action)" : "",
+                (int)sizeof response, (const char *)response);
     }
     return SUCCESS;
 }
