@@ -497,8 +497,8 @@ namespace RtmpDownload
 										// The Win32 error is read immediately, before any other
 										// call can overwrite it.
 										int errCode = Marshal.GetLastWin32Error();
-										// freeDll returns early while opened is false, so at this
-										// point this call releases nothing.
+										// No module is loaded at this point, so this call
+										// releases nothing.
 										freeDll();
 										StringBuilder strBuild = new StringBuilder();
 										strBuild.Append("Dll '");
@@ -564,12 +564,12 @@ namespace RtmpDownload
 				}
 
 				/// <summary>
-				/// Releases nothing unless a load fully completed. The module is freed before the
+				/// Releases nothing unless a module is loaded. The module is freed before the
 				/// cached procedures are cleared and before opened is reset.
 				/// </summary>
 				public void freeDll()
 				{
-						if (!isDllLoaded())
+						if (!isDllLoaded() && hDllModule.ToInt64() == 0)
 								return;
 
 						if (hDllModule.ToInt64() != 0)
@@ -674,7 +674,7 @@ namespace RtmpDownload
 
 				//typedef int (*GET_DOWNLOAD_OUTPUT)(unsigned __int64 downloadId, const _TCHAR* buffer, int& bufferSize);
 				[UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
-				private delegate int TGetDownloadOutput(UInt64 downloadId, [MarshalAs(UnmanagedType.LPArray)]
+				private delegate int TGetDownloadOutput(UInt64 downloadId, [In, Out, MarshalAs(UnmanagedType.LPArray)]
             char[] buffer, ref int bufferSize);
 
 				//typedef int (*GET_DOWNLOAD_PROGRESS)(unsigned __int64 downloadId, float& progress);
@@ -689,13 +689,13 @@ namespace RtmpDownload
 				//typedef int (*GET_DOWNLOAD_TITLE)(unsigned __int64 downloadId, const _TCHAR* buffer, int& bufferSize);
 				[UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
 				private delegate int TGetDownloadTitle(UInt64 downloadId,
-            [MarshalAs(UnmanagedType.LPArray)]
+            [In, Out, MarshalAs(UnmanagedType.LPArray)]
             char[] buffer, ref int bufferSize);
 
 				//typedef int (*GET_DOWNLOAD_URL)(unsigned __int64 downloadId, const _TCHAR* buffer, int& bufferSize);
 				[UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
 				private delegate int TGetDownloadUrl(UInt64 downloadId,
-            [MarshalAs(UnmanagedType.LPArray)]
+            [In, Out, MarshalAs(UnmanagedType.LPArray)]
             char[] buffer, ref int bufferSize);
 
 				//typedef int (*IS_3RDPARTY_PLUGIN_INSTALLED)(bool& installed);
