@@ -55,6 +55,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadLeavesArtworkAdjustmentOff()
+        {
+            string file = Flac("song.flac");
+            var info = Tags();
+            using (var wide = new Bitmap(2, 1)) { wide.Save(info.ArtworkFileName, ImageFormat.Png); }
+            byte[] cover = File.ReadAllBytes(info.ArtworkFileName);
+            var writer = new MediaTagsWriter();
+            writer.SetOptions(false, 0);
+            writer.Write(file, info);
+            File.Delete(writer.Read(file).ArtworkFileName);
+            writer.Write(file, info);
+            Assert.Equal(cover, File.ReadAllBytes(info.ArtworkFileName));
+        }
+
+        [Fact]
         public void UntaggableFormatIsLeftUntouched()
         {
             // MPEG audio that TagLib could tag, under an extension the program does not tag.

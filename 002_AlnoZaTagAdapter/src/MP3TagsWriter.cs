@@ -16,9 +16,9 @@ namespace AlnoZa.TagAdapter
 			{
 				using (TagLib.File video = TagLib.File.Create(fileName))
 				{
-                    // Passing false here means a missing ID3v2 tag is never created, and the file
-                    // is rejected by the throw below.
-                    var tag = video.GetTag(TagTypes.Id3v2, false) as TagLib.Id3v2.Tag;
+                    // Passing true here creates a missing ID3v2 tag, so a file without one gets
+                    // its tags too.
+                    var tag = video.GetTag(TagTypes.Id3v2, true) as TagLib.Id3v2.Tag;
 					if (tag == null) { throw new NullReferenceException("ID3 tags not found in " + fileName); }
 					// Existing frames are removed, so any field that info leaves empty ends up
 					// cleared in the file.

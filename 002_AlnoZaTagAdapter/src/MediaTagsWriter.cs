@@ -290,6 +290,7 @@ namespace AlnoZa.TagAdapter
                 {
                     fileInfo = new TagsInfo();
                     fileInfo.Title = Path.GetFileNameWithoutExtension(fileName);
+                    getTagger().CloseFile();
                     return fileInfo;
                 }
 
@@ -301,13 +302,16 @@ namespace AlnoZa.TagAdapter
                     // "tmp_cover417.png", using a suffix from 100 to 998.
                     string filePath = string.Format("{0}tmp_cover{1}.png", FileUtils.GetMyVideoFolderPath(), new Random().Next(100, 999));
                     sImgPath = getArtworkSaver().SaveAttachedPictureToFile(filePath, false);
-                    adjustArtwork = true;
                 }
             }
             catch (Exception ex)
             {
                 // Any open or read failure returns an empty TagsInfo instead of throwing.
                 Log.Error(string.Format("Failed to tagger.OpenFile()/GetSimpleMediaTags(): {0}", ex.Message));
+                if (getTagger() != null && getTagger().IsFileOpened() != 0)
+                {
+                    getTagger().CloseFile();
+                }
                 return new TagsInfo();
             }
 
