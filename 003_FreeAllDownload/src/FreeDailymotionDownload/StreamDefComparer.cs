@@ -76,11 +76,12 @@ namespace FreeDailymotionDownload
             {
                 int diffRes = 0;
 
-                // Formats at or below zero sort as smallest before negation: x at 0 gives -1, any
-                // other pair with a non-positive format gives 1.
+                // Formats at or below zero before negation: x at 0 gives -1, y at 0 gives 1, a
+                // negative format counts as larger than a positive one, and of two negative ones
+                // the higher gives -1.
                 if ((int)x.VideoFormat <= 0 || (int)y.VideoFormat <= 0)
                 {
-                    diffRes = ((int)x.VideoFormat == 0) ? -1 : 1;
+                    diffRes = ((int)x.VideoFormat == 0 || (int)y.VideoFormat < 0 && (int)x.VideoFormat > (int)y.VideoFormat) ? -1 : 1;
                 }
                 else
                 {

@@ -58,9 +58,10 @@ namespace StreamComparers
             } else if (VideoFormatFirst()) {
                 if (x.VideoFormat != y.VideoFormat) {
                     // A format value of zero or below on either side overrides the normal format
-                    // ranking. When only y is zero, x is placed after it.
+                    // ranking: zero counts as smaller than any other, a negative value as larger
+                    // than a positive one, and of two negative values the higher as smaller.
                     if (x.VideoFormat <= 0 || y.VideoFormat <= 0) {
-                        result = x.VideoFormat == 0 ? -1 : 1;
+                        result = x.VideoFormat == 0 || y.VideoFormat < 0 && x.VideoFormat > y.VideoFormat ? -1 : 1;
                     } else {
                         // A higher format value gives -1, so higher formats rank before lower ones
                         // before the final sign flip.

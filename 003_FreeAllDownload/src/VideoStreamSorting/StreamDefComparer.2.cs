@@ -63,10 +63,10 @@ namespace VideoStreamSorting
 			{
 				if (e.VideoFormat != m.VideoFormat)
 				{
-					// A format value of zero or below on either side ranks e first only when e's
-					// format is exactly zero.
+					// A format value of zero ranks first, a negative one after every positive one,
+					// and of two negative ones the higher ranks first.
 					if ((int)e.VideoFormat <= 0 || (int)m.VideoFormat <= 0)
-						result = ((int)e.VideoFormat == 0) ? -1 : 1;
+						result = ((int)e.VideoFormat == 0 || (int)m.VideoFormat < 0 && (int)e.VideoFormat > (int)m.VideoFormat) ? -1 : 1;
 					else
 						result = ((int)e.VideoFormat > (int)m.VideoFormat) ? -1 : 1;
 				}

@@ -130,9 +130,9 @@ namespace VideoStreamSorting
                 return 1;
             }
 
-            // A zero format on the first argument sorts that argument first. In every other case
-            // here the first argument sorts after the second.
-            if (e.VideoFormat == 0)
+            // A zero format sorts first, a negative one after every positive one, and of two
+            // negative ones the higher counts as smaller, as of two positive ones.
+            if (e.VideoFormat == 0 || m.VideoFormat < 0 && e.VideoFormat > m.VideoFormat)
             {
                 return -1;
             }

@@ -101,8 +101,9 @@ namespace rOgGvTpBALUNd6A00o
                     result = x.VideoFormat > y.VideoFormat ? -1 : 1;
                 } else {
                     // Formats differ and at least one is not positive; a format of 0 counts as
-                    // smaller, and 0 with 0 cannot reach here.
-                    result = x.VideoFormat == 0 ? -1 : 1;
+                    // smaller, a negative one as larger than a positive one, and of two negative
+                    // ones the higher as smaller; 0 with 0 cannot reach here.
+                    result = x.VideoFormat == 0 || y.VideoFormat < 0 && x.VideoFormat > y.VideoFormat ? -1 : 1;
                 }
             } else {
                 if (this.SortByFrameHeight) {

@@ -90,11 +90,12 @@ namespace App.Media.Sorting
                 if (x.VideoFormat != y.VideoFormat)
                 {
                     // A stream whose format value is zero or negative is handled apart from the
-                    // numeric ranking; when x is exactly 0 it counts as smaller, otherwise x
-                    // counts as larger, even when x is negative.
+                    // numeric ranking; a format of 0 counts as smaller than any other, a negative
+                    // one as larger than any positive one, and of two negative ones the higher
+                    // counts as smaller.
                     if ((int)x.VideoFormat <= 0 || (int)y.VideoFormat <= 0)
                     {
-                        if ((int)x.VideoFormat == 0)
+                        if ((int)x.VideoFormat == 0 || (int)y.VideoFormat < 0 && (int)x.VideoFormat > (int)y.VideoFormat)
                         {
                             s = -1;
                         }
