@@ -51,7 +51,7 @@ namespace FreeAllDownload
                 diResultSubItemInfo = diResultSubItem.UserData as AlnoZa.Utils.DliItemInfo;
                 diResultSubItemInfo.DownloadSpeed = 0;
                 diResultSubItemInfo.LastError = (uint)error_code;
-                if (string.IsNullOrEmpty(diResultItemInfo.LastErrorMessage))
+                if (string.IsNullOrEmpty(diResultSubItemInfo.LastErrorMessage))
                 {
                     // A message resolved from the error code takes priority. The generic
                     // downloading error is used only when nothing resolves.
@@ -193,6 +193,7 @@ namespace FreeAllDownload
             {
                 RemoveItem(diItem, false);
                 AddUrlsToQueue(iteminfo.OriginalUrl, false, true, true, false, false);
+                return;
             }
 
             // Metadata lines must come first. The first line not starting with '$' ends the scan.
@@ -225,7 +226,7 @@ namespace FreeAllDownload
 
                     // A thumbnail URL starting with this prefix gets another string put in front
                     // of it.
-                    if (thumbnail_url.StartsWith(StringTable.StringTable.GetString(11702)))
+                    if (thumbnail_url != null && thumbnail_url.StartsWith(StringTable.StringTable.GetString(11702)))
                         thumbnail_url = StringTable.StringTable.GetString(11710) + thumbnail_url;
                 }
             }
@@ -244,7 +245,7 @@ namespace FreeAllDownload
 
             RefreshItemView(diItem);
 
-            if (playlist_content_utf8.Length > 0)
+            if (!string.IsNullOrEmpty(playlist_content_utf8))
                 playlistUrls = new List<string>((IEnumerable<string>)SplitText(playlist_content_utf8, ListToArray(separators), StringSplitOptions.RemoveEmptyEntries));
 
             // No playlist entries means detection failed. The component error code is mapped to an
