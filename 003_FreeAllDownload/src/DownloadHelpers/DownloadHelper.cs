@@ -93,12 +93,14 @@ namespace DownloadHelpers {
             }
             try {
                 Uri m = new Uri(((DliItem) e).ThumbnailUrl);
-                WebClient o = new WebClient();
-                Image u = null;
-                Stream v = o.OpenRead(m);
-                u = Image.FromStream(v);
-                ((DliItem) e).Thumbnail = u.AdjustYouTubeThumbnail((uint) 70, (uint) 40);
-                u.Dispose();
+                using(WebClient o = new WebClient()) {
+                    Image u = null;
+                    using(Stream v = o.OpenRead(m)) {
+                        u = Image.FromStream(v);
+                        ((DliItem) e).Thumbnail = u.AdjustYouTubeThumbnail((uint) 70, (uint) 40);
+                        u.Dispose();
+                    }
+                }
             } catch(Exception w) {
                 string x = w.Message;
                 ((DliItem) e).Thumbnail = null;
@@ -581,7 +583,7 @@ namespace DownloadHelpers {
             double o = RoundDouble(e / 1048576.0, 1);
             double u = o / 1024d;
             bool v = u >= 1;
-            string w = string.Format(StringTable.StringTable.Rxx9ut6beS(59826), m && e > 0 ? StringTable.StringTable.Rxx9ut6beS(59868) : "", o - (int) o == 0 ? 0 : 1);
+            string w = string.Format(StringTable.StringTable.Rxx9ut6beS(59826), m && e > 0 ? StringTable.StringTable.Rxx9ut6beS(59868) : "", (v ? u : o) % 1 == 0 ? 0 : 1);
             return string.Format(w, v ? u : o, v ? StringTable.StringTable.Rxx9ut6beS(59884) : StringTable.StringTable.Rxx9ut6beS(59876));
         }
 
@@ -604,9 +606,10 @@ namespace DownloadHelpers {
         internal static void OpenForumPage(object e) {
             string m = (string) ConcatThreeStrings(BrareniaUrls.CompanyRootUrl, BrareniaUrls.ForumsUrlPart, StringTable.StringTable.Rxx9ut6beS(59892));
             List<string> o = SplitList(e);
+            int v = 0;
             foreach(string u in o) {
                 m = m + u;
-                if(o.IndexOf(u) < GetListCount(o) - 1) {
+                if(v++ < GetListCount(o) - 1) {
                     m = m + StringTable.StringTable.Rxx9ut6beS(59922);
                 }
             }
@@ -741,7 +744,7 @@ namespace DownloadHelpers {
             } else if(y.AdditionalParams.Equals(SpecialPresetParams) || y.VideoHeight == 0 || y.VideoWidth == 0) {
                 AlnoZa.Utils.VssHelpers.StreamDef ac = u.StreamDefs[u.StreamDefs.Count - 1];
                 foreach(AlnoZa.Utils.VssHelpers.StreamDef ad in u.StreamDefs) {
-                    if(ad.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && ac.Size < ad.Size) {
+                    if(ad.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && (ac.VideoFormat != dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO || ac.Size < ad.Size)) {
                         ac = ad;
                     }
                 }

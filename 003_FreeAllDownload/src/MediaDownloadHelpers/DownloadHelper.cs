@@ -41,7 +41,7 @@ namespace MediaDownloadHelpers
         internal static readonly string ConversionSuffix = StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64796);
         private static string BestQualityParams = StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64834);
 
-        internal static bool ContainsExcludedWord(string text)
+        internal static bool HasNoExcludedWords(string text)
         {
             foreach (string word in ExcludedWords)
             {
@@ -117,11 +117,14 @@ namespace MediaDownloadHelpers
             try
             {
                 Uri uri = new Uri(item.ThumbnailUrl);
-                WebClient client = new WebClient();
-                Image image = Image.FromStream(client.OpenRead(uri));
-                item.Thumbnail = GraphicsUtils.AdjustYouTubeThumbnail(image, 70, 40);
-                image.Dispose();
-                image = null;
+                using (WebClient client = new WebClient())
+                using (Stream stream = client.OpenRead(uri))
+                {
+                    Image image = Image.FromStream(stream);
+                    item.Thumbnail = GraphicsUtils.AdjustYouTubeThumbnail(image, 70, 40);
+                    image.Dispose();
+                    image = null;
+                }
             }
             catch (Exception)
             {
@@ -675,7 +678,7 @@ namespace MediaDownloadHelpers
 
         /// <summary>
         /// Megabytes are rounded to one decimal place before the gigabyte value is derived. The
-        /// decimal count comes from the megabyte value: 5767168 bytes gives 5.5 MB and asks for one
+        /// decimal count comes from the value shown: 5767168 bytes gives 5.5 MB and asks for one
         /// decimal. The approximate marker is never shown for a size of 0.
         /// </summary>
         internal static string FormatFileSize(ulong size, bool approximate)
@@ -683,7 +686,7 @@ namespace MediaDownloadHelpers
             double megabytes = Math.Round(size / 1048576.0, 1);
             double gigabytes = megabytes / 1024d;
             bool useGigabytes = gigabytes >= 1d;
-            string format = string.Format(StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64184), approximate && size > 0ul ? StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64226) : "", megabytes - (int)megabytes == 0d ? 0 : 1);
+            string format = string.Format(StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64184), approximate && size > 0ul ? StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64226) : "", (useGigabytes ? gigabytes : megabytes) % 1 == 0d ? 0 : 1);
             return string.Format(format, useGigabytes ? gigabytes : megabytes, useGigabytes ? StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64242) : StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64234));
         }
 
@@ -708,10 +711,11 @@ namespace MediaDownloadHelpers
             // the last one.
             string url = BrareniaUrls.CompanyRootUrl + BrareniaUrls.ForumsUrlPart + StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64250);
             List<string> parts = SplitForumLinkParts(topicPath);
+            int index = 0;
             foreach (string part in parts)
             {
                 url += part;
-                if (parts.IndexOf(part) < parts.Count - 1)
+                if (index++ < parts.Count - 1)
                     url += StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(64280);
             }
             NetUtils.OpenUrlInBrowser(url);
@@ -860,12 +864,12 @@ namespace MediaDownloadHelpers
             // through to the size-matching search below.
             if (preset.AdditionalParams.Equals(BestQualityParams) || preset.VideoHeight == 0 || preset.VideoWidth == 0)
             {
-                // The candidate starts as the last stream, which may not be audio; the check below
-                // rejects it if no audio stream replaced it.
+                // The candidate starts as the last stream, which may not be audio; any audio stream
+                // replaces a candidate that is not audio, and the check below rejects it if none did.
                 VssHelpers.StreamDef bestAudio = info.StreamDefs[info.StreamDefs.Count - 1];
                 foreach (VssHelpers.StreamDef stream in info.StreamDefs)
                 {
-                    if (stream.VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && bestAudio.Size < stream.Size)
+                    if (stream.VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && (bestAudio.VideoFormat != WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO || bestAudio.Size < stream.Size))
                         bestAudio = stream;
                 }
                 if (bestAudio.VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)

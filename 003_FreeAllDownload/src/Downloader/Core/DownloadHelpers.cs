@@ -97,13 +97,15 @@ namespace Downloader.Core
 					try
 					{
 						Uri thumbnailUri = new Uri(((AlnoZa.Utils.DliItem)item).ThumbnailUrl);
-						System.Net.WebClient client = new System.Net.WebClient();
-						System.Drawing.Image image = (System.Drawing.Image)ImageFromStream(OpenReadStream(client, thumbnailUri));
-
-						((AlnoZa.Utils.DliItem)item).Thumbnail = AlnoZa.Utils.GraphicsUtils.AdjustYouTubeThumbnail(image, 70, 40);
-						// The source image is disposed after the adjusted 70 by 40 copy is made.
-						// The stream from OpenRead is not closed here.
-						DisposeImage(image);
+						using (System.Net.WebClient client = new System.Net.WebClient())
+						using (System.IO.Stream stream = (System.IO.Stream)OpenReadStream(client, thumbnailUri))
+						using (System.Drawing.Image image = (System.Drawing.Image)ImageFromStream(stream))
+						{
+							((AlnoZa.Utils.DliItem)item).Thumbnail = AlnoZa.Utils.GraphicsUtils.AdjustYouTubeThumbnail(image, 70, 40);
+							// The source image is disposed after the adjusted 70 by 40 copy is made,
+							// and the stream from OpenRead is closed with the client.
+							DisposeImage(image);
+						}
 					}
 					catch (Exception)
 					{
@@ -800,9 +802,9 @@ namespace Downloader.Core
 					bool useGigabytes = sizeInGigabytes >= 1;
 					// The inner format builds the outer format string. It inserts the approximate
 					// marker, only for a nonzero size, and picks 0 or 1 decimals depending on
-					// whether the megabyte value is whole. The outer format then inserts the
+					// whether the value shown is whole. The outer format then inserts the
 					// number and the unit.
-					return (string)FormatText(FormatText(StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64782), approximate && size > 0 ? StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64824) : "", sizeInMegabytes - (int)sizeInMegabytes == 0 ? 0 : 1), useGigabytes ? sizeInGigabytes : sizeInMegabytes, useGigabytes ? StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64840) : StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64832));
+					return (string)FormatText(FormatText(StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64782), approximate && size > 0 ? StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64824) : "", (useGigabytes ? sizeInGigabytes : sizeInMegabytes) % 1 == 0 ? 0 : 1), useGigabytes ? sizeInGigabytes : sizeInMegabytes, useGigabytes ? StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64840) : StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64832));
 				}
 
         /// <summary>
@@ -838,10 +840,11 @@ namespace Downloader.Core
 				{
 					string url = (string)ConcatThreeStrings(AlnoZa.Utils.DvsUrls.CompanyRootUrl, AlnoZa.Utils.DvsUrls.ForumsUrlPart, StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64848));
 					List<string> parts = SplitKeywords(keywords);
+					int index = 0;
 					foreach (string part in parts)
 					{
 						url = (string)ConcatStrings(url, part);
-						if (parts.IndexOf(part) < GetListCount(parts) - 1)
+						if (index++ < GetListCount(parts) - 1)
 						{
 							url = (string)ConcatStrings(url, StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(64878));
 						}
@@ -1044,13 +1047,14 @@ namespace Downloader.Core
 					}
 					else if ((preset.AdditionalParams).Equals((string)SpecialPresetParams) || preset.VideoHeight == 0 || preset.VideoWidth == 0)
 					{
-						// The search starts from the last stream and replaces it only with a
-						// larger audio stream. If no audio stream ends up chosen, the code falls
-						// through to ordinary preset matching below.
+						// The search starts from the last stream and replaces it with any audio
+						// stream while it is not audio, then only with a larger one. If no audio
+						// stream ends up chosen, the code falls through to ordinary preset matching
+						// below.
 						AlnoZa.Utils.VssHelpers.StreamDef audioStream = info.StreamDefs[info.StreamDefs.Count - 1];
 						foreach (AlnoZa.Utils.VssHelpers.StreamDef streamDef in info.StreamDefs)
 						{
-							if (streamDef.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && audioStream.Size < streamDef.Size)
+							if (streamDef.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO && (audioStream.VideoFormat != AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO || audioStream.Size < streamDef.Size))
 							{
 								audioStream = streamDef;
 							}
