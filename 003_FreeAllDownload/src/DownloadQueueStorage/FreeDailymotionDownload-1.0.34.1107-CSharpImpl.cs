@@ -274,14 +274,13 @@ namespace DownloadQueueStorage {
           if (log.IsWarningEnabled) {
             log.Warning(string.Format(StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(70302), ex.Message));
           }
-          // On failure, popularItems keeps whatever was read before the error. Only flatItems is
-          // cleared.
-          flatItems.Clear();
+          // On failure, whatever was read of popularItems before the error is dropped.
+          popularItems.Clear();
         } catch (Exception ex) {
           if (log.IsWarningEnabled) {
             log.Warning(string.Format(StringResources.ygFB6F6E1B84Fee8ri.SGU5Rmg5W6(70460), ex.Message));
           }
-          flatItems.Clear();
+          popularItems.Clear();
         }
       } finally {
         reader.Close();
