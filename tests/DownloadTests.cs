@@ -439,6 +439,30 @@ public class DownloadTests
 	}
 
 	[Fact]
+	public void Helper_ends_its_loop_when_the_last_queued_item_is_removed_before_it_takes_it()
+	{
+		VideoDownloadHelper helper = NewHelper(NewFolder());
+		DliItem item = new DliItem("file:///a.mp4") { UserData = new DliItemInfo() };
+		Exception error = null;
+		System.Threading.Thread loop = new System.Threading.Thread(() =>
+		{
+			try { Call(helper, "downloadItemsThread"); }
+			catch (Exception e) { error = e; }
+		});
+		lock (Field<object>(helper, "m_Lock"))
+		{
+			Field<List<DliItem>>(helper, "items").Add(item);
+			loop.Start();
+			// The loop has seen the item and waits for the queue's lock to take it; the item is removed meanwhile.
+			Assert.True(WaitFor(() => !helper.IsFinished && loop.ThreadState == System.Threading.ThreadState.WaitSleepJoin));
+			helper.RemoveTask(item);
+		}
+		Assert.True(loop.Join(5000));
+		Assert.Null(error);
+		Assert.True(WaitFor(() => helper.IsFinished));
+	}
+
+	[Fact]
 	public void A_renamed_playlist_row_gets_a_folder_of_its_title_under_the_output_folder()
 	{
 		string folder = NewFolder();

@@ -372,6 +372,9 @@ namespace FreeAllDownload
                 }
 
                 curTask = GetTask();
+                // Another thread may have emptied the queue since its count was read.
+                if (curTask == null)
+                    continue;
                 // The parent id is used for every event raised while this entry is processed.
                 curTaskID = (curTask.UserData as DliItemInfo).Id;
                 curItemIndex = 0;
