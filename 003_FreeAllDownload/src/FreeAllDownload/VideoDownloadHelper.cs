@@ -786,6 +786,9 @@ namespace FreeAllDownload
 
             try
             {
+                // If the streams could not be joined, the downloaded video goes back under its own name.
+                if (iRet != 0 && File.Exists(strVideoFilename))
+                    File.Copy(strVideoFilename, info.OutputFileNameAfterDownloading, true);
                 if (File.Exists(strVideoFilename))
                     File.Delete(strVideoFilename);
                 if (File.Exists(strAudioFilename))
@@ -840,6 +843,9 @@ namespace FreeAllDownload
 
             try
             {
+                // On an error the original download goes back under its own name.
+                if (iRet != 0 && File.Exists(strAudioFilename))
+                    File.Copy(strAudioFilename, info.OutputFileNameAfterDownloading, true);
                 if (File.Exists(strAudioFilename))
                     File.Delete(strAudioFilename);
             }
