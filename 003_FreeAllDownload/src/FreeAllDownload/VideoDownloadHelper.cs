@@ -280,8 +280,8 @@ namespace FreeAllDownload
 
         private StringBuilder GetGUID()
         {
-            // A length of zero also forces a new buffer, as it does right after a clear.
-            if (sGUID == null || sGUID.Length == 0)
+            // The buffer is made again only after the timer has released it.
+            if (sGUID == null)
                 sGUID = new StringBuilder(GUID_LENGTH);
             return sGUID;
         }
@@ -391,10 +391,10 @@ namespace FreeAllDownload
                     curData.StartDownloadTime = DateTime.Now;
                     foreach (DliItem it in curData.SubItems)
                     {
-                        // Returns at once, so isFinished and curTask keep their running values
-                        // after a stop in the middle of a playlist.
+                        // A stop in the middle of a playlist ends the loop below, which sets
+                        // isFinished and clears curTask.
                         if (stop)
-                            return;
+                            break;
                         // In ReDownloadOnlyFailed mode, failed sub-items run even if they are
                         // unchecked.
                         if (it.Checked || (it.State == DliItem.ItemState.Failed && mode == Mode.ReDownloadOnlyFailed))
