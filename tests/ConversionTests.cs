@@ -150,4 +150,21 @@ public class ConversionTests
 			main.Close();
 		}
 	}
+
+	[Fact]
+	public void A_bare_release_year_from_the_tag_look_up_is_taken_with_the_track_number()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			var dict = new AlnoZa.RockIdHelper.DictHelper();
+			Dictionary<string, string> entries = Field<Dictionary<string, string>>(dict, "Entries");
+			entries["ReleaseDate"] = "2011";
+			entries["TrackNumber"] = "7";
+			TagsInfo info = new TagsInfo();
+			Call(main, "FillTagsFromEntries", dict, info);
+			Assert.Equal("2011", info.Year);
+			Assert.Equal(7, info.Track);
+			main.Close();
+		}
+	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -117,12 +118,13 @@ namespace FreeAllDownload
 			
 			try
 			{
-				// Exceptions from tag filling are swallowed, including a parse failure of the
-				// release date or a failed artwork download, so the progress form still closes.
+				// Exceptions from tag filling, such as a failed artwork download, are logged and
+				// go no further, so the progress form still closes.
 				UpdateTagsInfoData(convItm.Info as TagsInfo, res, dict, false);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Log.Error("Failed to fill tags for " + convItm.OutFilePath + ": " + ex.Message);
 			}
 
 			if (tagsForm != null)
@@ -205,10 +207,14 @@ namespace FreeAllDownload
 			var date = dict.FindEntry(RockIdEntryIds.ReleaseDate.ToString()).GetValue();
 			if (!String.IsNullOrEmpty(date))
 			{
-				// DateTime.Parse uses the current culture and throws on text it cannot read. Only
-				// the year is kept.
-				DateTime dt = (DateTime.Parse(date));
-				info.Year = (dt.Year.ToString());
+				// A bare year is kept as it is; a date is read in the invariant culture, and text
+				// that is neither leaves the year unchanged. Only the year is kept.
+				DateTime dt;
+				int year;
+				if (Int32.TryParse(date, out year))
+					info.Year = (year.ToString());
+				else if (DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
+					info.Year = (dt.Year.ToString());
 			}
 			var trackNumber = dict.FindEntry(RockIdEntryIds.TrackNumber.ToString()).GetValue();
 			int v = 0;
@@ -226,6 +232,9 @@ namespace FreeAllDownload
 				// Load downloads the image synchronously on the UI thread.
 				artworkImage.Load(artworkUrl);
 				var artworkFilePath = SaveArtworkToFile(artworkImage.Image);
+				if (artworkImage.Image != null)
+					artworkImage.Image.Dispose();
+				artworkImage.Dispose();
 				// File.Exists returns false for the null that SaveArtworkToFile returns on any
 				// failure, so the artwork is simply skipped.
 				if (File.Exists(artworkFilePath))
