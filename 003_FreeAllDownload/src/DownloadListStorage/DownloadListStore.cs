@@ -1073,7 +1073,7 @@ namespace DownloadListStorage
 			// ParseDownloadDate reads back with the invariant culture.
 			if (item.State == DliItem.ItemState.Completed)
 			{
-				xmlWriter.WriteAttributeString(DownloadDateAttribute, info.DownloadDate.ToString(DateFormat));
+				xmlWriter.WriteAttributeString(DownloadDateAttribute, info.DownloadDate.ToString(DateFormat, System.Globalization.CultureInfo.InvariantCulture));
 				xmlWriter.WriteAttributeString(CultureAttribute, Thread.CurrentThread.CurrentUICulture.Name);
 			}
 

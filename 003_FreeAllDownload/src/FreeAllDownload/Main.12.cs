@@ -119,7 +119,8 @@ namespace FreeAllDownload
                     // Vertically centres the resized window on its screen's working area while
                     // keeping its left edge; e.g. a working area 1040 high and a saved height 640
                     // puts the top at 200.
-                    this.Location = new Point(this.Left, (Screen.GetWorkingArea(this.Location).Height - nSavedHeight) / 2);
+                    Rectangle workingArea = Screen.GetWorkingArea(this.Location);
+                    this.Location = new Point(this.Left, workingArea.Top + (workingArea.Height - nSavedHeight) / 2);
                 }
 
                 // The history form is placed 50 px right of and 120 px below this window.

@@ -286,7 +286,9 @@ namespace FreeAllDownload
 
                     foreach (DliItem subItem in info.CheckedSubItems)
                     {
-                        (subItem.UserData as DliItemInfo).IndexToAddToFileName = info.CheckedSubItems.IndexOf(subItem);
+                        (subItem.UserData as DliItemInfo).IndexToAddToFileName = GetProvider().getBool(PreferenceKeys.ReverseEnumeration.ToString())
+                            ? info.CheckedSubItems.Count - info.CheckedSubItems.IndexOf(subItem) - 1
+                            : info.CheckedSubItems.IndexOf(subItem);
                     }
                 }
                 else

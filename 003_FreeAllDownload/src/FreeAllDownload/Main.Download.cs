@@ -37,10 +37,10 @@ namespace FreeAllDownload
 
             //set playlist output folder
             string playlistFolderName = FileUtils.MakeSafeName(e.Title);
-            // TrimEnd removes any trailing run of the characters P, l, a, y, i, s, t, not the word
-            // as a unit, so a title "Best Hits Playlist" becomes "Best Hits " and a name ending in
-            // "...Stylist" also loses "ylist".
-            playlistFolderName = playlistFolderName.TrimEnd("Playlist".ToCharArray());
+            // A trailing word "Playlist" is removed as a unit, so a title "Best Hits Playlist"
+            // becomes "Best Hits " and other titles keep their letters.
+            if (playlistFolderName.EndsWith("Playlist"))
+                playlistFolderName = playlistFolderName.Substring(0, playlistFolderName.Length - "Playlist".Length);
 
             // When per-playlist folders are off, every sub-item writes straight into the main
             // output folder.
@@ -81,9 +81,9 @@ namespace FreeAllDownload
                 }
                 if (strLst.Count > 3)
                 {
-                    // A thumbnail beginning with "http" gets "https:" put in front of it; any
-                    // other value is used exactly as given.
-                    di.ThumbnailUrl = (strLst[3].StartsWith("http") ? "https:" : "") +
+                    // A thumbnail beginning with "//" (an address without its scheme) gets "https:"
+                    // put in front of it; any other value is used exactly as given.
+                    di.ThumbnailUrl = (strLst[3].StartsWith("//") ? "https:" : "") +
                         strLst[3];
                 }
                 di.State = DliItem.ItemState.Ready;

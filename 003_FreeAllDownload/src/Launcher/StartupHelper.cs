@@ -63,9 +63,9 @@ namespace Launcher
 						// In case of file association.
 						string url = args [ 1 ] ;
 						// Both checks are "not at position 0", so a link that contains either
-						// marker later on, or lacks one of them, is kept; only an argument that
-						// starts with both markers is dropped.
-						if ( IndexOfText ( url , StringTable. StringTable. Rxx9ut6beS ( 43368 ) ) != 0 || IndexOfText ( url , StringTable. StringTable. Rxx9ut6beS ( 43394 ) ) != 0 )
+						// marker later on, or none, is kept; an argument that starts with either
+						// marker is dropped.
+						if ( IndexOfText ( url , StringTable. StringTable. Rxx9ut6beS ( 43368 ) ) != 0 && IndexOfText ( url , StringTable. StringTable. Rxx9ut6beS ( 43394 ) ) != 0 )
 						{
 							mainForm . m_sUrlFromTheCommandLine = url ;
 						}
