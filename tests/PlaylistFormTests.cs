@@ -146,6 +146,20 @@ public class PlaylistFormTests
 	}
 
 	[Fact]
+	public void Unchecking_one_of_several_videos_to_do_does_not_tell_main()
+	{
+		DliItem playlist = Playlist("a", "b", "c");
+		Videos(playlist)[2].State = DliItem.ItemState.Completed;
+		DliItem told = null;
+		using (PlaylistForm form = NewForm())
+		{
+			form.CancelActionClick += (item, id) => told = item;
+			Show(form, playlist, f => Row(f, ListItemActionType.CheckClicked, Videos(playlist)[0], false));
+		}
+		Assert.Null(told);
+	}
+
+	[Fact]
 	public void Removing_selected_videos_takes_them_out_of_the_playlist()
 	{
 		DliItem playlist = Playlist("a", "b", "c", "d");
@@ -180,6 +194,28 @@ public class PlaylistFormTests
 			});
 		Assert.Equal(new[] { "a", "c" }, Videos(playlist).Select(v => v.Title));
 		Assert.Equal(new[] { "c" }, ((DliItemInfo)playlist.UserData).CheckedSubItems.Select(v => v.Title));
+	}
+
+	[Fact]
+	public void In_the_simple_list_removing_rows_found_by_a_search_or_none_left_takes_the_right_videos()
+	{
+		DliItem playlist = Playlist("a", "ab", "b", "bb");
+		PropsProvider settings = new PropsProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.txt"));
+		settings.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), true);
+		using (PlaylistForm form = new PlaylistForm(settings))
+			Show(form, playlist, f =>
+			{
+				ListView list = Field<ListView>(f, "itemListView");
+				Field<Control>(f, "searchBox").Text = "b";
+				Assert.Equal(new[] { "ab", "b", "bb" }, list.Items.Cast<ListViewItem>().Select(r => r.Text));
+				list.Items[0].Selected = list.Items[2].Selected = true;
+				Call(f, "RemoveSelectedVideos");
+				Assert.Equal(new[] { "b" }, list.Items.Cast<ListViewItem>().Select(r => r.Text));
+				list.Items[0].Selected = true;
+				Call(f, "RemoveSelectedVideos");
+				Call(f, "RemoveSelectedVideos");
+			});
+		Assert.Equal(new[] { "a" }, Videos(playlist).Select(v => v.Title));
 	}
 
 	[Fact]

@@ -234,10 +234,10 @@ namespace FreeAllDownload
             bool isCompleted = false;
 
             // The loop stops once both flags are set. For example, with 100 items where the second
-            // is valid and the third Completed, only three are visited.
+            // is checked and still to do and the third Completed, only three are visited.
             foreach (DliItem item in this.playlistInfo.SubItems)
             {
-                if (this.IsValidValue(item))
+                if (item.Checked && item.State != DliItem.ItemState.Completed)
                     isSelected = true;
                 else if (item.State == DliItem.ItemState.Completed)
                     isCompleted = true;
@@ -246,7 +246,7 @@ namespace FreeAllDownload
                     break;
             }
 
-            // Restart is offered only when no item counts as valid, the last change was an
+            // Restart is offered only when no checked item is left to do, the last change was an
             // uncheck, and at least one item is Completed.
             if (!isSelected && !_checked && isCompleted)
             {

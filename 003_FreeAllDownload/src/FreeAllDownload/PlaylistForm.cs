@@ -157,11 +157,10 @@ namespace FreeAllDownload
             {
                 string url = item.Url;
 
-                // An item without a URL stops the loop, so later selected items are not opened
-                // either.
+                // An item without a URL is skipped; later selected items are still opened.
                 if (string.IsNullOrEmpty(url))
                 {
-                    return;
+                    continue;
                 }
 
                 // A non-zero result is treated as failure and only logged; the loop goes on with
@@ -191,11 +190,9 @@ namespace FreeAllDownload
                 urls.AppendFormat("{0}\r\n", this.playlistInfo.SubItems[i].Url);
             }
 
-            // An exception while writing skips Close, leaving the file handle open until the
-            // writer is collected.
-            StreamWriter writer = new StreamWriter(this.saveFileDialog.FileName);
-            this.WriteTextLine(writer, urls.ToString());
-            writer.Close();
+            // The writer is closed even when writing throws.
+            using (StreamWriter writer = new StreamWriter(this.saveFileDialog.FileName))
+                this.WriteTextLine(writer, urls.ToString());
 
             urls.Length = 0;
             urls.Capacity = 0;
@@ -231,10 +228,10 @@ namespace FreeAllDownload
                     {
                         if (this.IsSimplifiedPlaylist())
                         {
-                            // In the simplified list, rows are located by the item's position in
-                            // SubItems, so both must share the same order.
+                            // In the simplified list, the row is the i-th selected one; a search
+                            // can hide rows, so the item's position in SubItems can differ from it.
                             int index = this.playlistInfo.SubItems.IndexOf(this.GetSelectedVideoItems()[i]);
-                            this.itemListView.Items.RemoveAt(index);
+                            this.itemListView.Items.Remove(this.itemListView.SelectedItems[i]);
                             this.playlistInfo.SubItems.RemoveAt(index);
                         }
                         else
@@ -247,10 +244,10 @@ namespace FreeAllDownload
             }
             else
             {
-                // FocusedItem is null when nothing in the simplified list has focus, and reading
-                // Index then throws before the -1 check.
+                // FocusedItem is null when nothing in the simplified list has focus, which counts
+                // as no focused row.
                 int focused = this.IsSimplifiedPlaylist()
-                    ? this.itemListView.FocusedItem.Index
+                    ? (this.itemListView.FocusedItem != null ? this.itemListView.FocusedItem.Index : -1)
                     : this.playlistView.FocusedIndex;
 
                 if (focused != -1)
