@@ -362,6 +362,8 @@ public class DownloadTests
 			// "no valid links" notice (captioned Confirm) is shown.
 			Assert.Equal("Confirm|No link that can be downloaded was found.", message);
 			Assert.Empty(View(main).Items);
+			// The list redraws again as rows are added or removed.
+			Assert.True(View(main).RefreshUpdateOnItemCountChanged);
 			main.Close();
 		}
 	}

@@ -95,7 +95,7 @@ namespace FreeAllDownload
 			EnterLock(syncRoot = cachedState);
 			try {
 				// Per-item refreshes are suspended while items are added. The flag is set back to
-				// true only on the normal end path.
+				// true at the end, on every return path.
 				downloadView.RefreshUpdateOnItemCountChanged = false;
 				DliItem lastItem = null;
 				bool noneAdded = true;
@@ -124,7 +124,7 @@ namespace FreeAllDownload
 							if (trackProcessing)
 								processingItems.Add(item);
 						}
-						catch (Exception ex) { downloadView.Refresh(); ShowMessage(GetExceptionMessage(ex)); }
+						catch (Exception ex) { downloadView.Refresh(); ShowMessage(GetExceptionMessage(ex)); continue; }
 
 						// A 4000-character buffer receives the resolved address from the native
 						// helper. The same size is passed in so the helper knows the limit.
@@ -150,7 +150,7 @@ namespace FreeAllDownload
 
 							// On failure the item is kept in the list, marked Failed with the
 							// native code, and the whole batch stops here. Later addresses are not
-							// processed and the view's refresh flag is not restored on this path.
+							// processed.
 							if (Log != null && result != 0) {
 								Log.Error((string)FormatValue(Strings.GetString(10370), result));
 								info.LastError = (uint)result;
@@ -204,10 +204,10 @@ namespace FreeAllDownload
 						}
 
 						SetControlCursor(this, GetDefaultCursor());
-						info.OriginalUrl = item.Url;
+						info.OriginalUrl = url;
 						info.UrlType = urlType;
 						info.Id = jobId;
-						if (!IsNullOrEmptyText(resolvedUrl) && IsNotEqualText(resolvedUrl, item.Url)) {
+						if (!IsNullOrEmptyText(resolvedUrl) && IsNotEqualText(resolvedUrl, info.OriginalUrl)) {
 							item.Url = resolvedUrl;
 							Log.Info((string)ConcatText(Strings.GetString(10440), item.Url));
 						}
@@ -317,7 +317,7 @@ namespace FreeAllDownload
 					Log.Debug(Strings.GetString(10536));
 				}
 			}
-			finally { ExitLock(syncRoot); }
+			finally { downloadView.RefreshUpdateOnItemCountChanged = true; ExitLock(syncRoot); }
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
