@@ -174,6 +174,7 @@ namespace FreeAllDownload
 			{
 				SetOutputFolder(downloadView.SelectedItems, dlg.SelectedPath);
 			}
+			dlg.Dispose();
 		}
 
 		private void OnStatisticsClick(object e, EventArgs m)
@@ -204,7 +205,8 @@ namespace FreeAllDownload
 			{
 				string strText = (string)FormatFourValues(@"Download2", @"_", presets.Presets[itemIndex - 1].Category, presets.Presets[itemIndex - 1].Name);
 
-				e.Graphics.DrawString(strText, (Font)GetControlFont(this), new SolidBrush(e.ForeColor), e.Bounds);
+				using (SolidBrush brush = new SolidBrush(e.ForeColor))
+					e.Graphics.DrawString(strText, (Font)GetControlFont(this), brush, e.Bounds);
 			}
 		}
 

@@ -50,6 +50,7 @@ namespace FreeAllDownload
 				Graphics graphics = premiumTabPage.CreateGraphics( );
 
 				subscriptionLinkLabel.Height = (int)graphics.MeasureString( subscriptionLinkLabel.Text, subscriptionLinkLabel.Font ).Height + 2;
+				graphics.Dispose( );
 			}
 
 			activationInfoLabel.Top = ( isActivated ? subscriptionLinkLabel.Top + subscriptionLinkLabel.Height + 10 : serialTextBox.Top + serialTextBox.Height + 14 );
@@ -127,6 +128,7 @@ namespace FreeAllDownload
 				Graphics graphics = premiumTabPage.CreateGraphics( );
 
 				subscriptionLinkLabel.Height = (int)graphics.MeasureString( subscriptionLinkLabel.Text, subscriptionLinkLabel.Font ).Height + 2;
+				graphics.Dispose( );
 			}
 
 			activationInfoLabel.Top = ( isActivated ? subscriptionLinkLabel.Top + subscriptionLinkLabel.Height + 10 : serialTextBox.Top + serialTextBox.Height + 14 );

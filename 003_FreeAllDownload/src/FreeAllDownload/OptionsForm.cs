@@ -34,7 +34,7 @@ namespace FreeAllDownload
             AccelerationLinkLabel.Visible = !bEnableGPU;
 
             UpdateGpuInfo();
-            ShowAcceleratorIcon(true);
+            ShowAcceleratorIcon(bEnableGPU);
         }
 
         /// <summary>
