@@ -484,4 +484,15 @@ public class DownloadTests
 			Assert.Equal("old", ((DliItemInfo)undetected.UserData).OutputFolder);
 		}
 	}
+
+	[Fact]
+	public void The_next_item_check_reads_no_row_of_an_empty_list()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			Assert.Empty(View(main).Items);
+			Call(main, "UpdateTooltip", null, EventArgs.Empty);
+			main.Close();
+		}
+	}
 }

@@ -169,10 +169,9 @@ namespace FreeAllDownload {
             foreach (DliItem item in downloadView.SelectedItems) {
                 string url = item.Url;
 
-                // An item without a URL ends the loop, so selected items after it are not opened
-                // either.
+                // An item without a URL is skipped; the selected items after it are still opened.
                 if (String.IsNullOrEmpty(url)) {
-                    return;
+                    continue;
                 }
 
                 if (NetUtils.OpenUrlInBrowser(url) != 0) {
@@ -192,10 +191,9 @@ namespace FreeAllDownload {
                 // property access throws.
                 string filePath = (item.UserData as DliItemInfo).OutputFileNameAfterDownloading;
 
-                // An item with no output path ends the loop, so later selected files are not
-                // opened.
+                // An item with no output path is skipped; later selected files are still opened.
                 if (String.IsNullOrEmpty(filePath)) {
-                    return;
+                    continue;
                 }
 
                 ProcessStartInfo psi = new ProcessStartInfo(filePath);
@@ -307,13 +305,12 @@ namespace FreeAllDownload {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateTooltip(object sender, EventArgs e) {
-            // Reads row 0 before checking CanStartNextItem, so an empty view throws here even when
-            // nothing could be started.
-            DliItem item = downloadView.Items[0];
-
             if (!CanStartNextItem()) {
                 return;
             }
+
+            // Row 0 is read only once an item can be started.
+            DliItem item = downloadView.Items[0];
 
             // The URL is stored on the timer's Tag before the row is removed, so it stays
             // reachable after the item leaves the view.
