@@ -495,4 +495,21 @@ public class DownloadTests
 			main.Close();
 		}
 	}
+
+	[Fact]
+	public void The_iTunes_playlist_takes_the_checked_videos_that_have_a_file_and_passes_over_one_without_info()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			DliItem bare = new DliItem("file:///a.mp3") { Kind = DliItem.ItemKind.OneLinkOneVideo, State = DliItem.ItemState.Completed };
+			DliItem song = new DliItem("file:///b.mp3") { Kind = DliItem.ItemKind.OneLinkOneVideo, State = DliItem.ItemState.Completed,
+				UserData = new DliItemInfo { OutputFileNameAfterDownloading = "/music/b.mp3" } };
+			DliItemInfo info = new DliItemInfo { SubItems = new List<DliItem> { bare, song }, CheckedSubItems = new List<DliItem> { bare, song } };
+			View(main).Items.Add(new DliItem(DliItem.ItemKind.Playlist) { Title = "list", State = DliItem.ItemState.Completed, UserData = info });
+			List<string> files = new List<string>();
+			Assert.False((bool)Call(main, "CollectCompletedFiles", files));
+			Assert.Equal(new[] { "/music/b.mp3" }, files);
+			main.Close();
+		}
+	}
 }

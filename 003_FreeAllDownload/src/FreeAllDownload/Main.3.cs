@@ -245,6 +245,11 @@ namespace FreeAllDownload
         {
             bool flag = false;
             DliItemInfo userData = current.UserData as DliItemInfo;
+            // A sub-item without item info has no file to collect.
+            if (userData == null)
+            {
+                return flag;
+            }
             // The converted file is preferred when it exists on disk; otherwise the downloaded
             // file name is used even if that file is missing.
             string item = File.Exists(userData.OutputFileNameAfterConversion) ? userData.OutputFileNameAfterConversion : userData.OutputFileNameAfterDownloading;
