@@ -512,4 +512,22 @@ public class DownloadTests
 			main.Close();
 		}
 	}
+
+	[Fact]
+	public void A_playlists_detection_told_from_a_worker_thread_only_marks_it_ready()
+	{
+		using (Main main = NewMain(NewFolder()))
+		{
+			DliItem video = new DliItem("file:///v.mp4") { State = DliItem.ItemState.Completed, UserData = new DliItemInfo() };
+			DliItemInfo info = new DliItemInfo { Id = 7, SubItems = new List<DliItem> { video }, CheckedSubItems = new List<DliItem> { video } };
+			DliItem playlist = new DliItem(DliItem.ItemKind.Playlist) { Title = "list", State = DliItem.ItemState.Ready, UserData = info };
+			View(main).Items.Add(playlist);
+			new System.Threading.Thread(() => Call(main, "ProcessPlaylistCompleted", 7UL)).Start();
+			Assert.True(WaitFor(() => info.ItemsReadyToDownload));
+			// The playlist is not processed: it stays ready and out of the history.
+			Assert.Equal(DliItem.ItemState.Ready, playlist.State);
+			Assert.DoesNotContain(playlist, Field<List<DliItem>>(main, "historyItems"));
+			main.Close();
+		}
+	}
 }

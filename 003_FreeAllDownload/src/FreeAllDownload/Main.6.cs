@@ -311,13 +311,13 @@ namespace FreeAllDownload
 
         /// <summary>
         /// Marks a playlist's detection as finished without starting any downloads. When called off
-        /// the UI thread, it re-dispatches to OnPlaylistCompleted rather than to itself.
+        /// the UI thread, it re-dispatches to itself.
         /// </summary>
         private void ProcessPlaylistCompleted(ulong m)
         {
             if (InvokeRequired)
             {
-                VideoDownloadHelper.OnPlaylistCompletedEventHandler handler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(OnPlaylistCompleted);
+                VideoDownloadHelper.OnPlaylistCompletedEventHandler handler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(ProcessPlaylistCompleted);
                 InvokeOnControl(this, handler, new object[] { m });
                 return;
             }
