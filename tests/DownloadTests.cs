@@ -530,4 +530,20 @@ public class DownloadTests
 			main.Close();
 		}
 	}
+
+	[Fact]
+	public void A_caption_is_saved_beside_the_download_with_the_language_its_address_names()
+	{
+		string folder = NewFolder();
+		using (Main main = NewMain(folder))
+		{
+			// The address holds the language between its body markers: .../cc<body>en</body>.
+			string caption = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "cc<body>en<")).FullName, "body>");
+			File.WriteAllText(caption, "<transcript><text start=\"1\" dur=\"2\">Hello</text></transcript>");
+			DliItemInfo info = new DliItemInfo { OutputFileNameAfterDownloading = Path.Combine(folder, "clip.mp4"), CcUrls = new[] { "file://" + caption } };
+			Call(main, "DownloadSubtitles", new DliItem("file:///clip.mp4") { UserData = info });
+			Assert.Contains("Hello", File.ReadAllText(Path.Combine(folder, "clip.en.srt")));
+			main.Close();
+		}
+	}
 }

@@ -58,11 +58,13 @@ namespace FreeAllDownload
 
             foreach (string ccUrl in info.CcUrls)
             {
-                WebClient client = new WebClient();
-                if (GetWebProxy() != null)
-                    client.Proxy = GetWebProxy();
+                using (WebClient client = new WebClient())
+                {
+                    if (GetWebProxy() != null)
+                        client.Proxy = GetWebProxy();
 
-                client.DownloadFile(ccUrl, fileName);
+                    client.DownloadFile(ccUrl, fileName);
+                }
 
                 string res = "";
                 try
@@ -70,7 +72,7 @@ namespace FreeAllDownload
                     // The language suffix is taken from the text between "<body>" and "</body>" in
                     // the URL itself; IndexOf returning -1 makes Substring throw, which is caught
                     // and leaves the suffix empty, so the file is saved without a language part.
-                    int i = ccUrl.IndexOf("<body>") + 5;
+                    int i = ccUrl.IndexOf("<body>") + 6;
                     int j = ccUrl.IndexOf("</body>", i);
                     res = ccUrl.Substring(i, j - i);
                 }
@@ -160,7 +162,7 @@ namespace FreeAllDownload
                     // The converter is given the item info as user data so its callbacks can
                     // update the same object; AudioFormat -2 on the preset selects the flag passed
                     // fourth.
-                    GetMediaConverter().addTask(subInfo.OutputFileNameAfterDownloading, subInfo.OutputFileNameAfterConversion, subInfo, GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(Main.PreferenceKeys.ConversionAfterDownload.ToString()));
+                    GetMediaConverter().addTask(subInfo.OutputFileNameAfterDownloading, subInfo.OutputFileNameAfterConversion, subInfo, GetSelectedPreset() != null && GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(Main.PreferenceKeys.ConversionAfterDownload.ToString()));
                 }
                 else
                 {
@@ -202,7 +204,7 @@ namespace FreeAllDownload
                         fileName = FileUtils.AppendIndexToFileName(fileName);
 
                     info.OutputFileNameAfterConversion = FileUtils.MakeCorrectPathLenght(fileName);
-                    GetMediaConverter().addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(Main.PreferenceKeys.ConversionAfterDownload.ToString()));
+                    GetMediaConverter().addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, GetSelectedPreset() != null && GetSelectedPreset().AudioFormat == -2, !GetProvider().getBool(Main.PreferenceKeys.ConversionAfterDownload.ToString()));
                 }
                 else
                 {
