@@ -190,36 +190,40 @@ namespace FreeAllDownload
         {
             string strURL = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.TwitterRedirectUrlTemplate, true);
             // A nonzero return from opening the browser counts as failure and is only logged.
-            if (0 != NetUtils.OpenUrlInBrowser(strURL))
+            int errorCode = NetUtils.OpenUrlInBrowser(strURL);
+            if (0 != errorCode)
             {
-                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, 0));
+                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, errorCode));
             }
         }
 
         private void OnFacebookClick(object sender, System.EventArgs e)
         {
             string strURL = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.FacebookRedirectUrlTemplate, true);
-            if (0 != NetUtils.OpenUrlInBrowser(strURL))
+            int errorCode = NetUtils.OpenUrlInBrowser(strURL);
+            if (0 != errorCode)
             {
-                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, 0));
+                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, errorCode));
             }
         }
 
         private void OnGooglePlusClick(object sender, System.EventArgs e)
         {
             string strURL = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.GooglePlusRedirectUrlTemplate, true);
-            if (0 != NetUtils.OpenUrlInBrowser(strURL))
+            int errorCode = NetUtils.OpenUrlInBrowser(strURL);
+            if (0 != errorCode)
             {
-                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, 0));
+                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, errorCode));
             }
         }
 
         private void OnDonateClick(object sender, System.EventArgs e)
         {
             string strURL = DvsUrls.DonateUrl;
-            if (0 != NetUtils.OpenUrlInBrowser(strURL))
+            int errorCode = NetUtils.OpenUrlInBrowser(strURL);
+            if (0 != errorCode)
             {
-                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, 0));
+                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", strURL, errorCode));
             }
         }
 
@@ -236,18 +240,20 @@ namespace FreeAllDownload
         private void OnHomePageLinkClick(object sender, System.EventArgs e)
         {
             string url = (string)DownloadHelper.DefaultPlaceholder;
-            if (0 != NetUtils.OpenUrlInBrowser(url))
+            int errorCode = NetUtils.OpenUrlInBrowser(url);
+            if (0 != errorCode)
             {
-                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", url, 0));
+                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", url, errorCode));
             }
         }
 
         private void OnSupportLinkClick(object sender, System.EventArgs e)
         {
             string url = (string)DownloadHelper.SecondaryLabel;
-            if (0 != NetUtils.OpenUrlInBrowser(url))
+            int errorCode = NetUtils.OpenUrlInBrowser(url);
+            if (0 != errorCode)
             {
-                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", url, 0));
+                DvsMain.Log.Error(string.Format("unable to open {0} in default browser. Error code: {1}", url, errorCode));
             }
         }
 
