@@ -197,10 +197,10 @@ namespace FreeAllDownload
         private void OnOpenBinFolderClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             string sRtmpDumpLocatedFolder = "";
-            sRtmpDumpLocatedFolder = FileUtils.GetDvsPath(FileUtils.DvsFolderType.CommonBin, "rtmpdump.exe");
-            // The helper is started only when the bundled executable exists; otherwise the click
-            // does nothing and nothing is logged.
-            if (File.Exists(sRtmpDumpLocatedFolder))
+            sRtmpDumpLocatedFolder = FileUtils.GetDvsPath(FileUtils.DvsFolderType.CommonBin);
+            // The folder is opened only when the bundled executable exists in it; otherwise the
+            // click does nothing and nothing is logged.
+            if (File.Exists(Path.Combine(sRtmpDumpLocatedFolder, "rtmpdump.exe")))
             {
                 ProcessStartInfo psi = new ProcessStartInfo(sRtmpDumpLocatedFolder);
                 DownloadHelpers.DownloadHelper.StartProcess(psi);
