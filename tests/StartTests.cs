@@ -66,6 +66,30 @@ public class StartTests
 	}
 
 	[Fact]
+	public void Presets_named_on_the_command_line_are_taken_at_start()
+	{
+		// The test host's command line has arguments, so Main.20 takes the presets named there (counted from 1): the first
+		// download quality, the second conversion preset.
+		AlnoZa.AppFx.CommandLineHelper.PresetDIndex = 1;
+		AlnoZa.AppFx.CommandLineHelper.PresetCIndex = 2;
+		try
+		{
+			using (Main main = NewMainWithOutputFolder(NewFolder()))
+			{
+				main.Show();
+				Assert.Equal(0, main.GetProvider().getInt(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString()));
+				// The combo leaves its first row, which it shows when no preset is named.
+				Assert.NotEqual(0, Field<ComboBox>(main, "BephyQi9j9").SelectedIndex);
+				main.Close();
+			}
+		}
+		finally
+		{
+			AlnoZa.AppFx.CommandLineHelper.PresetDIndex = AlnoZa.AppFx.CommandLineHelper.PresetCIndex = 0;
+		}
+	}
+
+	[Fact]
 	public void Retry_leaves_a_row_that_failed_on_halted_items()
 	{
 		string folder = NewFolder();

@@ -49,7 +49,7 @@ namespace FreeAllDownload
 
 			if (CommandLineHelper.ReadCmdArgs())
 			{
-				if (CommandLineHelper.PresetDIndex > 0 && presets2.Presets.Length <= CommandLineHelper.PresetDIndex)
+				if (CommandLineHelper.PresetDIndex > 0 && CommandLineHelper.PresetDIndex <= presets2.Presets.Length)
 				{
 					// Preset indexes from the command line count from 1, with 0 meaning none was
 					// given. A value of 3 stores quality index 2.
@@ -60,7 +60,7 @@ namespace FreeAllDownload
 					GetProvider().@set(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString(), presets2.DefaultPreset);
 				}
 
-				if (CommandLineHelper.PresetCIndex > 0 && presets.Presets.Length <= CommandLineHelper.PresetCIndex)
+				if (CommandLineHelper.PresetCIndex > 0 && CommandLineHelper.PresetCIndex <= presets.Presets.Length)
 				{
 					// The index is converted from 1-based to 0-based here too.
 					SelectPreset(CommandLineHelper.PresetCIndex - 1);
