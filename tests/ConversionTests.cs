@@ -106,7 +106,7 @@ public class ConversionTests
 			DliItem video = rowInfo.SubItems[0];
 			video.State = DliItem.ItemState.Completed;
 			string file = Mp3Data(Path.Combine(NewFolder(), "v0.mp3"));
-			((DliItemInfo)video.UserData).ConvItem = new ConversionItem("", file, new ConversionInfo { Title = "v0", Track = 1 }, null, new TagsFormStateData());
+			((DliItemInfo)video.UserData).ConvItem = new ConversionItem("", file, new ConversionInfo { Title = "v0", Track = 1, AttachPicture = true }, null, new TagsFormStateData());
 			view.Items.Add(playlist);
 
 			Answering(dialog =>
@@ -123,12 +123,15 @@ public class ConversionTests
 					}));
 					return;
 				}
-				// The tags dialog: an artist and an album are typed in.
+				// The tags dialog: an artist and an album are typed in, and the picture is not to be added.
 				Assert.IsType<TagsForm>(dialog);
 				dialog.Controls.Find("artistBox", false)[0].Text = "Band";
 				dialog.Controls.Find("albumBox", false)[0].Text = "Album";
+				((CheckBox)dialog.Controls.Find("pictureBox", false)[0]).Checked = false;
 				((Button)dialog.Controls.Find("okButton", false)[0]).PerformClick();
 			}, () => Call(main, "OnRowAction", view, new Dl2View.RowActionEventArgs(ListItemActionType.DoubleClick, playlist)));
+			// The picture choice is kept in the setting the options and the next items read.
+			Assert.False(main.GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString()));
 
 			// The tags are written on a thread of their own.
 			for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end; Application.DoEvents())

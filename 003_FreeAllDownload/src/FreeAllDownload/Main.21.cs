@@ -301,7 +301,7 @@ namespace FreeAllDownload
       int pos = 0;
 
       // infos must not be empty, because the artwork preference is taken from the first entry.
-      GetProvider().set(Main.PreferenceKeys.AddArtWork.ToString(), infos[0].AttachPicture);
+      GetProvider().set(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString(), infos[0].AttachPicture);
 
       // Infos are handed out in order across the selected items and their sub-items. They must
       // come in the same order, and extra items are left unchanged once infos run out.
