@@ -207,9 +207,9 @@ namespace FreeAllDownload
                 }
 
                 // The name is compared, ignoring case, with this program's own entry assembly file
-                // name. A running copy of this program, including the current one, therefore
-                // counts as running.
-                if (string.Compare(procName, Path.GetFileNameWithoutExtension(System.Reflection.Assembly.GetEntryAssembly().Location), true) == 0)
+                // name. Another running copy of this program therefore counts as running; the
+                // current one does not.
+                if (proc.Id != Process.GetCurrentProcess().Id && string.Compare(procName, Path.GetFileNameWithoutExtension(System.Reflection.Assembly.GetEntryAssembly().Location), true) == 0)
                 {
                     result = true;
                     break;
@@ -271,7 +271,7 @@ namespace FreeAllDownload
             {
                 // When the helper cannot be started, the Win32 error code is returned in place of
                 // an exit code.
-                exitCode = notFoundEx.ErrorCode;
+                exitCode = notFoundEx.NativeErrorCode;
                 if (Log.IsErrorEnabled)
                 {
                     Log.Error("Run settings helper program problem (not found)" + toolPath + "Exception: " + notFoundEx.ToString());
