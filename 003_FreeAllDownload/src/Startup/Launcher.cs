@@ -115,11 +115,10 @@ namespace Startup
                 if (commandLine.Length > 1)
                 {
                     string url = commandLine[1];
-                    // IndexOf returns zero only when the text starts with the prefix, so "!= 0"
-                    // accepts anything that does not start with one of the prefixes, including
-                    // text where the prefix never occurs (-1). As written, almost any second
-                    // argument passes.
-                    if (IndexOfText(url, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47726)) != 0 || IndexOfText(url, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47752)) != 0)
+                    // IndexOf returns zero only when the text starts with the prefix, so an
+                    // argument that starts with either prefix is dropped; any other argument,
+                    // such as the path that file association passes, is kept.
+                    if (IndexOfText(url, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47726)) != 0 && IndexOfText(url, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47752)) != 0)
                     {
                         mainForm.m_sUrlFromTheCommandLine = url;
                     }
