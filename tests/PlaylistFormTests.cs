@@ -43,7 +43,14 @@ public class PlaylistFormTests
 
 	static List<DliItem> Videos(DliItem playlist) { return ((DliItemInfo)playlist.UserData).SubItems; }
 
-	static PlaylistForm NewForm() { return new PlaylistForm(new PropsProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.txt"))); }
+	/// <summary>A dialog with settings of its own; simpleList turns on the simplified playlist.</summary>
+	static PlaylistForm NewForm(bool simpleList = false)
+	{
+		PropsProvider settings = new PropsProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.txt"));
+		if (simpleList)
+			settings.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), true);
+		return new PlaylistForm(settings);
+	}
 
 	/// <summary>Shows the dialog as Main does, runs the actions once it shows, then presses its button (or closes it by the window).</summary>
 	static DialogResult Show(PlaylistForm form, DliItem playlist, Action<PlaylistForm> actions, bool pressOk = true)
@@ -180,9 +187,7 @@ public class PlaylistFormTests
 	public void In_the_simple_list_checks_and_removals_follow_the_rows()
 	{
 		DliItem playlist = Playlist("a", "b", "c", "d");
-		PropsProvider settings = new PropsProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.txt"));
-		settings.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), true);
-		using (PlaylistForm form = new PlaylistForm(settings))
+		using (PlaylistForm form = NewForm(true))
 			Show(form, playlist, f =>
 			{
 				ListView list = Field<ListView>(f, "itemListView");
@@ -200,9 +205,7 @@ public class PlaylistFormTests
 	public void In_the_simple_list_removing_rows_found_by_a_search_or_none_left_takes_the_right_videos()
 	{
 		DliItem playlist = Playlist("a", "ab", "b", "bb");
-		PropsProvider settings = new PropsProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.txt"));
-		settings.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), true);
-		using (PlaylistForm form = new PlaylistForm(settings))
+		using (PlaylistForm form = NewForm(true))
 			Show(form, playlist, f =>
 			{
 				ListView list = Field<ListView>(f, "itemListView");
