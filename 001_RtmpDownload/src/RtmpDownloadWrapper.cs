@@ -475,15 +475,15 @@ namespace RtmpDownload
 								string dllFilePath = "";
 								if (!String.IsNullOrEmpty(dllDirectory))
 								{
-										dllFilePath = Path.Combine(dllDirectory, "nxplib.dll");
+										dllFilePath = Path.Combine(dllDirectory, RtmpDownloadDefs.DllName);
 										if (!File.Exists(dllFilePath))
 												dllFilePath = "";
 								}
 								if (String.IsNullOrEmpty(dllFilePath))
 								{
-										dllFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nxplib.dll");
+										dllFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RtmpDownloadDefs.DllName);
 										if (!File.Exists(dllFilePath))
-												dllFilePath = "nxplib.dll"; //-- Search DLL in PATH-directories
+												dllFilePath = RtmpDownloadDefs.DllName; //-- Search DLL in PATH-directories
 								}
 
 								//-- load
