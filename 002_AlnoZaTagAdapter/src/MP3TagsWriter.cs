@@ -14,11 +14,11 @@ namespace AlnoZa.TagAdapter
         {
 			try
 			{
-				using (TagLib.File video = TagLib.File.Create(fileName))
+				using (TagLib.File mp3File = TagLib.File.Create(fileName))
 				{
                     // Passing true here creates a missing ID3v2 tag, so a file without one gets
                     // its tags too.
-                    var tag = video.GetTag(TagTypes.Id3v2, true) as TagLib.Id3v2.Tag;
+                    var tag = mp3File.GetTag(TagTypes.Id3v2, true) as TagLib.Id3v2.Tag;
 					if (tag == null) { throw new NullReferenceException("ID3 tags not found in " + fileName); }
 					// Existing frames are removed, so any field that info leaves empty ends up
 					// cleared in the file.
@@ -48,7 +48,7 @@ namespace AlnoZa.TagAdapter
                         }
                     }
                     catch {}
-					video.Save();
+					mp3File.Save();
 				}
 			}
 			catch (UnsupportedFormatException ex)
