@@ -55,7 +55,7 @@ namespace AlnoZa.TagAdapter
         }
 
         public ITagsEditor getTagger(){
-			return getTagsEditor() as ITagsEditor;
+			return getTagsEditor();
         }
 
         ITagsEditor2 getArtworkSaver()
