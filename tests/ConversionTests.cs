@@ -74,7 +74,7 @@ public class ConversionTests
 			view.Items.Add(item);
 			view.SelectItem(item);
 
-			// The list's menu opens (Main.11's handler, then Main.10's menu state).
+			// The list's menu opens (Main.ItemCommands's handler, then Main.ItemMenu's menu state).
 			Call(main, "OnItemMenuOpening", Field<ContextMenuStrip>(main, "itemMenu"), new System.ComponentModel.CancelEventArgs());
 			ToolStripMenuItem presets = Field<ToolStripMenuItem>(main, "presetsMenuItem");
 			Assert.True(presets.Enabled);
@@ -102,7 +102,7 @@ public class ConversionTests
 			DliItem playlist = Playlist();
 			DliItemInfo rowInfo = (DliItemInfo)playlist.UserData;
 			rowInfo.ConvItem = new ConversionItem("", "", new ConversionInfo(), null, new TagsFormStateData());
-			// The first video is converted: its conversion item names the converted file, with the tags Main.9 gave it.
+			// The first video is converted: its conversion item names the converted file, with the tags Main.ItemControl gave it.
 			DliItem video = rowInfo.SubItems[0];
 			video.State = DliItem.ItemState.Completed;
 			string file = Mp3Data(Path.Combine(NewFolder(), "v0.mp3"));

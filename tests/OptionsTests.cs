@@ -130,7 +130,7 @@ public class OptionsTests
 			form.Show();
 			TextBox serial = Field<TextBox>(form, "serialTextBox");
 			serial.Text = "ABCD-1234";
-			// The refusal is also told in a message (Main.21), which is read and closed.
+			// The refusal is also told in a message (Main.ActivationAndConversions), which is read and closed.
 			string message = null;
 			Timer closer = new Timer { Interval = 200 };
 			closer.Tick += (s, e) =>

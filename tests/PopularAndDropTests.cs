@@ -11,7 +11,7 @@ using FreeAllDownload;
 using Xunit;
 using static TestSupport;
 
-/// <summary>The popular list, drag and drop, the history clean-up, the loading look and the tray icon (Main.20, Main.24).</summary>
+/// <summary>The popular list, drag and drop, the history clean-up, the loading look and the tray icon (Main.StartupSettings, Main.PopularAndDrop).</summary>
 public class PopularAndDropTests
 {
 	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;

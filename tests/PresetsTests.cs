@@ -53,7 +53,7 @@ public class PresetsTests
 			main.Close();
 		}
 		// Read back as the window is made; showing it would set the first row again here, as the test host's command
-		// line has arguments (Main.20's ApplyStartupSettings does that when no preset is named there).
+		// line has arguments (Main.StartupSettings's ApplyStartupSettings does that when no preset is named there).
 		using (Main main = NewMain(config))
 			Assert.Equal(2, Field<ComboBox>(main, "BephyQi9j9").SelectedIndex);
 	}
@@ -83,7 +83,7 @@ public class PresetsTests
 			Preset preset = (Preset)Call(main, "GetSelectedPreset");
 			Assert.Equal("MP3 audio", preset.Name);
 
-			// A downloaded item with the default tags that Main.9 gives it.
+			// A downloaded item with the default tags that Main.ItemControl gives it.
 			ConversionInfo tags = new ConversionInfo { Title = "Song", Track = 1 };
 			DliItemInfo info = new DliItemInfo { OutputFileNameAfterDownloading = Mp3Data(Path.Combine(NewFolder(), "Song.download")),
 				ConvItem = new ConversionItem("", "", tags, null, new TagsFormStateData()) };
@@ -101,14 +101,14 @@ public class PresetsTests
 			}, () => ok = ((TagsForm)Call(main, "GetTagsForm")).ShowModal(main, new List<ConversionInfo> { tags }, out state, null, true));
 			Assert.True(ok);
 
-			// The converter as Main.7 makes it and gives it the downloaded file.
+			// The converter as Main.DownloadCompleted makes it and gives it the downloaded file.
 			MediaConverter converter = new MediaConverter(AlnoZa.AppFx.DvsMain.Log);
 			converter.completedEventHandler = Handler<MediaConverter.OnCompletedEventHandler>(main, "converterCompletedCallback");
 			converter.progressEventHandler = Handler<MediaConverter.OnProgressEventHandler>(main, "OnProgress");
 			converter.errorEventHandler = Handler<MediaConverter.OnErrorEventHandler>(main, "OnError");
 			converter.outputNameChanged = (data, name) => ((DliItemInfo)data).OutputFileNameAfterConversion = name;
 			converter.conversionStartEventHandler = (id, data) => ((DliItemInfo)data).ConversionId = id;
-			// The name Main.7 builds comes from hidden formats here; it is given without extension and gets the preset's.
+			// The name Main.DownloadCompleted builds comes from hidden formats here; it is given without extension and gets the preset's.
 			info.OutputFileNameAfterConversion = Path.Combine(output, item.Title);
 			converter.addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, preset.AudioFormat == -2, true);
 

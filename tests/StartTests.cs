@@ -9,7 +9,7 @@ using FreeAllDownload;
 using Xunit;
 using static TestSupport;
 
-/// <summary>The window's start, layout and Retry (Main.12's handlers).</summary>
+/// <summary>The window's start, layout and Retry (Main.WindowEvents's handlers).</summary>
 public class StartTests
 {
 
@@ -68,7 +68,7 @@ public class StartTests
 	[Fact]
 	public void Presets_named_on_the_command_line_are_taken_at_start()
 	{
-		// The test host's command line has arguments, so Main.20 takes the presets named there (counted from 1): the first
+		// The test host's command line has arguments, so Main.StartupSettings takes the presets named there (counted from 1): the first
 		// download quality, the second conversion preset.
 		AlnoZa.AppFx.CommandLineHelper.PresetDIndex = 1;
 		AlnoZa.AppFx.CommandLineHelper.PresetCIndex = 2;

@@ -28,7 +28,7 @@ namespace AlnoZa.Utils
 		public string Status { get; set; }
 		public ItemState State { get; set; }
 		public ItemKind Kind { get; set; }
-		/// <summary>Taken into the downloads: a new row is (Main.8's Stop cleans up the checked rows); a playlist's dialog
+		/// <summary>Taken into the downloads: a new row is (Main.Queue's Stop cleans up the checked rows); a playlist's dialog
 		/// unchecks the videos left out.</summary>
 		public bool Checked { get; set; } = true;
 		public bool IsFailedFatally { get; set; }

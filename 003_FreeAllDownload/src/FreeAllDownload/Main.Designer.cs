@@ -204,7 +204,7 @@ namespace FreeAllDownload
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
 			this.contextMenu = new ContextMenuStrip(this.components);
 
-			// The download list's commands (Main.11).
+			// The download list's commands (Main.ItemCommands).
 			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
 			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
 			this.playMenuItem.Click += new EventHandler(this.OnFormLoad);
@@ -274,11 +274,11 @@ namespace FreeAllDownload
 			this.MinimumSize = new Size(640, 360);
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
-			// The hint lies over the list, centred on it by LayoutControls2 (Main.12).
+			// The hint lies over the list, centred on it by LayoutControls2 (Main.WindowEvents).
 			this.Controls.AddRange(new Control[] { this.u8tyJRTyig, this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
-			// Adding links, detection and download (Main.8, Main.9, Main.13).
+			// Adding links, detection and download (Main.Queue, Main.ItemControl, Main.RowActions).
 			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
 			this.actionButton.Click += new EventHandler(this.OnFormLoad);
 			this.stopMenuItem.Click += new EventHandler(this.OnDownloadFinished);
@@ -292,7 +292,7 @@ namespace FreeAllDownload
 			this.helpLink2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
 			this.helpButton.Click += (sender, e) => this.OnHelpRequested();
 
-			// The options dialog (Main.14, Main.15) and the web pages of the Help menu (Main.14).
+			// The options dialog (Main.SettingsDialog, Main.MessageDialogs) and the web pages of the Help menu (Main.SettingsDialog).
 			this.optionsMenuItem = NewItem("Options...");
 			this.settingsMenu.DropDownItems.Insert(0, this.optionsMenuItem);
 			this.settingsMenu.DropDownItems.Insert(1, new ToolStripSeparator());
@@ -311,7 +311,7 @@ namespace FreeAllDownload
 			this.facebookMenuItem.Click += new EventHandler(this.OnFacebookClick);
 			this.googlePlusMenuItem.Click += new EventHandler(this.OnGooglePlusClick);
 			this.donateMenuItem.Click += new EventHandler(this.OnDonateClick);
-			// Export of the links, the web page and the reports (Main.23).
+			// Export of the links, the web page and the reports (Main.LinkMenus).
 			this.exportUrlsMenuItem = NewItem("Export links...");
 			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.importMenuItem), this.exportUrlsMenuItem);
 			this.exportUrlsMenuItem.Click += (sender, e) => this.ExportUrlList();
@@ -320,7 +320,7 @@ namespace FreeAllDownload
 			this.webPageMenuItem.Click += new EventHandler(this.OpenWebPage);
 			this.reportLogMenuItem.Click += new EventHandler(this.OnReportLogClick);
 			this.sysReportMenuItem.Click += new EventHandler(this.OnSysReportClick);
-			// History, folder, store page, troubleshooter, rename and the menus' states (Main.22).
+			// History, folder, store page, troubleshooter, rename and the menus' states (Main.MenuCommands).
 			this.menuItemHistory.Click += new EventHandler(this.ShowDownloadHistory);
 			this.menuItemOpenFolder.Click += new EventHandler(this.OpenOutputFolder);
 			this.fyonoSVpZA.Click += new EventHandler(this.OpenStorePage);
@@ -349,21 +349,21 @@ namespace FreeAllDownload
 			this.statisticsMenuItem = NewItem("Statistics");
 			this.downloadsMenu.DropDownItems.Insert(this.downloadsMenu.DropDownItems.IndexOf(this.clearHistoryMenuItem) + 1, this.statisticsMenuItem);
 			this.statisticsMenuItem.Click += new EventHandler(this.OnStatisticsClick);
-			// The tags of the downloaded files looked up and written (Main.23).
+			// The tags of the downloaded files looked up and written (Main.LinkMenus).
 			this.getTagsMenuItem = NewItem("Get tags");
 			this.helpMenu.DropDownItems.Insert(this.helpMenu.DropDownItems.IndexOf(this.sysReportMenuItem) + 1, this.getTagsMenuItem);
 			this.getTagsMenuItem.Click += new EventHandler(this.OnGetTagsClick);
 			// The tags button: the tags dialog for the selected downloaded files, then the tags written (MainForm.cs).
 			this.downloadButton2.Click += new EventHandler(this.OnDownloadClick);
 
-			// The popular list (Main.20, Main.24): its menu's last item edits it, each item added queues its link.
+			// The popular list (Main.StartupSettings, Main.PopularAndDrop): its menu's last item edits it, each item added queues its link.
 			this.footerMenuItem.Click += new EventHandler(this.ShowPopularListDialog);
-			// The history clean-up, the end of the loading look, the tray icon and the start-up panel (Main.24).
+			// The history clean-up, the end of the loading look, the tray icon and the start-up panel (Main.PopularAndDrop).
 			this.cleanupTimer.Tick += new EventHandler(this.OnCleanupTimerTick);
 			this.refreshTimer3.Tick += new EventHandler(this.ResetLoadingState);
 			this.trayIcon.MouseClick += new MouseEventHandler(this.OnTitleMouseClick);
 			this.downloadView.MouseMove += new MouseEventHandler(this.OnStartupMouseMove);
-			// A link or a file dropped on the window (or its list) is added (Main.24).
+			// A link or a file dropped on the window (or its list) is added (Main.PopularAndDrop).
 			this.AllowDrop = true;
 			this.downloadView.AllowDrop = true;
 			foreach (Control target in new Control[] { this, this.downloadView })
@@ -372,11 +372,11 @@ namespace FreeAllDownload
 				target.DragOver += new DragEventHandler(this.OnDragOver);
 				target.DragDrop += new DragEventHandler(this.OnDragDrop);
 			}
-			// The ad banner's refresh (Main.24); the ad service's stand-in serves no ads, so the banner stays hidden.
+			// The ad banner's refresh (Main.PopularAndDrop); the ad service's stand-in serves no ads, so the banner stays hidden.
 			this.bannerTimer = new Timer(this.components) { Interval = 60000 };
 			this.bannerTimer.Tick += new EventHandler(this.OnBannerRefresh);
 			this.bannerTimer.Start();
-			// The update check from the Help menu, and the notice link of a newer version (Main.24).
+			// The update check from the Help menu, and the notice link of a newer version (Main.PopularAndDrop).
 			this.updatesMenuItem = NewItem("Check for updates");
 			this.helpMenu.DropDownItems.Add(this.updatesMenuItem);
 			this.updatesMenuItem.Click += new EventHandler(this.StartWorkerThread);
@@ -384,7 +384,7 @@ namespace FreeAllDownload
 			this.KamyBTsZ1B.Controls.Add(this.updateLink);
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
-			// The window's start and layout (Main.12).
+			// The window's start and layout (Main.WindowEvents).
 			this.resumeMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.Shown += new EventHandler(this.HandleFormShown);

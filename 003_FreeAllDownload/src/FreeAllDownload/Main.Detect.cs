@@ -233,7 +233,7 @@ namespace FreeAllDownload
 		void changeProgressState(UIProgressState state) { progressState = state; }
 		UIProgressState progressState;
 
-		// One-line helpers of the obfuscated partials (Main.18 names some by their obfuscated names).
+		// One-line helpers of the obfuscated partials (Main.DownloadState names some by their obfuscated names).
 		object Gl85c2IqjDD0mj733O8() { return GetNotEnoughSpaceText(); }
 		object HuPjolJAIMnC3qfcLN(object text, object a, object b) { return ReplaceText(text, a, b); }
 		object dO7hAwIeaVvIoTc8lwS(ulong size, bool approximately) { return FormatFileSize(size, approximately); }

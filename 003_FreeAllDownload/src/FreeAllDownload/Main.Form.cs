@@ -15,19 +15,19 @@ using AlnoZa.VideoUtils;
 namespace FreeAllDownload
 {
 	/// <summary>
-	/// Main members that no partial declares, called by Main.3 (playlists and shutdown after download), Main.10 (the item
-	/// menu), Main.21 (activation and exit), main.16 (the playlist dialog), Main.Download and MainForm.cs, whose
+	/// Main members that no partial declares, called by Main.AfterDownload (playlists and shutdown after download), Main.ItemMenu (the item
+	/// menu), Main.ActivationAndConversions (activation and exit), Main.PlaylistDialog (the playlist dialog), Main.Download and MainForm.cs, whose
 	/// obfuscated one-line helpers are written here from their callers.
 	/// </summary>
 	public partial class Main : DvsMain
 	{
-		// Main.3: the items of earlier batches, the M3U playlist, the lock of the iTunes playlist worker.
+		// Main.AfterDownload: the items of earlier batches, the M3U playlist, the lock of the iTunes playlist worker.
 		readonly List<DliItem> handledItems = new List<DliItem>();
 		M3U playlist;
 		readonly object lockObject = new object();
 		// Main.Download: the lock of the playlist detection threads.
 		readonly object pendingState = new object();
-		// Main.21: set once the program is closing; the update-check thread; the subscription manager.
+		// Main.ActivationAndConversions: set once the program is closing; the update-check thread; the subscription manager.
 		bool isStopRequested;
 		Thread workerThread;
 		SSManager ssManager;
@@ -35,7 +35,7 @@ namespace FreeAllDownload
 		VideoDownloadHelper primaryHelper;
 		/// <summary>The program's name in the list of programs started with the system.</summary>
 		string appAsmName { get { return Id; } }
-		// Main.10: the names of the preset menu's items, numbered from 1.
+		// Main.ItemMenu: the names of the preset menu's items, numbered from 1.
 		const string partLabelFormat = "presetMenuItem{0}";
 
 		object GetFileNameFromPath(string path) { return Path.GetFileName(path); }
@@ -48,7 +48,7 @@ namespace FreeAllDownload
 
 		string GetDontAskAgainText() { return Strings.GetString("DontAskAgain"); }
 
-		// Main.10: the caption of the command that opens one downloaded file, for a video file and for an audio file; the text of a links file.
+		// Main.ItemMenu: the caption of the command that opens one downloaded file, for a video file and for an audio file; the text of a links file.
 		object tRvu6EIkbF4IIanvD0D() { return Strings.GetString("PlayVideo"); }
 
 		object m4ywuDImS8KtBOkldca() { return Strings.GetString("PlayAudio"); }
@@ -58,7 +58,7 @@ namespace FreeAllDownload
 		/// <summary>The links read are kept as the last pasted text, so the clipboard watcher doesn't offer them again.</summary>
 		void cwpnPxESc5pddwDhEY(string text) { RememberClipboardText(text); }
 
-		// Main.21.
+		// Main.ActivationAndConversions.
 		/// <summary>Activation is asked for in the options dialog, never silently, so its result is shown.</summary>
 		bool IsSilentActivation() { return false; }
 
@@ -71,7 +71,7 @@ namespace FreeAllDownload
 				mediaConverter.removeAllTasks();
 		}
 
-		// main.16.
+		// Main.PlaylistDialog.
 		/// <summary>The premium offer is the store's page.</summary>
 		void LaunchPremiumMembershipOffer()
 		{

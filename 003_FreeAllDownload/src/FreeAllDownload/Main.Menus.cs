@@ -2,7 +2,7 @@ using System;
 
 namespace FreeAllDownload
 {
-	/// <summary>Main members that the menu handlers of Main.23 use and no partial declares.</summary>
+	/// <summary>Main members that the menu handlers of Main.LinkMenus use and no partial declares.</summary>
 	public partial class Main
 	{
 		// Captions of the quality submenu and of the item BuildOptionsMenu makes (their texts are not in the files).

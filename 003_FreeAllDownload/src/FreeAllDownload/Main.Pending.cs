@@ -1,7 +1,7 @@
 namespace FreeAllDownload
 {
 	/// <summary>
-	/// Stand-ins for the two Main members that Main.11's UpdateTooltip calls and no file declares; nothing subscribes
+	/// Stand-ins for the two Main members that Main.ItemCommands's UpdateTooltip calls and no file declares; nothing subscribes
 	/// UpdateTooltip, so they never run.
 	/// </summary>
 	public partial class Main

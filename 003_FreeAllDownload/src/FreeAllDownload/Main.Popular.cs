@@ -3,10 +3,10 @@ using AlnoZa.DialogForms;
 
 namespace FreeAllDownload
 {
-	/// <summary>Main members that no partial declares, called by Main.20 (start-up and activation) and Main.24.</summary>
+	/// <summary>Main members that no partial declares, called by Main.StartupSettings (start-up and activation) and Main.PopularAndDrop.</summary>
 	public partial class Main
 	{
-		// Main.24: a day in milliseconds (the history clean-up timer), the popular-list dialog, the banner's forced clears.
+		// Main.PopularAndDrop: a day in milliseconds (the history clean-up timer), the popular-list dialog, the banner's forced clears.
 		const long OneDayMs = 24L * 60 * 60 * 1000;
 		ConfigurePopularListForm ytXl4Ubat1;
 		int bannerAttempts;
@@ -19,7 +19,7 @@ namespace FreeAllDownload
 		/// </summary>
 		void ReadSubscriptionInfo() { m_bActivated = false; }
 
-		/// <summary>The timer started with the window (Main.12's load) that ends the loading look (ResetLoadingState).</summary>
+		/// <summary>The timer started with the window (Main.WindowEvents's load) that ends the loading look (ResetLoadingState).</summary>
 		Timer GetUnpackTimer() { return refreshTimer3; }
 	}
 }

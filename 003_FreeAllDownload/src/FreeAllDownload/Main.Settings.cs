@@ -8,7 +8,7 @@ using AlnoZa.AppFxApi;
 namespace FreeAllDownload
 {
 	/// <summary>
-	/// Main members that the settings and link handlers (Main.14, Main.15) use and no partial declares.
+	/// Main members that the settings and link handlers (Main.SettingsDialog, Main.MessageDialogs) use and no partial declares.
 	/// </summary>
 	public partial class Main
 	{
@@ -23,7 +23,7 @@ namespace FreeAllDownload
 
 		UpdateChecker updateChecker;
 
-		/// <summary>The update check of Main.19, run on its own thread; Result is the last check's answer (0: none).</summary>
+		/// <summary>The update check of Main.ResetAndUpdates, run on its own thread; Result is the last check's answer (0: none).</summary>
 		class UpdateChecker
 		{
 			readonly Main owner;

@@ -6,7 +6,7 @@ using AlnoZa.Utils;
 namespace FreeAllDownload
 {
 	/// <summary>
-	/// Main members that the start and window handlers (Main.12) use and no partial declares.
+	/// Main members that the start and window handlers (Main.WindowEvents) use and no partial declares.
 	/// </summary>
 	public partial class Main
 	{

@@ -11,8 +11,8 @@ namespace FreeAllDownload
 {
 	/// <summary>
 	/// Main members around the converter and the tags that no partial declares: the targets of the converter's
-	/// handlers (Main.7's GetMediaConverter), the writing of an item's tags into its converted file, the tags dialog
-	/// and what the tag look-up (Main.17) calls.
+	/// handlers (Main.DownloadCompleted's GetMediaConverter), the writing of an item's tags into its converted file, the tags dialog
+	/// and what the tag look-up (Main.TagLookup) calls.
 	/// </summary>
 	public partial class Main : DvsMain
 	{
