@@ -12,7 +12,7 @@ namespace FreeAllDownload
 {
 	/// <summary>
 	/// The playlist dialog's constructor, controls, state and the members Main calls. InitializeComponent
-	/// (PlaylistForm.2.cs) takes the texts from PlaylistForm.resx; the layout is set here.
+	/// (PlaylistForm.InitializeComponent.cs) takes the texts from PlaylistForm.resx; the layout is set here.
 	/// </summary>
 	public partial class PlaylistForm : LocalizableForm, IPlaylist
 	{
