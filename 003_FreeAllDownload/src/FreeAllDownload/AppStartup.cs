@@ -24,7 +24,7 @@ namespace FreeAllDownload
             SystemHelper.createCrashHandler(ref crashHandler);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            HCEAXJDG9vJSBXuIHo.WUcOL2ZuIQDf6US6rZ.O8GqCYszWVLVP();
+            CrashLogger.AppInitializer.InitializeLogging();
 
             string[] args = Environment.GetCommandLineArgs();
             string programName = Assembly.GetExecutingAssembly().GetName().Name;

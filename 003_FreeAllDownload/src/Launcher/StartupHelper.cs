@@ -89,7 +89,7 @@ namespace Launcher
 					string message = ( string ) ConcatThreeStrings ( GetSystemErrorCaption ( ) , StringTable. StringTable. Rxx9ut6beS ( 43414 ) , GetExceptionMessage ( typeLoadException ) ) ;
 					ShowRetCodeForm errorForm = new ShowRetCodeForm ( AlnoZa.Utils.Programs. GetHumanName ( assemblyName ) , message , ShowRetCodeForm. Mode. SystemError ) ;
 					SetFormIcon ( errorForm , FreeAllDownload.Properties.Resources.main_icon ) ;
-					errorForm . ShowModal ( ( IWin32Window ) null ) ;
+					errorForm . ShowModal ( null ) ;
 				}
 				catch ( System.Exception exception )
 				{
@@ -103,7 +103,7 @@ namespace Launcher
 					ShowRetCodeForm errorForm = new ShowRetCodeForm ( AlnoZa.Utils.Programs. GetHumanName ( assemblyName ) , ( string ) GetExceptionMessage ( exception ) , ShowRetCodeForm. Mode. InternalError ) ;
 					errorForm . ProgramPageUrlSubstring = AlnoZa.Utils.Programs. GetProgramPageUrlSubstring ( assemblyName ) ;
 					SetFormIcon ( errorForm , FreeAllDownload.Properties.Resources.main_icon ) ;
-					errorForm . ShowModal ( ( IWin32Window ) null ) ;
+					errorForm . ShowModal ( null ) ;
 				}
 				// The first copy returns here after the message loop or an error dialog ends, so
 				// it never reaches the hand-off code.
@@ -172,7 +172,7 @@ namespace Launcher
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
 		internal static void InitializeLogging ( )
 		{
-			CrashLogger. AppInitializer. mkYORW2zXselA ( ) ;
+			CrashLogger. AppInitializer. InitializeLogging ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]

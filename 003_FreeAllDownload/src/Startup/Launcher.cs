@@ -32,7 +32,7 @@ namespace Startup
             string mutexName = (string)ConcatStrings(appName, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47622));
 
             bool createdNew = true;
-            IntPtr apnk = IntPtr.Zero;
+            IntPtr mainWindowHandle = IntPtr.Zero;
 
             // The mutex is requested with initial ownership and kept in a static field, so the
             // reference outlives this method for as long as the process runs; createdNew is false
@@ -58,16 +58,16 @@ namespace Startup
                         // MainWindowHandle is zero when the matching process has no visible main
                         // window yet, for example while it is still starting; in that case nothing
                         // is sent and this copy simply exits.
-                        apnk = GetMainWindowHandle(proc);
+                        mainWindowHandle = GetMainWindowHandle(proc);
                         break;
                     }
                 }
-                if (IsHandleDifferent(apnk, IntPtr.Zero))
+                if (IsHandleDifferent(mainWindowHandle, IntPtr.Zero))
                 {
                     // We found an instance
                     // Send to it the command line arguments
-                    AlnoZa.Utils.WinApi.COPYDATASTRUCT d;
-                    d.dwData = IntToIntPtr(100);
+                    AlnoZa.Utils.WinApi.COPYDATASTRUCT copyDataStruct;
+                    copyDataStruct.dwData = IntToIntPtr(100);
                     string args = "";
                     string[] strs = commandLine;
                     // Every argument, including the executable path at index zero, is appended
@@ -78,17 +78,17 @@ namespace Startup
                         string str = strs[i];
                         args = (string)ConcatThreeStrings(args, str, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47778));
                     }
-                    d.lpData = args;
+                    copyDataStruct.lpData = args;
                     byte[] asciiStrBytes = (byte[])GetEncodedBytes(GetDefaultEncoding(), args);
                     // Counts bytes in the system default ANSI code page, matching how lpData is
                     // marshalled, plus one for the terminating null; a length from args.Length
                     // would be wrong for multi-byte characters.
-                    d.cbData = asciiStrBytes.Length + 1;
+                    copyDataStruct.cbData = asciiStrBytes.Length + 1;
                     // 74 is WM_COPYDATA. SendMessage blocks until the running instance handles the
                     // message, so lpData stays valid for the whole call; dwData 100 is the tag the
                     // receiver sees.
-                    AlnoZa.Utils.WinApi.SendMessage(apnk, 74, 0, ref d);
-                    AlnoZa.Utils.WinApi.SetForegroundWindow(apnk);
+                    AlnoZa.Utils.WinApi.SendMessage(mainWindowHandle, 74, 0, ref copyDataStruct);
+                    AlnoZa.Utils.WinApi.SetForegroundWindow(mainWindowHandle);
                 }
                 // Application.Exit is called before any message loop has started here, so the
                 // return that follows is what actually ends startup for the second copy.
@@ -176,7 +176,7 @@ namespace Startup
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeCore()
         {
-            StartupHelper.wbIq1JRFfOFgy2HmHf.qTNlIPLzS2Dgg();
+            CrashLogger.AppInitializer.InitializeLogging();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
