@@ -164,9 +164,9 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void SetCompatibleTextRendering ( bool e )
+		internal static void SetCompatibleTextRendering ( bool defaultValue )
 		{
-			Application. SetCompatibleTextRenderingDefault ( e ) ;
+			Application. SetCompatibleTextRenderingDefault ( defaultValue ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -188,45 +188,45 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetAssemblyNameObject ( object e )
+		internal static object GetAssemblyNameObject ( object assembly )
 		{
-			return ( ( Assembly ) e ). GetName ( ) ;
+			return ( ( Assembly ) assembly ). GetName ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetSimpleName ( object e )
+		internal static object GetSimpleName ( object assemblyName )
 		{
-			return ( ( AssemblyName ) e ). Name ;
+			return ( ( AssemblyName ) assemblyName ). Name ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object ConcatTwoStrings ( object e , object m )
+		internal static object ConcatTwoStrings ( object first , object second )
 		{
-			return ( String ) e + ( String ) m;
+			return ( String ) first + ( String ) second;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetManifestResourceStream2 ( object e , object m )
+		internal static object GetManifestResourceStream2 ( object assembly , object name )
 		{
-			return ( ( Assembly ) e ). GetManifestResourceStream ( ( string ) m ) ;
+			return ( ( Assembly ) assembly ). GetManifestResourceStream ( ( string ) name ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static int IndexOfText ( object e , object m )
+		internal static int IndexOfText ( object text , object value )
 		{
-			return ( ( string ) e ). IndexOf ( ( string ) m ) ;
+			return ( ( string ) text ). IndexOf ( ( string ) value ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void RunMainForm ( object e )
+		internal static void RunMainForm ( object form )
 		{
-			Application. Run ( ( Form ) e ) ;
+			Application. Run ( ( Form ) form ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void CloseForm ( object e )
+		internal static void CloseForm ( object form )
 		{
-			( ( Form ) e ). Close ( ) ;
+			( ( Form ) form ). Close ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -236,21 +236,21 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetExceptionMessage ( object e )
+		internal static object GetExceptionMessage ( object exception )
 		{
-			return ( ( Exception ) e ). Message ;
+			return ( ( Exception ) exception ). Message ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object ConcatThreeStrings ( object e , object m , object o )
+		internal static object ConcatThreeStrings ( object first , object second , object third )
 		{
-			return ( ( string ) e ) + ( string ) m + ( string ) o;
+			return ( ( string ) first ) + ( string ) second + ( string ) third;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void SetFormIcon ( object e , object m )
+		internal static void SetFormIcon ( object form , object icon )
 		{
-			( ( Form ) e ). Icon = ( Icon ) m ;
+			( ( Form ) form ). Icon = ( Icon ) icon ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -260,27 +260,27 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetProcessName ( object e )
+		internal static object GetProcessName ( object process )
 		{
-			return ( ( Process ) e ). ProcessName ;
+			return ( ( Process ) process ). ProcessName ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object ToLowerText ( object e )
+		internal static object ToLowerText ( object text )
 		{
-			return ( ( string ) e ). ToLower ( ) ;
+			return ( ( string ) text ). ToLower ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static bool TextEquals ( object e , object m )
+		internal static bool TextEquals ( object text , object value )
 		{
-			return ( (string)e ). Equals ( (string)m ) ;
+			return ( (string)text ). Equals ( (string)value ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static int GetProcessId ( object e )
+		internal static int GetProcessId ( object process )
 		{
-			return ( ( Process ) e ). Id ;
+			return ( ( Process ) process ). Id ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -290,15 +290,15 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static IntPtr GetMainWindowHandle ( object e )
+		internal static IntPtr GetMainWindowHandle ( object process )
 		{
-			return ( ( Process ) e ). MainWindowHandle ;
+			return ( ( Process ) process ). MainWindowHandle ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static bool HandlesDiffer ( IntPtr e , IntPtr m )
+		internal static bool HandlesDiffer ( IntPtr first , IntPtr second )
 		{
-			return e != m ;
+			return first != second ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -308,15 +308,15 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetEncodedBytes ( object e , object m )
+		internal static object GetEncodedBytes ( object encoding , object text )
 		{
-			return ( ( Encoding ) e ). GetBytes ( ( string ) m );
+			return ( ( Encoding ) encoding ). GetBytes ( ( string ) text );
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static IntPtr ToIntPtr ( int e )
+		internal static IntPtr ToIntPtr ( int value )
 		{
-			return (IntPtr) e ;
+			return (IntPtr) value ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]

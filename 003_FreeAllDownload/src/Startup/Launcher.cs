@@ -168,9 +168,9 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetCompatibleTextRendering(bool e)
+        internal static void SetCompatibleTextRendering(bool defaultValue)
         {
-            Application.SetCompatibleTextRenderingDefault(e);
+            Application.SetCompatibleTextRenderingDefault(defaultValue);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -192,51 +192,51 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetAssemblyName(object e)
+        internal static object GetAssemblyName(object assembly)
         {
-            return ((System.Reflection.Assembly)e).GetName();
+            return ((System.Reflection.Assembly)assembly).GetName();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetAssemblyShortName(object e)
+        internal static object GetAssemblyShortName(object assemblyName)
         {
-            return ((System.Reflection.AssemblyName)e).Name;
+            return ((System.Reflection.AssemblyName)assemblyName).Name;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object e, object m)
+        internal static object ConcatStrings(object first, object second)
         {
-            return ((string)e) + ((string)m);
+            return ((string)first) + ((string)second);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static Type GetTypeFromHandle(RuntimeTypeHandle e)
+        internal static Type GetTypeFromHandle(RuntimeTypeHandle handle)
         {
-            return Type.GetTypeFromHandle(e);
+            return Type.GetTypeFromHandle(handle);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetManifestResourceStream2(object e, object m)
+        internal static object GetManifestResourceStream2(object assembly, object name)
         {
-            return ((System.Reflection.Assembly)e).GetManifestResourceStream((string)m);
+            return ((System.Reflection.Assembly)assembly).GetManifestResourceStream((string)name);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int IndexOfText(object e, object m)
+        internal static int IndexOfText(object text, object value)
         {
-            return ((string)e).IndexOf(((string)m));
+            return ((string)text).IndexOf(((string)value));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void RunForm(object e)
+		internal static void RunForm(object form)
 		{
-			Application.Run((Form)e);
+			Application.Run((Form)form);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void CloseForm(object e)
+        internal static void CloseForm(object form)
         {
-            ((System.Windows.Forms.Form)e).Close();
+            ((System.Windows.Forms.Form)form).Close();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -246,21 +246,21 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetExceptionMessage(object e)
+        internal static object GetExceptionMessage(object exception)
         {
-            return ((System.Exception)e).Message;
+            return ((System.Exception)exception).Message;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatThreeStrings(object e, object m, object o)
+        internal static object ConcatThreeStrings(object first, object second, object third)
         {
-            return ((string)e) + ((string)m) + ((string)o);
+            return ((string)first) + ((string)second) + ((string)third);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetFormIcon(object e, object m)
+        internal static void SetFormIcon(object form, object icon)
         {
-            ((System.Windows.Forms.Form)e).Icon = (System.Drawing.Icon)m;
+            ((System.Windows.Forms.Form)form).Icon = (System.Drawing.Icon)icon;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -270,27 +270,27 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetProcessName(object e)
+        internal static object GetProcessName(object process)
         {
-            return ((System.Diagnostics.Process)e).ProcessName;
+            return ((System.Diagnostics.Process)process).ProcessName;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ToLowerText(object e)
+        internal static object ToLowerText(object text)
         {
-            return ((string)e).ToLower();
+            return ((string)text).ToLower();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool StringEquals(object e, object m)
+        internal static bool StringEquals(object text, object value)
         {
-            return ((string)e).Equals(((string)m));
+            return ((string)text).Equals(((string)value));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetProcessId(object e)
+        internal static int GetProcessId(object process)
         {
-            return ((System.Diagnostics.Process)e).Id;
+            return ((System.Diagnostics.Process)process).Id;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -300,15 +300,15 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static IntPtr GetMainWindowHandle(object e)
+        internal static IntPtr GetMainWindowHandle(object process)
         {
-            return ((System.Diagnostics.Process)e).MainWindowHandle;
+            return ((System.Diagnostics.Process)process).MainWindowHandle;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool IsHandleDifferent(IntPtr e, IntPtr m)
+        internal static bool IsHandleDifferent(IntPtr first, IntPtr second)
         {
-            return e != m;
+            return first != second;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -318,15 +318,15 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetEncodedBytes(object e, object m)
+        internal static object GetEncodedBytes(object encoding, object text)
         {
-            return ((System.Text.Encoding)e).GetBytes(((string)m));
+            return ((System.Text.Encoding)encoding).GetBytes(((string)text));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static IntPtr IntToIntPtr(int e)
+        internal static IntPtr IntToIntPtr(int value)
         {
-            return (System.IntPtr)e;
+            return (System.IntPtr)value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
