@@ -25,9 +25,9 @@ namespace ItemSortingComparers
             return sortType;
         }
 
-        internal void SetSortType(MediaFormatHelper.SortType e)
+        internal void SetSortType(MediaFormatHelper.SortType value)
         {
-            sortType = e;
+            sortType = value;
         }
 
         internal SortOrder GetSortDirection()
@@ -35,19 +35,19 @@ namespace ItemSortingComparers
             return sortDirection;
         }
 
-        internal void SetSortDirection(SortOrder e)
+        internal void SetSortDirection(SortOrder value)
         {
-            sortDirection = e;
+            sortDirection = value;
         }
 
-        public int Compare(DliItem e, DliItem m)
+        public int Compare(DliItem x, DliItem y)
         {
             int res = 0;
 
             // UserData that is not a DliItemInfo becomes null here. The try blocks below turn the
             // resulting exception into "equal", so it does not escape from the sort.
-            DliItemInfo itemInfo1 = e.UserData as DliItemInfo;
-            DliItemInfo itemInfo2 = m.UserData as DliItemInfo;
+            DliItemInfo itemInfo1 = x.UserData as DliItemInfo;
+            DliItemInfo itemInfo2 = y.UserData as DliItemInfo;
 
             switch (GetSortType())
             {
@@ -82,8 +82,7 @@ namespace ItemSortingComparers
                 case MediaFormatHelper.SortType.ByUploadDate:
                     try
                     {
-                        DateTime date1 = itemInfo1.UploadDate;
-                        res = date1.CompareTo(itemInfo2.UploadDate);
+                        res = itemInfo1.UploadDate.CompareTo(itemInfo2.UploadDate);
                     }
                     catch (Exception)
                     {
@@ -94,8 +93,7 @@ namespace ItemSortingComparers
                 case MediaFormatHelper.SortType.ByDownloadDate:
                     try
                     {
-                        DateTime date2 = itemInfo1.DownloadDate;
-                        res = date2.CompareTo(itemInfo2.DownloadDate);
+                        res = itemInfo1.DownloadDate.CompareTo(itemInfo2.DownloadDate);
                     }
                     catch (Exception)
                     {
@@ -107,8 +105,8 @@ namespace ItemSortingComparers
                     {
                         // Duration is read from the item itself rather than from UserData, so this
                         // branch does not depend on the cast above.
-                        double duration1 = e.Duration;
-                        double duration2 = m.Duration;
+                        double duration1 = x.Duration;
+                        double duration2 = y.Duration;
                         if (duration1 < duration2)
                         {
                             res = -1;
@@ -127,8 +125,7 @@ namespace ItemSortingComparers
                 case MediaFormatHelper.SortType.ById:
                     try
                     {
-                        int int1 = itemInfo1.VideoIndex;
-                        res = int1.CompareTo(itemInfo2.VideoIndex);
+                        res = itemInfo1.VideoIndex.CompareTo(itemInfo2.VideoIndex);
                     }
                     catch (Exception)
                     {
@@ -139,11 +136,11 @@ namespace ItemSortingComparers
                 case MediaFormatHelper.SortType.ByTitle:
                     // string.CompareTo compares with the current culture, so the title order
                     // follows the user's locale rules.
-                    if (CompareTitles(e.Title, m.Title) < 0)
+                    if (CompareTitles(x.Title, y.Title) < 0)
                     {
                         res = -1;
                     }
-                    else if (CompareTitles(e.Title, m.Title) > 0)
+                    else if (CompareTitles(x.Title, y.Title) > 0)
                     {
                         res = 1;
                     }
@@ -177,9 +174,9 @@ namespace ItemSortingComparers
         /// Both arguments must be strings or null, because the casts throw InvalidCastException for
         /// any other type.
         /// </summary>
-        internal static int CompareTitles(object e, object m)
+        internal static int CompareTitles(object x, object y)
         {
-            return ((string)e).CompareTo((string)m);
+            return ((string)x).CompareTo((string)y);
         }
     }
 }

@@ -10,95 +10,95 @@ namespace VideoStreamSorting
 	{
 		SortOrder sortOrder = SortOrder.None;
 
-		bool breakOnTie;
-		bool reverseFormat;
-		bool skipAudio;
+		bool sortBySize;
+		bool sortByHeight;
+		bool sortByFormat;
 
-		public bool GetBreakOnTie()
+		public bool GetSortBySize()
 		{
-			return breakOnTie;
+			return sortBySize;
 		}
 
-		public void SetBreakOnTie(bool e)
+		public void SetSortBySize(bool value)
 		{
-			breakOnTie = e;
+			sortBySize = value;
 		}
 
-		public bool GetReverseFormat()
+		public bool GetSortByHeight()
 		{
-			return reverseFormat;
+			return sortByHeight;
 		}
 
-		public void SetReverseFormat(bool e)
+		public void SetSortByHeight(bool value)
 		{
-			reverseFormat = e;
+			sortByHeight = value;
 		}
 
-		public bool GetSkipAudio()
+		public bool GetSortByFormat()
 		{
-			return skipAudio;
+			return sortByFormat;
 		}
 
-		public void SetSkipAudio(bool e)
+		public void SetSortByFormat(bool value)
 		{
-			skipAudio = e;
+			sortByFormat = value;
 		}
 
 		internal StreamDefComparer()
 		{
 			sortOrder = SortOrder.Descending;
-			SetReverseFormat(true);
+			SetSortByHeight(true);
 		}
 
-		public int Compare(VssHelpers.StreamDef e, VssHelpers.StreamDef m)
+		public int Compare(VssHelpers.StreamDef x, VssHelpers.StreamDef y)
 		{
 			int result = 0;
 
 			// Two audio-only streams rank by size whatever the switches are.
-			if (e.VideoFormat == m.VideoFormat && e.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
+			if (x.VideoFormat == y.VideoFormat && x.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
 			{
-				result = (e.Size < m.Size) ? -1 : ((e.Size > m.Size) ? 1 : 0);
+				result = (x.Size < y.Size) ? -1 : ((x.Size > y.Size) ? 1 : 0);
 			}
-			else if (GetSkipAudio())
+			else if (GetSortByFormat())
 			{
-				if (e.VideoFormat != m.VideoFormat)
+				if (x.VideoFormat != y.VideoFormat)
 				{
 					// A format value of zero ranks first, a negative one after every positive one,
 					// and of two negative ones the higher ranks first.
-					if ((int)e.VideoFormat <= 0 || (int)m.VideoFormat <= 0)
-						result = ((int)e.VideoFormat == 0 || (int)m.VideoFormat < 0 && (int)e.VideoFormat > (int)m.VideoFormat) ? -1 : 1;
+					if ((int)x.VideoFormat <= 0 || (int)y.VideoFormat <= 0)
+						result = ((int)x.VideoFormat == 0 || (int)y.VideoFormat < 0 && (int)x.VideoFormat > (int)y.VideoFormat) ? -1 : 1;
 					else
-						result = ((int)e.VideoFormat > (int)m.VideoFormat) ? -1 : 1;
+						result = ((int)x.VideoFormat > (int)y.VideoFormat) ? -1 : 1;
 				}
 				else
 				{
-					if (GetBreakOnTie())
-						result = (e.Size < m.Size) ? -1 : ((e.Size > m.Size) ? 1 : 0);
+					if (GetSortBySize())
+						result = (x.Size < y.Size) ? -1 : ((x.Size > y.Size) ? 1 : 0);
 
 					// When both switches are set, frame height replaces the size result.
-					if (GetReverseFormat())
-						result = (e.FrameHeight < m.FrameHeight) ? -1 : ((e.FrameHeight > m.FrameHeight) ? 1 : 0);
+					if (GetSortByHeight())
+						result = (x.FrameHeight < y.FrameHeight) ? -1 : ((x.FrameHeight > y.FrameHeight) ? 1 : 0);
 				}
 			}
 			else
 			{
-				if (GetReverseFormat())
+				if (GetSortByHeight())
 				{
-					if (e.FrameHeight < m.FrameHeight)
+					if (x.FrameHeight < y.FrameHeight)
 						result = -1;
-					else if (e.FrameHeight > m.FrameHeight)
+					else if (x.FrameHeight > y.FrameHeight)
 						result = 1;
-					else if (e.FrameWidth < m.FrameWidth)
+					else if (x.FrameWidth < y.FrameWidth)
 						result = -1;
-					else if (e.FrameWidth > m.FrameWidth)
+					else if (x.FrameWidth > y.FrameWidth)
 						result = 1;
 					else
 						result = 0;
 				}
 
 				// This size comparison replaces the frame comparison, not only its ties.
-				if (GetBreakOnTie())
-					result = (e.Size < m.Size) ? -1 : ((e.Size > m.Size) ? 1 : 0);
+				if (GetSortBySize())
+					result = (x.Size < y.Size) ? -1 : ((x.Size > y.Size) ? 1 : 0);
 			}
 
 			// The result above is in ascending terms. Descending negates it, and any other order

@@ -11,16 +11,16 @@ namespace VideoStreamSorting
     internal class StreamDefComparer : IComparer<VssHelpers.StreamDef>
     {
         private SortOrder sortOrder = SortOrder.Descending;
-        private bool sortByWidth = false;
+        private bool sortBySize = false;
         private bool sortByHeight = false;
         private bool sortByFormat = false;
-        public bool GetSortByWidth()
+        public bool GetSortBySize()
         {
-            return sortByWidth;
+            return sortBySize;
         }
-        public void SetSortByWidth(bool e)
+        public void SetSortBySize(bool value)
         {
-            sortByWidth = e;
+            sortBySize = value;
         }
 
         public bool GetSortByHeight()
@@ -28,9 +28,9 @@ namespace VideoStreamSorting
             return sortByHeight;
         }
 
-        public void SetSortByHeight(bool e)
+        public void SetSortByHeight(bool value)
         {
-            sortByHeight = e;
+            sortByHeight = value;
         }
 
         public bool GetSortByFormat()
@@ -38,9 +38,9 @@ namespace VideoStreamSorting
             return sortByFormat;
         }
 
-        public void SetSortByFormat(bool e)
+        public void SetSortByFormat(bool value)
         {
-            sortByFormat = e;
+            sortByFormat = value;
         }
 
         /// <summary>
@@ -53,32 +53,32 @@ namespace VideoStreamSorting
             SetSortByHeight(true);
         }
 
-        public int Compare(VssHelpers.StreamDef e, VssHelpers.StreamDef m)
+        public int Compare(VssHelpers.StreamDef x, VssHelpers.StreamDef y)
         {
             int res = 0;
 
             // Two audio streams have no frame size, so they are always ordered by byte size,
             // whatever the flags say.
-            if (e.VideoFormat == m.VideoFormat && e.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
+            if (x.VideoFormat == y.VideoFormat && x.VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
             {
-                res = CompareSize(e, m);
+                res = CompareSize(x, y);
             }
             else if (GetSortByFormat())
             {
-                if (e.VideoFormat != m.VideoFormat)
+                if (x.VideoFormat != y.VideoFormat)
                 {
-                    res = CompareFormat(e, m);
+                    res = CompareFormat(x, y);
                 }
                 else
                 {
-                    if (GetSortByWidth())
+                    if (GetSortBySize())
                     {
-                        res = CompareSize(e, m);
+                        res = CompareSize(x, y);
                     }
 
                     if (GetSortByHeight())
                     {
-                        res = CompareHeight(e, m);
+                        res = CompareHeight(x, y);
                     }
                 }
             }
@@ -88,16 +88,16 @@ namespace VideoStreamSorting
                 // before 1440x1080 when descending.
                 if (GetSortByHeight())
                 {
-                    res = CompareHeight(e, m);
+                    res = CompareHeight(x, y);
                     if (res == 0)
                     {
-                        res = CompareWidth(e, m);
+                        res = CompareWidth(x, y);
                     }
                 }
 
-                if (GetSortByWidth())
+                if (GetSortBySize())
                 {
-                    res = CompareSize(e, m);
+                    res = CompareSize(x, y);
                 }
             }
 
@@ -117,13 +117,13 @@ namespace VideoStreamSorting
             return 0;
         }
 
-        private static int CompareFormat(VssHelpers.StreamDef e, VssHelpers.StreamDef m)
+        private static int CompareFormat(VssHelpers.StreamDef x, VssHelpers.StreamDef y)
         {
             // Of two positive formats, the higher value counts as smaller. It therefore lands
             // first in ascending order and last in descending order.
-            if (e.VideoFormat > 0 && m.VideoFormat > 0)
+            if (x.VideoFormat > 0 && y.VideoFormat > 0)
             {
-                if (e.VideoFormat > m.VideoFormat)
+                if (x.VideoFormat > y.VideoFormat)
                 {
                     return -1;
                 }
@@ -132,46 +132,46 @@ namespace VideoStreamSorting
 
             // A zero format sorts first, a negative one after every positive one, and of two
             // negative ones the higher counts as smaller, as of two positive ones.
-            if (e.VideoFormat == 0 || m.VideoFormat < 0 && e.VideoFormat > m.VideoFormat)
+            if (x.VideoFormat == 0 || y.VideoFormat < 0 && x.VideoFormat > y.VideoFormat)
             {
                 return -1;
             }
             return 1;
         }
 
-        private static int CompareSize(VssHelpers.StreamDef e, VssHelpers.StreamDef m)
+        private static int CompareSize(VssHelpers.StreamDef x, VssHelpers.StreamDef y)
         {
-            if (e.Size < m.Size)
+            if (x.Size < y.Size)
             {
                 return -1;
             }
-            if (e.Size > m.Size)
+            if (x.Size > y.Size)
             {
                 return 1;
             }
             return 0;
         }
 
-        private static int CompareHeight(VssHelpers.StreamDef e, VssHelpers.StreamDef m)
+        private static int CompareHeight(VssHelpers.StreamDef x, VssHelpers.StreamDef y)
         {
-            if (e.FrameHeight < m.FrameHeight)
+            if (x.FrameHeight < y.FrameHeight)
             {
                 return -1;
             }
-            if (e.FrameHeight > m.FrameHeight)
+            if (x.FrameHeight > y.FrameHeight)
             {
                 return 1;
             }
             return 0;
         }
 
-        private static int CompareWidth(VssHelpers.StreamDef e, VssHelpers.StreamDef m)
+        private static int CompareWidth(VssHelpers.StreamDef x, VssHelpers.StreamDef y)
         {
-            if (e.FrameWidth < m.FrameWidth)
+            if (x.FrameWidth < y.FrameWidth)
             {
                 return -1;
             }
-            if (e.FrameWidth > m.FrameWidth)
+            if (x.FrameWidth > y.FrameWidth)
             {
                 return 1;
             }
