@@ -109,9 +109,9 @@ namespace FreeAllDownload
         /// Runs off the caller's thread. It waits for a stopped download thread to exit, then
         /// restarts if work is left.
         /// </summary>
-        private void startDownloadingThread(object e)
+        private void startDownloadingThread(object itemObject)
         {
-            DliItem task = e as DliItem;
+            DliItem task = itemObject as DliItem;
             if (task == null)
                 return;
 
@@ -224,9 +224,9 @@ namespace FreeAllDownload
         /// Stops the download loop and waits for the thread to exit. It then drops the paused item
         /// from the queue and restarts the remaining items.
         /// </summary>
-        private void pauseItemThread(object e)
+        private void pauseItemThread(object itemObject)
         {
-            DliItem item = e as DliItem;
+            DliItem item = itemObject as DliItem;
             if (item == null)
                 return;
 
@@ -433,28 +433,28 @@ namespace FreeAllDownload
             return mode == Mode.Detect || mode == Mode.ReDetect;
         }
 
-        private void ProcessItem(DliItem e)
+        private void ProcessItem(DliItem task)
         {
-            if (e.State == DliItem.ItemState.Completed || stop)
+            if (task.State == DliItem.ItemState.Completed || stop)
                 return;
 
             log.Debug("Detecting item");
-            DetectItem(e);
+            DetectItem(task);
 
             // In detect modes, items are only detected and never downloaded.
             if (IsDetectMode() || state != State.DetectionSucceeded)
             {
                 if (state != State.DetectionSucceeded)
-                    log.Debug("Detection failed for url: " + e.Url);
+                    log.Debug("Detection failed for url: " + task.Url);
                 return;
             }
 
             // Any progress above zero means native jobs exist, so they are resumed instead of
             // started again.
-            if (e.Progress > 0f)
-                ResumeDownloading(e);
+            if (task.Progress > 0f)
+                ResumeDownloading(task);
             else
-                DownloadItem(e);
+                DownloadItem(task);
         }
 
         private void RaiseErrorEvent(int iCode)
@@ -469,7 +469,7 @@ namespace FreeAllDownload
             state = State.DetectionFailed;
         }
 
-        private void DetectItem(DliItem e)
+        private void DetectItem(DliItem task)
         {
             WaitHandle[] events = new WaitHandle[2];
             events[0] = m_MRE;
@@ -485,7 +485,7 @@ namespace FreeAllDownload
             sFlvProccessingMRE.Reset();
             log.Debug("Item detection");
 
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = task.UserData as DliItemInfo;
             // Items that were already detected skip the native query unless ReDetect forces a
             // fresh one.
             if (mode != Mode.ReDetect && info.ItemsReadyToDownload)
@@ -498,7 +498,7 @@ namespace FreeAllDownload
 
             // A zero Id means no native job exists yet. ReDetect always creates a new one.
             if ((info != null && info.Id == 0) || mode == Mode.ReDetect)
-                AddJobByIndex(e);
+                AddJobByIndex(task);
             // Stops the pending release of the shared buffer while it is in use. The timer is
             // re-armed for 30 s once detection finishes.
             m_timer.Change(-1, -1);
@@ -507,14 +507,14 @@ namespace FreeAllDownload
             // one thread while another reads it.
             lock (GetGUID())
             {
-                DliItem item = new DliItem(e.Url);
+                DliItem item = new DliItem(task.Url);
                 string sMsg = "jsonp(";
                 try
                 {
                     log.Debug("Trying to get media info");
-                    Main.WriteExtraDebugLogDBG("Calling getMediaUrlInfo_raw", e);
+                    Main.WriteExtraDebugLogDBG("Calling getMediaUrlInfo_raw", task);
                     int ret = dlhpr.getMediaUrlInfo_raw(info.Id, GetGUID(), (uint)GUID_LENGTH);
-                    Main.WriteExtraDebugLogDBG("", e);
+                    Main.WriteExtraDebugLogDBG("", task);
                     log.Debug("getMediaUrlInfo_raw returned");
                     info.LastError = VssErrCodes.ComponentErrorToInternalError((uint)ret);
                     if (ret != 0)
@@ -555,11 +555,11 @@ namespace FreeAllDownload
 
                 try
                 {
-                    Main.WriteExtraDebugLogDBG("Shouldn't this still appear only in the debug log?", e);
+                    Main.WriteExtraDebugLogDBG("Shouldn't this still appear only in the debug log?", task);
                     // The native job is removed once its info has been read. The Id is still kept
                     // in info.
                     dlhpr.dlhpr_removeJob(info.Id);
-                    Main.WriteExtraDebugLogDBG("", e);
+                    Main.WriteExtraDebugLogDBG("", task);
                 }
                 catch (Exception exc)
                 {
@@ -641,7 +641,7 @@ namespace FreeAllDownload
                 item.UserData = info;
                 info.ItemsReadyToDownload = true;
 
-                if (!stop && e.Thumbnail == null)
+                if (!stop && task.Thumbnail == null)
                     item.LoadThumbnailAsync();
 
                 if (detectCompletedEventHandler != null && !stop)
@@ -654,9 +654,9 @@ namespace FreeAllDownload
             log.Debug("Item detection finished");
         }
 
-        private void ResumeDownloading(DliItem e)
+        private void ResumeDownloading(DliItem task)
         {
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = task.UserData as DliItemInfo;
             int iRet = 0;
             // A positive return code is retried up to 8 times in total, with no delay between
             // tries. Zero and negative codes end the loop at once.
@@ -683,7 +683,7 @@ namespace FreeAllDownload
 
             info.StartDownloadTime = DateTime.Now;
             log.Debug("Download resumed");
-            progressEventCaller(e);
+            progressEventCaller(task);
 
             // Conversion and the audio fetch follow only while the video job is still the active
             // one.
@@ -692,44 +692,44 @@ namespace FreeAllDownload
                 VssHelpers.StreamDef curVideo = VssHelpers.GetStreamDefById(info.StreamDefs, info.SelectedItemFileId);
                 if (!isConversionNeeded && state == State.DownloadVideoSuccessful
                     && curVideo.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
-                    iRet = ConvertAudio(e);
+                    iRet = ConvertAudio(task);
 
                 if (stop)
                     return;
 
                 if (state == State.DownloadVideoSuccessful && m_bHasVideoStreamOnly)
-                    iRet = DownloadAudioAndUniteStreams(e);
+                    iRet = DownloadAudioAndUniteStreams(task);
             }
 
             if (!stop && !IsFailedState(state) && downloadCompletedEventHandler != null && iRet == 0)
                 downloadCompletedEventHandler(curTaskID, CurSubId());
         }
 
-        private void StartVideoDownloading(DliItem e)
+        private void StartVideoDownloading(DliItem task)
         {
             log.Debug("Starting video download");
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = task.UserData as DliItemInfo;
             VssHelpers.StreamDef curVideo = VssHelpers.GetStreamDefById(info.StreamDefs, info.SelectedItemFileId);
             string sUrl = curVideo.StreamUrl;
             info.DownloadVideoId = dlhpr.download(sUrl, Functions.UnicodeToByteArray(info.OutputFileNameAfterDownloading), info.Cookies);
             info.StartDownloadTime = DateTime.Now;
             log.Debug("Video download started");
-            progressEventCaller(e);
+            progressEventCaller(task);
             log.Debug("Video download finished");
         }
 
-        private int DownloadAudioAndUniteStreams(DliItem e)
+        private int DownloadAudioAndUniteStreams(DliItem task)
         {
             log.Debug("Starting audio download");
             int iRet = 0;
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = task.UserData as DliItemInfo;
 
             string strAudioFilename = "";
             try
             {
                 // If the name cannot be built, the empty path that remains is passed on to the
                 // native download.
-                strAudioFilename = Path.ChangeExtension(FileUtils.GetTempFileName(e.Title, info.OutputFolder, ""), ".m4s");
+                strAudioFilename = Path.ChangeExtension(FileUtils.GetTempFileName(task.Title, info.OutputFolder, ""), ".m4s");
             }
             catch (Exception ex) { log.Debug("Cannot generate temp file name:" + ex.ToString()); }
 
@@ -743,14 +743,14 @@ namespace FreeAllDownload
             dlmgr.dlmgr_setDownloadThreadCount(2u);
             info.DownloadAudioId = dlhpr.download(strAudioUrl, Functions.UnicodeToByteArray(strAudioFilename), info.Cookies);
             log.Debug("Audio download finished");
-            progressEventCaller(e);
+            progressEventCaller(task);
 
             // Streams are joined only if the audio job merged. Otherwise the return value stays 0
             // and completion depends on the state check.
             if (state != State.DownloadAudioSucceeded)
                 return iRet;
 
-            string strVideoFilename = Path.ChangeExtension(FileUtils.GetTempFileName(e.Title, info.OutputFolder, ""), ".mp4");
+            string strVideoFilename = Path.ChangeExtension(FileUtils.GetTempFileName(task.Title, info.OutputFolder, ""), ".mp4");
             // The video file may still be held open after the download. The move is retried every
             // 300 ms for up to 800 attempts (about 4 minutes), and then given up.
             uint moveAttempts = 0;
@@ -802,16 +802,16 @@ namespace FreeAllDownload
             return iRet;
         }
 
-        private int ConvertAudio(DliItem e)
+        private int ConvertAudio(DliItem task)
         {
             log.Debug("Starting audio conversion");
             int iRet = 0;
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = task.UserData as DliItemInfo;
 
             string strAudioFilename = "";
             try
             {
-                strAudioFilename = Path.ChangeExtension(FileUtils.GetTempFileName(e.Title, info.OutputFolder, ""), ".mp3");
+                strAudioFilename = Path.ChangeExtension(FileUtils.GetTempFileName(task.Title, info.OutputFolder, ""), ".mp3");
             }
             catch (Exception ex) { log.Debug("Cannot generate temp file name:" + ex.ToString()); }
 
@@ -857,15 +857,15 @@ namespace FreeAllDownload
             return iRet;
         }
 
-        private int PrepareTitleInfoForSingleDownloading(DliItem e)
+        private int PrepareTitleInfoForSingleDownloading(DliItem task)
         {
             string strBuffer = "";
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = task.UserData as DliItemInfo;
 
             // File name
             strBuffer = DownloadHelpers.DownloadHelper.BuildOutputFileName(
                 propsProvider,
-                e,
+                task,
                 fileExtension,
                 info.BelongsToPlaylist ? (curTask.UserData as DliItemInfo).IndexToAddToFileName : -1,
                 false);
@@ -892,7 +892,7 @@ namespace FreeAllDownload
 
             string strConvertedBuffer = DownloadHelpers.DownloadHelper.BuildOutputFileName(
                 propsProvider,
-                e,
+                task,
                 fileExtension,
                 info.BelongsToPlaylist ? (curTask.UserData as DliItemInfo).IndexToAddToFileName : -1,
                 true);
@@ -946,7 +946,7 @@ namespace FreeAllDownload
                 Main.DEFAULT_NR_OF_CONNECTIONS_WITH_ACCELERATION);
         }
 
-        private void DownloadItem(DliItem e)
+        private void DownloadItem(DliItem task)
         {
             log.Debug("Start downloading");
             try
@@ -954,7 +954,7 @@ namespace FreeAllDownload
                 // The setting is passed through as is. GetNumberOfConnections is not used here.
                 int iConnections = propsProvider.getInt(Main.PreferenceKeys.NumberOfConnections.ToString());
                 dlmgr.dlmgr_setDownloadThreadCount((uint)iConnections);
-                DliItemInfo info = e.UserData as DliItemInfo;
+                DliItemInfo info = task.UserData as DliItemInfo;
                 if (info.StreamDefs == null || info.StreamDefs.Count <= 0)
                     return;
 
@@ -963,13 +963,13 @@ namespace FreeAllDownload
                 // is needed.
                 m_bHasVideoStreamOnly = curVideo.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_VIDEO_ONLY;
 
-                int iRet = PrepareTitleInfoForSingleDownloading(e);
+                int iRet = PrepareTitleInfoForSingleDownloading(task);
                 if (iRet != 0)
                 {
                     return;
                 }
 
-                StartVideoDownloading(e);
+                StartVideoDownloading(task);
                 if (stop)
                     return;
 
@@ -977,10 +977,10 @@ namespace FreeAllDownload
                 // place by ConvertAudio.
                 if (!isConversionNeeded && state == State.DownloadVideoSuccessful
                     && curVideo.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO)
-                    iRet = ConvertAudio(e);
+                    iRet = ConvertAudio(task);
 
                 if (state == State.DownloadVideoSuccessful && m_bHasVideoStreamOnly)
-                    iRet = DownloadAudioAndUniteStreams(e);
+                    iRet = DownloadAudioAndUniteStreams(task);
 
                 // Completion is reported only when nothing failed, no stop was requested and the
                 // last step returned 0.
@@ -997,9 +997,9 @@ namespace FreeAllDownload
             log.Debug("DownloadOneRole() m_bStopDebugging = " + stop);
         }
 
-        private bool IsFailedState(State e)
+        private bool IsFailedState(State stateToCheck)
         {
-            return (State.DetectionFailed == e || State.DownloadVideoFailed == e || State.DownloadAudioFailed == e || State.ConversionFailed == e);
+            return (State.DetectionFailed == stateToCheck || State.DownloadVideoFailed == stateToCheck || State.DownloadAudioFailed == stateToCheck || State.ConversionFailed == stateToCheck);
         }
 
         /// <summary>
@@ -1007,9 +1007,9 @@ namespace FreeAllDownload
         /// item is polled every 100 ms without querying the job. The loop runs on the calling
         /// thread, so downloading blocks until the job ends.
         /// </summary>
-        private void progressEventCaller(object e)
+        private void progressEventCaller(object itemObject)
         {
-            DliItem item = e as DliItem;
+            DliItem item = itemObject as DliItem;
             DliItemInfo data = item.UserData as DliItemInfo;
             bool isAudioStep = state == State.DownloadVideoSuccessful;
             VssHelpers.StreamDef curVideo = VssHelpers.GetStreamDefById(data.StreamDefs, data.SelectedItemFileId);
