@@ -43,8 +43,8 @@ namespace ItemSorting
             // UserData that is not a DliItemInfo gives null here; the Id, size and date cases then
             // throw inside their try blocks and fall back to 0, so such items compare equal to
             // everything.
-            DliItemInfo di1 = x.UserData as DliItemInfo;
-            DliItemInfo di2 = y.UserData as DliItemInfo;
+            DliItemInfo xInfo = x.UserData as DliItemInfo;
+            DliItemInfo yInfo = y.UserData as DliItemInfo;
 
             switch (SortType)
             {
@@ -68,8 +68,8 @@ namespace ItemSorting
                 case YoutubeRelatedTypes.SortType.ById:
                     try
                     {
-                        var id1 = di1.Id;
-                        result = id1.CompareTo(di2.Id);
+                        var id1 = xInfo.Id;
+                        result = id1.CompareTo(yInfo.Id);
                     }
                     catch (Exception)
                     {
@@ -115,9 +115,9 @@ namespace ItemSorting
                     {
                         // Size is unsigned, so it is compared with < and > rather than
                         // subtraction, which could wrap around for large files.
-                        ulong size1 = di1.GetSelectedFormat().Size;
+                        ulong size1 = xInfo.GetSelectedFormat().Size;
 
-                        ulong size2 = di2.GetSelectedFormat().Size;
+                        ulong size2 = yInfo.GetSelectedFormat().Size;
 
                         if (size1 < size2)
                         {
@@ -141,8 +141,8 @@ namespace ItemSorting
                 case YoutubeRelatedTypes.SortType.ByUploadDate:
                     try
                     {
-                        DateTime dt1 = di1.UploadDate;
-                        result = dt1.CompareTo(di2.UploadDate);
+                        DateTime dt1 = xInfo.UploadDate;
+                        result = dt1.CompareTo(yInfo.UploadDate);
                     }
                     catch (Exception)
                     {
@@ -153,8 +153,8 @@ namespace ItemSorting
                 case YoutubeRelatedTypes.SortType.ByDownloadDate:
                     try
                     {
-                        DateTime dt1 = di1.DownloadDate;
-                        result = dt1.CompareTo(di2.DownloadDate);
+                        DateTime dt1 = xInfo.DownloadDate;
+                        result = dt1.CompareTo(yInfo.DownloadDate);
                     }
                     catch (Exception)
                     {

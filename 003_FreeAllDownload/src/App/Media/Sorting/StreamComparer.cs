@@ -63,7 +63,7 @@ namespace App.Media.Sorting
 
         public int Compare(StreamDef x, StreamDef y)
         {
-            int s = 0;
+            int result = 0;
 
             #region Audio
             // Two audio streams are ranked by Size alone, whatever the Compare flags say.
@@ -71,15 +71,15 @@ namespace App.Media.Sorting
             {
                 if (x.Size < y.Size)
                 {
-                    s = -1;
+                    result = -1;
                 }
                 else if (x.Size > y.Size)
                 {
-                    s = 1;
+                    result = 1;
                 }
                 else
                 {
-                    s = 0;
+                    result = 0;
                 }
             }
             #endregion
@@ -97,11 +97,11 @@ namespace App.Media.Sorting
                     {
                         if ((int)x.VideoFormat == 0 || (int)y.VideoFormat < 0 && (int)x.VideoFormat > (int)y.VideoFormat)
                         {
-                            s = -1;
+                            result = -1;
                         }
                         else
                         {
-                            s = 1;
+                            result = 1;
                         }
                     }
                     else
@@ -110,11 +110,11 @@ namespace App.Media.Sorting
                         // which descending order turns into +1, so y sorts ahead.
                         if ((int)x.VideoFormat > (int)y.VideoFormat)
                         {
-                            s = -1;
+                            result = -1;
                         }
                         else
                         {
-                            s = 1;
+                            result = 1;
                         }
                     }
                 }
@@ -124,15 +124,15 @@ namespace App.Media.Sorting
                     {
                         if (x.Size < y.Size)
                         {
-                            s = -1;
+                            result = -1;
                         }
                         else if (x.Size > y.Size)
                         {
-                            s = 1;
+                            result = 1;
                         }
                         else
                         {
-                            s = 0;
+                            result = 0;
                         }
                     }
 
@@ -143,15 +143,15 @@ namespace App.Media.Sorting
                     {
                         if (x.FrameHeight < y.FrameHeight)
                         {
-                            s = -1;
+                            result = -1;
                         }
                         else if (x.FrameHeight > y.FrameHeight)
                         {
-                            s = 1;
+                            result = 1;
                         }
                         else
                         {
-                            s = 0;
+                            result = 0;
                         }
                     }
                 }
@@ -165,23 +165,23 @@ namespace App.Media.Sorting
                 {
                     if (x.FrameHeight < y.FrameHeight)
                     {
-                        s = -1;
+                        result = -1;
                     }
                     else if (x.FrameHeight > y.FrameHeight)
                     {
-                        s = 1;
+                        result = 1;
                     }
                     else if (x.FrameWidth < y.FrameWidth)
                     {
-                        s = -1;
+                        result = -1;
                     }
                     else if (x.FrameWidth > y.FrameWidth)
                     {
-                        s = 1;
+                        result = 1;
                     }
                     else
                     {
-                        s = 0;
+                        result = 0;
                     }
                 }
                 #endregion
@@ -193,15 +193,15 @@ namespace App.Media.Sorting
                 {
                     if (x.Size < y.Size)
                     {
-                        s = -1;
+                        result = -1;
                     }
                     else if (x.Size > y.Size)
                     {
-                        s = 1;
+                        result = 1;
                     }
                     else
                     {
-                        s = 0;
+                        result = 0;
                     }
                 }
                 #endregion
@@ -211,12 +211,12 @@ namespace App.Media.Sorting
             // directions.
             if (sortOrder == SortOrder.Ascending)
             {
-                return s;
+                return result;
             }
 
             if (sortOrder == SortOrder.Descending)
             {
-                return -s;
+                return -result;
             }
 
             return 0;
