@@ -767,8 +767,8 @@ namespace DownloadHelpers {
             foreach(
                 AlnoZa.Utils.VssHelpers.StreamDef streamDef in filesInfo) {
                 if(streamDef.VideoFormat == MediaFormatHelper.GetFormatByExt(preset.Extension) || (streamDef.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_VIDEO_ONLY && MediaFormatHelper.GetFormatByExt(preset.Extension) == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_MP4)) {
-                    heightDelta = (int) Math.Abs(streamDef.FrameHeight - preset.VideoHeight);
-                    widthDelta = (int) Math.Abs(streamDef.FrameWidth - preset.VideoWidth);
+                    heightDelta = Math.Abs(streamDef.FrameHeight - preset.VideoHeight);
+                    widthDelta = Math.Abs(streamDef.FrameWidth - preset.VideoWidth);
                     if(bestHeightDelta == -1) {
                         bestHeightDelta = heightDelta;
                         bestWidthDelta = widthDelta;
@@ -787,13 +787,13 @@ namespace DownloadHelpers {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void FindClosestStream(Preset preset, List<AlnoZa.Utils.VssHelpers.StreamDef> filesInfo, ref ulong streamId) {
-            int bestHeightDelta = (int) Math.Abs(filesInfo[0].FrameHeight - preset.VideoHeight);
-            int bestWidthDelta = (int) Math.Abs(filesInfo[0].FrameWidth - preset.VideoWidth);
+            int bestHeightDelta = Math.Abs(filesInfo[0].FrameHeight - preset.VideoHeight);
+            int bestWidthDelta = Math.Abs(filesInfo[0].FrameWidth - preset.VideoWidth);
             int heightDelta, widthDelta;
             foreach(
                 AlnoZa.Utils.VssHelpers.StreamDef streamDef in filesInfo) {
-                heightDelta = (int) Math.Abs(streamDef.FrameHeight - preset.VideoHeight);
-                widthDelta = (int) Math.Abs(streamDef.FrameWidth - preset.VideoWidth);
+                heightDelta = Math.Abs(streamDef.FrameHeight - preset.VideoHeight);
+                widthDelta = Math.Abs(streamDef.FrameWidth - preset.VideoWidth);
                 if(heightDelta < bestHeightDelta || (heightDelta == bestHeightDelta && widthDelta < bestWidthDelta)) {
                     bestHeightDelta = heightDelta;
                     bestWidthDelta = widthDelta;

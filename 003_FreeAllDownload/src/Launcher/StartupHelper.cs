@@ -137,7 +137,6 @@ namespace Launcher
 					data = ( string ) ConcatThreeStrings ( data , arg , StringTable. StringTable. Rxx9ut6beS ( 43420 ) ) ;
 				}
 				byte [ ] bytes = ( byte [ ] ) GetEncodedBytes ( GetDefaultEncoding ( ) , data ) ;
-				int length = bytes. Length ;
 
 				WinApi. COPYDATASTRUCT copyDataStruct = default ( WinApi. COPYDATASTRUCT ) ;
 				// 100 tags the payload so the receiving window can tell this message from other
@@ -147,7 +146,7 @@ namespace Launcher
 				// The count is the encoded byte length plus one for a terminating null, while
 				// lpData is marshalled from the managed string, so the two can differ when
 				// Encoding.Default is not single-byte.
-				copyDataStruct. cbData = length + 1 ;
+				copyDataStruct. cbData = bytes. Length + 1 ;
 				// 0x004a is WM_COPYDATA. SendMessage blocks until the running window has handled
 				// the message, so the data stays valid for the whole call.
 				WinApi. SendMessage ( mainWindowHandle , 0x004a , ( IntPtr ) 0 , ref copyDataStruct ) ;
