@@ -89,7 +89,7 @@ namespace Launcher
 					string message = ( string ) ConcatThreeStrings ( GetSystemErrorCaption ( ) , StringTable. StringTable. Rxx9ut6beS ( 43414 ) , GetExceptionMessage ( typeLoadException ) ) ;
 					ShowRetCodeForm errorForm = new ShowRetCodeForm ( AlnoZa.Utils.Programs. GetHumanName ( assemblyName ) , message , ShowRetCodeForm. Mode. SystemError ) ;
 					SetFormIcon ( errorForm , FreeAllDownload.Properties.Resources.main_icon ) ;
-					errorForm . ShowModal ( ( IWin32Window ) null ) ;
+					errorForm . ShowModal ( null ) ;
 				}
 				catch ( System.Exception exception )
 				{
@@ -103,7 +103,7 @@ namespace Launcher
 					ShowRetCodeForm errorForm = new ShowRetCodeForm ( AlnoZa.Utils.Programs. GetHumanName ( assemblyName ) , ( string ) GetExceptionMessage ( exception ) , ShowRetCodeForm. Mode. InternalError ) ;
 					errorForm . ProgramPageUrlSubstring = AlnoZa.Utils.Programs. GetProgramPageUrlSubstring ( assemblyName ) ;
 					SetFormIcon ( errorForm , FreeAllDownload.Properties.Resources.main_icon ) ;
-					errorForm . ShowModal ( ( IWin32Window ) null ) ;
+					errorForm . ShowModal ( null ) ;
 				}
 				// The first copy returns here after the message loop or an error dialog ends, so
 				// it never reaches the hand-off code.
@@ -137,7 +137,6 @@ namespace Launcher
 					data = ( string ) ConcatThreeStrings ( data , arg , StringTable. StringTable. Rxx9ut6beS ( 43420 ) ) ;
 				}
 				byte [ ] bytes = ( byte [ ] ) GetEncodedBytes ( GetDefaultEncoding ( ) , data ) ;
-				int length = bytes. Length ;
 
 				WinApi. COPYDATASTRUCT copyDataStruct = default ( WinApi. COPYDATASTRUCT ) ;
 				// 100 tags the payload so the receiving window can tell this message from other
@@ -147,7 +146,7 @@ namespace Launcher
 				// The count is the encoded byte length plus one for a terminating null, while
 				// lpData is marshalled from the managed string, so the two can differ when
 				// Encoding.Default is not single-byte.
-				copyDataStruct. cbData = length + 1 ;
+				copyDataStruct. cbData = bytes. Length + 1 ;
 				// 0x004a is WM_COPYDATA. SendMessage blocks until the running window has handled
 				// the message, so the data stays valid for the whole call.
 				WinApi. SendMessage ( mainWindowHandle , 0x004a , ( IntPtr ) 0 , ref copyDataStruct ) ;
@@ -164,15 +163,15 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void SetCompatibleTextRendering ( bool e )
+		internal static void SetCompatibleTextRendering ( bool defaultValue )
 		{
-			Application. SetCompatibleTextRenderingDefault ( e ) ;
+			Application. SetCompatibleTextRenderingDefault ( defaultValue ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
 		internal static void InitializeLogging ( )
 		{
-			CrashLogger. AppInitializer. mkYORW2zXselA ( ) ;
+			CrashLogger. AppInitializer. InitializeLogging ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -188,45 +187,45 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetAssemblyNameObject ( object e )
+		internal static object GetAssemblyNameObject ( object assembly )
 		{
-			return ( ( Assembly ) e ). GetName ( ) ;
+			return ( ( Assembly ) assembly ). GetName ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetSimpleName ( object e )
+		internal static object GetSimpleName ( object assemblyName )
 		{
-			return ( ( AssemblyName ) e ). Name ;
+			return ( ( AssemblyName ) assemblyName ). Name ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object ConcatTwoStrings ( object e , object m )
+		internal static object ConcatTwoStrings ( object first , object second )
 		{
-			return ( String ) e + ( String ) m;
+			return ( String ) first + ( String ) second;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetManifestResourceStream2 ( object e , object m )
+		internal static object GetManifestResourceStream2 ( object assembly , object name )
 		{
-			return ( ( Assembly ) e ). GetManifestResourceStream ( ( string ) m ) ;
+			return ( ( Assembly ) assembly ). GetManifestResourceStream ( ( string ) name ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static int IndexOfText ( object e , object m )
+		internal static int IndexOfText ( object text , object value )
 		{
-			return ( ( string ) e ). IndexOf ( ( string ) m ) ;
+			return ( ( string ) text ). IndexOf ( ( string ) value ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void RunMainForm ( object e )
+		internal static void RunMainForm ( object form )
 		{
-			Application. Run ( ( Form ) e ) ;
+			Application. Run ( ( Form ) form ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void CloseForm ( object e )
+		internal static void CloseForm ( object form )
 		{
-			( ( Form ) e ). Close ( ) ;
+			( ( Form ) form ). Close ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -236,21 +235,21 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetExceptionMessage ( object e )
+		internal static object GetExceptionMessage ( object exception )
 		{
-			return ( ( Exception ) e ). Message ;
+			return ( ( Exception ) exception ). Message ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object ConcatThreeStrings ( object e , object m , object o )
+		internal static object ConcatThreeStrings ( object first , object second , object third )
 		{
-			return ( ( string ) e ) + ( string ) m + ( string ) o;
+			return ( ( string ) first ) + ( string ) second + ( string ) third;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static void SetFormIcon ( object e , object m )
+		internal static void SetFormIcon ( object form , object icon )
 		{
-			( ( Form ) e ). Icon = ( Icon ) m ;
+			( ( Form ) form ). Icon = ( Icon ) icon ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -260,27 +259,27 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetProcessName ( object e )
+		internal static object GetProcessName ( object process )
 		{
-			return ( ( Process ) e ). ProcessName ;
+			return ( ( Process ) process ). ProcessName ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object ToLowerText ( object e )
+		internal static object ToLowerText ( object text )
 		{
-			return ( ( string ) e ). ToLower ( ) ;
+			return ( ( string ) text ). ToLower ( ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static bool TextEquals ( object e , object m )
+		internal static bool TextEquals ( object text , object value )
 		{
-			return ( (string)e ). Equals ( (string)m ) ;
+			return ( (string)text ). Equals ( (string)value ) ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static int GetProcessId ( object e )
+		internal static int GetProcessId ( object process )
 		{
-			return ( ( Process ) e ). Id ;
+			return ( ( Process ) process ). Id ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -290,15 +289,15 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static IntPtr GetMainWindowHandle ( object e )
+		internal static IntPtr GetMainWindowHandle ( object process )
 		{
-			return ( ( Process ) e ). MainWindowHandle ;
+			return ( ( Process ) process ). MainWindowHandle ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static bool HandlesDiffer ( IntPtr e , IntPtr m )
+		internal static bool HandlesDiffer ( IntPtr first , IntPtr second )
 		{
-			return e != m ;
+			return first != second ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
@@ -308,15 +307,15 @@ namespace Launcher
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static object GetEncodedBytes ( object e , object m )
+		internal static object GetEncodedBytes ( object encoding , object text )
 		{
-			return ( ( Encoding ) e ). GetBytes ( ( string ) m );
+			return ( ( Encoding ) encoding ). GetBytes ( ( string ) text );
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]
-		internal static IntPtr ToIntPtr ( int e )
+		internal static IntPtr ToIntPtr ( int value )
 		{
-			return (IntPtr) e ;
+			return (IntPtr) value ;
 		}
 
 		[ MethodImpl ( MethodImplOptions. NoInlining ) ]

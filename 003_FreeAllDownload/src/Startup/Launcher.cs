@@ -32,7 +32,7 @@ namespace Startup
             string mutexName = (string)ConcatStrings(appName, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47622));
 
             bool createdNew = true;
-            IntPtr apnk = IntPtr.Zero;
+            IntPtr mainWindowHandle = IntPtr.Zero;
 
             // The mutex is requested with initial ownership and kept in a static field, so the
             // reference outlives this method for as long as the process runs; createdNew is false
@@ -58,16 +58,16 @@ namespace Startup
                         // MainWindowHandle is zero when the matching process has no visible main
                         // window yet, for example while it is still starting; in that case nothing
                         // is sent and this copy simply exits.
-                        apnk = GetMainWindowHandle(proc);
+                        mainWindowHandle = GetMainWindowHandle(proc);
                         break;
                     }
                 }
-                if (IsHandleDifferent(apnk, IntPtr.Zero))
+                if (IsHandleDifferent(mainWindowHandle, IntPtr.Zero))
                 {
                     // We found an instance
                     // Send to it the command line arguments
-                    AlnoZa.Utils.WinApi.COPYDATASTRUCT d;
-                    d.dwData = IntToIntPtr(100);
+                    AlnoZa.Utils.WinApi.COPYDATASTRUCT copyDataStruct;
+                    copyDataStruct.dwData = IntToIntPtr(100);
                     string args = "";
                     string[] strs = commandLine;
                     // Every argument, including the executable path at index zero, is appended
@@ -78,17 +78,17 @@ namespace Startup
                         string str = strs[i];
                         args = (string)ConcatThreeStrings(args, str, StringTable.ds4xrFDpfM55IJeW0x.e9q5McRa7D(47778));
                     }
-                    d.lpData = args;
+                    copyDataStruct.lpData = args;
                     byte[] asciiStrBytes = (byte[])GetEncodedBytes(GetDefaultEncoding(), args);
                     // Counts bytes in the system default ANSI code page, matching how lpData is
                     // marshalled, plus one for the terminating null; a length from args.Length
                     // would be wrong for multi-byte characters.
-                    d.cbData = asciiStrBytes.Length + 1;
+                    copyDataStruct.cbData = asciiStrBytes.Length + 1;
                     // 74 is WM_COPYDATA. SendMessage blocks until the running instance handles the
                     // message, so lpData stays valid for the whole call; dwData 100 is the tag the
                     // receiver sees.
-                    AlnoZa.Utils.WinApi.SendMessage(apnk, 74, 0, ref d);
-                    AlnoZa.Utils.WinApi.SetForegroundWindow(apnk);
+                    AlnoZa.Utils.WinApi.SendMessage(mainWindowHandle, 74, 0, ref copyDataStruct);
+                    AlnoZa.Utils.WinApi.SetForegroundWindow(mainWindowHandle);
                 }
                 // Application.Exit is called before any message loop has started here, so the
                 // return that follows is what actually ends startup for the second copy.
@@ -168,15 +168,15 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetCompatibleTextRendering(bool e)
+        internal static void SetCompatibleTextRendering(bool defaultValue)
         {
-            Application.SetCompatibleTextRenderingDefault(e);
+            Application.SetCompatibleTextRenderingDefault(defaultValue);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeCore()
         {
-            StartupHelper.wbIq1JRFfOFgy2HmHf.qTNlIPLzS2Dgg();
+            CrashLogger.AppInitializer.InitializeLogging();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -192,51 +192,51 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetAssemblyName(object e)
+        internal static object GetAssemblyName(object assembly)
         {
-            return ((System.Reflection.Assembly)e).GetName();
+            return ((System.Reflection.Assembly)assembly).GetName();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetAssemblyShortName(object e)
+        internal static object GetAssemblyShortName(object assemblyName)
         {
-            return ((System.Reflection.AssemblyName)e).Name;
+            return ((System.Reflection.AssemblyName)assemblyName).Name;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object e, object m)
+        internal static object ConcatStrings(object first, object second)
         {
-            return ((string)e) + ((string)m);
+            return ((string)first) + ((string)second);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static Type GetTypeFromHandle(RuntimeTypeHandle e)
+        internal static Type GetTypeFromHandle(RuntimeTypeHandle handle)
         {
-            return Type.GetTypeFromHandle(e);
+            return Type.GetTypeFromHandle(handle);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetManifestResourceStream2(object e, object m)
+        internal static object GetManifestResourceStream2(object assembly, object name)
         {
-            return ((System.Reflection.Assembly)e).GetManifestResourceStream((string)m);
+            return ((System.Reflection.Assembly)assembly).GetManifestResourceStream((string)name);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int IndexOfText(object e, object m)
+        internal static int IndexOfText(object text, object value)
         {
-            return ((string)e).IndexOf(((string)m));
+            return ((string)text).IndexOf(((string)value));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void RunForm(object e)
+		internal static void RunForm(object form)
 		{
-			Application.Run((Form)e);
+			Application.Run((Form)form);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void CloseForm(object e)
+        internal static void CloseForm(object form)
         {
-            ((System.Windows.Forms.Form)e).Close();
+            ((System.Windows.Forms.Form)form).Close();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -246,21 +246,21 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetExceptionMessage(object e)
+        internal static object GetExceptionMessage(object exception)
         {
-            return ((System.Exception)e).Message;
+            return ((System.Exception)exception).Message;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatThreeStrings(object e, object m, object o)
+        internal static object ConcatThreeStrings(object first, object second, object third)
         {
-            return ((string)e) + ((string)m) + ((string)o);
+            return ((string)first) + ((string)second) + ((string)third);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetFormIcon(object e, object m)
+        internal static void SetFormIcon(object form, object icon)
         {
-            ((System.Windows.Forms.Form)e).Icon = (System.Drawing.Icon)m;
+            ((System.Windows.Forms.Form)form).Icon = (System.Drawing.Icon)icon;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -270,27 +270,27 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetProcessName(object e)
+        internal static object GetProcessName(object process)
         {
-            return ((System.Diagnostics.Process)e).ProcessName;
+            return ((System.Diagnostics.Process)process).ProcessName;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ToLowerText(object e)
+        internal static object ToLowerText(object text)
         {
-            return ((string)e).ToLower();
+            return ((string)text).ToLower();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool StringEquals(object e, object m)
+        internal static bool StringEquals(object text, object value)
         {
-            return ((string)e).Equals(((string)m));
+            return ((string)text).Equals(((string)value));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetProcessId(object e)
+        internal static int GetProcessId(object process)
         {
-            return ((System.Diagnostics.Process)e).Id;
+            return ((System.Diagnostics.Process)process).Id;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -300,15 +300,15 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static IntPtr GetMainWindowHandle(object e)
+        internal static IntPtr GetMainWindowHandle(object process)
         {
-            return ((System.Diagnostics.Process)e).MainWindowHandle;
+            return ((System.Diagnostics.Process)process).MainWindowHandle;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool IsHandleDifferent(IntPtr e, IntPtr m)
+        internal static bool IsHandleDifferent(IntPtr first, IntPtr second)
         {
-            return e != m;
+            return first != second;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -318,15 +318,15 @@ namespace Startup
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetEncodedBytes(object e, object m)
+        internal static object GetEncodedBytes(object encoding, object text)
         {
-            return ((System.Text.Encoding)e).GetBytes(((string)m));
+            return ((System.Text.Encoding)encoding).GetBytes(((string)text));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static IntPtr IntToIntPtr(int e)
+        internal static IntPtr IntToIntPtr(int value)
         {
-            return (System.IntPtr)e;
+            return (System.IntPtr)value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
