@@ -44,7 +44,7 @@ public class PresetsTests
 		using (Main main = NewMain(config))
 		{
 			main.Show();
-			ComboBox combo = Field<ComboBox>(main, "BephyQi9j9");
+			ComboBox combo = Field<ComboBox>(main, "comboBoxPresets");
 			Assert.Equal(PresetCollection.Load("Conversion").Presets.Select(p => p.Name),
 				combo.Items.Cast<ComboBoxItem<Preset>>().Select(i => i.Value.Name));
 			Assert.Equal(0, combo.SelectedIndex);
@@ -55,7 +55,7 @@ public class PresetsTests
 		// Read back as the window is made; showing it would set the first row again here, as the test host's command
 		// line has arguments (Main.20's ApplyStartupSettings does that when no preset is named there).
 		using (Main main = NewMain(config))
-			Assert.Equal(2, Field<ComboBox>(main, "BephyQi9j9").SelectedIndex);
+			Assert.Equal(2, Field<ComboBox>(main, "comboBoxPresets").SelectedIndex);
 	}
 
 	[Fact]
@@ -63,7 +63,7 @@ public class PresetsTests
 	{
 		using (Main main = NewMain(NewFolder()))
 		{
-			ComboBox combo = Field<ComboBox>(main, "BephyQi9j9");
+			ComboBox combo = Field<ComboBox>(main, "comboBoxPresets");
 			combo.SelectedIndex = -1;
 			main.GetProvider().set(Defs.PN.LastPresetIndex.ToString(), 5);
 			Call(main, "LoadPresetSelection");

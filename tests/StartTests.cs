@@ -79,7 +79,7 @@ public class StartTests
 				main.Show();
 				Assert.Equal(0, main.GetProvider().getInt(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString()));
 				// The combo leaves its first row, which it shows when no preset is named.
-				Assert.NotEqual(0, Field<ComboBox>(main, "BephyQi9j9").SelectedIndex);
+				Assert.NotEqual(0, Field<ComboBox>(main, "comboBoxPresets").SelectedIndex);
 				main.Close();
 			}
 		}

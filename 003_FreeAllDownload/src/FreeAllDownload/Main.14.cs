@@ -183,7 +183,7 @@ namespace FreeAllDownload
 
         private void SetComboEnabled(bool enabled = true)
         {
-            BephyQi9j9.Enabled = enabled;
+            comboBoxPresets.Enabled = enabled;
         }
 
         private void OnTwitterClick(object sender, System.EventArgs e)
@@ -274,7 +274,7 @@ namespace FreeAllDownload
             }
 
             // With no selection (SelectedIndex of -1) the first preset, index 0, is used.
-            int index = BephyQi9j9.SelectedIndex > -1 ? BephyQi9j9.SelectedIndex : 0;
+            int index = comboBoxPresets.SelectedIndex > -1 ? comboBoxPresets.SelectedIndex : 0;
 
             if (Programs.GetProgramID(Id) == Programs.ID.FreeYTVDownloaderClassic && index > 0)
             {

@@ -355,7 +355,7 @@ namespace FreeAllDownload
       {
         // The combo box is offset by one from presets.Presets. If index + 1 is out of range,
         // selection falls back to the first entry.
-        BephyQi9j9.SelectedIndex = BephyQi9j9.Items.Count > index + 1 ? index + 1 : 0;
+        comboBoxPresets.SelectedIndex = comboBoxPresets.Items.Count > index + 1 ? index + 1 : 0;
         return;
       }
       categoryIndex = presets.Categories.IndexOf(preset.Category);

@@ -190,24 +190,24 @@ namespace FreeAllDownload
 
 			// The selection is read before Clear, because clearing the items resets SelectedIndex
 			// to -1.
-			idx = this.BephyQi9j9.SelectedIndex;
-			this.BephyQi9j9.Items.Clear();
+			idx = this.comboBoxPresets.SelectedIndex;
+			this.comboBoxPresets.Items.Clear();
 
-			this.BephyQi9j9.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetCreateNew")));
-			this.BephyQi9j9.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetManagePresets")));
+			this.comboBoxPresets.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetCreateNew")));
+			this.comboBoxPresets.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetManagePresets")));
 
 			if (idx == -1)
-				idx = this.GetProvider().get<int>(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), this.BephyQi9j9.SelectedIndex);
-			if (this.BephyQi9j9.Items.Count <= 0)
+				idx = this.GetProvider().get<int>(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), this.comboBoxPresets.SelectedIndex);
+			if (this.comboBoxPresets.Items.Count <= 0)
 			{
 				idx = -1;
 			}
-			else if (idx == -1 || idx > this.BephyQi9j9.Items.Count - 1)
+			else if (idx == -1 || idx > this.comboBoxPresets.Items.Count - 1)
 			{
 				idx = 0;
 			}
 
-			this.BephyQi9j9.SelectedIndex = idx;
+			this.comboBoxPresets.SelectedIndex = idx;
 		}
 	}
 }

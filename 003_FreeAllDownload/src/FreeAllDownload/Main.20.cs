@@ -67,7 +67,7 @@ namespace FreeAllDownload
 				}
 				else if (CommandLineHelper.PresetCIndex == 0 && appExtender is AlnoZa.AppFxApi.DummyExtender)
 				{
-					BephyQi9j9.SelectedIndex = 0;
+					comboBoxPresets.SelectedIndex = 0;
 				}
 
 				if (!string.IsNullOrEmpty(CommandLineHelper.OutputDir))

@@ -197,9 +197,9 @@ namespace FreeAllDownload
 				(item as ToolStripMenuItem).Checked = false;
 				AlnoZa.Presets.Preset preset = item.Tag as AlnoZa.Presets.Preset;
 				// For the FreeYTVDownloaderClassic program ID, a preset with zero video height is
-				// disabled while BephyQi9j9 holds any items; every other program keeps all presets
+				// disabled while comboBoxPresets holds any items; every other program keeps all presets
 				// enabled.
-				item.Enabled = Programs.GetProgramID(Id) != Programs.ID.FreeYTVDownloaderClassic || preset.VideoHeight != 0 || BephyQi9j9.Items.Count == 0;
+				item.Enabled = Programs.GetProgramID(Id) != Programs.ID.FreeYTVDownloaderClassic || preset.VideoHeight != 0 || comboBoxPresets.Items.Count == 0;
 			}
 			if (bestAudioMenuItem.DropDownItems.Count > videoQuality)
 			{

@@ -38,7 +38,7 @@ namespace FreeAllDownload
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool IsFeatureEnabledForProgram() {
-			int itemCount = GetItemCount(BephyQi9j9);
+			int itemCount = GetItemCount(comboBoxPresets);
 			Programs.ID programId = Programs.GetProgramID(Id);
 			// Classic YouTube and Dailymotion builds need at least one item in the list. The
 			// converter builds are always enabled, and all other programs are never enabled.

@@ -107,7 +107,7 @@ namespace FreeAllDownload
 		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem, getTagsMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
-		ComboBox BephyQi9j9;
+		ComboBox comboBoxPresets;
 		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
 		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
@@ -122,9 +122,6 @@ namespace FreeAllDownload
 		Timer bannerTimer;
 		ToolStripMenuItem updatesMenuItem;
 		LinkLabel updateLink;
-
-		/// <summary>Main.cs calls the preset combo by this name.</summary>
-		ComboBox comboBoxPresets { get { return BephyQi9j9; } }
 
 		static ToolStripMenuItem NewItem(string text, params ToolStripItem[] items)
 		{
@@ -233,7 +230,7 @@ namespace FreeAllDownload
 			this.downloadButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
 			this.actionButton = new Button { Text = "Download", Location = new Point(166, 40), Size = new Size(90, 30) };
 			this.pauseButton = new Button { Text = "Pause", Location = new Point(166, 40), Size = new Size(90, 30), Visible = false };
-			this.BephyQi9j9 = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+			this.comboBoxPresets = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
 
 			AnchorStyles topRight = AnchorStyles.Top | AnchorStyles.Right;
 			this.helpLink2 = new LinkLabel { Text = "Help", Location = new Point(740, 48), AutoSize = true, Anchor = topRight };
@@ -276,7 +273,7 @@ namespace FreeAllDownload
 			this.StartPosition = FormStartPosition.CenterScreen;
 			// The hint lies over the list, centred on it by LayoutControls2 (Main.12).
 			this.Controls.AddRange(new Control[] { this.u8tyJRTyig, this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
-				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
+				this.actionButton, this.pauseButton, this.comboBoxPresets, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.8, Main.9, Main.13).
 			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);

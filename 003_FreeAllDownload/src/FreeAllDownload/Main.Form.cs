@@ -94,7 +94,7 @@ namespace FreeAllDownload
 		/// <summary>Row 0 of the preset combo: its own text.</summary>
 		void DRJJiaIX02EwLaom19X(DrawItemEventArgs e)
 		{
-			e.Graphics.DrawString(BephyQi9j9.Items.Count > 0 ? BephyQi9j9.Items[0].ToString() : "", e.Font, new SolidBrush(e.ForeColor), e.Bounds);
+			e.Graphics.DrawString(comboBoxPresets.Items.Count > 0 ? comboBoxPresets.Items[0].ToString() : "", e.Font, new SolidBrush(e.ForeColor), e.Bounds);
 		}
 
 		object GetControlFont(Control control) { return control.Font; }

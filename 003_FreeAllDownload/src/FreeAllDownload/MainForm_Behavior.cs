@@ -29,9 +29,9 @@ namespace FreeAllDownload
 
             // The current selection is read before Clear, which resets SelectedIndex to -1; it is
             // kept so a refill leaves the same row chosen.
-            int actionIndex = BephyQi9j9.SelectedIndex;
+            int actionIndex = comboBoxPresets.SelectedIndex;
 
-            BephyQi9j9.Items.Clear();
+            comboBoxPresets.Items.Clear();
 
             string showTxt = null;
             // These programs get an extra first row with a null preset standing for "desired
@@ -42,7 +42,7 @@ namespace FreeAllDownload
                 case Programs.ID.FreeDailymotionDownload:
                 case Programs.ID.FreeCoubDownload:
                     showTxt = (string)GetDesiredQualityCaption();
-                    BephyQi9j9.Items.Add(new ComboBoxItem<Preset>(null, showTxt));
+                    comboBoxPresets.Items.Add(new ComboBoxItem<Preset>(null, showTxt));
                     break;
             }
 
@@ -52,10 +52,10 @@ namespace FreeAllDownload
             // at this point, so the fallback default passed in is -1.
             if (actionIndex == -1)
             {
-                actionIndex = GetProvider().get<int>(Defs.PN.LastPresetIndex.ToString(), BephyQi9j9.SelectedIndex);
+                actionIndex = GetProvider().get<int>(Defs.PN.LastPresetIndex.ToString(), comboBoxPresets.SelectedIndex);
             }
 
-            var items = BephyQi9j9.Items;
+            var items = comboBoxPresets.Items;
             int itemsCount = items.Count;
             // An empty list must stay at -1, since setting 0 on an empty combo throws; a saved
             // index past the end, e.g. 5 with 3 rows, falls back to row 0.
@@ -68,7 +68,7 @@ namespace FreeAllDownload
                 actionIndex = 0;
             }
 
-            BephyQi9j9.SelectedIndex = actionIndex;
+            comboBoxPresets.SelectedIndex = actionIndex;
 
             // Runs after SelectedIndex is set, because it only acts when row 0 is selected.
             ApplySelectedPreset();
@@ -79,7 +79,7 @@ namespace FreeAllDownload
         {
             Preset p = null;
             // Only row 0 carries a placeholder preset; any other row already holds its own preset.
-            if (BephyQi9j9.SelectedIndex != 0)
+            if (comboBoxPresets.SelectedIndex != 0)
             {
                 return;
             }
@@ -104,7 +104,7 @@ namespace FreeAllDownload
             {
                 p = list[i];
             }
-            (BephyQi9j9.Items[0] as ComboBoxItem<Preset>).Value = p;
+            (comboBoxPresets.Items[0] as ComboBoxItem<Preset>).Value = p;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace FreeAllDownload
 
             // The handler is detached while rows are added so that filling the list does not
             // trigger SyncPresetSelection; it is attached again once the loop ends.
-            BephyQi9j9.SelectedIndexChanged -= new EventHandler(SyncPresetSelection);
+            comboBoxPresets.SelectedIndexChanged -= new EventHandler(SyncPresetSelection);
             ResourceManager presetsRM = new ResourceManager("AlnoZa.PresetsResource.strings.Presets", typeof(AlnoZa.Resources.CommonData).Assembly);
             foreach (Preset p in presets)
             {
@@ -135,10 +135,10 @@ namespace FreeAllDownload
                 // A missing resource gives null, and then the generated "Action - category - name"
                 // text is shown.
                 string highlighting = presetsRM.GetString(convertFormatName2);
-                BephyQi9j9.Items.Add(
+                comboBoxPresets.Items.Add(
                     new ComboBoxItem<Preset>(p, string.IsNullOrEmpty(highlighting) ? description : highlighting));
             }
-            BephyQi9j9.SelectedIndexChanged += new EventHandler(SyncPresetSelection);
+            comboBoxPresets.SelectedIndexChanged += new EventHandler(SyncPresetSelection);
 
             if (DvsMain.Log.IsTraceEnabled)
             {
