@@ -45,8 +45,8 @@ public class StartTests
 			main.Show();
 			main.Height += 120;
 			Dl2View view = Field<Dl2View>(main, "downloadView");
-			Panel hint = Field<Panel>(main, "u8tyJRTyig");
-			Assert.Equal(Field<Panel>(main, "KamyBTsZ1B").Top, view.Bottom);
+			Panel hint = Field<Panel>(main, "emptyPanel");
+			Assert.Equal(Field<Panel>(main, "statusPanel").Top, view.Bottom);
 			Assert.Equal(view.Top + (view.Height - hint.Height) / 2, hint.Top);
 			main.Close();
 		}

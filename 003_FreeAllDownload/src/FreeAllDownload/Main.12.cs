@@ -170,7 +170,7 @@ namespace FreeAllDownload
             // For the site-specific editions except Coub, the panel is moved to sit 20 px below
             // the account link.
             if (!bIsGeneric && !bCoubDownloader)
-                u8tyJRTyig.Top = accountLink.Top + accountLink.Height + 20;
+                emptyPanel.Top = accountLink.Top + accountLink.Height + 20;
 
             // Russian-only text substitution for the Instagram edition, applied after the status
             // text is built.
@@ -238,7 +238,7 @@ namespace FreeAllDownload
 
         void LayoutControls2()
         {
-            u8tyJRTyig.Top = downloadView.Top + (downloadView.Height - u8tyJRTyig.Height) / 2;
+            emptyPanel.Top = downloadView.Top + (downloadView.Height - emptyPanel.Height) / 2;
 
             StartupControl strCont = startupControl;
             // The startup control is centred inside the download view; e.g. a 400 high view and a
@@ -264,18 +264,18 @@ namespace FreeAllDownload
         {
             if (FormWindowState.Minimized != WindowState)
             {
-                // The download view fills the space down to the top of KamyBTsZ1B; this is skipped
+                // The download view fills the space down to the top of statusPanel; this is skipped
                 // when minimised, when sizes are not meaningful.
-                downloadView.Height = KamyBTsZ1B.Top - downloadView.Top;
+                downloadView.Height = statusPanel.Top - downloadView.Top;
 
                 if (webBanner != null && webBanner.Visible)
                 {
-                    webBanner.Location = new Point(0, KamyBTsZ1B.Top - webBanner.Height);
+                    webBanner.Location = new Point(0, statusPanel.Top - webBanner.Height);
                     // A visible banner takes its height from the bottom of the view, and the
                     // centred controls move up by half of it to stay centred in the smaller area.
                     downloadView.Height -= webBanner.Height;
 
-                    Panel strPan = u8tyJRTyig;
+                    Panel strPan = emptyPanel;
                     strPan.Top = strPan.Top - webBanner.Height / 2;
 
                     StartupControl strCont = startupControl;

@@ -90,7 +90,7 @@ namespace FreeAllDownload
 			this.startupControl.Visible = false;
 			// Shows the view that was hidden behind the startup panel, then refreshes program
 			// state before relaying out.
-			this.u8tyJRTyig.Visible = true;
+			this.emptyPanel.Visible = true;
 			this.UpdateProgramUi();
 			this.LayoutControls2();
 		}

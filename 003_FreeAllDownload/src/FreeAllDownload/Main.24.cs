@@ -301,11 +301,11 @@ namespace FreeAllDownload
                     UpdateBannerLayout(forceClear, true);
             }
 
-            // The banner sits directly above KamyBTsZ1B, and the download view absorbs whatever
+            // The banner sits directly above statusPanel, and the download view absorbs whatever
             // height the banner gains or loses. The combined height captured before the update
             // stays constant: with 400 + 60 = 460 before and a 90-high banner after, the view
             // becomes 370.
-            webBanner.Location = new Point(0, KamyBTsZ1B.Top - webBanner.Height);
+            webBanner.Location = new Point(0, statusPanel.Top - webBanner.Height);
             downloadView.Height = totalHeight - webBanner.Height;
         }
 

@@ -110,7 +110,7 @@ namespace FreeAllDownload
 		ComboBox comboBoxPresets;
 		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
-		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
+		Panel emptyPanel, contentPanel, statusPanel;
 		Label emptyLabel, titleLabel, statusLabel;
 		ProgressBar progressBar;
 		/// <summary>The ad banner above the status bar; the ad service serves none, so it stays hidden.</summary>
@@ -243,8 +243,8 @@ namespace FreeAllDownload
 			this.closeButton = new ImageButton { Text = "×", Location = new Point(774, 4), Size = new Size(22, 22), Anchor = topRight };
 			this.emptyLabel = new Label { Text = "Copy a link to a video, then press Paste.", Location = new Point(0, 10), Size = new Size(400, 20),
 				TextAlign = ContentAlignment.MiddleCenter };
-			this.u8tyJRTyig = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
-			this.u8tyJRTyig.Controls.Add(this.emptyLabel);
+			this.emptyPanel = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
+			this.emptyPanel.Controls.Add(this.emptyLabel);
 			this.titleLabel = new Label { Location = new Point(4, 4), Size = new Size(500, 20) };
 			this.progressBar = new ProgressBar { Location = new Point(510, 4), Size = new Size(250, 18), Visible = false };
 			this.contentPanel = new Panel { Dock = DockStyle.Top, Height = 28, Visible = false };
@@ -254,8 +254,8 @@ namespace FreeAllDownload
 			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
 			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
 			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
-			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
-			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink, this.closeButton });
+			this.statusPanel = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
+			this.statusPanel.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink, this.closeButton });
 			this.webBanner = new AdsHelper.WebBanner { Size = new Size(800, 60), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Visible = false };
 
 			this.refreshTimer = new Timer(this.components);
@@ -272,7 +272,7 @@ namespace FreeAllDownload
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			// The hint lies over the list, centred on it by LayoutControls2 (Main.12).
-			this.Controls.AddRange(new Control[] { this.u8tyJRTyig, this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
+			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.downloadButton,
 				this.actionButton, this.pauseButton, this.comboBoxPresets, this.iTmymtid3E, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.8, Main.9, Main.13).
@@ -295,7 +295,7 @@ namespace FreeAllDownload
 			this.settingsMenu.DropDownItems.Insert(1, new ToolStripSeparator());
 			this.optionsMenuItem.Click += new EventHandler(this.OnSettingsClick);
 			this.proxyLink = new LinkLabel { Text = "Proxy settings", Location = new Point(430, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right };
-			this.KamyBTsZ1B.Controls.Add(this.proxyLink);
+			this.statusPanel.Controls.Add(this.proxyLink);
 			this.proxyLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnProxySettingsLinkClicked);
 			this.homePageMenuItem = NewItem("Home page"); this.supportMenuItem = NewItem("Support");
 			this.twitterMenuItem = NewItem("Twitter"); this.facebookMenuItem = NewItem("Facebook");
@@ -378,7 +378,7 @@ namespace FreeAllDownload
 			this.helpMenu.DropDownItems.Add(this.updatesMenuItem);
 			this.updatesMenuItem.Click += new EventHandler(this.StartWorkerThread);
 			this.updateLink = new LinkLabel { Text = "A new version is available", Location = new Point(300, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right, Visible = false };
-			this.KamyBTsZ1B.Controls.Add(this.updateLink);
+			this.statusPanel.Controls.Add(this.updateLink);
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
 			// The window's start and layout (Main.12).

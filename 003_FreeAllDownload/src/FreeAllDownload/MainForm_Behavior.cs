@@ -364,7 +364,7 @@ namespace FreeAllDownload
                 && !startupControl.Visible
                 && (pleaseWaitForm == null || !pleaseWaitForm.Visible);
 
-            u8tyJRTyig.Visible = isEnabled;
+            emptyPanel.Visible = isEnabled;
 
             UpdateProgramUi();
 
