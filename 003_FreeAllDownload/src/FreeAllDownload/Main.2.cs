@@ -110,7 +110,7 @@ namespace FreeAllDownload
 			this.ProgramMenuItem04.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2388));
 			this.ProgramMenuItem16.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2432));
 			this.ProgramMenuItem08.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2458));
-			this.Afly0BIGMA.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2486));
+			this.ProgramMenuItem06.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2486));
 			this.ProgramMenuItem12.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2528));
 			this.ProgramMenuItem13.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2568));
 			this.ProgramMenuItem14.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2612));
@@ -121,8 +121,8 @@ namespace FreeAllDownload
 			this.ProgramMenuItem15.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2794));
 			this.ProgramMenuItem07.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2830));
 			this.ProgramMenuItem05.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2854));
-			this.M7Vy8FLisi.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2880));
-			this.PrlyO2rDSC.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2916));
+			this.ProgramMenuItem09.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2880));
+			this.ProgramMenuItem10.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2916));
 			this.ProgramMenuItem11.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2956));
 			this.ProgramMenuItem18.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2992));
 			this.ProgramMenuItem19.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(3032));

@@ -91,7 +91,7 @@ namespace FreeAllDownload
 			ProgramMenuItem07, ProgramMenuItem08, ProgramMenuItem11, ProgramMenuItem12, ProgramMenuItem13, ProgramMenuItem14,
 			ProgramMenuItem15, ProgramMenuItem16, ProgramMenuItem17, ProgramMenuItem18, ProgramMenuItem19, ProgramMenuItem20,
 			ProgramMenuItem21, ProgramMenuItem22, ProgramMenuItem23, ProgramMenuItem24, ProgramMenuItem25, ProgramMenuItem26,
-			ProgramMenuItem27, ProgramMenuItem28, Afly0BIGMA, M7Vy8FLisi, PrlyO2rDSC;
+			ProgramMenuItem27, ProgramMenuItem28, ProgramMenuItem06, ProgramMenuItem09, ProgramMenuItem10;
 		ToolStripMenuItem startMenuItem2, pauseMenuItem, stopMenuItem, resumeMenuItem2, removeMenuItem2, retryMenuItem,
 			openFolderMenuItem2, menuItemHistory, menuItemHasItems, menuItemDelete, menuItemHasSelection, menuItemOpenFolder;
 		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, YcingDac59;
@@ -137,9 +137,9 @@ namespace FreeAllDownload
 
 			this.ProgramMenuItem01 = NewItem("Program 1"); this.ProgramMenuItem02 = NewItem("Program 2");
 			this.ProgramMenuItem03 = NewItem("Program 3"); this.ProgramMenuItem04 = NewItem("Program 4");
-			this.ProgramMenuItem05 = NewItem("Program 5"); this.Afly0BIGMA = NewItem("Program 6");
+			this.ProgramMenuItem05 = NewItem("Program 5"); this.ProgramMenuItem06 = NewItem("Program 6");
 			this.ProgramMenuItem07 = NewItem("Program 7"); this.ProgramMenuItem08 = NewItem("Program 8");
-			this.M7Vy8FLisi = NewItem("Program 9"); this.PrlyO2rDSC = NewItem("Program 10");
+			this.ProgramMenuItem09 = NewItem("Program 9"); this.ProgramMenuItem10 = NewItem("Program 10");
 			this.ProgramMenuItem11 = NewItem("Program 11"); this.ProgramMenuItem12 = NewItem("Program 12");
 			this.ProgramMenuItem13 = NewItem("Program 13"); this.ProgramMenuItem14 = NewItem("Program 14");
 			this.ProgramMenuItem15 = NewItem("Program 15"); this.ProgramMenuItem16 = NewItem("Program 16");
@@ -150,8 +150,8 @@ namespace FreeAllDownload
 			this.ProgramMenuItem25 = NewItem("Program 25"); this.ProgramMenuItem26 = NewItem("Program 26");
 			this.ProgramMenuItem27 = NewItem("Program 27"); this.ProgramMenuItem28 = NewItem("Program 28");
 			this.moreProgramsMenu = NewItem("More programs", this.ProgramMenuItem01, this.ProgramMenuItem02, this.ProgramMenuItem03,
-				this.ProgramMenuItem04, this.ProgramMenuItem05, this.Afly0BIGMA, this.ProgramMenuItem07, this.ProgramMenuItem08,
-				this.M7Vy8FLisi, this.PrlyO2rDSC, this.ProgramMenuItem11, this.ProgramMenuItem12, this.ProgramMenuItem13,
+				this.ProgramMenuItem04, this.ProgramMenuItem05, this.ProgramMenuItem06, this.ProgramMenuItem07, this.ProgramMenuItem08,
+				this.ProgramMenuItem09, this.ProgramMenuItem10, this.ProgramMenuItem11, this.ProgramMenuItem12, this.ProgramMenuItem13,
 				this.ProgramMenuItem14, this.ProgramMenuItem15, this.ProgramMenuItem16, this.ProgramMenuItem17, this.ProgramMenuItem18,
 				this.ProgramMenuItem19, this.ProgramMenuItem20, this.ProgramMenuItem21, this.ProgramMenuItem22, this.ProgramMenuItem23,
 				this.ProgramMenuItem24, this.ProgramMenuItem25, this.ProgramMenuItem26, this.ProgramMenuItem27, this.ProgramMenuItem28);
