@@ -62,7 +62,7 @@ namespace FreeAllDownload
 			removeMenuItem.Enabled = (selectedCount > 0);
 			deleteMenuItem.Enabled = (selectedCount > 0);
 			cancelMenuItem.Enabled = (selectedCount > 0);
-			Haxy6q70Eg.Enabled = Haxy6q70Eg.Visible && selectedCount > 0;
+			redetectMenuItem.Enabled = redetectMenuItem.Visible && selectedCount > 0;
 
 			bool isCompleted = false;
 			if (selectedCount == 1)

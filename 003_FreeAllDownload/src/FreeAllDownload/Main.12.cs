@@ -155,7 +155,7 @@ namespace FreeAllDownload
 
             string strProgramText = bIsDailymotion ? dailymotionStatusText
                 : bIsNico ? nicoStatusText
-                : bIsInstaDownloader ? OKAN1qcrtK
+                : bIsInstaDownloader ? instagramStatusText
                 : bCoubDownloader ? coubStatusText
                 : defaultStatusText;
             statusLabel.Text = String.Format(GetStatusTemplate(), strProgramText);

@@ -61,7 +61,7 @@ namespace FreeAllDownload
 			// Handle here forces the window handle to be created if it does not exist yet.
 			this.clipboardNext = AlnoZa.Utils.WinApi.SetClipboardViewer(this.Handle);
 
-			this.iTmymtid3E.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(1992));
+			this.menuButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(1992));
 			this.helpButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2012));
 			this.downloadButton2.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2028));
 			this.closeButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2046));

@@ -19,7 +19,7 @@ namespace FreeAllDownload
 			this.menuItemShutDown.Checked = GetProvider().getBool(Defs.PN.ShutDown.ToString());
 			this.menuItemDownloadSubtitles.Checked = GetProvider().getBool(PreferenceKeys.DownloadSubtitles.ToString());
 			this.menuItemFullDetection.Checked = GetProvider().getBool(PreferenceKeys.FullDetection.ToString());
-			this.YcingDac59.Checked = GetProvider().getBool(PreferenceKeys.SkipDownloading.ToString());
+			this.menuItemSkipDownloading.Checked = GetProvider().getBool(PreferenceKeys.SkipDownloading.ToString());
 		}
 
 		private void OpenStorePage(object sender, EventArgs e)
@@ -54,7 +54,7 @@ namespace FreeAllDownload
 			// After activation the item stays checked but disabled, so it cannot be chosen again.
 			this.menuItemActivated.Enabled = !m_bActivated;
 			this.menuItemActivated.Checked = m_bActivated;
-			this.fyonoSVpZA.Visible = !m_bActivated;
+			this.menuItemBuy.Visible = !m_bActivated;
 			// Enabled only while the view holds at least one item.
 			this.menuItemHasItems.Enabled = this.downloadView.Items.Count > 0;
 		}

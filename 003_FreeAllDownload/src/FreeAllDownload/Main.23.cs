@@ -147,7 +147,7 @@ namespace FreeAllDownload
 		private void UpdateMenuState(object sender, EventArgs e)
 		{
 			// Each flag can only stay on or be turned off here, never turned back on.
-			Haxy6q70Eg.Enabled = Haxy6q70Eg.Enabled && downloadView.SelectedItems.Count > 0;
+			redetectMenuItem.Enabled = redetectMenuItem.Enabled && downloadView.SelectedItems.Count > 0;
 			// Retry stays enabled only when the queue is not empty and has at least one failed
 			// item.
 			retryMenuItem.Enabled = retryMenuItem.Enabled && downloadQueue.Items.Count > 0 && downloadQueue.HasFailedItems;

@@ -21,10 +21,10 @@ namespace FreeAllDownload
         {
             IList<MediaFormatHelper.PopularListItem> currentPopularListItems = BuildPopularListItems();
 
-            ytXl4Ubat1 = new ConfigurePopularListForm(this);
-            ytXl4Ubat1.ResetToDefaultClick += RefreshPopularList;
+            popularListForm = new ConfigurePopularListForm(this);
+            popularListForm.ResetToDefaultClick += RefreshPopularList;
 
-            currentPopularListItems = ytXl4Ubat1.ShowModal(currentPopularListItems);
+            currentPopularListItems = popularListForm.ShowModal(currentPopularListItems);
 
             FillPopularMenu(currentPopularListItems);
 
@@ -189,8 +189,8 @@ namespace FreeAllDownload
         private void RefreshPopularList()
         {
             // Reset-to-default changes the list only while the configure dialog is open.
-            if (ytXl4Ubat1.Visible)
-                ytXl4Ubat1.UpdatePopularList(BuildPopularLists());
+            if (popularListForm.Visible)
+                popularListForm.UpdatePopularList(BuildPopularLists());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -94,11 +94,11 @@ namespace FreeAllDownload
 			ProgramMenuItem27, ProgramMenuItem28, ProgramMenuItem06, ProgramMenuItem09, ProgramMenuItem10;
 		ToolStripMenuItem startMenuItem2, pauseMenuItem, stopMenuItem, resumeMenuItem2, removeMenuItem2, retryMenuItem,
 			openFolderMenuItem2, menuItemHistory, menuItemHasItems, menuItemDelete, menuItemHasSelection, menuItemOpenFolder;
-		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, YcingDac59;
-		ToolStripMenuItem menuItemActivated, fyonoSVpZA;
+		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, menuItemSkipDownloading;
+		ToolStripMenuItem menuItemActivated, menuItemBuy;
 		ContextMenuStrip itemMenu, contextMenu;
 		ToolStripMenuItem startMenuItem, retryAllMenuItem, moveUpMenuItem, moveDownMenuItem, resumeMenuItem, clearMenuItem,
-			removeMenuItem, deleteMenuItem, cancelMenuItem, Haxy6q70Eg, formatMenuItem, playMenuItem, queueMenuItem,
+			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, formatMenuItem, playMenuItem, queueMenuItem,
 			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
@@ -108,7 +108,7 @@ namespace FreeAllDownload
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
 		ComboBox comboBoxPresets;
-		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
+		ImageButton menuButton, downloadButton2, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
 		Panel emptyPanel, contentPanel, statusPanel;
 		Label emptyLabel, titleLabel, statusLabel;
@@ -170,16 +170,16 @@ namespace FreeAllDownload
 
 			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
 			this.menuItemDownloadSubtitles = NewItem("Download subtitles"); this.menuItemFullDetection = NewItem("Full detection");
-			this.YcingDac59 = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
+			this.menuItemSkipDownloading = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
 			this.settingsMenu = NewItem("Settings", this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles,
-				this.menuItemFullDetection, this.YcingDac59, new ToolStripSeparator(), this.formatMenu);
+				this.menuItemFullDetection, this.menuItemSkipDownloading, new ToolStripSeparator(), this.formatMenu);
 
 			this.footerMenuItem = NewItem("Edit list");
 			this.popularMenuSeparator = new ToolStripSeparator();
 			this.popularMenu = NewItem("Popular", this.popularMenuSeparator, this.footerMenuItem);
 
-			this.menuItemActivated = NewItem("Activate"); this.fyonoSVpZA = NewItem("Buy");
-			this.helpMenu = NewItem("Help", this.menuItemActivated, this.fyonoSVpZA);
+			this.menuItemActivated = NewItem("Activate"); this.menuItemBuy = NewItem("Buy");
+			this.helpMenu = NewItem("Help", this.menuItemActivated, this.menuItemBuy);
 
 			this.mainMenu = new MenuStrip();
 			this.mainMenu.Items.AddRange(new ToolStripItem[] { this.downloadsMenu, this.settingsMenu, this.popularMenu, this.moreProgramsMenu, this.helpMenu });
@@ -189,13 +189,13 @@ namespace FreeAllDownload
 			this.moveUpMenuItem = NewItem("Move up"); this.moveDownMenuItem = NewItem("Move down");
 			this.resumeMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
 			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
-			this.Haxy6q70Eg = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
+			this.redetectMenuItem = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
 			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
 			this.copyTitlesMenuItem = NewItem("Copy titles"); this.copyUrlsMenuItem = NewItem("Copy links");
 			this.browserMenuItem = NewItem("Open in browser");
 			this.itemMenu = new ContextMenuStrip(this.components);
 			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.cancelMenuItem, this.retryAllMenuItem,
-				this.resumeMenuItem, this.Haxy6q70Eg, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
+				this.resumeMenuItem, this.redetectMenuItem, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
 				this.formatMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
 				new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
@@ -236,7 +236,7 @@ namespace FreeAllDownload
 			this.helpLink2 = new LinkLabel { Text = "Help", Location = new Point(740, 48), AutoSize = true, Anchor = topRight };
 			this.helpButton = new ImageButton { Text = "?", Location = new Point(697, 40), Size = new Size(30, 30), Anchor = topRight };
 			this.downloadButton2 = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
-			this.iTmymtid3E = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
+			this.menuButton = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
 
 			this.downloadView = new Dl2View { Location = new Point(12, 88), Size = new Size(776, 350),
 				Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, ContextMenuStrip = this.itemMenu };
@@ -273,7 +273,7 @@ namespace FreeAllDownload
 			this.StartPosition = FormStartPosition.CenterScreen;
 			// The hint lies over the list, centred on it by LayoutControls2 (Main.12).
 			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.downloadButton,
-				this.actionButton, this.pauseButton, this.comboBoxPresets, this.iTmymtid3E, this.downloadButton2, this.helpButton,
+				this.actionButton, this.pauseButton, this.comboBoxPresets, this.menuButton, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.8, Main.9, Main.13).
 			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
@@ -320,13 +320,13 @@ namespace FreeAllDownload
 			// History, folder, store page, troubleshooter, rename and the menus' states (Main.22).
 			this.menuItemHistory.Click += new EventHandler(this.ShowDownloadHistory);
 			this.menuItemOpenFolder.Click += new EventHandler(this.OpenOutputFolder);
-			this.fyonoSVpZA.Click += new EventHandler(this.OpenStorePage);
+			this.menuItemBuy.Click += new EventHandler(this.OpenStorePage);
 			this.settingsMenu.DropDownOpening += new EventHandler(this.RefreshSettingsMenu);
 			// The Settings items check themselves and write the setting named by their Tag (Main.Settings).
 			this.menuItemAutoDownload.Tag = PreferenceKeys.AutoDownload.ToString(); this.menuItemShutDown.Tag = AlnoZa.AppFxApi.Defs.PN.ShutDown.ToString();
 			this.menuItemDownloadSubtitles.Tag = PreferenceKeys.DownloadSubtitles.ToString(); this.menuItemFullDetection.Tag = PreferenceKeys.FullDetection.ToString();
-			this.YcingDac59.Tag = PreferenceKeys.SkipDownloading.ToString();
-			foreach (ToolStripMenuItem setting in new[] { this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles, this.menuItemFullDetection, this.YcingDac59 })
+			this.menuItemSkipDownloading.Tag = PreferenceKeys.SkipDownloading.ToString();
+			foreach (ToolStripMenuItem setting in new[] { this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles, this.menuItemFullDetection, this.menuItemSkipDownloading })
 			{
 				setting.CheckOnClick = true;
 				setting.Click += new EventHandler(this.OnSettingsMenuItemClick);

@@ -8,7 +8,7 @@ namespace FreeAllDownload
 	{
 		// Main.24: a day in milliseconds (the history clean-up timer), the popular-list dialog, the banner's forced clears.
 		const long OneDayMs = 24L * 60 * 60 * 1000;
-		ConfigurePopularListForm ytXl4Ubat1;
+		ConfigurePopularListForm popularListForm;
 		int bannerAttempts;
 
 		AVGDialogForm CreateAvgDialogForm() { return new AVGDialogForm(); }

@@ -12,7 +12,7 @@ namespace FreeAllDownload
 	{
 		// The edition's name in the status line, for each edition (GetStatusTemplate's {0}).
 		readonly string dailymotionStatusText = Strings.GetString("DailymotionStatus"), nicoStatusText = Strings.GetString("NicoStatus"),
-			OKAN1qcrtK = Strings.GetString("InstagramStatus"), coubStatusText = Strings.GetString("CoubStatus"),
+			instagramStatusText = Strings.GetString("InstagramStatus"), coubStatusText = Strings.GetString("CoubStatus"),
 			defaultStatusText = Strings.GetString("DefaultStatus");
 		/// <summary>Set for the first start after an installation; no installer starts the program here.</summary>
 		bool m_bRunningFirstTimeAfterInstallation;

@@ -328,7 +328,7 @@ namespace FreeAllDownload
 
 			QpD2fnIxK4WHFDuOnf6(downloadButton2, Gra3qxIDVBQiGtonjFa(helpButton) - GetControlWidth(downloadButton2) - 6);
 
-			QpD2fnIxK4WHFDuOnf6(iTmymtid3E, Gra3qxIDVBQiGtonjFa(downloadButton2) - GetControlWidth(iTmymtid3E) - 6);
+			QpD2fnIxK4WHFDuOnf6(menuButton, Gra3qxIDVBQiGtonjFa(downloadButton2) - GetControlWidth(menuButton) - 6);
 
 			rO6p58INIY7YDWJxiqW(accountLink, GetControlTop(helpLink));
 		}
