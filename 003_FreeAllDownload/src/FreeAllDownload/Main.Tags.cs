@@ -46,7 +46,7 @@ namespace FreeAllDownload
 		string GetTagsServiceErrorText() { return Strings.GetString("TagsServiceError"); }
 
 		/// <summary>Writes the conversion's tags (its ConversionInfo) into its output file, when that is there.</summary>
-		void BGT4LBZMf(ConversionItem ci)
+		void WriteConversionTags(ConversionItem ci)
 		{
 			ConversionInfo info = ci.Info as ConversionInfo;
 			if (info == null || string.IsNullOrEmpty(ci.OutFilePath) || !File.Exists(ci.OutFilePath))
@@ -85,7 +85,7 @@ namespace FreeAllDownload
 			if (info.ConvItem != null)
 			{
 				info.ConvItem.OutFilePath = info.OutputFileNameAfterConversion;
-				BGT4LBZMf(info.ConvItem);
+				WriteConversionTags(info.ConvItem);
 			}
 			item.Progress = 100;
 			item.State = DliItem.ItemState.Completed;

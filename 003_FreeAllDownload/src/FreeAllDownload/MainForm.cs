@@ -37,14 +37,14 @@ namespace FreeAllDownload
 					{
 						ConversionItem ci = (subItem.UserData as DliItemInfo).ConvItem;
 						if (null != ci)
-							BGT4LBZMf(ci);
+							WriteConversionTags(ci);
 					}
 				}
 				else
 				{
 					ConversionItem ci = (item.UserData as DliItemInfo).ConvItem;
 					if (null != ci)
-						BGT4LBZMf(ci);
+						WriteConversionTags(ci);
 				}
 			}
 
