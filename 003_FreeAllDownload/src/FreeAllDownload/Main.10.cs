@@ -74,9 +74,9 @@ namespace FreeAllDownload
 				{
 					isCompleted = downloadView.SelectedItems[0].State == DliItem.ItemState.Completed;
 					if (VideoDefs.IsVideoFormat(dliItemInfo.OutputFileNameAfterDownloading))
-						formatMenuItem.Text = (string)tRvu6EIkbF4IIanvD0D();
+						formatMenuItem.Text = (string)GetPlayVideoText();
 					else
-						formatMenuItem.Text = (string)m4ywuDImS8KtBOkldca();
+						formatMenuItem.Text = (string)GetPlayAudioText();
 				}
 			}
 
@@ -274,8 +274,8 @@ namespace FreeAllDownload
 		private void AddUrlToQueue(string theUrl, bool browser = false, bool showUi = false)
 		{
 			DvsMain.Log.Debug(StringTable.StringTable.Rxx9ut6beS(13344) + theUrl);
-			string text = (string)sjS86CIUuxTw60dTFSM(theUrl);
-			cwpnPxESc5pddwDhEY(text);
+			string text = (string)ReadFileText(theUrl);
+			RememberClipboardText(text);
 			// An empty result is not queued.
 			if (!string.IsNullOrEmpty(text))
 			{

@@ -49,14 +49,11 @@ namespace FreeAllDownload
 		string GetDontAskAgainText() { return Strings.GetString("DontAskAgain"); }
 
 		// Main.10: the caption of the command that opens one downloaded file, for a video file and for an audio file; the text of a links file.
-		object tRvu6EIkbF4IIanvD0D() { return Strings.GetString("PlayVideo"); }
+		object GetPlayVideoText() { return Strings.GetString("PlayVideo"); }
 
-		object m4ywuDImS8KtBOkldca() { return Strings.GetString("PlayAudio"); }
+		object GetPlayAudioText() { return Strings.GetString("PlayAudio"); }
 
-		object sjS86CIUuxTw60dTFSM(string path) { return File.ReadAllText(path); }
-
-		/// <summary>The links read are kept as the last pasted text, so the clipboard watcher doesn't offer them again.</summary>
-		void cwpnPxESc5pddwDhEY(string text) { RememberClipboardText(text); }
+		object ReadFileText(string path) { return File.ReadAllText(path); }
 
 		// Main.21.
 		/// <summary>Activation is asked for in the options dialog, never silently, so its result is shown.</summary>
@@ -85,14 +82,14 @@ namespace FreeAllDownload
 		// MainForm.cs.
 		int GetDliItemCount(IList<DliItem> items) { return items.Count; }
 
-		bool WBpfd9AJATZHGsY7IE(string path) { return File.Exists(path); }
+		bool FileExists(string path) { return File.Exists(path); }
 
-		DialogResult QE6t8PIob8rdf3XWdJq(string text, string caption, MessageBoxButtons buttons) { return MessageBoxEx.Show(this, text, caption, buttons); }
+		DialogResult ShowMessageWithButtons(string text, string caption, MessageBoxButtons buttons) { return MessageBoxEx.Show(this, text, caption, buttons); }
 
-		string TygxNSI8H7PB5hN0jEr() { return CommonData.BeAbleSetTagsAfterDownloadComplete; }
+		string GetBeAbleSetTagsAfterDownloadCompleteText() { return CommonData.BeAbleSetTagsAfterDownloadComplete; }
 
 		/// <summary>Row 0 of the preset combo: its own text.</summary>
-		void DRJJiaIX02EwLaom19X(DrawItemEventArgs e)
+		void DrawPresetComboFirstRow(DrawItemEventArgs e)
 		{
 			e.Graphics.DrawString(comboBoxPresets.Items.Count > 0 ? comboBoxPresets.Items[0].ToString() : "", e.Font, new SolidBrush(e.ForeColor), e.Bounds);
 		}
@@ -100,14 +97,14 @@ namespace FreeAllDownload
 		object GetControlFont(Control control) { return control.Font; }
 
 		/// <summary>The help: the site's guides.</summary>
-		void MDuS7DnKSG()
+		void OpenHelpGuides()
 		{
 			if (NetUtils.OpenUrlInBrowser(BrareniaUrls.CompanyWwwRoot + BrareniaUrls.GuidesUrlPart) != 0)
 				Log.Error("Could not open the help");
 		}
 
 		/// <summary>The progress of the downloading and converting items together, in percent; -1 when none is.</summary>
-		float j7nKllN0vF()
+		float GetActiveItemsProgress()
 		{
 			float sum = 0;
 			int count = 0;
@@ -125,30 +122,28 @@ namespace FreeAllDownload
 		/// <summary>The task bar's progress; there is no task bar button here, so its state is kept.</summary>
 		void displayProgress(float percent, int done, int total) { progressState = UIProgressState.Normal; }
 
-		bool chPyjeYHUQPtU3sIQf(Control control) { return control.Visible; }
+		bool IsControlVisible(Control control) { return control.Visible; }
 
 		void SetControlLocation(Control control, Point location) { control.Location = location; }
 
-		Point ihI6XtIFH6CdFR8RIoo(Control control) { return control.Location; }
+		Point GetControlLocation(Control control) { return control.Location; }
 
-		void QpD2fnIxK4WHFDuOnf6(Control control, int left) { control.Left = left; }
+		void SetControlLeft(Control control, int left) { control.Left = left; }
 
-		int Gra3qxIDVBQiGtonjFa(Control control) { return control.Left; }
+		int GetControlLeft(Control control) { return control.Left; }
 
 		int GetControlWidth(Control control) { return control.Width; }
 
 		int GetControlTop(Control control) { return control.Top; }
 
-		void rO6p58INIY7YDWJxiqW(Control control, int top) { control.Top = top; }
+		void SetControlTop(Control control, int top) { control.Top = top; }
 
 		Size GetFormClientSize(Form form) { return form.ClientSize; }
 
-		Thread VfhRrNWqxNDMPdvj7ew() { return Thread.CurrentThread; }
+		Thread GetCurrentThread() { return Thread.CurrentThread; }
 
-		CultureInfo cbrN72WeBJN4Tc6yDCV(object thread) { return ((Thread)thread).CurrentUICulture; }
+		CultureInfo GetThreadUICulture(object thread) { return ((Thread)thread).CurrentUICulture; }
 
-		object CeQ64qW2X8KlDyHncVw(object culture) { return ((CultureInfo)culture).Name; }
-
-		object l9lPOrUDJJ8aBP8CmV(object a, object b) { return string.Concat(a, b); }
+		object GetCultureName(object culture) { return ((CultureInfo)culture).Name; }
 	}
 }

@@ -30,7 +30,7 @@ namespace FreeAllDownload
 		string GetAccountNoticeText() { return Strings.GetString("AccountNotice"); }
 
 		/// <summary>F1: the help, as the help link opens it.</summary>
-		void OnHelpRequested() { MDuS7DnKSG(); }
+		void OnHelpRequested() { OpenHelpGuides(); }
 
 		/// <summary>The form that offers a missing prerequisite of the program; it is not among the files, so nothing is shown.</summary>
 		void ShowPrerequisiteForm() { }

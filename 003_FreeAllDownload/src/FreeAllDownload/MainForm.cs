@@ -74,7 +74,7 @@ namespace FreeAllDownload
 
 			if (!done)
 			{
-				QE6t8PIob8rdf3XWdJq(TygxNSI8H7PB5hN0jEr(), GetInformationText(), MessageBoxButtons.OK);
+				ShowMessageWithButtons(GetBeAbleSetTagsAfterDownloadCompleteText(), GetInformationText(), MessageBoxButtons.OK);
 				return;
 			}
 
@@ -121,12 +121,12 @@ namespace FreeAllDownload
 			string output = info.OutputFileNameAfterConversion;
 
 			// The converted file is preferred. If it is not there, the downloaded file is tried.
-			if (false == WBpfd9AJATZHGsY7IE(output))
+			if (false == FileExists(output))
 			{
 				output = info.OutputFileNameAfterDownloading;
 			}
 
-			bool opened = WBpfd9AJATZHGsY7IE(output);
+			bool opened = FileExists(output);
 
 			if (opened)
 			{
@@ -199,7 +199,7 @@ namespace FreeAllDownload
 			// n shows presets.Presets[n - 1].
 			if (0 == itemIndex)
 			{
-				DRJJiaIX02EwLaom19X(e);
+				DrawPresetComboFirstRow(e);
 			}
 			else
 			{
@@ -219,12 +219,12 @@ namespace FreeAllDownload
 
 		private void OnHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			MDuS7DnKSG();
+			OpenHelpGuides();
 		}
 
 		private void UpdateProgress(bool needInvoke = false)
 		{
-			float currentProgress = j7nKllN0vF();
+			float currentProgress = GetActiveItemsProgress();
 			int iItemsProcessed = 0, iItemsSummary = 0;
 
 			// A multi-item counts each checked sub-item rather than itself. Failed items count as
@@ -269,7 +269,7 @@ namespace FreeAllDownload
 			if (currentProgress > 100)
 				currentProgress = 100;
 
-			if (!chPyjeYHUQPtU3sIQf(pauseButton))
+			if (!IsControlVisible(pauseButton))
 			{
 				changeProgressState(AlnoZa.Utils.UIProgressState.NoProgress);
 			}
@@ -318,19 +318,19 @@ namespace FreeAllDownload
 			}
 
 			// The pause button takes the action button's place.
-			SetControlLocation(pauseButton, ihI6XtIFH6CdFR8RIoo(actionButton));
+			SetControlLocation(pauseButton, GetControlLocation(actionButton));
 
 			// Controls are laid out right to left from the form's right edge, each placed relative
 			// to the one before it, so this order must be kept.
-			QpD2fnIxK4WHFDuOnf6(helpLink2, GetFormClientSize(this).Width - GetControlWidth(helpLink2) - 17);
+			SetControlLeft(helpLink2, GetFormClientSize(this).Width - GetControlWidth(helpLink2) - 17);
 
-			QpD2fnIxK4WHFDuOnf6(helpButton, Gra3qxIDVBQiGtonjFa(helpLink2) - GetControlWidth(helpButton) - 17);
+			SetControlLeft(helpButton, GetControlLeft(helpLink2) - GetControlWidth(helpButton) - 17);
 
-			QpD2fnIxK4WHFDuOnf6(downloadButton2, Gra3qxIDVBQiGtonjFa(helpButton) - GetControlWidth(downloadButton2) - 6);
+			SetControlLeft(downloadButton2, GetControlLeft(helpButton) - GetControlWidth(downloadButton2) - 6);
 
-			QpD2fnIxK4WHFDuOnf6(menuButton, Gra3qxIDVBQiGtonjFa(downloadButton2) - GetControlWidth(menuButton) - 6);
+			SetControlLeft(menuButton, GetControlLeft(downloadButton2) - GetControlWidth(menuButton) - 6);
 
-			rO6p58INIY7YDWJxiqW(accountLink, GetControlTop(helpLink));
+			SetControlTop(accountLink, GetControlTop(helpLink));
 		}
 
 		private void ShowPausedProgress()
@@ -344,7 +344,7 @@ namespace FreeAllDownload
 
 			if (AlnoZa.Utils.LocaleUtils.CulturesSupportedOnSite.Contains(locMgr.CurrentCulture))
 			{
-				caption = (string)l9lPOrUDJJ8aBP8CmV(caption, AlnoZa.Utils.LocaleUtils.FormatBrareniaStringWithCultureID(@"", (string)CeQ64qW2X8KlDyHncVw(cbrN72WeBJN4Tc6yDCV(VfhRrNWqxNDMPdvj7ew())), false, 0, false));
+				caption = (string)ConcatText(caption, AlnoZa.Utils.LocaleUtils.FormatBrareniaStringWithCultureID(@"", (string)GetCultureName(GetThreadUICulture(GetCurrentThread())), false, 0, false));
 			}
 
 			string url = (string)DownloadHelpers.DownloadHelper.ConcatThreeStrings(AlnoZa.Utils.DvsUrls.CompanyWwwRoot, caption, AlnoZa.Utils.DvsUrls.FromDvsAppPart);
