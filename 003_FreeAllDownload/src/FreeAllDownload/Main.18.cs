@@ -88,7 +88,7 @@ namespace FreeAllDownload
             // added to downloadItems.
             if (!CheckOutputFolderSpace(e, out num2))
             {
-                ShowMessageWithCaption(FormatWithTwoValues(HuPjolJAIMnC3qfcLN(Gl85c2IqjDD0mj733O8(), StringTable.StringTable.Rxx9ut6beS(17120), StringTable.StringTable.Rxx9ut6beS(17128)), dO7hAwIeaVvIoTc8lwS(num2, false), aZ0JtfI2XptscLamcj7(getOutputFolder())),
+                ShowMessageWithCaption(FormatWithTwoValues(ReplaceText(GetNotEnoughSpaceText(), StringTable.StringTable.Rxx9ut6beS(17120), StringTable.StringTable.Rxx9ut6beS(17128)), FormatFileSize(num2, false), GetPathRoot(getOutputFolder())),
                     GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 CleanupOutputFiles(null);
                 return;
@@ -216,7 +216,7 @@ namespace FreeAllDownload
             RequeueItem(e);
             if (num != 0)
             {
-                Log.Debug((string)fYsWcTWGkUMmVs0DfSp(StringTable.StringTable.Rxx9ut6beS(17420), num));
+                Log.Debug((string)ConcatText(StringTable.StringTable.Rxx9ut6beS(17420), num));
             }
         }
 

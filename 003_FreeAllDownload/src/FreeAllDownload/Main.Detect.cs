@@ -233,12 +233,8 @@ namespace FreeAllDownload
 		void changeProgressState(UIProgressState state) { progressState = state; }
 		UIProgressState progressState;
 
-		// One-line helpers of the obfuscated partials (Main.18 names some by their obfuscated names).
-		object Gl85c2IqjDD0mj733O8() { return GetNotEnoughSpaceText(); }
-		object HuPjolJAIMnC3qfcLN(object text, object a, object b) { return ReplaceText(text, a, b); }
-		object dO7hAwIeaVvIoTc8lwS(ulong size, bool approximately) { return FormatFileSize(size, approximately); }
-		object aZ0JtfI2XptscLamcj7(string path) { return Path.GetPathRoot(path); }
-		object fYsWcTWGkUMmVs0DfSp(object a, object b) { return string.Concat(a, b); }
+		// One-line helpers of the obfuscated partials.
+		object GetPathRoot(string path) { return Path.GetPathRoot(path); }
 		string FormatWithTwoValues(object format, object a, object b) { return string.Format((string)format, a, b); }
 		bool IsNullOrEmptyText(string text) { return string.IsNullOrEmpty(text); }
 		bool IsEqualText(string a, string b) { return a == b; }
