@@ -275,11 +275,9 @@ namespace FreeAllDownload
                     // centred controls move up by half of it to stay centred in the smaller area.
                     downloadView.Height -= webBanner.Height;
 
-                    Panel strPan = emptyPanel;
-                    strPan.Top = strPan.Top - webBanner.Height / 2;
+                    emptyPanel.Top = emptyPanel.Top - webBanner.Height / 2;
 
-                    StartupControl strCont = startupControl;
-                    strCont.Top = strCont.Top - webBanner.Height / 2;
+                    startupControl.Top = startupControl.Top - webBanner.Height / 2;
                 }
             }
 

@@ -169,7 +169,7 @@ namespace FreeAllDownload
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager(StringTable.StringTable.GetString(25270), typeof(AlnoZa.Resources.CommonData).Assembly);
 			foreach (Preset preset in presets2.Presets)
 			{
-				string key = (string)rm.GetString(preset.Name);
+				string key = rm.GetString(preset.Name);
 				ToolStripItem menuItem = null;
 
 				// Falls back to the raw preset name when the resource table has no entry or an

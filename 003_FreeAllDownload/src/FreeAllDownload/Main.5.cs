@@ -58,7 +58,7 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private DialogResult ShowInfoMessage(string message) {
 			string text = (string)GetNoValidUrlsMessage();
-			return MessageBoxEx.Show(this, text, (string)GetConfirmText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+			return MessageBoxEx.Show(this, text, GetConfirmText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
