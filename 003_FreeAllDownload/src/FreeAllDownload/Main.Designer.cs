@@ -91,14 +91,14 @@ namespace FreeAllDownload
 			ProgramMenuItem07, ProgramMenuItem08, ProgramMenuItem11, ProgramMenuItem12, ProgramMenuItem13, ProgramMenuItem14,
 			ProgramMenuItem15, ProgramMenuItem16, ProgramMenuItem17, ProgramMenuItem18, ProgramMenuItem19, ProgramMenuItem20,
 			ProgramMenuItem21, ProgramMenuItem22, ProgramMenuItem23, ProgramMenuItem24, ProgramMenuItem25, ProgramMenuItem26,
-			ProgramMenuItem27, ProgramMenuItem28, Afly0BIGMA, M7Vy8FLisi, PrlyO2rDSC;
+			ProgramMenuItem27, ProgramMenuItem28, ProgramMenuItem06, ProgramMenuItem09, ProgramMenuItem10;
 		ToolStripMenuItem startMenuItem2, pauseMenuItem, stopMenuItem, resumeMenuItem2, removeMenuItem2, retryMenuItem,
 			openFolderMenuItem2, menuItemHistory, menuItemHasItems, menuItemDelete, menuItemHasSelection, menuItemOpenFolder;
-		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, YcingDac59;
-		ToolStripMenuItem menuItemActivated, fyonoSVpZA;
+		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, menuItemSkipDownloading;
+		ToolStripMenuItem menuItemActivated, menuItemBuy;
 		ContextMenuStrip itemMenu, contextMenu;
 		ToolStripMenuItem startMenuItem, retryAllMenuItem, moveUpMenuItem, moveDownMenuItem, resumeMenuItem, clearMenuItem,
-			removeMenuItem, deleteMenuItem, cancelMenuItem, Haxy6q70Eg, formatMenuItem, playMenuItem, queueMenuItem,
+			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, formatMenuItem, playMenuItem, queueMenuItem,
 			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
@@ -107,10 +107,10 @@ namespace FreeAllDownload
 		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem, getTagsMenuItem;
 		PictureBox logoPictureBox;
 		Button downloadButton, actionButton, pauseButton;
-		ComboBox BephyQi9j9;
-		ImageButton iTmymtid3E, downloadButton2, helpButton, closeButton;
+		ComboBox comboBoxPresets;
+		ImageButton menuButton, downloadButton2, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
-		Panel u8tyJRTyig, contentPanel, KamyBTsZ1B;
+		Panel emptyPanel, contentPanel, statusPanel;
 		Label emptyLabel, titleLabel, statusLabel;
 		ProgressBar progressBar;
 		/// <summary>The ad banner above the status bar; the ad service serves none, so it stays hidden.</summary>
@@ -122,9 +122,6 @@ namespace FreeAllDownload
 		Timer bannerTimer;
 		ToolStripMenuItem updatesMenuItem;
 		LinkLabel updateLink;
-
-		/// <summary>Main.cs calls the preset combo by this name.</summary>
-		ComboBox comboBoxPresets { get { return BephyQi9j9; } }
 
 		static ToolStripMenuItem NewItem(string text, params ToolStripItem[] items)
 		{
@@ -140,9 +137,9 @@ namespace FreeAllDownload
 
 			this.ProgramMenuItem01 = NewItem("Program 1"); this.ProgramMenuItem02 = NewItem("Program 2");
 			this.ProgramMenuItem03 = NewItem("Program 3"); this.ProgramMenuItem04 = NewItem("Program 4");
-			this.ProgramMenuItem05 = NewItem("Program 5"); this.Afly0BIGMA = NewItem("Program 6");
+			this.ProgramMenuItem05 = NewItem("Program 5"); this.ProgramMenuItem06 = NewItem("Program 6");
 			this.ProgramMenuItem07 = NewItem("Program 7"); this.ProgramMenuItem08 = NewItem("Program 8");
-			this.M7Vy8FLisi = NewItem("Program 9"); this.PrlyO2rDSC = NewItem("Program 10");
+			this.ProgramMenuItem09 = NewItem("Program 9"); this.ProgramMenuItem10 = NewItem("Program 10");
 			this.ProgramMenuItem11 = NewItem("Program 11"); this.ProgramMenuItem12 = NewItem("Program 12");
 			this.ProgramMenuItem13 = NewItem("Program 13"); this.ProgramMenuItem14 = NewItem("Program 14");
 			this.ProgramMenuItem15 = NewItem("Program 15"); this.ProgramMenuItem16 = NewItem("Program 16");
@@ -153,8 +150,8 @@ namespace FreeAllDownload
 			this.ProgramMenuItem25 = NewItem("Program 25"); this.ProgramMenuItem26 = NewItem("Program 26");
 			this.ProgramMenuItem27 = NewItem("Program 27"); this.ProgramMenuItem28 = NewItem("Program 28");
 			this.moreProgramsMenu = NewItem("More programs", this.ProgramMenuItem01, this.ProgramMenuItem02, this.ProgramMenuItem03,
-				this.ProgramMenuItem04, this.ProgramMenuItem05, this.Afly0BIGMA, this.ProgramMenuItem07, this.ProgramMenuItem08,
-				this.M7Vy8FLisi, this.PrlyO2rDSC, this.ProgramMenuItem11, this.ProgramMenuItem12, this.ProgramMenuItem13,
+				this.ProgramMenuItem04, this.ProgramMenuItem05, this.ProgramMenuItem06, this.ProgramMenuItem07, this.ProgramMenuItem08,
+				this.ProgramMenuItem09, this.ProgramMenuItem10, this.ProgramMenuItem11, this.ProgramMenuItem12, this.ProgramMenuItem13,
 				this.ProgramMenuItem14, this.ProgramMenuItem15, this.ProgramMenuItem16, this.ProgramMenuItem17, this.ProgramMenuItem18,
 				this.ProgramMenuItem19, this.ProgramMenuItem20, this.ProgramMenuItem21, this.ProgramMenuItem22, this.ProgramMenuItem23,
 				this.ProgramMenuItem24, this.ProgramMenuItem25, this.ProgramMenuItem26, this.ProgramMenuItem27, this.ProgramMenuItem28);
@@ -173,16 +170,16 @@ namespace FreeAllDownload
 
 			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
 			this.menuItemDownloadSubtitles = NewItem("Download subtitles"); this.menuItemFullDetection = NewItem("Full detection");
-			this.YcingDac59 = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
+			this.menuItemSkipDownloading = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
 			this.settingsMenu = NewItem("Settings", this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles,
-				this.menuItemFullDetection, this.YcingDac59, new ToolStripSeparator(), this.formatMenu);
+				this.menuItemFullDetection, this.menuItemSkipDownloading, new ToolStripSeparator(), this.formatMenu);
 
 			this.footerMenuItem = NewItem("Edit list");
 			this.popularMenuSeparator = new ToolStripSeparator();
 			this.popularMenu = NewItem("Popular", this.popularMenuSeparator, this.footerMenuItem);
 
-			this.menuItemActivated = NewItem("Activate"); this.fyonoSVpZA = NewItem("Buy");
-			this.helpMenu = NewItem("Help", this.menuItemActivated, this.fyonoSVpZA);
+			this.menuItemActivated = NewItem("Activate"); this.menuItemBuy = NewItem("Buy");
+			this.helpMenu = NewItem("Help", this.menuItemActivated, this.menuItemBuy);
 
 			this.mainMenu = new MenuStrip();
 			this.mainMenu.Items.AddRange(new ToolStripItem[] { this.downloadsMenu, this.settingsMenu, this.popularMenu, this.moreProgramsMenu, this.helpMenu });
@@ -192,13 +189,13 @@ namespace FreeAllDownload
 			this.moveUpMenuItem = NewItem("Move up"); this.moveDownMenuItem = NewItem("Move down");
 			this.resumeMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
 			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
-			this.Haxy6q70Eg = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
+			this.redetectMenuItem = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
 			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
 			this.copyTitlesMenuItem = NewItem("Copy titles"); this.copyUrlsMenuItem = NewItem("Copy links");
 			this.browserMenuItem = NewItem("Open in browser");
 			this.itemMenu = new ContextMenuStrip(this.components);
 			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.cancelMenuItem, this.retryAllMenuItem,
-				this.resumeMenuItem, this.Haxy6q70Eg, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
+				this.resumeMenuItem, this.redetectMenuItem, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
 				this.formatMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
 				new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
@@ -233,21 +230,21 @@ namespace FreeAllDownload
 			this.downloadButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
 			this.actionButton = new Button { Text = "Download", Location = new Point(166, 40), Size = new Size(90, 30) };
 			this.pauseButton = new Button { Text = "Pause", Location = new Point(166, 40), Size = new Size(90, 30), Visible = false };
-			this.BephyQi9j9 = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+			this.comboBoxPresets = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
 
 			AnchorStyles topRight = AnchorStyles.Top | AnchorStyles.Right;
 			this.helpLink2 = new LinkLabel { Text = "Help", Location = new Point(740, 48), AutoSize = true, Anchor = topRight };
 			this.helpButton = new ImageButton { Text = "?", Location = new Point(697, 40), Size = new Size(30, 30), Anchor = topRight };
 			this.downloadButton2 = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
-			this.iTmymtid3E = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
+			this.menuButton = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
 
 			this.downloadView = new Dl2View { Location = new Point(12, 88), Size = new Size(776, 350),
 				Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, ContextMenuStrip = this.itemMenu };
 			this.closeButton = new ImageButton { Text = "×", Location = new Point(774, 4), Size = new Size(22, 22), Anchor = topRight };
 			this.emptyLabel = new Label { Text = "Copy a link to a video, then press Paste.", Location = new Point(0, 10), Size = new Size(400, 20),
 				TextAlign = ContentAlignment.MiddleCenter };
-			this.u8tyJRTyig = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
-			this.u8tyJRTyig.Controls.Add(this.emptyLabel);
+			this.emptyPanel = new Panel { Location = new Point(200, 233), Size = new Size(400, 40), Anchor = AnchorStyles.None, BackColor = SystemColors.Window };
+			this.emptyPanel.Controls.Add(this.emptyLabel);
 			this.titleLabel = new Label { Location = new Point(4, 4), Size = new Size(500, 20) };
 			this.progressBar = new ProgressBar { Location = new Point(510, 4), Size = new Size(250, 18), Visible = false };
 			this.contentPanel = new Panel { Dock = DockStyle.Top, Height = 28, Visible = false };
@@ -257,8 +254,8 @@ namespace FreeAllDownload
 			this.statusLabel = new Label { Location = new Point(12, 8), Size = new Size(500, 18) };
 			this.helpLink = new LinkLabel { Text = "How to download", Location = new Point(600, 8), AutoSize = true, Anchor = topRight };
 			this.accountLink = new LinkLabel { Text = "Account", Location = new Point(520, 8), AutoSize = true, Anchor = topRight, Visible = false };
-			this.KamyBTsZ1B = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
-			this.KamyBTsZ1B.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink, this.closeButton });
+			this.statusPanel = new Panel { Dock = DockStyle.Bottom, Size = new Size(800, 30) };
+			this.statusPanel.Controls.AddRange(new Control[] { this.statusLabel, this.accountLink, this.helpLink, this.closeButton });
 			this.webBanner = new AdsHelper.WebBanner { Size = new Size(800, 60), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Visible = false };
 
 			this.refreshTimer = new Timer(this.components);
@@ -275,8 +272,8 @@ namespace FreeAllDownload
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			// The hint lies over the list, centred on it by LayoutControls2 (Main.WindowEvents).
-			this.Controls.AddRange(new Control[] { this.u8tyJRTyig, this.downloadView, this.webBanner, this.KamyBTsZ1B, this.logoPictureBox, this.downloadButton,
-				this.actionButton, this.pauseButton, this.BephyQi9j9, this.iTmymtid3E, this.downloadButton2, this.helpButton,
+			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.downloadButton,
+				this.actionButton, this.pauseButton, this.comboBoxPresets, this.menuButton, this.downloadButton2, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.Queue, Main.ItemControl, Main.RowActions).
 			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
@@ -298,7 +295,7 @@ namespace FreeAllDownload
 			this.settingsMenu.DropDownItems.Insert(1, new ToolStripSeparator());
 			this.optionsMenuItem.Click += new EventHandler(this.OnSettingsClick);
 			this.proxyLink = new LinkLabel { Text = "Proxy settings", Location = new Point(430, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right };
-			this.KamyBTsZ1B.Controls.Add(this.proxyLink);
+			this.statusPanel.Controls.Add(this.proxyLink);
 			this.proxyLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnProxySettingsLinkClicked);
 			this.homePageMenuItem = NewItem("Home page"); this.supportMenuItem = NewItem("Support");
 			this.twitterMenuItem = NewItem("Twitter"); this.facebookMenuItem = NewItem("Facebook");
@@ -323,13 +320,13 @@ namespace FreeAllDownload
 			// History, folder, store page, troubleshooter, rename and the menus' states (Main.MenuCommands).
 			this.menuItemHistory.Click += new EventHandler(this.ShowDownloadHistory);
 			this.menuItemOpenFolder.Click += new EventHandler(this.OpenOutputFolder);
-			this.fyonoSVpZA.Click += new EventHandler(this.OpenStorePage);
+			this.menuItemBuy.Click += new EventHandler(this.OpenStorePage);
 			this.settingsMenu.DropDownOpening += new EventHandler(this.RefreshSettingsMenu);
 			// The Settings items check themselves and write the setting named by their Tag (Main.Settings).
 			this.menuItemAutoDownload.Tag = PreferenceKeys.AutoDownload.ToString(); this.menuItemShutDown.Tag = AlnoZa.AppFxApi.Defs.PN.ShutDown.ToString();
 			this.menuItemDownloadSubtitles.Tag = PreferenceKeys.DownloadSubtitles.ToString(); this.menuItemFullDetection.Tag = PreferenceKeys.FullDetection.ToString();
-			this.YcingDac59.Tag = PreferenceKeys.SkipDownloading.ToString();
-			foreach (ToolStripMenuItem setting in new[] { this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles, this.menuItemFullDetection, this.YcingDac59 })
+			this.menuItemSkipDownloading.Tag = PreferenceKeys.SkipDownloading.ToString();
+			foreach (ToolStripMenuItem setting in new[] { this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles, this.menuItemFullDetection, this.menuItemSkipDownloading })
 			{
 				setting.CheckOnClick = true;
 				setting.Click += new EventHandler(this.OnSettingsMenuItemClick);
@@ -381,7 +378,7 @@ namespace FreeAllDownload
 			this.helpMenu.DropDownItems.Add(this.updatesMenuItem);
 			this.updatesMenuItem.Click += new EventHandler(this.StartWorkerThread);
 			this.updateLink = new LinkLabel { Text = "A new version is available", Location = new Point(300, 8), AutoSize = true, Anchor = AnchorStyles.Top | AnchorStyles.Right, Visible = false };
-			this.KamyBTsZ1B.Controls.Add(this.updateLink);
+			this.statusPanel.Controls.Add(this.updateLink);
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
 			// The window's start and layout (Main.WindowEvents).

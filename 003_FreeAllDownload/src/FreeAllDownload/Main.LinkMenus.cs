@@ -147,7 +147,7 @@ namespace FreeAllDownload
 		private void UpdateMenuState(object sender, EventArgs e)
 		{
 			// Each flag can only stay on or be turned off here, never turned back on.
-			Haxy6q70Eg.Enabled = Haxy6q70Eg.Enabled && downloadView.SelectedItems.Count > 0;
+			redetectMenuItem.Enabled = redetectMenuItem.Enabled && downloadView.SelectedItems.Count > 0;
 			// Retry stays enabled only when the queue is not empty and has at least one failed
 			// item.
 			retryMenuItem.Enabled = retryMenuItem.Enabled && downloadQueue.Items.Count > 0 && downloadQueue.HasFailedItems;
@@ -169,7 +169,7 @@ namespace FreeAllDownload
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager(StringTable.StringTable.GetString(25270), typeof(AlnoZa.Resources.CommonData).Assembly);
 			foreach (Preset preset in presets2.Presets)
 			{
-				string key = (string)rm.GetString(preset.Name);
+				string key = rm.GetString(preset.Name);
 				ToolStripItem menuItem = null;
 
 				// Falls back to the raw preset name when the resource table has no entry or an
@@ -197,9 +197,9 @@ namespace FreeAllDownload
 				(item as ToolStripMenuItem).Checked = false;
 				AlnoZa.Presets.Preset preset = item.Tag as AlnoZa.Presets.Preset;
 				// For the FreeYTVDownloaderClassic program ID, a preset with zero video height is
-				// disabled while BephyQi9j9 holds any items; every other program keeps all presets
+				// disabled while comboBoxPresets holds any items; every other program keeps all presets
 				// enabled.
-				item.Enabled = Programs.GetProgramID(Id) != Programs.ID.FreeYTVDownloaderClassic || preset.VideoHeight != 0 || BephyQi9j9.Items.Count == 0;
+				item.Enabled = Programs.GetProgramID(Id) != Programs.ID.FreeYTVDownloaderClassic || preset.VideoHeight != 0 || comboBoxPresets.Items.Count == 0;
 			}
 			if (bestAudioMenuItem.DropDownItems.Count > videoQuality)
 			{

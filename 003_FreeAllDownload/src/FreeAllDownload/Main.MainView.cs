@@ -61,7 +61,7 @@ namespace FreeAllDownload
 			// Handle here forces the window handle to be created if it does not exist yet.
 			this.clipboardNext = AlnoZa.Utils.WinApi.SetClipboardViewer(this.Handle);
 
-			this.iTmymtid3E.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(1992));
+			this.menuButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(1992));
 			this.helpButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2012));
 			this.downloadButton2.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2028));
 			this.closeButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2046));
@@ -90,7 +90,7 @@ namespace FreeAllDownload
 			this.startupControl.Visible = false;
 			// Shows the view that was hidden behind the startup panel, then refreshes program
 			// state before relaying out.
-			this.u8tyJRTyig.Visible = true;
+			this.emptyPanel.Visible = true;
 			this.UpdateProgramUi();
 			this.LayoutControls2();
 		}
@@ -110,7 +110,7 @@ namespace FreeAllDownload
 			this.ProgramMenuItem04.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2388));
 			this.ProgramMenuItem16.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2432));
 			this.ProgramMenuItem08.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2458));
-			this.Afly0BIGMA.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2486));
+			this.ProgramMenuItem06.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2486));
 			this.ProgramMenuItem12.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2528));
 			this.ProgramMenuItem13.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2568));
 			this.ProgramMenuItem14.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2612));
@@ -121,8 +121,8 @@ namespace FreeAllDownload
 			this.ProgramMenuItem15.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2794));
 			this.ProgramMenuItem07.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2830));
 			this.ProgramMenuItem05.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2854));
-			this.M7Vy8FLisi.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2880));
-			this.PrlyO2rDSC.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2916));
+			this.ProgramMenuItem09.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2880));
+			this.ProgramMenuItem10.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2916));
 			this.ProgramMenuItem11.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2956));
 			this.ProgramMenuItem18.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2992));
 			this.ProgramMenuItem19.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(3032));
@@ -190,24 +190,24 @@ namespace FreeAllDownload
 
 			// The selection is read before Clear, because clearing the items resets SelectedIndex
 			// to -1.
-			idx = this.BephyQi9j9.SelectedIndex;
-			this.BephyQi9j9.Items.Clear();
+			idx = this.comboBoxPresets.SelectedIndex;
+			this.comboBoxPresets.Items.Clear();
 
-			this.BephyQi9j9.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetCreateNew")));
-			this.BephyQi9j9.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetManagePresets")));
+			this.comboBoxPresets.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetCreateNew")));
+			this.comboBoxPresets.Items.Add(new ComboBoxItem<Preset>(null, AlnoZa.AppFx.Strings.GetString("PresetManagePresets")));
 
 			if (idx == -1)
-				idx = this.GetProvider().get<int>(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), this.BephyQi9j9.SelectedIndex);
-			if (this.BephyQi9j9.Items.Count <= 0)
+				idx = this.GetProvider().get<int>(AlnoZa.AppFxApi.Defs.PN.LastPresetIndex.ToString(), this.comboBoxPresets.SelectedIndex);
+			if (this.comboBoxPresets.Items.Count <= 0)
 			{
 				idx = -1;
 			}
-			else if (idx == -1 || idx > this.BephyQi9j9.Items.Count - 1)
+			else if (idx == -1 || idx > this.comboBoxPresets.Items.Count - 1)
 			{
 				idx = 0;
 			}
 
-			this.BephyQi9j9.SelectedIndex = idx;
+			this.comboBoxPresets.SelectedIndex = idx;
 		}
 	}
 }

@@ -21,10 +21,10 @@ namespace FreeAllDownload
         {
             IList<MediaFormatHelper.PopularListItem> currentPopularListItems = BuildPopularListItems();
 
-            ytXl4Ubat1 = new ConfigurePopularListForm(this);
-            ytXl4Ubat1.ResetToDefaultClick += RefreshPopularList;
+            popularListForm = new ConfigurePopularListForm(this);
+            popularListForm.ResetToDefaultClick += RefreshPopularList;
 
-            currentPopularListItems = ytXl4Ubat1.ShowModal(currentPopularListItems);
+            currentPopularListItems = popularListForm.ShowModal(currentPopularListItems);
 
             FillPopularMenu(currentPopularListItems);
 
@@ -189,8 +189,8 @@ namespace FreeAllDownload
         private void RefreshPopularList()
         {
             // Reset-to-default changes the list only while the configure dialog is open.
-            if (ytXl4Ubat1.Visible)
-                ytXl4Ubat1.UpdatePopularList(BuildPopularLists());
+            if (popularListForm.Visible)
+                popularListForm.UpdatePopularList(BuildPopularLists());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -301,11 +301,11 @@ namespace FreeAllDownload
                     UpdateBannerLayout(forceClear, true);
             }
 
-            // The banner sits directly above KamyBTsZ1B, and the download view absorbs whatever
+            // The banner sits directly above statusPanel, and the download view absorbs whatever
             // height the banner gains or loses. The combined height captured before the update
             // stays constant: with 400 + 60 = 460 before and a 90-high banner after, the view
             // becomes 370.
-            webBanner.Location = new Point(0, KamyBTsZ1B.Top - webBanner.Height);
+            webBanner.Location = new Point(0, statusPanel.Top - webBanner.Height);
             downloadView.Height = totalHeight - webBanner.Height;
         }
 

@@ -12,7 +12,7 @@ namespace FreeAllDownload
 	{
 		// The edition's name in the status line, for each edition (GetStatusTemplate's {0}).
 		readonly string dailymotionStatusText = Strings.GetString("DailymotionStatus"), nicoStatusText = Strings.GetString("NicoStatus"),
-			OKAN1qcrtK = Strings.GetString("InstagramStatus"), coubStatusText = Strings.GetString("CoubStatus"),
+			instagramStatusText = Strings.GetString("InstagramStatus"), coubStatusText = Strings.GetString("CoubStatus"),
 			defaultStatusText = Strings.GetString("DefaultStatus");
 		/// <summary>Set for the first start after an installation; no installer starts the program here.</summary>
 		bool m_bRunningFirstTimeAfterInstallation;
@@ -30,7 +30,7 @@ namespace FreeAllDownload
 		string GetAccountNoticeText() { return Strings.GetString("AccountNotice"); }
 
 		/// <summary>F1: the help, as the help link opens it.</summary>
-		void OnHelpRequested() { MDuS7DnKSG(); }
+		void OnHelpRequested() { OpenHelpGuides(); }
 
 		/// <summary>The form that offers a missing prerequisite of the program; it is not among the files, so nothing is shown.</summary>
 		void ShowPrerequisiteForm() { }
