@@ -101,31 +101,31 @@ namespace FreeAllDownload
             this.separator9,
             this.invertSelectionMenuItem});
       this.contextMenu.Name = "m_PopupMenu";
-      resources.ApplyResources(this.contextMenu, "aZTA8dbrmD");
+      resources.ApplyResources(this.contextMenu, "contextMenu");
       this.contextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
       // 
       // copyTitlesMenuItem
       // 
       this.copyTitlesMenuItem.Name = "m_mnuOpen";
-      resources.ApplyResources(this.copyTitlesMenuItem, "wrhAGbGb9c");
+      resources.ApplyResources(this.copyTitlesMenuItem, "copyTitlesMenuItem");
       this.copyTitlesMenuItem.Click += new System.EventHandler(this.CopySelectedTitles);
       // 
       // openMenuItem
       // 
       this.openMenuItem.Name = "m_mnuOpen";
-      resources.ApplyResources(this.openMenuItem, "wkZAInNJxr");
+      resources.ApplyResources(this.openMenuItem, "openMenuItem");
       this.openMenuItem.Click += new System.EventHandler(this.OnOpenMenuClick);
       // 
       // openUrlsMenuItem
       // 
       this.openUrlsMenuItem.Name = "m_mnuOpenFolder";
-      resources.ApplyResources(this.openUrlsMenuItem, "KmlAQbdOn8");
+      resources.ApplyResources(this.openUrlsMenuItem, "openUrlsMenuItem");
       this.openUrlsMenuItem.Click += new System.EventHandler(this.OpenSelectedUrls);
       // 
       // separator1
       // 
       this.separator1.Name = "m_mnuOpenSeparator";
-      resources.ApplyResources(this.separator1, "CQPApqJnHK");
+      resources.ApplyResources(this.separator1, "separator1");
       // 
       // sortMenuItem
       // 
@@ -136,167 +136,167 @@ namespace FreeAllDownload
             this.sortBySizeMenuItem,
             this.sortByUploadDateMenuItem});
       this.sortMenuItem.Name = "m_mnuFormat";
-      resources.ApplyResources(this.sortMenuItem, "TU1AR72orq");
+      resources.ApplyResources(this.sortMenuItem, "sortMenuItem");
       this.sortMenuItem.DropDownOpening += new System.EventHandler(this.OnSortMenuOpening);
       // 
       // sortByIdMenuItem
       // 
       this.sortByIdMenuItem.Name = "m_mnuCut";
-      resources.ApplyResources(this.sortByIdMenuItem, "BjQVNXClDJ");
+      resources.ApplyResources(this.sortByIdMenuItem, "sortByIdMenuItem");
       this.sortByIdMenuItem.Click += new System.EventHandler(this.OnSortById);
       // 
       // sortByTitleMenuItem
       // 
       this.sortByTitleMenuItem.Name = "m_mnuPaste";
-      resources.ApplyResources(this.sortByTitleMenuItem, "GwOVKsS3yl");
+      resources.ApplyResources(this.sortByTitleMenuItem, "sortByTitleMenuItem");
       this.sortByTitleMenuItem.Click += new System.EventHandler(this.OnSortByTitle);
       // 
       // sortByDurationMenuItem
       // 
       this.sortByDurationMenuItem.Name = "m_mnuCopy";
-      resources.ApplyResources(this.sortByDurationMenuItem, "CesArMXHbN");
+      resources.ApplyResources(this.sortByDurationMenuItem, "sortByDurationMenuItem");
       this.sortByDurationMenuItem.Click += new System.EventHandler(this.OnSortByDuration);
       // 
       // sortBySizeMenuItem
       // 
       this.sortBySizeMenuItem.Name = "m_mnuCopySelected";
-      resources.ApplyResources(this.sortBySizeMenuItem, "sulAzD95y3");
+      resources.ApplyResources(this.sortBySizeMenuItem, "sortBySizeMenuItem");
       this.sortBySizeMenuItem.Click += new System.EventHandler(this.OnSortBySize);
       // 
       // sortByUploadDateMenuItem
       // 
       this.sortByUploadDateMenuItem.Name = "m_mnuSelectAll";
-      resources.ApplyResources(this.sortByUploadDateMenuItem, "kgjVb95I79");
+      resources.ApplyResources(this.sortByUploadDateMenuItem, "sortByUploadDateMenuItem");
       this.sortByUploadDateMenuItem.Click += new System.EventHandler(this.OnSortByUploadDate);
       // 
       // separator2
       // 
       this.separator2.Name = "m_mnuFormatSeparator";
-      resources.ApplyResources(this.separator2, "qi2VLjA5mZ");
+      resources.ApplyResources(this.separator2, "separator2");
       // 
       // deleteMenuItem
       // 
       this.deleteMenuItem.Name = "m_mnuDelete";
-      resources.ApplyResources(this.deleteMenuItem, "qwKVasyQYg");
+      resources.ApplyResources(this.deleteMenuItem, "deleteMenuItem");
       this.deleteMenuItem.Click += new System.EventHandler(this.OnDeleteMenuClick);
       // 
       // separator3
       // 
       this.separator3.Name = "m_mnuDeleteSeparator";
-      resources.ApplyResources(this.separator3, "RDxV32dPDq");
+      resources.ApplyResources(this.separator3, "separator3");
       // 
       // notifyUrlMenuItem
       // 
       this.notifyUrlMenuItem.Name = "m_mnuMoveUp";
-      resources.ApplyResources(this.notifyUrlMenuItem, "f8BAH5XFvD");
+      resources.ApplyResources(this.notifyUrlMenuItem, "notifyUrlMenuItem");
       this.notifyUrlMenuItem.Click += new System.EventHandler(this.NotifySelectedUrl);
       // 
       // moveDownMenuItem
       // 
       this.moveDownMenuItem.Name = "m_mnuMoveDown";
-      resources.ApplyResources(this.moveDownMenuItem, "ipEVcll51n");
+      resources.ApplyResources(this.moveDownMenuItem, "moveDownMenuItem");
       this.moveDownMenuItem.Click += new System.EventHandler(this.OnMoveDownMenuClick);
       // 
       // removeMenuItem
       // 
-      resources.ApplyResources(this.removeMenuItem, "D5aA22RCPO");
+      resources.ApplyResources(this.removeMenuItem, "removeMenuItem");
       this.removeMenuItem.Name = "m_mnuConvertingFormat";
       this.removeMenuItem.Click += new System.EventHandler(this.RemoveSelectedVideos);
       // 
       // reloadMenuItem
       // 
-      resources.ApplyResources(this.reloadMenuItem, "hloAWWbuaI");
+      resources.ApplyResources(this.reloadMenuItem, "reloadMenuItem");
       this.reloadMenuItem.Name = "m_mnuConvert";
       this.reloadMenuItem.Click += new System.EventHandler(this.ReloadVideoItems);
       // 
       // separator4
       // 
       this.separator4.Name = "m_mnuConvertSeparator";
-      resources.ApplyResources(this.separator4, "HAjA1Vwjpp");
+      resources.ApplyResources(this.separator4, "separator4");
       // 
       // openFolderMenuItem
       // 
       this.openFolderMenuItem.Name = "m_mnuStop";
-      resources.ApplyResources(this.openFolderMenuItem, "KjbAfs1FnL");
+      resources.ApplyResources(this.openFolderMenuItem, "openFolderMenuItem");
       this.openFolderMenuItem.Click += new System.EventHandler(this.OpenSelectedFolder);
       // 
       // separator5
       // 
       this.separator5.Name = "m_mnuStop";
-      resources.ApplyResources(this.separator5, "BmcA7bki9C");
+      resources.ApplyResources(this.separator5, "separator5");
       // 
       // exportMenuItem
       // 
       this.exportMenuItem.Name = "m_mnuSelectAll";
-      resources.ApplyResources(this.exportMenuItem, "rolVks77f7");
+      resources.ApplyResources(this.exportMenuItem, "exportMenuItem");
       this.exportMenuItem.Click += new System.EventHandler(this.ExportPlaylist);
       // 
       // separator6
       // 
       this.separator6.Name = "m_mnuSelectAll";
-      resources.ApplyResources(this.separator6, "yY2VAgJk2i");
+      resources.ApplyResources(this.separator6, "separator6");
       // 
       // checkSelectedMenuItem
       // 
       this.checkSelectedMenuItem.Name = "m_mnuCheckSelected";
-      resources.ApplyResources(this.checkSelectedMenuItem, "M2XVt0Kere");
+      resources.ApplyResources(this.checkSelectedMenuItem, "checkSelectedMenuItem");
       this.checkSelectedMenuItem.Click += new System.EventHandler(this.OnCheckSelectedMenuClick);
       // 
       // separator7
       // 
       this.separator7.Name = "m_mnuCheckSeparator";
-      resources.ApplyResources(this.separator7, "sVQV96B9Ur");
+      resources.ApplyResources(this.separator7, "separator7");
       // 
       // selectAllMenuItem
       // 
       this.selectAllMenuItem.Name = "m_mnuTryAgain";
-      resources.ApplyResources(this.selectAllMenuItem, "WohAT615lx");
+      resources.ApplyResources(this.selectAllMenuItem, "selectAllMenuItem");
       this.selectAllMenuItem.Click += new System.EventHandler(this.OnSelectAllMenu);
       // 
       // selectAllItemsMenuItem
       // 
       this.selectAllItemsMenuItem.Name = "m_mnuEditFileName";
-      resources.ApplyResources(this.selectAllItemsMenuItem, "poPV6riGRr");
+      resources.ApplyResources(this.selectAllItemsMenuItem, "selectAllItemsMenuItem");
       this.selectAllItemsMenuItem.Click += new System.EventHandler(this.SelectAllItems);
       // 
       // checkAllMenuItem
       // 
       this.checkAllMenuItem.Name = "m_mnuOpenConvertingFolder";
-      resources.ApplyResources(this.checkAllMenuItem, "XoEVJSRUJA");
+      resources.ApplyResources(this.checkAllMenuItem, "checkAllMenuItem");
       this.checkAllMenuItem.Click += new System.EventHandler(this.OnCheckAllMenuClick);
       // 
       // deselectAllMenuItem
       // 
       this.deselectAllMenuItem.Name = "m_mnuProperties";
-      resources.ApplyResources(this.deselectAllMenuItem, "FHHA4dj7Eu");
+      resources.ApplyResources(this.deselectAllMenuItem, "deselectAllMenuItem");
       this.deselectAllMenuItem.Click += new System.EventHandler(this.OnDeselectAllMenu);
       // 
       // separator8
       // 
       this.separator8.Name = "m_mnuUseFolderSeparator";
-      resources.ApplyResources(this.separator8, "EYmV5ndJul");
+      resources.ApplyResources(this.separator8, "separator8");
       // 
       // selectSelectedMenuItem
       // 
       this.selectSelectedMenuItem.Name = "m_mnuUseFolder";
-      resources.ApplyResources(this.selectSelectedMenuItem, "YfVVwDgatp");
+      resources.ApplyResources(this.selectSelectedMenuItem, "selectSelectedMenuItem");
       this.selectSelectedMenuItem.Click += new System.EventHandler(this.OnSelectSelectedItems);
       // 
       // deselectSelectedMenuItem
       // 
       this.deselectSelectedMenuItem.Name = "m_mnuOpenFolder";
-      resources.ApplyResources(this.deselectSelectedMenuItem, "IRnVSI9iEF");
+      resources.ApplyResources(this.deselectSelectedMenuItem, "deselectSelectedMenuItem");
       this.deselectSelectedMenuItem.Click += new System.EventHandler(this.OnDeselectSelectedItems);
       // 
       // separator9
       // 
       this.separator9.Name = "m_mnuCheckSeparator";
-      resources.ApplyResources(this.separator9, "HBoVCK4MLf");
+      resources.ApplyResources(this.separator9, "separator9");
       // 
       // invertSelectionMenuItem
       // 
       this.invertSelectionMenuItem.Name = "m_mnuReconvert";
-      resources.ApplyResources(this.invertSelectionMenuItem, "Aq6Vl0JiWS");
+      resources.ApplyResources(this.invertSelectionMenuItem, "invertSelectionMenuItem");
       this.invertSelectionMenuItem.Click += new System.EventHandler(this.InvertSelection);
       // 
       // timer
@@ -306,7 +306,7 @@ namespace FreeAllDownload
       // listViewMenu
       // 
       this.listViewMenu.Name = "SkinListViewMenu";
-      resources.ApplyResources(this.listViewMenu, "QwVVhKK1C3");
+      resources.ApplyResources(this.listViewMenu, "listViewMenu");
       this.listViewMenu.Closing += new System.Windows.Forms.ToolStripDropDownClosingEventHandler(this.OnMenuClosing);
       // 
       // saveFileDialog
@@ -315,33 +315,33 @@ namespace FreeAllDownload
       // 
       // optionCheckBox
       // 
-      resources.ApplyResources(this.optionCheckBox, "I6QViHKvyb");
-      this.optionCheckBox.Name = "I6QViHKvyb";
+      resources.ApplyResources(this.optionCheckBox, "optionCheckBox");
+      this.optionCheckBox.Name = "optionCheckBox";
       this.optionCheckBox.UseVisualStyleBackColor = true;
       this.optionCheckBox.Click += new System.EventHandler(this.ToggleOption);
       // 
       // infoLabel
       // 
-      resources.ApplyResources(this.infoLabel, "oOEVj1M0dX");
-      this.infoLabel.Name = "oOEVj1M0dX";
+      resources.ApplyResources(this.infoLabel, "infoLabel");
+      this.infoLabel.Name = "infoLabel";
       // 
       // lineLabel
       // 
-      resources.ApplyResources(this.lineLabel, "AMcVnyD22F");
+      resources.ApplyResources(this.lineLabel, "lineLabel");
       this.lineLabel.BackColor = System.Drawing.Color.FromArgb(211, 211, 212);
-      this.lineLabel.Name = "AMcVnyD22F";
+      this.lineLabel.Name = "lineLabel";
       // 
       // confirmButton
       // 
-      resources.ApplyResources(this.confirmButton, "XtmVyrUJD7");
+      resources.ApplyResources(this.confirmButton, "confirmButton");
       this.confirmButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-      this.confirmButton.Name = "XtmVyrUJD7";
+      this.confirmButton.Name = "confirmButton";
       this.confirmButton.UseVisualStyleBackColor = true;
       this.confirmButton.Click += new System.EventHandler(this.OnConfirmClick);
       // 
       // playlistView
       // 
-      resources.ApplyResources(this.playlistView, "uvSAOKCZuD");
+      resources.ApplyResources(this.playlistView, "playlistView");
       this.playlistView.BackColor = System.Drawing.Color.White;
       this.playlistView.Blind = false;
       this.playlistView.CheckingMode = true;
@@ -349,8 +349,8 @@ namespace FreeAllDownload
       this.playlistView.DisplayProgressInStatus = true;
       this.playlistView.ForeColor = System.Drawing.Color.Black;
       this.playlistView.HistoryMode = false;
-      this.playlistView.ItemBackgroundImage = ((System.Drawing.Image)(resources.GetObject("dKKVdcR4wW.ItemBackgroundImage")));
-      this.playlistView.Name = "uvSAOKCZuD";
+      this.playlistView.ItemBackgroundImage = ((System.Drawing.Image)(resources.GetObject("itemListView.ItemBackgroundImage")));
+      this.playlistView.Name = "playlistView";
       this.playlistView.Position = 0F;
       this.playlistView.RefreshUpdateOnItemCountChanged = true;
       this.playlistView.TabStop = false;
@@ -358,13 +358,13 @@ namespace FreeAllDownload
       // 
       // searchBox
       // 
-      resources.ApplyResources(this.searchBox, "FMBVBZEiO6");
+      resources.ApplyResources(this.searchBox, "searchBox");
       this.searchBox.BackColor = System.Drawing.Color.White;
-      this.searchBox.Name = "FMBVBZEiO6";
+      this.searchBox.Name = "searchBox";
       // 
       // itemListView
       // 
-      resources.ApplyResources(this.itemListView, "dKKVdcR4wW");
+      resources.ApplyResources(this.itemListView, "itemListView");
       this.itemListView.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this.itemListView.CheckBoxes = true;
       this.itemListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
@@ -375,7 +375,7 @@ namespace FreeAllDownload
       this.itemListView.ContextMenuStrip = this.contextMenu;
       this.itemListView.DrawBackgroundImage = true;
       this.itemListView.FullRowSelect = true;
-      this.itemListView.Name = "dKKVdcR4wW";
+      this.itemListView.Name = "itemListView";
       this.itemListView.UseCompatibleStateImageBehavior = false;
       this.itemListView.View = System.Windows.Forms.View.Details;
       this.itemListView.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.OnColumnClick);
@@ -383,19 +383,19 @@ namespace FreeAllDownload
       // 
       // columnHeader1
       // 
-      resources.ApplyResources(this.columnHeader1, "e5PVvXIT5E");
+      resources.ApplyResources(this.columnHeader1, "columnHeader1");
       // 
       // columnHeader2
       // 
-      resources.ApplyResources(this.columnHeader2, "ahLVFG6Fb1");
+      resources.ApplyResources(this.columnHeader2, "columnHeader2");
       // 
       // columnHeader3
       // 
-      resources.ApplyResources(this.columnHeader3, "RZFVPxW5Ok");
+      resources.ApplyResources(this.columnHeader3, "columnHeader3");
       // 
       // columnHeader4
       // 
-      resources.ApplyResources(this.columnHeader4, "iSqVDwmwc6");
+      resources.ApplyResources(this.columnHeader4, "columnHeader4");
       // 
       // PlaylistForm
       // 
