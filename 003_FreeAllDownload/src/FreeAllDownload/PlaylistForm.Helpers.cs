@@ -31,7 +31,7 @@ namespace FreeAllDownload
 			this.saveFileDialog.InitialDirectory = outputFolder;
 			this.UpdateControls();
 			this.UpdateVideosInfo();
-			this.jOUkLIZMXO();
+			this.UpdateCheckAllBox();
 		}
 
 		/// <summary>The checked videos, their total length and their count.</summary>
@@ -155,22 +155,22 @@ namespace FreeAllDownload
 		bool IsSimplifiedPlaylist() { return ConfigReader.getBool(Main.PreferenceKeys.SimplifiedPlaylist.ToString()); }
 
 		/// <summary>After a check changed: the select-all box shows whether every video is checked.</summary>
-		void jOUkLIZMXO()
+		void UpdateCheckAllBox()
 		{
 			this.optionCheckBox.Checked = this.playlistInfo.SubItems.Count > 0 && this.playlistInfo.SubItems.TrueForAll(item => item.Checked);
 		}
 
-		void uxYnRaw7aM(object sender, ItemCheckedEventArgs e)
+		void OnItemChecked(object sender, ItemCheckedEventArgs e)
 		{
 			if (!this.syncingChecks)
-				this.jOUkLIZMXO();
+				this.UpdateCheckAllBox();
 		}
 
 		/// <summary>While nothing runs, the rows' progress need not be polled.</summary>
-		void kcwkQ6NOya(bool running) { this.timer.Enabled = running; }
+		void EnableProgressTimer(bool running) { this.timer.Enabled = running; }
 
 		/// <summary>Sorts the videos (the playlist's order) by the key; by the same key again, the other way round.</summary>
-		void QeZAKZy7g1(MediaFormatHelper.SortType sortType)
+		void SortVideos(MediaFormatHelper.SortType sortType)
 		{
 			if (this.sortedBy == sortType)
 				this.comparer.SetSortDirection(this.comparer.GetSortDirection() == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending);
@@ -183,7 +183,7 @@ namespace FreeAllDownload
 		}
 
 		/// <summary>The format button of a video: a menu of its streams, the chosen one checked.</summary>
-		void THakpMiOYc(DliItem item)
+		void ShowFormatMenu(DliItem item)
 		{
 			DliItemInfo info;
 			if (!DownloadHelper.TryGetItemInfo(item, out info))
@@ -279,7 +279,7 @@ namespace FreeAllDownload
 		void OnColumnClick(object sender, ColumnClickEventArgs e)
 		{
 			MediaFormatHelper.SortType[] keys = { MediaFormatHelper.SortType.ByTitle, MediaFormatHelper.SortType.ByDuration, MediaFormatHelper.SortType.BySize, MediaFormatHelper.SortType.ByUploadDate };
-			this.QeZAKZy7g1(keys[e.Column]);
+			this.SortVideos(keys[e.Column]);
 		}
 
 		/// <summary>A check box of the simple list: the video is checked by the same rules as in the other list.</summary>
@@ -290,7 +290,7 @@ namespace FreeAllDownload
 			DliItem item = (DliItem)this.itemListView.Items[e.Index].Tag;
 			this.SetItemChecked(item, e.NewValue == CheckState.Checked);
 			e.NewValue = item.Checked ? CheckState.Checked : CheckState.Unchecked;
-			this.jOUkLIZMXO();
+			this.UpdateCheckAllBox();
 		}
 
 		void OnFormShown(object sender, EventArgs e)

@@ -38,7 +38,7 @@ namespace FreeAllDownload
 
             this.UpdateVideosInfo();
 
-            this.jOUkLIZMXO();
+            this.UpdateCheckAllBox();
         }
 
         private void SelectAllItems(object sender, EventArgs args)
@@ -56,7 +56,7 @@ namespace FreeAllDownload
 
             this.UpdateVideosInfo();
 
-            this.jOUkLIZMXO();
+            this.UpdateCheckAllBox();
         }
 
         private void SetItemsChecked(bool isChecked, bool selectedOnly = false)
@@ -64,7 +64,7 @@ namespace FreeAllDownload
             // The handler is detached while many items change, so it does not fire once per item.
             // It is attached again below under the same condition, so the two must stay in step.
             if (this.IsControlShown(this.itemListView))
-                this.itemListView.ItemChecked -= new ItemCheckedEventHandler(this.uxYnRaw7aM);
+                this.itemListView.ItemChecked -= new ItemCheckedEventHandler(this.OnItemChecked);
 
             // With selectedOnly the change covers only the highlighted rows. Otherwise it covers
             // the whole playlist, including rows hidden by a search.
@@ -83,10 +83,10 @@ namespace FreeAllDownload
             this.RefreshControl(this.ActiveListControl);
 
             if (this.IsControlShown(this.itemListView))
-                this.itemListView.ItemChecked += new ItemCheckedEventHandler(this.uxYnRaw7aM);
+                this.itemListView.ItemChecked += new ItemCheckedEventHandler(this.OnItemChecked);
 
             this.UpdateVideosInfo();
-            this.jOUkLIZMXO();
+            this.UpdateCheckAllBox();
         }
 
         private void OnRowAction(object sender, Dl2View.RowActionEventArgs args)
@@ -137,13 +137,13 @@ namespace FreeAllDownload
                     break;
 
                 case ListItemActionType.FormatButtonClicked:
-                    this.THakpMiOYc(args.Item);
+                    this.ShowFormatMenu(args.Item);
                     break;
 
                 case ListItemActionType.CheckClicked:
                     // Param holds the new check state for this row and is cast to bool.
                     this.SetItemChecked(args.Item, (bool)args.Param);
-                    this.jOUkLIZMXO();
+                    this.UpdateCheckAllBox();
                     break;
 
                 default:
@@ -253,7 +253,7 @@ namespace FreeAllDownload
                 if (this.restartAction != null)
                     this.restartAction(this.currentItem, 0);
 
-                this.kcwkQ6NOya(false);
+                this.EnableProgressTimer(false);
             }
 
             this.UpdateVideosInfo();
@@ -297,27 +297,27 @@ namespace FreeAllDownload
 
         private void OnSortById(object sender, EventArgs args)
         {
-            this.QeZAKZy7g1(MediaFormatHelper.SortType.ById);
+            this.SortVideos(MediaFormatHelper.SortType.ById);
         }
 
         private void OnSortByTitle(object sender, EventArgs args)
         {
-            this.QeZAKZy7g1(MediaFormatHelper.SortType.ByTitle);
+            this.SortVideos(MediaFormatHelper.SortType.ByTitle);
         }
         
         private void OnSortByDuration(object sender, EventArgs args)
         {
-            this.QeZAKZy7g1(MediaFormatHelper.SortType.ByDuration);
+            this.SortVideos(MediaFormatHelper.SortType.ByDuration);
         }
         
         private void OnSortBySize(object sender, EventArgs args)
         {
-            this.QeZAKZy7g1(MediaFormatHelper.SortType.BySize);
+            this.SortVideos(MediaFormatHelper.SortType.BySize);
         }
 
         private void OnSortByUploadDate(object sender, EventArgs args)
         {
-            this.QeZAKZy7g1(MediaFormatHelper.SortType.ByUploadDate);
+            this.SortVideos(MediaFormatHelper.SortType.ByUploadDate);
         }
 
         private void OnSelectSelectedItems(object sender, EventArgs args)
