@@ -118,7 +118,7 @@ public class ConversionTests
 					dialog.BeginInvoke(new Action(() =>
 					{
 						Field<Dl2View>(dialog, "playlistView").SelectItem(video);
-						Call(dialog, "OnCheckSelectedMenuClick", dialog, EventArgs.Empty);
+						Call(dialog, "OnTagsMenuClick", dialog, EventArgs.Empty);
 						Field<Button>(dialog, "confirmButton").PerformClick();
 					}));
 					return;

@@ -85,7 +85,7 @@ public class PlaylistFormTests
 			{
 				Assert.Equal(Videos(playlist), Field<Dl2View>(f, "playlistView").Items);
 				Row(f, ListItemActionType.CheckClicked, Videos(playlist)[1], false);
-				Assert.False(Field<CheckBox>(f, "optionCheckBox").Checked);
+				Assert.False(Field<CheckBox>(f, "checkAllBox").Checked);
 			});
 			Assert.Equal(DialogResult.OK, result);
 		}
@@ -123,7 +123,7 @@ public class PlaylistFormTests
 				Assert.Equal(new[] { false, false, true }, Videos(playlist).Select(v => v.Checked));
 				Call(f, "InvertSelection");
 				Assert.Equal(new[] { true, true, true }, Videos(playlist).Select(v => v.Checked));
-				Assert.True(Field<CheckBox>(f, "optionCheckBox").Checked);
+				Assert.True(Field<CheckBox>(f, "checkAllBox").Checked);
 			});
 	}
 

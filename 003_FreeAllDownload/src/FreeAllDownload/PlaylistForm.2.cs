@@ -30,7 +30,7 @@ namespace FreeAllDownload
       this.sortBySizeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.sortByUploadDateMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.separator2 = new System.Windows.Forms.ToolStripSeparator();
-      this.deleteMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.retryFailedMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.separator3 = new System.Windows.Forms.ToolStripSeparator();
       this.notifyUrlMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.moveDownMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -41,7 +41,7 @@ namespace FreeAllDownload
       this.separator5 = new System.Windows.Forms.ToolStripSeparator();
       this.exportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.separator6 = new System.Windows.Forms.ToolStripSeparator();
-      this.checkSelectedMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.tagsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.separator7 = new System.Windows.Forms.ToolStripSeparator();
       this.selectAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.selectAllItemsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -55,7 +55,7 @@ namespace FreeAllDownload
       this.timer = new System.Windows.Forms.Timer(this.components);
       this.listViewMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
       this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
-      this.optionCheckBox = new System.Windows.Forms.CheckBox();
+      this.checkAllBox = new System.Windows.Forms.CheckBox();
       this.infoLabel = new System.Windows.Forms.Label();
       this.lineLabel = new System.Windows.Forms.Label();
       this.confirmButton = new System.Windows.Forms.Button();
@@ -78,7 +78,7 @@ namespace FreeAllDownload
             this.separator1,
             this.sortMenuItem,
             this.separator2,
-            this.deleteMenuItem,
+            this.retryFailedMenuItem,
             this.separator3,
             this.notifyUrlMenuItem,
             this.moveDownMenuItem,
@@ -89,7 +89,7 @@ namespace FreeAllDownload
             this.separator5,
             this.exportMenuItem,
             this.separator6,
-            this.checkSelectedMenuItem,
+            this.tagsMenuItem,
             this.separator7,
             this.selectAllMenuItem,
             this.selectAllItemsMenuItem,
@@ -100,31 +100,31 @@ namespace FreeAllDownload
             this.deselectSelectedMenuItem,
             this.separator9,
             this.invertSelectionMenuItem});
-      this.contextMenu.Name = "m_PopupMenu";
+      this.contextMenu.Name = "contextMenu";
       resources.ApplyResources(this.contextMenu, "contextMenu");
       this.contextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.ContextMenuOpening);
       // 
       // copyTitlesMenuItem
       // 
-      this.copyTitlesMenuItem.Name = "m_mnuOpen";
+      this.copyTitlesMenuItem.Name = "copyTitlesMenuItem";
       resources.ApplyResources(this.copyTitlesMenuItem, "copyTitlesMenuItem");
       this.copyTitlesMenuItem.Click += new System.EventHandler(this.CopySelectedTitles);
       // 
       // openMenuItem
       // 
-      this.openMenuItem.Name = "m_mnuOpen";
+      this.openMenuItem.Name = "openMenuItem";
       resources.ApplyResources(this.openMenuItem, "openMenuItem");
       this.openMenuItem.Click += new System.EventHandler(this.OnOpenMenuClick);
       // 
       // openUrlsMenuItem
       // 
-      this.openUrlsMenuItem.Name = "m_mnuOpenFolder";
+      this.openUrlsMenuItem.Name = "openUrlsMenuItem";
       resources.ApplyResources(this.openUrlsMenuItem, "openUrlsMenuItem");
       this.openUrlsMenuItem.Click += new System.EventHandler(this.OpenSelectedUrls);
       // 
       // separator1
       // 
-      this.separator1.Name = "m_mnuOpenSeparator";
+      this.separator1.Name = "separator1";
       resources.ApplyResources(this.separator1, "separator1");
       // 
       // sortMenuItem
@@ -135,167 +135,167 @@ namespace FreeAllDownload
             this.sortByDurationMenuItem,
             this.sortBySizeMenuItem,
             this.sortByUploadDateMenuItem});
-      this.sortMenuItem.Name = "m_mnuFormat";
+      this.sortMenuItem.Name = "sortMenuItem";
       resources.ApplyResources(this.sortMenuItem, "sortMenuItem");
       this.sortMenuItem.DropDownOpening += new System.EventHandler(this.OnSortMenuOpening);
       // 
       // sortByIdMenuItem
       // 
-      this.sortByIdMenuItem.Name = "m_mnuCut";
+      this.sortByIdMenuItem.Name = "sortByIdMenuItem";
       resources.ApplyResources(this.sortByIdMenuItem, "sortByIdMenuItem");
       this.sortByIdMenuItem.Click += new System.EventHandler(this.OnSortById);
       // 
       // sortByTitleMenuItem
       // 
-      this.sortByTitleMenuItem.Name = "m_mnuPaste";
+      this.sortByTitleMenuItem.Name = "sortByTitleMenuItem";
       resources.ApplyResources(this.sortByTitleMenuItem, "sortByTitleMenuItem");
       this.sortByTitleMenuItem.Click += new System.EventHandler(this.OnSortByTitle);
       // 
       // sortByDurationMenuItem
       // 
-      this.sortByDurationMenuItem.Name = "m_mnuCopy";
+      this.sortByDurationMenuItem.Name = "sortByDurationMenuItem";
       resources.ApplyResources(this.sortByDurationMenuItem, "sortByDurationMenuItem");
       this.sortByDurationMenuItem.Click += new System.EventHandler(this.OnSortByDuration);
       // 
       // sortBySizeMenuItem
       // 
-      this.sortBySizeMenuItem.Name = "m_mnuCopySelected";
+      this.sortBySizeMenuItem.Name = "sortBySizeMenuItem";
       resources.ApplyResources(this.sortBySizeMenuItem, "sortBySizeMenuItem");
       this.sortBySizeMenuItem.Click += new System.EventHandler(this.OnSortBySize);
       // 
       // sortByUploadDateMenuItem
       // 
-      this.sortByUploadDateMenuItem.Name = "m_mnuSelectAll";
+      this.sortByUploadDateMenuItem.Name = "sortByUploadDateMenuItem";
       resources.ApplyResources(this.sortByUploadDateMenuItem, "sortByUploadDateMenuItem");
       this.sortByUploadDateMenuItem.Click += new System.EventHandler(this.OnSortByUploadDate);
       // 
       // separator2
       // 
-      this.separator2.Name = "m_mnuFormatSeparator";
+      this.separator2.Name = "separator2";
       resources.ApplyResources(this.separator2, "separator2");
       // 
-      // deleteMenuItem
+      // retryFailedMenuItem
       // 
-      this.deleteMenuItem.Name = "m_mnuDelete";
-      resources.ApplyResources(this.deleteMenuItem, "deleteMenuItem");
-      this.deleteMenuItem.Click += new System.EventHandler(this.OnDeleteMenuClick);
+      this.retryFailedMenuItem.Name = "retryFailedMenuItem";
+      resources.ApplyResources(this.retryFailedMenuItem, "retryFailedMenuItem");
+      this.retryFailedMenuItem.Click += new System.EventHandler(this.OnRetryFailedMenuClick);
       // 
       // separator3
       // 
-      this.separator3.Name = "m_mnuDeleteSeparator";
+      this.separator3.Name = "separator3";
       resources.ApplyResources(this.separator3, "separator3");
       // 
       // notifyUrlMenuItem
       // 
-      this.notifyUrlMenuItem.Name = "m_mnuMoveUp";
+      this.notifyUrlMenuItem.Name = "notifyUrlMenuItem";
       resources.ApplyResources(this.notifyUrlMenuItem, "notifyUrlMenuItem");
       this.notifyUrlMenuItem.Click += new System.EventHandler(this.NotifySelectedUrl);
       // 
       // moveDownMenuItem
       // 
-      this.moveDownMenuItem.Name = "m_mnuMoveDown";
+      this.moveDownMenuItem.Name = "moveDownMenuItem";
       resources.ApplyResources(this.moveDownMenuItem, "moveDownMenuItem");
       this.moveDownMenuItem.Click += new System.EventHandler(this.OnMoveDownMenuClick);
       // 
       // removeMenuItem
       // 
       resources.ApplyResources(this.removeMenuItem, "removeMenuItem");
-      this.removeMenuItem.Name = "m_mnuConvertingFormat";
+      this.removeMenuItem.Name = "removeMenuItem";
       this.removeMenuItem.Click += new System.EventHandler(this.RemoveSelectedVideos);
       // 
       // reloadMenuItem
       // 
       resources.ApplyResources(this.reloadMenuItem, "reloadMenuItem");
-      this.reloadMenuItem.Name = "m_mnuConvert";
+      this.reloadMenuItem.Name = "reloadMenuItem";
       this.reloadMenuItem.Click += new System.EventHandler(this.ReloadVideoItems);
       // 
       // separator4
       // 
-      this.separator4.Name = "m_mnuConvertSeparator";
+      this.separator4.Name = "separator4";
       resources.ApplyResources(this.separator4, "separator4");
       // 
       // openFolderMenuItem
       // 
-      this.openFolderMenuItem.Name = "m_mnuStop";
+      this.openFolderMenuItem.Name = "openFolderMenuItem";
       resources.ApplyResources(this.openFolderMenuItem, "openFolderMenuItem");
       this.openFolderMenuItem.Click += new System.EventHandler(this.OpenSelectedFolder);
       // 
       // separator5
       // 
-      this.separator5.Name = "m_mnuStop";
+      this.separator5.Name = "separator5";
       resources.ApplyResources(this.separator5, "separator5");
       // 
       // exportMenuItem
       // 
-      this.exportMenuItem.Name = "m_mnuSelectAll";
+      this.exportMenuItem.Name = "exportMenuItem";
       resources.ApplyResources(this.exportMenuItem, "exportMenuItem");
       this.exportMenuItem.Click += new System.EventHandler(this.ExportPlaylist);
       // 
       // separator6
       // 
-      this.separator6.Name = "m_mnuSelectAll";
+      this.separator6.Name = "separator6";
       resources.ApplyResources(this.separator6, "separator6");
       // 
-      // checkSelectedMenuItem
+      // tagsMenuItem
       // 
-      this.checkSelectedMenuItem.Name = "m_mnuCheckSelected";
-      resources.ApplyResources(this.checkSelectedMenuItem, "checkSelectedMenuItem");
-      this.checkSelectedMenuItem.Click += new System.EventHandler(this.OnCheckSelectedMenuClick);
+      this.tagsMenuItem.Name = "tagsMenuItem";
+      resources.ApplyResources(this.tagsMenuItem, "tagsMenuItem");
+      this.tagsMenuItem.Click += new System.EventHandler(this.OnTagsMenuClick);
       // 
       // separator7
       // 
-      this.separator7.Name = "m_mnuCheckSeparator";
+      this.separator7.Name = "separator7";
       resources.ApplyResources(this.separator7, "separator7");
       // 
       // selectAllMenuItem
       // 
-      this.selectAllMenuItem.Name = "m_mnuTryAgain";
+      this.selectAllMenuItem.Name = "selectAllMenuItem";
       resources.ApplyResources(this.selectAllMenuItem, "selectAllMenuItem");
       this.selectAllMenuItem.Click += new System.EventHandler(this.OnSelectAllMenu);
       // 
       // selectAllItemsMenuItem
       // 
-      this.selectAllItemsMenuItem.Name = "m_mnuEditFileName";
+      this.selectAllItemsMenuItem.Name = "selectAllItemsMenuItem";
       resources.ApplyResources(this.selectAllItemsMenuItem, "selectAllItemsMenuItem");
       this.selectAllItemsMenuItem.Click += new System.EventHandler(this.SelectAllItems);
       // 
       // checkAllMenuItem
       // 
-      this.checkAllMenuItem.Name = "m_mnuOpenConvertingFolder";
+      this.checkAllMenuItem.Name = "checkAllMenuItem";
       resources.ApplyResources(this.checkAllMenuItem, "checkAllMenuItem");
       this.checkAllMenuItem.Click += new System.EventHandler(this.OnCheckAllMenuClick);
       // 
       // deselectAllMenuItem
       // 
-      this.deselectAllMenuItem.Name = "m_mnuProperties";
+      this.deselectAllMenuItem.Name = "deselectAllMenuItem";
       resources.ApplyResources(this.deselectAllMenuItem, "deselectAllMenuItem");
       this.deselectAllMenuItem.Click += new System.EventHandler(this.OnDeselectAllMenu);
       // 
       // separator8
       // 
-      this.separator8.Name = "m_mnuUseFolderSeparator";
+      this.separator8.Name = "separator8";
       resources.ApplyResources(this.separator8, "separator8");
       // 
       // selectSelectedMenuItem
       // 
-      this.selectSelectedMenuItem.Name = "m_mnuUseFolder";
+      this.selectSelectedMenuItem.Name = "selectSelectedMenuItem";
       resources.ApplyResources(this.selectSelectedMenuItem, "selectSelectedMenuItem");
       this.selectSelectedMenuItem.Click += new System.EventHandler(this.OnSelectSelectedItems);
       // 
       // deselectSelectedMenuItem
       // 
-      this.deselectSelectedMenuItem.Name = "m_mnuOpenFolder";
+      this.deselectSelectedMenuItem.Name = "deselectSelectedMenuItem";
       resources.ApplyResources(this.deselectSelectedMenuItem, "deselectSelectedMenuItem");
       this.deselectSelectedMenuItem.Click += new System.EventHandler(this.OnDeselectSelectedItems);
       // 
       // separator9
       // 
-      this.separator9.Name = "m_mnuCheckSeparator";
+      this.separator9.Name = "separator9";
       resources.ApplyResources(this.separator9, "separator9");
       // 
       // invertSelectionMenuItem
       // 
-      this.invertSelectionMenuItem.Name = "m_mnuReconvert";
+      this.invertSelectionMenuItem.Name = "invertSelectionMenuItem";
       resources.ApplyResources(this.invertSelectionMenuItem, "invertSelectionMenuItem");
       this.invertSelectionMenuItem.Click += new System.EventHandler(this.InvertSelection);
       // 
@@ -305,7 +305,7 @@ namespace FreeAllDownload
       // 
       // listViewMenu
       // 
-      this.listViewMenu.Name = "SkinListViewMenu";
+      this.listViewMenu.Name = "listViewMenu";
       resources.ApplyResources(this.listViewMenu, "listViewMenu");
       this.listViewMenu.Closing += new System.Windows.Forms.ToolStripDropDownClosingEventHandler(this.OnMenuClosing);
       // 
@@ -313,12 +313,12 @@ namespace FreeAllDownload
       // 
       this.saveFileDialog.DefaultExt = "";
       // 
-      // optionCheckBox
+      // checkAllBox
       // 
-      resources.ApplyResources(this.optionCheckBox, "optionCheckBox");
-      this.optionCheckBox.Name = "optionCheckBox";
-      this.optionCheckBox.UseVisualStyleBackColor = true;
-      this.optionCheckBox.Click += new System.EventHandler(this.ToggleOption);
+      resources.ApplyResources(this.checkAllBox, "checkAllBox");
+      this.checkAllBox.Name = "checkAllBox";
+      this.checkAllBox.UseVisualStyleBackColor = true;
+      this.checkAllBox.Click += new System.EventHandler(this.OnCheckAllBoxClick);
       // 
       // infoLabel
       // 
@@ -405,7 +405,7 @@ namespace FreeAllDownload
       resources.ApplyResources(this, "$this");
       this.Controls.Add(this.itemListView);
       this.Controls.Add(this.searchBox);
-      this.Controls.Add(this.optionCheckBox);
+      this.Controls.Add(this.checkAllBox);
       this.Controls.Add(this.infoLabel);
       this.Controls.Add(this.lineLabel);
       this.Controls.Add(this.confirmButton);

@@ -21,14 +21,14 @@ namespace FreeAllDownload
 		IContainer components;
 		ContextMenuStrip contextMenu, listViewMenu;
 		ToolStripMenuItem copyTitlesMenuItem, openMenuItem, openUrlsMenuItem, sortMenuItem, sortByIdMenuItem, sortByTitleMenuItem,
-			sortByDurationMenuItem, sortBySizeMenuItem, sortByUploadDateMenuItem, deleteMenuItem, notifyUrlMenuItem, moveDownMenuItem,
-			removeMenuItem, reloadMenuItem, openFolderMenuItem, exportMenuItem, checkSelectedMenuItem, selectAllMenuItem,
+			sortByDurationMenuItem, sortBySizeMenuItem, sortByUploadDateMenuItem, retryFailedMenuItem, notifyUrlMenuItem, moveDownMenuItem,
+			removeMenuItem, reloadMenuItem, openFolderMenuItem, exportMenuItem, tagsMenuItem, selectAllMenuItem,
 			selectAllItemsMenuItem, checkAllMenuItem, deselectAllMenuItem, selectSelectedMenuItem, deselectSelectedMenuItem,
 			invertSelectionMenuItem;
 		ToolStripSeparator separator1, separator2, separator3, separator4, separator5, separator6, separator7, separator8, separator9;
 		Timer timer;
 		SaveFileDialog saveFileDialog;
-		CheckBox optionCheckBox;
+		CheckBox checkAllBox;
 		Label infoLabel, lineLabel;
 		Button confirmButton;
 		Dl2View playlistView;
@@ -44,7 +44,7 @@ namespace FreeAllDownload
 		DliItem currentItem;
 		DliItemInfo playlistInfo;
 		/// <summary>Pause and resume of a video; Main gives none.</summary>
-		TaskActionClickDelegate playAction, startAction;
+		TaskActionClickDelegate pauseAction, startAction;
 		TaskActionClickDelegate learnMoreAction, restartAction;
 		event VoidStringDelegate UrlSelected;
 		PropsProvider ConfigReader;
@@ -77,7 +77,7 @@ namespace FreeAllDownload
 			this.MinimumSize = new Size(480, 320);
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.searchBox.SetBounds(10, 10, 300, 22);
-			this.optionCheckBox.SetBounds(10, 40, 300, 20);
+			this.checkAllBox.SetBounds(10, 40, 300, 20);
 			this.playlistView.SetBounds(10, 64, 620, 350);
 			this.itemListView.SetBounds(10, 64, 620, 350);
 			this.playlistView.Anchor = this.itemListView.Anchor = all;

@@ -73,7 +73,7 @@ namespace FreeAllDownload
 				}
 				this.itemListView.EndUpdate();
 			}
-			this.optionCheckBox.Enabled = this.playlistInfo.SubItems.Count > 0;
+			this.checkAllBox.Enabled = this.playlistInfo.SubItems.Count > 0;
 			this.RefreshControl(active);
 		}
 
@@ -131,14 +131,14 @@ namespace FreeAllDownload
 		string GetStopProcessQuestion() { return AlnoZa.AppFx.Strings.GetString("StopProcessQuestion"); }
 
 		/// <summary>The item is being detected, queued, downloaded, converted or is paused.</summary>
-		bool IsValidValue(DliItem item)
+		bool IsBusy(DliItem item)
 		{
 			return item.State == DliItem.ItemState.Converting || item.State == DliItem.ItemState.Enqueued || item.State == DliItem.ItemState.Downloading
 				|| item.State == DliItem.ItemState.Processing || item.State == DliItem.ItemState.Paused;
 		}
 
 		/// <summary>Asks a yes/no question; true for yes.</summary>
-		bool IsSameValue(IWin32Window owner, string question)
+		bool AskYesNo(IWin32Window owner, string question)
 		{
 			return MessageBoxEx.Show(owner, question, this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes;
 		}
@@ -146,7 +146,7 @@ namespace FreeAllDownload
 		bool FileExists(string path) { return File.Exists(path); }
 
 		/// <summary>Opens the file with its program.</summary>
-		void ReleaseSharedObject(string path)
+		void OpenFile(string path)
 		{
 			if (File.Exists(path))
 				Process.Start(new ProcessStartInfo(path) { WindowStyle = ProcessWindowStyle.Maximized, ErrorDialog = true });
@@ -157,7 +157,7 @@ namespace FreeAllDownload
 		/// <summary>After a check changed: the select-all box shows whether every video is checked.</summary>
 		void UpdateCheckAllBox()
 		{
-			this.optionCheckBox.Checked = this.playlistInfo.SubItems.Count > 0 && this.playlistInfo.SubItems.TrueForAll(item => item.Checked);
+			this.checkAllBox.Checked = this.playlistInfo.SubItems.Count > 0 && this.playlistInfo.SubItems.TrueForAll(item => item.Checked);
 		}
 
 		void OnItemChecked(object sender, ItemCheckedEventArgs e)
@@ -238,7 +238,7 @@ namespace FreeAllDownload
 			DliItemInfo info;
 			if (!this.IsSingleItemCompleted() || !DownloadHelper.TryGetItemInfo(this.GetSelectedVideoItems()[0], out info))
 				return;
-			this.ReleaseSharedObject(this.FileExists(info.OutputFileNameAfterConversion) ? info.OutputFileNameAfterConversion : info.OutputFileNameAfterDownloading);
+			this.OpenFile(this.FileExists(info.OutputFileNameAfterConversion) ? info.OutputFileNameAfterConversion : info.OutputFileNameAfterDownloading);
 		}
 
 		void OnSortMenuOpening(object sender, EventArgs e)
@@ -251,7 +251,7 @@ namespace FreeAllDownload
 		}
 
 		/// <summary>Retry: each failed video is detected again.</summary>
-		void OnDeleteMenuClick(object sender, EventArgs e)
+		void OnRetryFailedMenuClick(object sender, EventArgs e)
 		{
 			foreach (DliItem item in this.playlistInfo.SubItems)
 			{
@@ -267,7 +267,7 @@ namespace FreeAllDownload
 		void OnCheckAllMenuClick(object sender, EventArgs e) { }
 
 		/// <summary>Tags: the selected videos go to the tags editor.</summary>
-		void OnCheckSelectedMenuClick(object sender, EventArgs e)
+		void OnTagsMenuClick(object sender, EventArgs e)
 		{
 			if (this.TagsButtonClick != null)
 				this.TagsButtonClick(this.GetSelectedVideoItems());

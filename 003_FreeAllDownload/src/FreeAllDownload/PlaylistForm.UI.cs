@@ -99,10 +99,10 @@ namespace FreeAllDownload
                 case ListItemActionType.PauseButtonClicked:
                     if (DownloadHelper.TryGetItemInfo(args.Item, out info))
                     {
-                        // Pause goes through playAction with the item's id. Without that action
+                        // Pause goes through pauseAction with the item's id. Without that action
                         // the click does nothing.
-                        if (this.playAction != null)
-                            this.playAction(this.currentItem, info.Id);
+                        if (this.pauseAction != null)
+                            this.pauseAction(this.currentItem, info.Id);
                     }                    
                     break;
 
@@ -115,7 +115,7 @@ namespace FreeAllDownload
                         if (!this.FileExists(outputFilePath))
                             outputFilePath = info.OutputFileNameAfterDownloading;
 
-                        this.ReleaseSharedObject(outputFilePath);
+                        this.OpenFile(outputFilePath);
                     }
                     break;
 
@@ -169,19 +169,19 @@ namespace FreeAllDownload
             ||  item.State == DliItem.ItemState.Converting
             ||  item.State == DliItem.ItemState.Paused)
             {
-                // The state is read before playAction runs, so the item is resumed below only if
+                // The state is read before pauseAction runs, so the item is resumed below only if
                 // it was running when asked, and a paused item stays paused.
                 isPaused = item.State == DliItem.ItemState.Paused;
 
-                if (!isPaused && this.playAction != null)
-                    this.playAction(this.currentItem, info.Id);
+                if (!isPaused && this.pauseAction != null)
+                    this.pauseAction(this.currentItem, info.Id);
 
                 string question = string.Format(StringTable.StringTable.Rxx9ut6beS(39722),
                     this.GetUrlIsProcessingString(), this.GetStopProcessQuestion());
 
                 // If this check holds, the item is unchecked and left as it is. Otherwise a
                 // running item is started again and stays checked.
-                if (this.IsSameValue(this, question))
+                if (this.AskYesNo(this, question))
                 {
                     item.Checked = false;
                     return false;
@@ -212,7 +212,7 @@ namespace FreeAllDownload
 
                 if (item.State == DliItem.ItemState.Ready
                 &&  item.Checked
-                &&  this.IsValidValue(this.currentItem))
+                &&  this.IsBusy(this.currentItem))
                 {
                     item.State = (this.currentItem.State == DliItem.ItemState.Paused) ? 
                         DliItem.ItemState.Paused : DliItem.ItemState.Ready;

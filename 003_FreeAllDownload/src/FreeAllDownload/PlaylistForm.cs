@@ -27,7 +27,7 @@ namespace FreeAllDownload
             this.moveDownMenuItem.Enabled = false;
             this.checkAllMenuItem.Enabled = false;
             this.copyTitlesMenuItem.Enabled = selectedCount > 0;
-            this.deleteMenuItem.Enabled = !this.IsValidValue(this.currentItem) && this.HasFailedItems();
+            this.retryFailedMenuItem.Enabled = !this.IsBusy(this.currentItem) && this.HasFailedItems();
             this.reloadMenuItem.Enabled = this.currentItem.State == DliItem.ItemState.Processing;
             this.openUrlsMenuItem.Enabled = selectedCount > 0;
             this.notifyUrlMenuItem.Enabled = selectedCount > 0;
@@ -43,7 +43,7 @@ namespace FreeAllDownload
             this.deselectAllMenuItem.Enabled = ready;
             this.selectAllMenuItem.Enabled = ready;
 
-            this.sortMenuItem.Enabled = !this.IsValidValue(this.currentItem);
+            this.sortMenuItem.Enabled = !this.IsBusy(this.currentItem);
 
             // Pending is derived from the ready flag set just above, so it can only be true when
             // the current item is Ready; this must stay after that assignment.
@@ -52,7 +52,7 @@ namespace FreeAllDownload
             this.deselectSelectedMenuItem.Enabled = pending;
             this.selectSelectedMenuItem.Enabled = pending;
 
-            this.checkSelectedMenuItem.Enabled = selectedCount > 0;
+            this.tagsMenuItem.Enabled = selectedCount > 0;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -356,10 +356,10 @@ namespace FreeAllDownload
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ToggleOption(object sender, EventArgs e)
+        private void OnCheckAllBoxClick(object sender, EventArgs e)
         {
             // The select-all check box state is applied to every item.
-            this.SetItemsChecked(this.optionCheckBox.Checked, false);
+            this.SetItemsChecked(this.checkAllBox.Checked, false);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -404,7 +404,7 @@ namespace FreeAllDownload
                 return false;
             }
 
-            return !this.IsValidValue(this.currentItem);
+            return !this.IsBusy(this.currentItem);
         }
 
         #endregion
