@@ -48,7 +48,7 @@ public class MenuTests
 			settings = main.GetProvider().FilePath;
 			OptionsForm shown = WhileShowing<OptionsForm>(() => Field<ToolStripMenuItem>(main, "optionsMenuItem").PerformClick(), f =>
 			{
-				Field<ComboBox>(f, "m3uFollowingComboBox").SelectedIndex = 2;
+				Field<ComboBox>(f, "conversionPriorityComboBox").SelectedIndex = 2;
 				Field<Button>(f, "okButton").PerformClick();
 			});
 			Assert.NotNull(shown);

@@ -172,7 +172,7 @@ public class OptionsTests
 			Field<ComboBox>(form, "presetCombo").SelectedIndex = 1;
 			Assert.Equal(string.Format("Convert to {0} after downloading", "WebM"), Field<CheckBox>(form, "presetCheckBox").Text);
 
-			Field<CheckBox>(form, "delayCheckBox").Checked = false;
+			Field<CheckBox>(form, "acceleratedDownloadCheckBox").Checked = false;
 			Assert.False(Field<NumericUpDown>(form, "AccelerationConnectionsUpDown").Enabled);
 
 			Field<ComboBox>(form, "modeComboBox").SelectedIndex = 1;
@@ -184,16 +184,16 @@ public class OptionsTests
 			CheckBox parent = Field<CheckBox>(form, "addonParentCheckBox");
 			parent.Checked = false;
 			Call(form, "UpdateAddonChecks", null, EventArgs.Empty);
-			Assert.False(Field<CheckBox>(form, "searchCheckBox").Checked || Field<CheckBox>(form, "toolbarCheckBox").Checked);
-			Field<CheckBox>(form, "toolbarCheckBox").Checked = true;
+			Assert.False(Field<CheckBox>(form, "ieContextMenuCheckBox").Checked || Field<CheckBox>(form, "firefoxContextMenuCheckBox").Checked);
+			Field<CheckBox>(form, "firefoxContextMenuCheckBox").Checked = true;
 			Assert.True(parent.Checked);
 
 			Field<TabControl>(form, "tabControl").SelectedTab = Field<TabPage>(form, "filenameTabPage");
 			ListView list = Field<ListView>(form, "itemList");
 			list.Items[1].Selected = true;
-			Call(form, "RemoveSelectedItems", null, EventArgs.Empty);
+			Call(form, "MoveSelectedItemsUp", null, EventArgs.Empty);
 			Assert.Equal("Title", list.Items[0].Text);
-			Call(form, "MoveSelectedItem", null, EventArgs.Empty);
+			Call(form, "MoveSelectedItemsDown", null, EventArgs.Empty);
 			Assert.Equal("Title", list.Items[1].Text);
 		}
 	}

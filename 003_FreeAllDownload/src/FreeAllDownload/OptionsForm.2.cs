@@ -16,7 +16,7 @@ namespace FreeAllDownload
 		private void LayoutTabControls( bool all = false )
 		{
 			UpdateGpuInfo( );
-			SetWindowTitle( );
+			SetTitleText( );
 
 			headerRightControl.Left = tabControl.Right - headerRightControl.Width;
 
@@ -24,7 +24,7 @@ namespace FreeAllDownload
 			{
 				// Keeps the up-down control 16 pixels clear of the delay label, even if aligning
 				// it to the GPU logo would overlap that label.
-				int minLeft = delayLabel.Right + 16;
+				int minLeft = connectionsLabel.Right + 16;
 				int alignedLeft = GpuLogoPictureBox.Left - AccelerationConnectionsUpDown.Width - 18;
 
 				AccelerationConnectionsUpDown.Location = new Point( Math.Max( minLeft, alignedLeft ), AccelerationConnectionsUpDown.Top );
@@ -37,8 +37,8 @@ namespace FreeAllDownload
 			// the M3U checkbox.
 			if ( !provider.get<bool>( Defs.PN.EnableM3UOption.ToString( ) ) )
 			{
-				m3uFollowingCheckBox.Top = m3uCheckBox.Top;
-				m3uFollowingComboBox.Top = m3uCheckBox.Top - 3;
+				iTunesCheckBox.Top = m3uCheckBox.Top;
+				conversionPriorityComboBox.Top = m3uCheckBox.Top - 3;
 			}
 
 			// For activated users, the label is resized to fit its text so that the info label can
@@ -100,7 +100,7 @@ namespace FreeAllDownload
 			// layout match.
 			if ( this.dpiX > 96f )
 			{
-				subscriptionLinkLabel.Font = delayLabel.Font;
+				subscriptionLinkLabel.Font = connectionsLabel.Font;
 			}
 
 			if ( !isActivated )
@@ -198,7 +198,7 @@ namespace FreeAllDownload
 			subscriptionLinkLabel.Links.Add( textBeforeLink.Length + separator.Length, linkText.Length, OptionsForm.LinkType.BuySubscription );
 		}
 
-		private void UpdateCheckBoxStates()
+		private void UpdateProxyControls()
 		{
 			// Index 0 disables every mode option. Only index 2 also enables the second-mode
 			// controls.
@@ -216,7 +216,7 @@ namespace FreeAllDownload
 			modeOptionControl4.Enabled = anyModeSelected;
 		}
 
-		private void SetWindowTitle( )
+		private void SetTitleText( )
 		{
 			string originalName = StringResources.OriginalName;
 			string title = TruncateTextToWidth( MakeName( originalName, true ) );

@@ -145,22 +145,22 @@ namespace FreeAllDownload
 			outputFolderBox.Text = ( parent as Main ).GetDefaultOutputFolder();
 		}
 		#endregion
-		#region Обработчик для события UpdateDelayControls
+		#region Обработчик для события UpdateAcceleratedDownloadControls
 		/// <summary>
-		/// Обработчик для события UpdateDelayControls
+		/// Обработчик для события UpdateAcceleratedDownloadControls
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void UpdateDelayControls( object sender, EventArgs e )
+		private void UpdateAcceleratedDownloadControls( object sender, EventArgs e )
 		{
-			AccelerationConnectionsUpDown.Enabled	= delayCheckBox.Checked;
-			delayLabel.Enabled						= delayCheckBox.Checked;
+			AccelerationConnectionsUpDown.Enabled	= acceleratedDownloadCheckBox.Checked;
+			connectionsLabel.Enabled						= acceleratedDownloadCheckBox.Checked;
 		}
 		#endregion
 
-		private void OnCheckBoxStateChanged( object sender, EventArgs e )
+		private void OnProxyModeChanged( object sender, EventArgs e )
 		{
-			UpdateCheckBoxStates();
+			UpdateProxyControls();
 		}
 
 		#region Обработчик для события ShowGpuHelp.
@@ -217,8 +217,8 @@ namespace FreeAllDownload
 		/// </summary>
 		private void UpdateAddonChecks( object sender, EventArgs e )
 		{
-			searchCheckBox.Checked		= addonParentCheckBox.Checked;
-			toolbarCheckBox.Checked		= addonParentCheckBox.Checked;
+			ieContextMenuCheckBox.Checked		= addonParentCheckBox.Checked;
+			firefoxContextMenuCheckBox.Checked		= addonParentCheckBox.Checked;
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace FreeAllDownload
 		private void UpdateParentCheck( object sender, EventArgs e )
 		{
 			// The parent box stays checked while at least one child add-on is checked.
-			addonParentCheckBox.Checked	= searchCheckBox.Checked || toolbarCheckBox.Checked;			
+			addonParentCheckBox.Checked	= ieContextMenuCheckBox.Checked || firefoxContextMenuCheckBox.Checked;			
 		}
 		#endregion
 
@@ -258,7 +258,7 @@ namespace FreeAllDownload
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void RemoveSelectedItems( object sender, EventArgs e )
+		private void MoveSelectedItemsUp( object sender, EventArgs e )
 		{
 			// The block is moved only when its first selected item is not already at the top;
 			// otherwise focus goes back to the list and nothing moves.
@@ -296,7 +296,7 @@ namespace FreeAllDownload
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void MoveSelectedItem( object sender, EventArgs e )
+		private void MoveSelectedItemsDown( object sender, EventArgs e )
 		{
 			int count				= itemList.SelectedIndices.Count;
 

@@ -66,15 +66,15 @@ namespace FreeAllDownload
 				separatorCombo.Items.Add("'" + separator + "'");
 
 			Bind(m3uCheckBox, Defs.PN.CreateM3UPlaylist.ToString());
-			Bind(m3uFollowingCheckBox, Defs.PN.CreateITunesPlaylist.ToString());
-			Bind(m3uFollowingComboBox, Main.PreferenceKeys.ConversionPriority.ToString());
+			Bind(iTunesCheckBox, Defs.PN.CreateITunesPlaylist.ToString());
+			Bind(conversionPriorityComboBox, Main.PreferenceKeys.ConversionPriority.ToString());
 			Bind(outputFolderBox, Defs.PN.OutputFolder.ToString());
 			Bind(presetCombo, Defs.PN.DesiredVideoQuality.ToString());
 			Bind(presetCheckBox, Main.PreferenceKeys.ConversionAfterDownload.ToString());
-			Bind(searchCheckBox, Main.PreferenceKeys.AddToIECtxMenu.ToString());
-			Bind(toolbarCheckBox, Main.PreferenceKeys.AddToFFCtxMenu.ToString());
+			Bind(ieContextMenuCheckBox, Main.PreferenceKeys.AddToIECtxMenu.ToString());
+			Bind(firefoxContextMenuCheckBox, Main.PreferenceKeys.AddToFFCtxMenu.ToString());
 			Bind(autoPasteCheckBox, Defs.PN.AutoPasteUrl.ToString());
-			Bind(delayCheckBox, Main.PreferenceKeys.EnableAcceleratedDownload.ToString());
+			Bind(acceleratedDownloadCheckBox, Main.PreferenceKeys.EnableAcceleratedDownload.ToString());
 			Bind(AccelerationConnectionsUpDown, Main.PreferenceKeys.NumberOfConnections.ToString());
 			Bind(AccelerateEncodingCheckBox, Defs.PN.AccelerateEncoding.ToString());
 			Bind(modeComboBox, Defs.CommonPN.UseProxy.ToString());
@@ -114,10 +114,10 @@ namespace FreeAllDownload
 			// LoadSettings comes after the bound controls: its connection counts and its acceleration rule win.
 			LoadSettings();
 			LayoutTabControls(true);
-			UpdateCheckBoxStates();
-			UpdateDelayControls(this, EventArgs.Empty);
+			UpdateProxyControls();
+			UpdateAcceleratedDownloadControls(this, EventArgs.Empty);
 			UpdateListButtons(this, EventArgs.Empty);
-			addonParentCheckBox.Checked = searchCheckBox.Checked || toolbarCheckBox.Checked;
+			addonParentCheckBox.Checked = ieContextMenuCheckBox.Checked || firefoxContextMenuCheckBox.Checked;
 			activationInfoLabel.Text = "";
 
 			// The tab asked for applies to this showing only.
@@ -164,7 +164,7 @@ namespace FreeAllDownload
 		void UpdateOptionControls()
 		{
 			m3uCheckBox.Visible = provider.get<bool>(Defs.PN.EnableM3UOption.ToString());
-			m3uFollowingCheckBox.Enabled = !provider.getBool(Defs.PN.ForbidITunesOption.ToString());
+			iTunesCheckBox.Enabled = !provider.getBool(Defs.PN.ForbidITunesOption.ToString());
 		}
 
 		/// <summary>The name with the program's version when asked, e.g. "Download manager 1.0".</summary>
@@ -225,18 +225,18 @@ namespace FreeAllDownload
 		#region Controls
 
 		NumericUpDown AccelerationConnectionsUpDown, SecondaryConnectionsUpDown;
-		CheckBox AccelerateEncodingCheckBox, m3uCheckBox, m3uFollowingCheckBox, delayCheckBox, presetCheckBox, searchCheckBox,
-			toolbarCheckBox, addonParentCheckBox, autoPasteCheckBox, autoCompleteTagsCheckBox, currentYearCheckBox, artworkCheckBox;
+		CheckBox AccelerateEncodingCheckBox, m3uCheckBox, iTunesCheckBox, acceleratedDownloadCheckBox, presetCheckBox, ieContextMenuCheckBox,
+			firefoxContextMenuCheckBox, addonParentCheckBox, autoPasteCheckBox, autoCompleteTagsCheckBox, currentYearCheckBox, artworkCheckBox;
 		LinkLabel AccelerationLinkLabel, subscriptionLinkLabel, managePaymentsLinkLabel, activationLinkLabel;
 		PictureBox GpuLogoPictureBox, StatusPictureBox;
 		Control headerRightControl;
 		TabControl tabControl;
 		TabPage premiumTabPage, proxyTabPage, advancedTabPage, accountsTabPage, outputTabPage, tagsTabPage, filenameTabPage, generalTabPage;
-		Label delayLabel, activationInfoLabel, expiryLabel, serialLabel, titleLabel;
+		Label connectionsLabel, activationInfoLabel, expiryLabel, serialLabel, titleLabel;
 		TextBox serialTextBox, outputFolderBox, proxyAddressBox, proxyPortBox, proxyUserBox, proxyPasswordBox, loginBox, passwordBox,
 			prefixBox, postfixBox;
 		Button submitButton, browseButton, resetButton, moveUpButton, moveDownButton, okButton, cancelButton;
-		ComboBox presetCombo, m3uFollowingComboBox, modeComboBox, separatorCombo;
+		ComboBox presetCombo, conversionPriorityComboBox, modeComboBox, separatorCombo;
 		/// <summary>Enabled only for a custom proxy: its address, port, user and password.</summary>
 		Control secondModeControl1, secondModeControl2, secondModeControl3, secondModeControl4;
 		/// <summary>Enabled for any proxy: the connection count through the proxy and its labels.</summary>
@@ -271,9 +271,9 @@ namespace FreeAllDownload
 			// General: pasting and the browser add-ons (the parent box checks or clears both).
 			this.autoPasteCheckBox = new CheckBox { Text = "Paste links from the clipboard automatically", Location = new Point(16, 16), Size = new Size(440, 22) };
 			this.addonParentCheckBox = new CheckBox { Text = "Browser add-ons", Location = new Point(16, 48), Size = new Size(440, 22) };
-			this.searchCheckBox = new CheckBox { Text = "Add to the Internet Explorer context menu", Location = new Point(36, 74), Size = new Size(420, 22) };
-			this.toolbarCheckBox = new CheckBox { Text = "Add to the Firefox context menu", Location = new Point(36, 100), Size = new Size(420, 22) };
-			this.generalTabPage = NewPage("General", this.autoPasteCheckBox, this.addonParentCheckBox, this.searchCheckBox, this.toolbarCheckBox);
+			this.ieContextMenuCheckBox = new CheckBox { Text = "Add to the Internet Explorer context menu", Location = new Point(36, 74), Size = new Size(420, 22) };
+			this.firefoxContextMenuCheckBox = new CheckBox { Text = "Add to the Firefox context menu", Location = new Point(36, 100), Size = new Size(420, 22) };
+			this.generalTabPage = NewPage("General", this.autoPasteCheckBox, this.addonParentCheckBox, this.ieContextMenuCheckBox, this.firefoxContextMenuCheckBox);
 
 			// Output: folder, format and playlists.
 			this.outputFolderBox = new TextBox { Location = new Point(16, 32), Size = new Size(270, 21) };
@@ -282,12 +282,12 @@ namespace FreeAllDownload
 			this.presetCombo = new ComboBox { Location = new Point(170, 66), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
 			this.presetCheckBox = new CheckBox { Location = new Point(16, 96), Size = new Size(440, 22) };
 			this.m3uCheckBox = new CheckBox { Text = "Create an M3U playlist", Location = new Point(16, 128), Size = new Size(440, 22) };
-			this.m3uFollowingCheckBox = new CheckBox { Text = "Add to the iTunes library", Location = new Point(16, 154), Size = new Size(250, 22) };
-			this.m3uFollowingComboBox = new ComboBox { Location = new Point(290, 157), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-			this.m3uFollowingComboBox.Items.AddRange(new object[] { "Low priority", "Normal priority", "High priority" });
-			this.toolTip.SetToolTip(this.m3uFollowingComboBox, "Conversion priority");
+			this.iTunesCheckBox = new CheckBox { Text = "Add to the iTunes library", Location = new Point(16, 154), Size = new Size(250, 22) };
+			this.conversionPriorityComboBox = new ComboBox { Location = new Point(290, 157), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+			this.conversionPriorityComboBox.Items.AddRange(new object[] { "Low priority", "Normal priority", "High priority" });
+			this.toolTip.SetToolTip(this.conversionPriorityComboBox, "Conversion priority");
 			this.outputTabPage = NewPage("Output", NewLabel("Save downloads to:", 16, 10, 300), this.outputFolderBox, this.browseButton, this.resetButton,
-				NewLabel("Preferred format:", 16, 66), this.presetCombo, this.presetCheckBox, this.m3uCheckBox, this.m3uFollowingCheckBox, this.m3uFollowingComboBox);
+				NewLabel("Preferred format:", 16, 66), this.presetCombo, this.presetCheckBox, this.m3uCheckBox, this.iTunesCheckBox, this.conversionPriorityComboBox);
 
 			// File names: the parts in order, their separator, prefix and postfix.
 			this.itemList = new ListView { Location = new Point(16, 32), Size = new Size(250, 140), View = View.List, CheckBoxes = true, HideSelection = false };
@@ -312,15 +312,15 @@ namespace FreeAllDownload
 			this.tagsTabPage = NewPage("Tags", this.autoCompleteTagsCheckBox, this.currentYearCheckBox, this.artworkCheckBox);
 
 			// Advanced: accelerated download with its connection count, and GPU encoding.
-			this.delayCheckBox = new CheckBox { Text = "Accelerated download", Location = new Point(16, 16), Size = new Size(440, 22) };
-			this.delayLabel = new Label { Text = "Connections per download:", Location = new Point(36, 47), AutoSize = true };
+			this.acceleratedDownloadCheckBox = new CheckBox { Text = "Accelerated download", Location = new Point(16, 16), Size = new Size(440, 22) };
+			this.connectionsLabel = new Label { Text = "Connections per download:", Location = new Point(36, 47), AutoSize = true };
 			this.AccelerationConnectionsUpDown = new NumericUpDown { Location = new Point(230, 44), Size = new Size(60, 21), Minimum = 1,
 				Maximum = Main.DEFAULT_NR_OF_CONNECTIONS, Value = Main.DEFAULT_NR_OF_CONNECTIONS };
 			this.AccelerateEncodingCheckBox = new CheckBox { Text = "Use the graphics card to convert", Location = new Point(16, 84), Size = new Size(300, 22) };
 			this.StatusPictureBox = new PictureBox { Location = new Point(320, 87), Size = new Size(16, 16) };
 			this.GpuLogoPictureBox = new PictureBox { Location = new Point(360, 84), Size = new Size(48, 16) };
 			this.AccelerationLinkLabel = new LinkLabel { Text = "Why is this not available?", Location = new Point(36, 110), AutoSize = true };
-			this.advancedTabPage = NewPage("Advanced", this.delayCheckBox, this.delayLabel, this.AccelerationConnectionsUpDown, this.AccelerateEncodingCheckBox,
+			this.advancedTabPage = NewPage("Advanced", this.acceleratedDownloadCheckBox, this.connectionsLabel, this.AccelerationConnectionsUpDown, this.AccelerateEncodingCheckBox,
 				this.StatusPictureBox, this.GpuLogoPictureBox, this.AccelerationLinkLabel);
 
 			// Proxy: the mode (none, system, custom), the custom proxy's address, and the connections through any proxy.
@@ -369,16 +369,16 @@ namespace FreeAllDownload
 			this.browseButton.Click += new EventHandler(this.BrowseOutputFolder);
 			this.resetButton.Click += new EventHandler(this.ResetOutputFolder);
 			this.presetCombo.SelectedIndexChanged += new EventHandler(this.UpdateFormatInfo);
-			this.delayCheckBox.CheckedChanged += new EventHandler(this.UpdateDelayControls);
-			this.modeComboBox.SelectedIndexChanged += new EventHandler(this.OnCheckBoxStateChanged);
+			this.acceleratedDownloadCheckBox.CheckedChanged += new EventHandler(this.UpdateAcceleratedDownloadControls);
+			this.modeComboBox.SelectedIndexChanged += new EventHandler(this.OnProxyModeChanged);
 			this.AccelerationLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ShowGpuHelp);
 			this.subscriptionLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
 			// Click, not CheckedChanged: a child setting the parent must not check both children.
 			this.addonParentCheckBox.Click += new EventHandler(this.UpdateAddonChecks);
-			this.searchCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
-			this.toolbarCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
-			this.moveUpButton.Click += new EventHandler(this.RemoveSelectedItems);
-			this.moveDownButton.Click += new EventHandler(this.MoveSelectedItem);
+			this.ieContextMenuCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
+			this.firefoxContextMenuCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
+			this.moveUpButton.Click += new EventHandler(this.MoveSelectedItemsUp);
+			this.moveDownButton.Click += new EventHandler(this.MoveSelectedItemsDown);
 			this.itemList.SelectedIndexChanged += new EventHandler(this.UpdateListButtons);
 
 			this.AcceptButton = this.okButton;

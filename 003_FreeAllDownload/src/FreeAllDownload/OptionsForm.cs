@@ -45,18 +45,18 @@ namespace FreeAllDownload
             SystemHelper.ETranscoderAvailability transcoderAvailability = (SystemHelper.ETranscoderAvailability)this.provider.get<int>(Defs.PN.TranscoderAvailability.ToString(), -1);
             EGpuTranscoder gpuTranscoder = (EGpuTranscoder)this.provider.get<int>(Defs.PN.TranscoderAvailableType.ToString(), 0);
 
-            string strPath;
+            string vendor;
 
             switch (gpuTranscoder)
             {
                 case EGpuTranscoder.kGpu_ATI:
-                    strPath = "AMD";
+                    vendor = "AMD";
                     AccelerateEncodingCheckBox.Text = GetLocalizedString("Options_UseAccelerateEncoding_AMD");
                     break;              
                 
                 
                 case EGpuTranscoder.kGpu_CUDA:
-                    strPath = "nVIDIA";
+                    vendor = "nVIDIA";
                     AccelerateEncodingCheckBox.Text = GetLocalizedString("Options_UseAccelerateEncoding_nVidia");
                     break;
                               
@@ -71,7 +71,7 @@ namespace FreeAllDownload
             // An availability of 0 loads the plain logo; any other value appends its enum name,
             // e.g. "Hardware_acceleration_AMD_" plus that name and ".png". A value with no enum
             // name yields just "_" before the extension.
-            GpuLogoPictureBox.Image = new Bitmap(typeof (CommonData).Assembly.GetManifestResourceStream(@"Icons\Hardware_acceleration_" + strPath + 
+            GpuLogoPictureBox.Image = new Bitmap(typeof (CommonData).Assembly.GetManifestResourceStream(@"Icons\Hardware_acceleration_" + vendor + 
                                                                 ((int)transcoderAvailability == 0 ? "" : "_" + Enum.GetName(typeof(SystemHelper.ETranscoderAvailability), transcoderAvailability)) 
                                                                 + ".png"));
             
