@@ -91,7 +91,7 @@ public class OptionsTests
 				Field<CheckBox>(f, "autoPasteCheckBox").Checked = true;
 				Field<TextBox>(f, "outputFolderBox").Text = "/tmp/videos";
 				Field<ComboBox>(f, "separatorCombo").SelectedIndex = 2;
-				Field<ListView>(f, "itemList").Items[0].Checked = false;
+				Field<ListView>(f, "namePartList").Items[0].Checked = false;
 			}));
 		Assert.True(props.getBool(Defs.PN.AutoPasteUrl.ToString()));
 
@@ -170,16 +170,16 @@ public class OptionsTests
 			Assert.Equal(main.GetDefaultOutputFolder(), Field<TextBox>(form, "outputFolderBox").Text);
 
 			Field<ComboBox>(form, "presetCombo").SelectedIndex = 1;
-			Assert.Equal(string.Format("Convert to {0} after downloading", "WebM"), Field<CheckBox>(form, "presetCheckBox").Text);
+			Assert.Equal(string.Format("Convert to {0} after downloading", "WebM"), Field<CheckBox>(form, "conversionCheckBox").Text);
 
 			Field<CheckBox>(form, "acceleratedDownloadCheckBox").Checked = false;
 			Assert.False(Field<NumericUpDown>(form, "AccelerationConnectionsUpDown").Enabled);
 
-			Field<ComboBox>(form, "modeComboBox").SelectedIndex = 1;
-			Assert.True(Field<Control>(form, "modeOptionControl2").Enabled);
-			Assert.False(Field<Control>(form, "secondModeControl1").Enabled);
-			Field<ComboBox>(form, "modeComboBox").SelectedIndex = 2;
-			Assert.True(Field<Control>(form, "secondModeControl1").Enabled);
+			Field<ComboBox>(form, "proxyModeComboBox").SelectedIndex = 1;
+			Assert.True(Field<Control>(form, "proxyControl2").Enabled);
+			Assert.False(Field<Control>(form, "customProxyControl1").Enabled);
+			Field<ComboBox>(form, "proxyModeComboBox").SelectedIndex = 2;
+			Assert.True(Field<Control>(form, "customProxyControl1").Enabled);
 
 			CheckBox parent = Field<CheckBox>(form, "addonParentCheckBox");
 			parent.Checked = false;
@@ -189,7 +189,7 @@ public class OptionsTests
 			Assert.True(parent.Checked);
 
 			Field<TabControl>(form, "tabControl").SelectedTab = Field<TabPage>(form, "filenameTabPage");
-			ListView list = Field<ListView>(form, "itemList");
+			ListView list = Field<ListView>(form, "namePartList");
 			list.Items[1].Selected = true;
 			Call(form, "MoveSelectedItemsUp", null, EventArgs.Empty);
 			Assert.Equal("Title", list.Items[0].Text);

@@ -200,20 +200,20 @@ namespace FreeAllDownload
 
 		private void UpdateProxyControls()
 		{
-			// Index 0 disables every mode option. Only index 2 also enables the second-mode
+			// Index 0 disables every mode option. Only index 2 also enables the custom proxy
 			// controls.
-			bool anyModeSelected = modeComboBox.SelectedIndex > 0;
-			bool secondModeSelected = modeComboBox.SelectedIndex == 2;
+			bool proxySelected = proxyModeComboBox.SelectedIndex > 0;
+			bool customProxySelected = proxyModeComboBox.SelectedIndex == 2;
 
-			secondModeControl1.Enabled = secondModeSelected;
-			secondModeControl2.Enabled = secondModeSelected;
-			secondModeControl3.Enabled = secondModeSelected;
-			secondModeControl4.Enabled = secondModeSelected;
+			customProxyControl1.Enabled = customProxySelected;
+			customProxyControl2.Enabled = customProxySelected;
+			customProxyControl3.Enabled = customProxySelected;
+			customProxyControl4.Enabled = customProxySelected;
 
-			modeOptionControl1.Enabled = anyModeSelected;
-			modeOptionControl2.Enabled = anyModeSelected;
-			modeOptionControl3.Enabled = anyModeSelected;
-			modeOptionControl4.Enabled = anyModeSelected;
+			proxyControl1.Enabled = proxySelected;
+			proxyControl2.Enabled = proxySelected;
+			proxyControl3.Enabled = proxySelected;
+			proxyControl4.Enabled = proxySelected;
 		}
 
 		private void SetTitleText( )

@@ -262,31 +262,31 @@ namespace FreeAllDownload
 		{
 			// The block is moved only when its first selected item is not already at the top;
 			// otherwise focus goes back to the list and nothing moves.
-			if( itemList.SelectedIndices.Count != 0 && itemList.SelectedIndices[0] < 1 )
+			if( namePartList.SelectedIndices.Count != 0 && namePartList.SelectedIndices[0] < 1 )
 			{
-				itemList.Focus();
+				namePartList.Focus();
 				return;
 			}
 
-			itemList.BeginUpdate();
+			namePartList.BeginUpdate();
 
 			// Indices are visited in ascending order, so each item swaps with the one above before
 			// that slot is touched by a later selected item.
-			foreach( int idx in itemList.SelectedIndices )
+			foreach( int idx in namePartList.SelectedIndices )
 			{
 				// Items are cloned because a ListViewItem cannot sit in two places of the list at
 				// once during the swap.
-				ListViewItem itm				= itemList.Items[idx].Clone() as ListViewItem;
-				itemList.Items[idx]				= itemList.Items[idx - 1].Clone() as ListViewItem;
-				itemList.Items[idx - 1]			= itm;
-				itemList.Focus();
-				itemList.Items[idx].Selected		= false;
-				itemList.Items[idx - 1].Focused	= true;
-				itemList.Items[idx - 1].Selected	= true;
-				itemList.Items[idx - 1].EnsureVisible();
+				ListViewItem itm				= namePartList.Items[idx].Clone() as ListViewItem;
+				namePartList.Items[idx]				= namePartList.Items[idx - 1].Clone() as ListViewItem;
+				namePartList.Items[idx - 1]			= itm;
+				namePartList.Focus();
+				namePartList.Items[idx].Selected		= false;
+				namePartList.Items[idx - 1].Focused	= true;
+				namePartList.Items[idx - 1].Selected	= true;
+				namePartList.Items[idx - 1].EnsureVisible();
 			}
 
-			itemList.EndUpdate();
+			namePartList.EndUpdate();
 			UpdateListButtons( sender, e );
 		}
 		#endregion
@@ -298,34 +298,34 @@ namespace FreeAllDownload
 		/// <param name="e"></param>
 		private void MoveSelectedItemsDown( object sender, EventArgs e )
 		{
-			int count				= itemList.SelectedIndices.Count;
+			int count				= namePartList.SelectedIndices.Count;
 
 			// Stops if the last selected item is already the bottom one, for example index 4 in a
 			// list of 5.
-			if( count != 0 && itemList.SelectedIndices[count - 1] > itemList.Items.Count - 2 )
+			if( count != 0 && namePartList.SelectedIndices[count - 1] > namePartList.Items.Count - 2 )
 			{
-				itemList.Focus();
+				namePartList.Focus();
 				return;
 			}
 
-			itemList.BeginUpdate();
+			namePartList.BeginUpdate();
 
 			// Walks selections from last to first so a lower move is done before the item above it
 			// moves into that slot.
 			for( int idx = count - 1; idx >= 0; idx -- )
 			{
-				int pos							= itemList.SelectedIndices[idx];
-				ListViewItem itm				= itemList.Items[pos].Clone() as ListViewItem;
-				itemList.Items[pos]				= itemList.Items[pos + 1].Clone() as ListViewItem;
-				itemList.Items[pos + 1]			= itm;
-				itemList.Focus();
-				itemList.Items[pos].Selected		= false;
-				itemList.Items[pos + 1].Focused	= true;
-				itemList.Items[pos + 1].Selected	= true;
-				itemList.Items[pos + 1].EnsureVisible();
+				int pos							= namePartList.SelectedIndices[idx];
+				ListViewItem itm				= namePartList.Items[pos].Clone() as ListViewItem;
+				namePartList.Items[pos]				= namePartList.Items[pos + 1].Clone() as ListViewItem;
+				namePartList.Items[pos + 1]			= itm;
+				namePartList.Focus();
+				namePartList.Items[pos].Selected		= false;
+				namePartList.Items[pos + 1].Focused	= true;
+				namePartList.Items[pos + 1].Selected	= true;
+				namePartList.Items[pos + 1].EnsureVisible();
 			}
 
-			itemList.EndUpdate();
+			namePartList.EndUpdate();
 			UpdateListButtons( sender, e );
 		}
 		#endregion
@@ -339,7 +339,7 @@ namespace FreeAllDownload
 		private void UpdateFormatInfo( object sender, EventArgs e )
 		{
 			// The checkbox is disabled for the preset at index 0. With no preset selected there is no format to name.
-			presetCheckBox.Enabled		= presetCombo.SelectedIndex > 0;
+			conversionCheckBox.Enabled		= presetCombo.SelectedIndex > 0;
 			if( presetCombo.SelectedIndex < 0 )
 				return;
 
@@ -366,7 +366,7 @@ namespace FreeAllDownload
 					break;
 			}
 
-			presetCheckBox.Text			= string.Format( Resources.ConvertToFormat, formatName );
+			conversionCheckBox.Text			= string.Format( Resources.ConvertToFormat, formatName );
 		}
 		#endregion
 	}

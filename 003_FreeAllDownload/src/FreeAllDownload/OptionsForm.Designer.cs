@@ -70,19 +70,19 @@ namespace FreeAllDownload
 			Bind(conversionPriorityComboBox, Main.PreferenceKeys.ConversionPriority.ToString());
 			Bind(outputFolderBox, Defs.PN.OutputFolder.ToString());
 			Bind(presetCombo, Defs.PN.DesiredVideoQuality.ToString());
-			Bind(presetCheckBox, Main.PreferenceKeys.ConversionAfterDownload.ToString());
+			Bind(conversionCheckBox, Main.PreferenceKeys.ConversionAfterDownload.ToString());
 			Bind(ieContextMenuCheckBox, Main.PreferenceKeys.AddToIECtxMenu.ToString());
 			Bind(firefoxContextMenuCheckBox, Main.PreferenceKeys.AddToFFCtxMenu.ToString());
 			Bind(autoPasteCheckBox, Defs.PN.AutoPasteUrl.ToString());
 			Bind(acceleratedDownloadCheckBox, Main.PreferenceKeys.EnableAcceleratedDownload.ToString());
 			Bind(AccelerationConnectionsUpDown, Main.PreferenceKeys.NumberOfConnections.ToString());
 			Bind(AccelerateEncodingCheckBox, Defs.PN.AccelerateEncoding.ToString());
-			Bind(modeComboBox, Defs.CommonPN.UseProxy.ToString());
+			Bind(proxyModeComboBox, Defs.CommonPN.UseProxy.ToString());
 			Bind(proxyAddressBox, Defs.PN.ProxyAddress.ToString());
 			Bind(proxyPortBox, Defs.PN.ProxyPort.ToString());
 			Bind(proxyUserBox, Defs.PN.ProxyUserName.ToString());
 			Bind(proxyPasswordBox, Defs.PN.ProxyPassword.ToString());
-			Bind(SecondaryConnectionsUpDown, Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString());
+			Bind(ProxyConnectionsUpDown, Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString());
 			Bind(loginBox, Main.PreferenceKeys.NicoVideoLogin.ToString());
 			Bind(passwordBox, Main.PreferenceKeys.NicoVideoPasswd.ToString());
 			Bind(autoCompleteTagsCheckBox, Defs.PN.AutoCompleteTags.ToString());
@@ -128,7 +128,7 @@ namespace FreeAllDownload
 		protected override void OnSavingValues()
 		{
 			List<string> order = new List<string>();
-			foreach (ListViewItem item in itemList.Items)
+			foreach (ListViewItem item in namePartList.Items)
 				if (item.Checked)
 					order.Add(((int)(NamePart)item.Tag).ToString());
 			provider.set(Main.PreferenceKeys.NameFormatOrder.ToString(), string.Join(",", order.ToArray()));
@@ -151,9 +151,9 @@ namespace FreeAllDownload
 				if (!parts.Contains(part))
 					parts.Add(part);
 
-			itemList.Items.Clear();
+			namePartList.Items.Clear();
 			for (int i = 0; i < parts.Count; i++)
-				itemList.Items.Add(new ListViewItem(parts[i].ToString()) { Tag = parts[i], Checked = i < chosen });
+				namePartList.Items.Add(new ListViewItem(parts[i].ToString()) { Tag = parts[i], Checked = i < chosen });
 		}
 
 		#endregion
@@ -187,9 +187,9 @@ namespace FreeAllDownload
 		/// <summary>Up is possible unless the first selected part is at the top; down unless the last is at the bottom.</summary>
 		void UpdateListButtons(object sender, EventArgs e)
 		{
-			int count = itemList.SelectedIndices.Count;
-			moveUpButton.Enabled = count > 0 && itemList.SelectedIndices[0] > 0;
-			moveDownButton.Enabled = count > 0 && itemList.SelectedIndices[count - 1] < itemList.Items.Count - 1;
+			int count = namePartList.SelectedIndices.Count;
+			moveUpButton.Enabled = count > 0 && namePartList.SelectedIndices[0] > 0;
+			moveDownButton.Enabled = count > 0 && namePartList.SelectedIndices[count - 1] < namePartList.Items.Count - 1;
 		}
 
 		/// <summary>
@@ -224,8 +224,8 @@ namespace FreeAllDownload
 
 		#region Controls
 
-		NumericUpDown AccelerationConnectionsUpDown, SecondaryConnectionsUpDown;
-		CheckBox AccelerateEncodingCheckBox, m3uCheckBox, iTunesCheckBox, acceleratedDownloadCheckBox, presetCheckBox, ieContextMenuCheckBox,
+		NumericUpDown AccelerationConnectionsUpDown, ProxyConnectionsUpDown;
+		CheckBox AccelerateEncodingCheckBox, m3uCheckBox, iTunesCheckBox, acceleratedDownloadCheckBox, conversionCheckBox, ieContextMenuCheckBox,
 			firefoxContextMenuCheckBox, addonParentCheckBox, autoPasteCheckBox, autoCompleteTagsCheckBox, currentYearCheckBox, artworkCheckBox;
 		LinkLabel AccelerationLinkLabel, subscriptionLinkLabel, managePaymentsLinkLabel, activationLinkLabel;
 		PictureBox GpuLogoPictureBox, StatusPictureBox;
@@ -236,14 +236,14 @@ namespace FreeAllDownload
 		TextBox serialTextBox, outputFolderBox, proxyAddressBox, proxyPortBox, proxyUserBox, proxyPasswordBox, loginBox, passwordBox,
 			prefixBox, postfixBox;
 		Button submitButton, browseButton, resetButton, moveUpButton, moveDownButton, okButton, cancelButton;
-		ComboBox presetCombo, conversionPriorityComboBox, modeComboBox, separatorCombo;
+		ComboBox presetCombo, conversionPriorityComboBox, proxyModeComboBox, separatorCombo;
 		/// <summary>Enabled only for a custom proxy: its address, port, user and password.</summary>
-		Control secondModeControl1, secondModeControl2, secondModeControl3, secondModeControl4;
+		Control customProxyControl1, customProxyControl2, customProxyControl3, customProxyControl4;
 		/// <summary>Enabled for any proxy: the connection count through the proxy and its labels.</summary>
-		Control modeOptionControl1, modeOptionControl2, modeOptionControl3, modeOptionControl4;
+		Control proxyControl1, proxyControl2, proxyControl3, proxyControl4;
 		ToolTip toolTip;
 		FolderBrowserDialog folderBrowser;
-		ListView itemList;
+		ListView namePartList;
 		IContainer components;
 
 		static Label NewLabel(string text, int x, int y, int width = 150)
@@ -280,23 +280,23 @@ namespace FreeAllDownload
 			this.browseButton = new Button { Text = "Browse...", Location = new Point(292, 30), Size = new Size(80, 24) };
 			this.resetButton = new Button { Text = "Default", Location = new Point(378, 30), Size = new Size(80, 24) };
 			this.presetCombo = new ComboBox { Location = new Point(170, 66), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-			this.presetCheckBox = new CheckBox { Location = new Point(16, 96), Size = new Size(440, 22) };
+			this.conversionCheckBox = new CheckBox { Location = new Point(16, 96), Size = new Size(440, 22) };
 			this.m3uCheckBox = new CheckBox { Text = "Create an M3U playlist", Location = new Point(16, 128), Size = new Size(440, 22) };
 			this.iTunesCheckBox = new CheckBox { Text = "Add to the iTunes library", Location = new Point(16, 154), Size = new Size(250, 22) };
 			this.conversionPriorityComboBox = new ComboBox { Location = new Point(290, 157), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
 			this.conversionPriorityComboBox.Items.AddRange(new object[] { "Low priority", "Normal priority", "High priority" });
 			this.toolTip.SetToolTip(this.conversionPriorityComboBox, "Conversion priority");
 			this.outputTabPage = NewPage("Output", NewLabel("Save downloads to:", 16, 10, 300), this.outputFolderBox, this.browseButton, this.resetButton,
-				NewLabel("Preferred format:", 16, 66), this.presetCombo, this.presetCheckBox, this.m3uCheckBox, this.iTunesCheckBox, this.conversionPriorityComboBox);
+				NewLabel("Preferred format:", 16, 66), this.presetCombo, this.conversionCheckBox, this.m3uCheckBox, this.iTunesCheckBox, this.conversionPriorityComboBox);
 
 			// File names: the parts in order, their separator, prefix and postfix.
-			this.itemList = new ListView { Location = new Point(16, 32), Size = new Size(250, 140), View = View.List, CheckBoxes = true, HideSelection = false };
+			this.namePartList = new ListView { Location = new Point(16, 32), Size = new Size(250, 140), View = View.List, CheckBoxes = true, HideSelection = false };
 			this.moveUpButton = new Button { Text = "Move up", Location = new Point(276, 32), Size = new Size(90, 24) };
 			this.moveDownButton = new Button { Text = "Move down", Location = new Point(276, 62), Size = new Size(90, 24) };
 			this.separatorCombo = new ComboBox { Location = new Point(120, 184), Size = new Size(80, 21), DropDownStyle = ComboBoxStyle.DropDownList };
 			this.prefixBox = new TextBox { Location = new Point(120, 214), Size = new Size(150, 21) };
 			this.postfixBox = new TextBox { Location = new Point(120, 244), Size = new Size(150, 21) };
-			this.filenameTabPage = NewPage("File names", NewLabel("Name parts, in order:", 16, 10, 300), this.itemList, this.moveUpButton, this.moveDownButton,
+			this.filenameTabPage = NewPage("File names", NewLabel("Name parts, in order:", 16, 10, 300), this.namePartList, this.moveUpButton, this.moveDownButton,
 				NewLabel("Separator:", 16, 184, 100), this.separatorCombo, NewLabel("Prefix:", 16, 214, 100), this.prefixBox,
 				NewLabel("Postfix:", 16, 244, 100), this.postfixBox);
 
@@ -324,25 +324,25 @@ namespace FreeAllDownload
 				this.StatusPictureBox, this.GpuLogoPictureBox, this.AccelerationLinkLabel);
 
 			// Proxy: the mode (none, system, custom), the custom proxy's address, and the connections through any proxy.
-			this.modeComboBox = new ComboBox { Location = new Point(120, 16), Size = new Size(200, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-			this.modeComboBox.Items.AddRange(new object[] { "No proxy", "System proxy", "Custom proxy" });
+			this.proxyModeComboBox = new ComboBox { Location = new Point(120, 16), Size = new Size(200, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+			this.proxyModeComboBox.Items.AddRange(new object[] { "No proxy", "System proxy", "Custom proxy" });
 			this.proxyAddressBox = new TextBox { Location = new Point(120, 50), Size = new Size(200, 21) };
 			this.proxyPortBox = new TextBox { Location = new Point(380, 50), Size = new Size(60, 21) };
 			this.proxyUserBox = new TextBox { Location = new Point(120, 80), Size = new Size(200, 21) };
 			this.proxyPasswordBox = new TextBox { Location = new Point(120, 110), Size = new Size(200, 21), UseSystemPasswordChar = true };
-			this.SecondaryConnectionsUpDown = new NumericUpDown { Location = new Point(230, 150), Size = new Size(60, 21), Minimum = 1,
+			this.ProxyConnectionsUpDown = new NumericUpDown { Location = new Point(230, 150), Size = new Size(60, 21), Minimum = 1,
 				Maximum = Main.DEFAULT_NR_OF_CONNECTIONS, Value = Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY };
-			this.secondModeControl1 = this.proxyAddressBox;
-			this.secondModeControl2 = this.proxyPortBox;
-			this.secondModeControl3 = this.proxyUserBox;
-			this.secondModeControl4 = this.proxyPasswordBox;
-			this.modeOptionControl1 = NewLabel("Connections through the proxy:", 16, 150, 200);
-			this.modeOptionControl2 = this.SecondaryConnectionsUpDown;
-			this.modeOptionControl3 = NewLabel("Address:", 16, 50, 100);
-			this.modeOptionControl4 = NewLabel("Port:", 330, 50, 50);
-			this.proxyTabPage = NewPage("Proxy", NewLabel("Proxy:", 16, 16, 100), this.modeComboBox, this.modeOptionControl3, this.proxyAddressBox,
-				this.modeOptionControl4, this.proxyPortBox, NewLabel("User:", 16, 80, 100), this.proxyUserBox, NewLabel("Password:", 16, 110, 100),
-				this.proxyPasswordBox, this.modeOptionControl1, this.SecondaryConnectionsUpDown);
+			this.customProxyControl1 = this.proxyAddressBox;
+			this.customProxyControl2 = this.proxyPortBox;
+			this.customProxyControl3 = this.proxyUserBox;
+			this.customProxyControl4 = this.proxyPasswordBox;
+			this.proxyControl1 = NewLabel("Connections through the proxy:", 16, 150, 200);
+			this.proxyControl2 = this.ProxyConnectionsUpDown;
+			this.proxyControl3 = NewLabel("Address:", 16, 50, 100);
+			this.proxyControl4 = NewLabel("Port:", 330, 50, 50);
+			this.proxyTabPage = NewPage("Proxy", NewLabel("Proxy:", 16, 16, 100), this.proxyModeComboBox, this.proxyControl3, this.proxyAddressBox,
+				this.proxyControl4, this.proxyPortBox, NewLabel("User:", 16, 80, 100), this.proxyUserBox, NewLabel("Password:", 16, 110, 100),
+				this.proxyPasswordBox, this.proxyControl1, this.ProxyConnectionsUpDown);
 
 			// Premium: the subscription, and the serial box with its button while not activated.
 			this.expiryLabel = new Label { Location = new Point(16, 16), Size = new Size(440, 20) };
@@ -370,7 +370,7 @@ namespace FreeAllDownload
 			this.resetButton.Click += new EventHandler(this.ResetOutputFolder);
 			this.presetCombo.SelectedIndexChanged += new EventHandler(this.UpdateFormatInfo);
 			this.acceleratedDownloadCheckBox.CheckedChanged += new EventHandler(this.UpdateAcceleratedDownloadControls);
-			this.modeComboBox.SelectedIndexChanged += new EventHandler(this.OnProxyModeChanged);
+			this.proxyModeComboBox.SelectedIndexChanged += new EventHandler(this.OnProxyModeChanged);
 			this.AccelerationLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ShowGpuHelp);
 			this.subscriptionLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
 			// Click, not CheckedChanged: a child setting the parent must not check both children.
@@ -379,7 +379,7 @@ namespace FreeAllDownload
 			this.firefoxContextMenuCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
 			this.moveUpButton.Click += new EventHandler(this.MoveSelectedItemsUp);
 			this.moveDownButton.Click += new EventHandler(this.MoveSelectedItemsDown);
-			this.itemList.SelectedIndexChanged += new EventHandler(this.UpdateListButtons);
+			this.namePartList.SelectedIndexChanged += new EventHandler(this.UpdateListButtons);
 
 			this.AcceptButton = this.okButton;
 			this.CancelButton = this.cancelButton;

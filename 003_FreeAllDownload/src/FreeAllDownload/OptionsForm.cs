@@ -21,7 +21,7 @@ namespace FreeAllDownload
 		private void LoadSettings()
 		{
             AccelerationConnectionsUpDown.Value = Math.Min(this.provider.get<int>(Main.PreferenceKeys.NumberOfConnections.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS), AccelerationConnectionsUpDown.Maximum);
-            SecondaryConnectionsUpDown.Value = Math.Min(this.provider.get<int>(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY), SecondaryConnectionsUpDown.Maximum);
+            ProxyConnectionsUpDown.Value = Math.Min(this.provider.get<int>(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY), ProxyConnectionsUpDown.Maximum);
 
             // All three must hold: the option is not forbidden, availability reads exactly 0 (a
             // missing value defaults to -1 and fails), and the transcoder type is not kGpu_None.
