@@ -230,10 +230,9 @@ namespace FreeAllDownload
 		{
 			string result = text;
 
-			Size sz = titleLabel.Size;
 			// Leaves a 40 pixel margin. With a 300 pixel wide label, the text must measure 260
 			// pixels or less.
-			int maxwidth = sz.Width - 40;
+			int maxwidth = titleLabel.Size.Width - 40;
 			int i = 0;
 
 			int width = (int)this.GetGraphics( ).MeasureString( result, titleLabel.Font ).Width;

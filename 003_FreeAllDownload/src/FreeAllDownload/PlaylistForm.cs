@@ -294,8 +294,7 @@ namespace FreeAllDownload
                 return;
             }
 
-            DliItem item = this.GetSelectedVideoItems()[0];
-            this.OpenItemFolder(item);
+            this.OpenItemFolder(this.GetSelectedVideoItems()[0]);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
