@@ -66,23 +66,23 @@ namespace FreeAllDownload
 				separatorCombo.Items.Add("'" + separator + "'");
 
 			Bind(m3uCheckBox, Defs.PN.CreateM3UPlaylist.ToString());
-			Bind(m3uFollowingCheckBox, Defs.PN.CreateITunesPlaylist.ToString());
-			Bind(m3uFollowingComboBox, Main.PreferenceKeys.ConversionPriority.ToString());
+			Bind(iTunesCheckBox, Defs.PN.CreateITunesPlaylist.ToString());
+			Bind(conversionPriorityComboBox, Main.PreferenceKeys.ConversionPriority.ToString());
 			Bind(outputFolderBox, Defs.PN.OutputFolder.ToString());
 			Bind(presetCombo, Defs.PN.DesiredVideoQuality.ToString());
-			Bind(presetCheckBox, Main.PreferenceKeys.ConversionAfterDownload.ToString());
-			Bind(searchCheckBox, Main.PreferenceKeys.AddToIECtxMenu.ToString());
-			Bind(toolbarCheckBox, Main.PreferenceKeys.AddToFFCtxMenu.ToString());
+			Bind(conversionCheckBox, Main.PreferenceKeys.ConversionAfterDownload.ToString());
+			Bind(ieContextMenuCheckBox, Main.PreferenceKeys.AddToIECtxMenu.ToString());
+			Bind(firefoxContextMenuCheckBox, Main.PreferenceKeys.AddToFFCtxMenu.ToString());
 			Bind(autoPasteCheckBox, Defs.PN.AutoPasteUrl.ToString());
-			Bind(delayCheckBox, Main.PreferenceKeys.EnableAcceleratedDownload.ToString());
+			Bind(acceleratedDownloadCheckBox, Main.PreferenceKeys.EnableAcceleratedDownload.ToString());
 			Bind(AccelerationConnectionsUpDown, Main.PreferenceKeys.NumberOfConnections.ToString());
 			Bind(AccelerateEncodingCheckBox, Defs.PN.AccelerateEncoding.ToString());
-			Bind(modeComboBox, Defs.CommonPN.UseProxy.ToString());
+			Bind(proxyModeComboBox, Defs.CommonPN.UseProxy.ToString());
 			Bind(proxyAddressBox, Defs.PN.ProxyAddress.ToString());
 			Bind(proxyPortBox, Defs.PN.ProxyPort.ToString());
 			Bind(proxyUserBox, Defs.PN.ProxyUserName.ToString());
 			Bind(proxyPasswordBox, Defs.PN.ProxyPassword.ToString());
-			Bind(SecondaryConnectionsUpDown, Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString());
+			Bind(ProxyConnectionsUpDown, Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString());
 			Bind(loginBox, Main.PreferenceKeys.NicoVideoLogin.ToString());
 			Bind(passwordBox, Main.PreferenceKeys.NicoVideoPasswd.ToString());
 			Bind(autoCompleteTagsCheckBox, Defs.PN.AutoCompleteTags.ToString());
@@ -114,10 +114,10 @@ namespace FreeAllDownload
 			// LoadSettings comes after the bound controls: its connection counts and its acceleration rule win.
 			LoadSettings();
 			LayoutTabControls(true);
-			UpdateCheckBoxStates();
-			UpdateDelayControls(this, EventArgs.Empty);
+			UpdateProxyControls();
+			UpdateAcceleratedDownloadControls(this, EventArgs.Empty);
 			UpdateListButtons(this, EventArgs.Empty);
-			addonParentCheckBox.Checked = searchCheckBox.Checked || toolbarCheckBox.Checked;
+			addonParentCheckBox.Checked = ieContextMenuCheckBox.Checked || firefoxContextMenuCheckBox.Checked;
 			activationInfoLabel.Text = "";
 
 			// The tab asked for applies to this showing only.
@@ -128,7 +128,7 @@ namespace FreeAllDownload
 		protected override void OnSavingValues()
 		{
 			List<string> order = new List<string>();
-			foreach (ListViewItem item in itemList.Items)
+			foreach (ListViewItem item in namePartList.Items)
 				if (item.Checked)
 					order.Add(((int)(NamePart)item.Tag).ToString());
 			provider.set(Main.PreferenceKeys.NameFormatOrder.ToString(), string.Join(",", order.ToArray()));
@@ -151,9 +151,9 @@ namespace FreeAllDownload
 				if (!parts.Contains(part))
 					parts.Add(part);
 
-			itemList.Items.Clear();
+			namePartList.Items.Clear();
 			for (int i = 0; i < parts.Count; i++)
-				itemList.Items.Add(new ListViewItem(parts[i].ToString()) { Tag = parts[i], Checked = i < chosen });
+				namePartList.Items.Add(new ListViewItem(parts[i].ToString()) { Tag = parts[i], Checked = i < chosen });
 		}
 
 		#endregion
@@ -164,7 +164,7 @@ namespace FreeAllDownload
 		void UpdateOptionControls()
 		{
 			m3uCheckBox.Visible = provider.get<bool>(Defs.PN.EnableM3UOption.ToString());
-			m3uFollowingCheckBox.Enabled = !provider.getBool(Defs.PN.ForbidITunesOption.ToString());
+			iTunesCheckBox.Enabled = !provider.getBool(Defs.PN.ForbidITunesOption.ToString());
 		}
 
 		/// <summary>The name with the program's version when asked, e.g. "Download manager 1.0".</summary>
@@ -187,9 +187,9 @@ namespace FreeAllDownload
 		/// <summary>Up is possible unless the first selected part is at the top; down unless the last is at the bottom.</summary>
 		void UpdateListButtons(object sender, EventArgs e)
 		{
-			int count = itemList.SelectedIndices.Count;
-			moveUpButton.Enabled = count > 0 && itemList.SelectedIndices[0] > 0;
-			moveDownButton.Enabled = count > 0 && itemList.SelectedIndices[count - 1] < itemList.Items.Count - 1;
+			int count = namePartList.SelectedIndices.Count;
+			moveUpButton.Enabled = count > 0 && namePartList.SelectedIndices[0] > 0;
+			moveDownButton.Enabled = count > 0 && namePartList.SelectedIndices[count - 1] < namePartList.Items.Count - 1;
 		}
 
 		/// <summary>
@@ -224,26 +224,26 @@ namespace FreeAllDownload
 
 		#region Controls
 
-		NumericUpDown AccelerationConnectionsUpDown, SecondaryConnectionsUpDown;
-		CheckBox AccelerateEncodingCheckBox, m3uCheckBox, m3uFollowingCheckBox, delayCheckBox, presetCheckBox, searchCheckBox,
-			toolbarCheckBox, addonParentCheckBox, autoPasteCheckBox, autoCompleteTagsCheckBox, currentYearCheckBox, artworkCheckBox;
+		NumericUpDown AccelerationConnectionsUpDown, ProxyConnectionsUpDown;
+		CheckBox AccelerateEncodingCheckBox, m3uCheckBox, iTunesCheckBox, acceleratedDownloadCheckBox, conversionCheckBox, ieContextMenuCheckBox,
+			firefoxContextMenuCheckBox, addonParentCheckBox, autoPasteCheckBox, autoCompleteTagsCheckBox, currentYearCheckBox, artworkCheckBox;
 		LinkLabel AccelerationLinkLabel, subscriptionLinkLabel, managePaymentsLinkLabel, activationLinkLabel;
 		PictureBox GpuLogoPictureBox, StatusPictureBox;
 		Control headerRightControl;
 		TabControl tabControl;
 		TabPage premiumTabPage, proxyTabPage, advancedTabPage, accountsTabPage, outputTabPage, tagsTabPage, filenameTabPage, generalTabPage;
-		Label delayLabel, activationInfoLabel, expiryLabel, serialLabel, titleLabel;
+		Label connectionsLabel, activationInfoLabel, expiryLabel, serialLabel, titleLabel;
 		TextBox serialTextBox, outputFolderBox, proxyAddressBox, proxyPortBox, proxyUserBox, proxyPasswordBox, loginBox, passwordBox,
 			prefixBox, postfixBox;
 		Button submitButton, browseButton, resetButton, moveUpButton, moveDownButton, okButton, cancelButton;
-		ComboBox presetCombo, m3uFollowingComboBox, modeComboBox, separatorCombo;
+		ComboBox presetCombo, conversionPriorityComboBox, proxyModeComboBox, separatorCombo;
 		/// <summary>Enabled only for a custom proxy: its address, port, user and password.</summary>
-		Control secondModeControl1, secondModeControl2, secondModeControl3, secondModeControl4;
+		Control customProxyControl1, customProxyControl2, customProxyControl3, customProxyControl4;
 		/// <summary>Enabled for any proxy: the connection count through the proxy and its labels.</summary>
-		Control modeOptionControl1, modeOptionControl2, modeOptionControl3, modeOptionControl4;
+		Control proxyControl1, proxyControl2, proxyControl3, proxyControl4;
 		ToolTip toolTip;
 		FolderBrowserDialog folderBrowser;
-		ListView itemList;
+		ListView namePartList;
 		IContainer components;
 
 		static Label NewLabel(string text, int x, int y, int width = 150)
@@ -271,32 +271,32 @@ namespace FreeAllDownload
 			// General: pasting and the browser add-ons (the parent box checks or clears both).
 			this.autoPasteCheckBox = new CheckBox { Text = "Paste links from the clipboard automatically", Location = new Point(16, 16), Size = new Size(440, 22) };
 			this.addonParentCheckBox = new CheckBox { Text = "Browser add-ons", Location = new Point(16, 48), Size = new Size(440, 22) };
-			this.searchCheckBox = new CheckBox { Text = "Add to the Internet Explorer context menu", Location = new Point(36, 74), Size = new Size(420, 22) };
-			this.toolbarCheckBox = new CheckBox { Text = "Add to the Firefox context menu", Location = new Point(36, 100), Size = new Size(420, 22) };
-			this.generalTabPage = NewPage("General", this.autoPasteCheckBox, this.addonParentCheckBox, this.searchCheckBox, this.toolbarCheckBox);
+			this.ieContextMenuCheckBox = new CheckBox { Text = "Add to the Internet Explorer context menu", Location = new Point(36, 74), Size = new Size(420, 22) };
+			this.firefoxContextMenuCheckBox = new CheckBox { Text = "Add to the Firefox context menu", Location = new Point(36, 100), Size = new Size(420, 22) };
+			this.generalTabPage = NewPage("General", this.autoPasteCheckBox, this.addonParentCheckBox, this.ieContextMenuCheckBox, this.firefoxContextMenuCheckBox);
 
 			// Output: folder, format and playlists.
 			this.outputFolderBox = new TextBox { Location = new Point(16, 32), Size = new Size(270, 21) };
 			this.browseButton = new Button { Text = "Browse...", Location = new Point(292, 30), Size = new Size(80, 24) };
 			this.resetButton = new Button { Text = "Default", Location = new Point(378, 30), Size = new Size(80, 24) };
 			this.presetCombo = new ComboBox { Location = new Point(170, 66), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-			this.presetCheckBox = new CheckBox { Location = new Point(16, 96), Size = new Size(440, 22) };
+			this.conversionCheckBox = new CheckBox { Location = new Point(16, 96), Size = new Size(440, 22) };
 			this.m3uCheckBox = new CheckBox { Text = "Create an M3U playlist", Location = new Point(16, 128), Size = new Size(440, 22) };
-			this.m3uFollowingCheckBox = new CheckBox { Text = "Add to the iTunes library", Location = new Point(16, 154), Size = new Size(250, 22) };
-			this.m3uFollowingComboBox = new ComboBox { Location = new Point(290, 157), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-			this.m3uFollowingComboBox.Items.AddRange(new object[] { "Low priority", "Normal priority", "High priority" });
-			this.toolTip.SetToolTip(this.m3uFollowingComboBox, "Conversion priority");
+			this.iTunesCheckBox = new CheckBox { Text = "Add to the iTunes library", Location = new Point(16, 154), Size = new Size(250, 22) };
+			this.conversionPriorityComboBox = new ComboBox { Location = new Point(290, 157), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+			this.conversionPriorityComboBox.Items.AddRange(new object[] { "Low priority", "Normal priority", "High priority" });
+			this.toolTip.SetToolTip(this.conversionPriorityComboBox, "Conversion priority");
 			this.outputTabPage = NewPage("Output", NewLabel("Save downloads to:", 16, 10, 300), this.outputFolderBox, this.browseButton, this.resetButton,
-				NewLabel("Preferred format:", 16, 66), this.presetCombo, this.presetCheckBox, this.m3uCheckBox, this.m3uFollowingCheckBox, this.m3uFollowingComboBox);
+				NewLabel("Preferred format:", 16, 66), this.presetCombo, this.conversionCheckBox, this.m3uCheckBox, this.iTunesCheckBox, this.conversionPriorityComboBox);
 
 			// File names: the parts in order, their separator, prefix and postfix.
-			this.itemList = new ListView { Location = new Point(16, 32), Size = new Size(250, 140), View = View.List, CheckBoxes = true, HideSelection = false };
+			this.namePartList = new ListView { Location = new Point(16, 32), Size = new Size(250, 140), View = View.List, CheckBoxes = true, HideSelection = false };
 			this.moveUpButton = new Button { Text = "Move up", Location = new Point(276, 32), Size = new Size(90, 24) };
 			this.moveDownButton = new Button { Text = "Move down", Location = new Point(276, 62), Size = new Size(90, 24) };
 			this.separatorCombo = new ComboBox { Location = new Point(120, 184), Size = new Size(80, 21), DropDownStyle = ComboBoxStyle.DropDownList };
 			this.prefixBox = new TextBox { Location = new Point(120, 214), Size = new Size(150, 21) };
 			this.postfixBox = new TextBox { Location = new Point(120, 244), Size = new Size(150, 21) };
-			this.filenameTabPage = NewPage("File names", NewLabel("Name parts, in order:", 16, 10, 300), this.itemList, this.moveUpButton, this.moveDownButton,
+			this.filenameTabPage = NewPage("File names", NewLabel("Name parts, in order:", 16, 10, 300), this.namePartList, this.moveUpButton, this.moveDownButton,
 				NewLabel("Separator:", 16, 184, 100), this.separatorCombo, NewLabel("Prefix:", 16, 214, 100), this.prefixBox,
 				NewLabel("Postfix:", 16, 244, 100), this.postfixBox);
 
@@ -312,37 +312,37 @@ namespace FreeAllDownload
 			this.tagsTabPage = NewPage("Tags", this.autoCompleteTagsCheckBox, this.currentYearCheckBox, this.artworkCheckBox);
 
 			// Advanced: accelerated download with its connection count, and GPU encoding.
-			this.delayCheckBox = new CheckBox { Text = "Accelerated download", Location = new Point(16, 16), Size = new Size(440, 22) };
-			this.delayLabel = new Label { Text = "Connections per download:", Location = new Point(36, 47), AutoSize = true };
+			this.acceleratedDownloadCheckBox = new CheckBox { Text = "Accelerated download", Location = new Point(16, 16), Size = new Size(440, 22) };
+			this.connectionsLabel = new Label { Text = "Connections per download:", Location = new Point(36, 47), AutoSize = true };
 			this.AccelerationConnectionsUpDown = new NumericUpDown { Location = new Point(230, 44), Size = new Size(60, 21), Minimum = 1,
 				Maximum = Main.DEFAULT_NR_OF_CONNECTIONS, Value = Main.DEFAULT_NR_OF_CONNECTIONS };
 			this.AccelerateEncodingCheckBox = new CheckBox { Text = "Use the graphics card to convert", Location = new Point(16, 84), Size = new Size(300, 22) };
 			this.StatusPictureBox = new PictureBox { Location = new Point(320, 87), Size = new Size(16, 16) };
 			this.GpuLogoPictureBox = new PictureBox { Location = new Point(360, 84), Size = new Size(48, 16) };
 			this.AccelerationLinkLabel = new LinkLabel { Text = "Why is this not available?", Location = new Point(36, 110), AutoSize = true };
-			this.advancedTabPage = NewPage("Advanced", this.delayCheckBox, this.delayLabel, this.AccelerationConnectionsUpDown, this.AccelerateEncodingCheckBox,
+			this.advancedTabPage = NewPage("Advanced", this.acceleratedDownloadCheckBox, this.connectionsLabel, this.AccelerationConnectionsUpDown, this.AccelerateEncodingCheckBox,
 				this.StatusPictureBox, this.GpuLogoPictureBox, this.AccelerationLinkLabel);
 
 			// Proxy: the mode (none, system, custom), the custom proxy's address, and the connections through any proxy.
-			this.modeComboBox = new ComboBox { Location = new Point(120, 16), Size = new Size(200, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-			this.modeComboBox.Items.AddRange(new object[] { "No proxy", "System proxy", "Custom proxy" });
+			this.proxyModeComboBox = new ComboBox { Location = new Point(120, 16), Size = new Size(200, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+			this.proxyModeComboBox.Items.AddRange(new object[] { "No proxy", "System proxy", "Custom proxy" });
 			this.proxyAddressBox = new TextBox { Location = new Point(120, 50), Size = new Size(200, 21) };
 			this.proxyPortBox = new TextBox { Location = new Point(380, 50), Size = new Size(60, 21) };
 			this.proxyUserBox = new TextBox { Location = new Point(120, 80), Size = new Size(200, 21) };
 			this.proxyPasswordBox = new TextBox { Location = new Point(120, 110), Size = new Size(200, 21), UseSystemPasswordChar = true };
-			this.SecondaryConnectionsUpDown = new NumericUpDown { Location = new Point(230, 150), Size = new Size(60, 21), Minimum = 1,
+			this.ProxyConnectionsUpDown = new NumericUpDown { Location = new Point(230, 150), Size = new Size(60, 21), Minimum = 1,
 				Maximum = Main.DEFAULT_NR_OF_CONNECTIONS, Value = Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY };
-			this.secondModeControl1 = this.proxyAddressBox;
-			this.secondModeControl2 = this.proxyPortBox;
-			this.secondModeControl3 = this.proxyUserBox;
-			this.secondModeControl4 = this.proxyPasswordBox;
-			this.modeOptionControl1 = NewLabel("Connections through the proxy:", 16, 150, 200);
-			this.modeOptionControl2 = this.SecondaryConnectionsUpDown;
-			this.modeOptionControl3 = NewLabel("Address:", 16, 50, 100);
-			this.modeOptionControl4 = NewLabel("Port:", 330, 50, 50);
-			this.proxyTabPage = NewPage("Proxy", NewLabel("Proxy:", 16, 16, 100), this.modeComboBox, this.modeOptionControl3, this.proxyAddressBox,
-				this.modeOptionControl4, this.proxyPortBox, NewLabel("User:", 16, 80, 100), this.proxyUserBox, NewLabel("Password:", 16, 110, 100),
-				this.proxyPasswordBox, this.modeOptionControl1, this.SecondaryConnectionsUpDown);
+			this.customProxyControl1 = this.proxyAddressBox;
+			this.customProxyControl2 = this.proxyPortBox;
+			this.customProxyControl3 = this.proxyUserBox;
+			this.customProxyControl4 = this.proxyPasswordBox;
+			this.proxyControl1 = NewLabel("Connections through the proxy:", 16, 150, 200);
+			this.proxyControl2 = this.ProxyConnectionsUpDown;
+			this.proxyControl3 = NewLabel("Address:", 16, 50, 100);
+			this.proxyControl4 = NewLabel("Port:", 330, 50, 50);
+			this.proxyTabPage = NewPage("Proxy", NewLabel("Proxy:", 16, 16, 100), this.proxyModeComboBox, this.proxyControl3, this.proxyAddressBox,
+				this.proxyControl4, this.proxyPortBox, NewLabel("User:", 16, 80, 100), this.proxyUserBox, NewLabel("Password:", 16, 110, 100),
+				this.proxyPasswordBox, this.proxyControl1, this.ProxyConnectionsUpDown);
 
 			// Premium: the subscription, and the serial box with its button while not activated.
 			this.expiryLabel = new Label { Location = new Point(16, 16), Size = new Size(440, 20) };
@@ -369,17 +369,17 @@ namespace FreeAllDownload
 			this.browseButton.Click += new EventHandler(this.BrowseOutputFolder);
 			this.resetButton.Click += new EventHandler(this.ResetOutputFolder);
 			this.presetCombo.SelectedIndexChanged += new EventHandler(this.UpdateFormatInfo);
-			this.delayCheckBox.CheckedChanged += new EventHandler(this.UpdateDelayControls);
-			this.modeComboBox.SelectedIndexChanged += new EventHandler(this.OnCheckBoxStateChanged);
+			this.acceleratedDownloadCheckBox.CheckedChanged += new EventHandler(this.UpdateAcceleratedDownloadControls);
+			this.proxyModeComboBox.SelectedIndexChanged += new EventHandler(this.OnProxyModeChanged);
 			this.AccelerationLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.ShowGpuHelp);
 			this.subscriptionLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
 			// Click, not CheckedChanged: a child setting the parent must not check both children.
 			this.addonParentCheckBox.Click += new EventHandler(this.UpdateAddonChecks);
-			this.searchCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
-			this.toolbarCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
-			this.moveUpButton.Click += new EventHandler(this.RemoveSelectedItems);
-			this.moveDownButton.Click += new EventHandler(this.MoveSelectedItem);
-			this.itemList.SelectedIndexChanged += new EventHandler(this.UpdateListButtons);
+			this.ieContextMenuCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
+			this.firefoxContextMenuCheckBox.CheckedChanged += new EventHandler(this.UpdateParentCheck);
+			this.moveUpButton.Click += new EventHandler(this.MoveSelectedItemsUp);
+			this.moveDownButton.Click += new EventHandler(this.MoveSelectedItemsDown);
+			this.namePartList.SelectedIndexChanged += new EventHandler(this.UpdateListButtons);
 
 			this.AcceptButton = this.okButton;
 			this.CancelButton = this.cancelButton;

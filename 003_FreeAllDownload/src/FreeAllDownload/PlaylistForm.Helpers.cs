@@ -31,7 +31,7 @@ namespace FreeAllDownload
 			this.saveFileDialog.InitialDirectory = outputFolder;
 			this.UpdateControls();
 			this.UpdateVideosInfo();
-			this.jOUkLIZMXO();
+			this.UpdateCheckAllBox();
 		}
 
 		/// <summary>The checked videos, their total length and their count.</summary>
@@ -73,7 +73,7 @@ namespace FreeAllDownload
 				}
 				this.itemListView.EndUpdate();
 			}
-			this.optionCheckBox.Enabled = this.playlistInfo.SubItems.Count > 0;
+			this.checkAllBox.Enabled = this.playlistInfo.SubItems.Count > 0;
 			this.RefreshControl(active);
 		}
 
@@ -131,14 +131,14 @@ namespace FreeAllDownload
 		string GetStopProcessQuestion() { return AlnoZa.AppFx.Strings.GetString("StopProcessQuestion"); }
 
 		/// <summary>The item is being detected, queued, downloaded, converted or is paused.</summary>
-		bool IsValidValue(DliItem item)
+		bool IsBusy(DliItem item)
 		{
 			return item.State == DliItem.ItemState.Converting || item.State == DliItem.ItemState.Enqueued || item.State == DliItem.ItemState.Downloading
 				|| item.State == DliItem.ItemState.Processing || item.State == DliItem.ItemState.Paused;
 		}
 
 		/// <summary>Asks a yes/no question; true for yes.</summary>
-		bool IsSameValue(IWin32Window owner, string question)
+		bool AskYesNo(IWin32Window owner, string question)
 		{
 			return MessageBoxEx.Show(owner, question, this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes;
 		}
@@ -146,7 +146,7 @@ namespace FreeAllDownload
 		bool FileExists(string path) { return File.Exists(path); }
 
 		/// <summary>Opens the file with its program.</summary>
-		void ReleaseSharedObject(string path)
+		void OpenFile(string path)
 		{
 			if (File.Exists(path))
 				Process.Start(new ProcessStartInfo(path) { WindowStyle = ProcessWindowStyle.Maximized, ErrorDialog = true });
@@ -155,22 +155,22 @@ namespace FreeAllDownload
 		bool IsSimplifiedPlaylist() { return ConfigReader.getBool(Main.PreferenceKeys.SimplifiedPlaylist.ToString()); }
 
 		/// <summary>After a check changed: the select-all box shows whether every video is checked.</summary>
-		void jOUkLIZMXO()
+		void UpdateCheckAllBox()
 		{
-			this.optionCheckBox.Checked = this.playlistInfo.SubItems.Count > 0 && this.playlistInfo.SubItems.TrueForAll(item => item.Checked);
+			this.checkAllBox.Checked = this.playlistInfo.SubItems.Count > 0 && this.playlistInfo.SubItems.TrueForAll(item => item.Checked);
 		}
 
-		void uxYnRaw7aM(object sender, ItemCheckedEventArgs e)
+		void OnItemChecked(object sender, ItemCheckedEventArgs e)
 		{
 			if (!this.syncingChecks)
-				this.jOUkLIZMXO();
+				this.UpdateCheckAllBox();
 		}
 
 		/// <summary>While nothing runs, the rows' progress need not be polled.</summary>
-		void kcwkQ6NOya(bool running) { this.timer.Enabled = running; }
+		void EnableProgressTimer(bool running) { this.timer.Enabled = running; }
 
 		/// <summary>Sorts the videos (the playlist's order) by the key; by the same key again, the other way round.</summary>
-		void QeZAKZy7g1(MediaFormatHelper.SortType sortType)
+		void SortVideos(MediaFormatHelper.SortType sortType)
 		{
 			if (this.sortedBy == sortType)
 				this.comparer.SetSortDirection(this.comparer.GetSortDirection() == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending);
@@ -183,7 +183,7 @@ namespace FreeAllDownload
 		}
 
 		/// <summary>The format button of a video: a menu of its streams, the chosen one checked.</summary>
-		void THakpMiOYc(DliItem item)
+		void ShowFormatMenu(DliItem item)
 		{
 			DliItemInfo info;
 			if (!DownloadHelper.TryGetItemInfo(item, out info))
@@ -238,7 +238,7 @@ namespace FreeAllDownload
 			DliItemInfo info;
 			if (!this.IsSingleItemCompleted() || !DownloadHelper.TryGetItemInfo(this.GetSelectedVideoItems()[0], out info))
 				return;
-			this.ReleaseSharedObject(this.FileExists(info.OutputFileNameAfterConversion) ? info.OutputFileNameAfterConversion : info.OutputFileNameAfterDownloading);
+			this.OpenFile(this.FileExists(info.OutputFileNameAfterConversion) ? info.OutputFileNameAfterConversion : info.OutputFileNameAfterDownloading);
 		}
 
 		void OnSortMenuOpening(object sender, EventArgs e)
@@ -251,7 +251,7 @@ namespace FreeAllDownload
 		}
 
 		/// <summary>Retry: each failed video is detected again.</summary>
-		void OnDeleteMenuClick(object sender, EventArgs e)
+		void OnRetryFailedMenuClick(object sender, EventArgs e)
 		{
 			foreach (DliItem item in this.playlistInfo.SubItems)
 			{
@@ -267,7 +267,7 @@ namespace FreeAllDownload
 		void OnCheckAllMenuClick(object sender, EventArgs e) { }
 
 		/// <summary>Tags: the selected videos go to the tags editor.</summary>
-		void OnCheckSelectedMenuClick(object sender, EventArgs e)
+		void OnTagsMenuClick(object sender, EventArgs e)
 		{
 			if (this.TagsButtonClick != null)
 				this.TagsButtonClick(this.GetSelectedVideoItems());
@@ -279,7 +279,7 @@ namespace FreeAllDownload
 		void OnColumnClick(object sender, ColumnClickEventArgs e)
 		{
 			MediaFormatHelper.SortType[] keys = { MediaFormatHelper.SortType.ByTitle, MediaFormatHelper.SortType.ByDuration, MediaFormatHelper.SortType.BySize, MediaFormatHelper.SortType.ByUploadDate };
-			this.QeZAKZy7g1(keys[e.Column]);
+			this.SortVideos(keys[e.Column]);
 		}
 
 		/// <summary>A check box of the simple list: the video is checked by the same rules as in the other list.</summary>
@@ -290,7 +290,7 @@ namespace FreeAllDownload
 			DliItem item = (DliItem)this.itemListView.Items[e.Index].Tag;
 			this.SetItemChecked(item, e.NewValue == CheckState.Checked);
 			e.NewValue = item.Checked ? CheckState.Checked : CheckState.Unchecked;
-			this.jOUkLIZMXO();
+			this.UpdateCheckAllBox();
 		}
 
 		void OnFormShown(object sender, EventArgs e)
