@@ -151,7 +151,7 @@ public class DownloadListTests
 
 			View(main).SelectedItems.Insert(0, View(main).Items[0]);
 			Click(main, "copyTitlesMenuItem");
-			Assert.Equal("A" + StringTable.StringTable.Rxx9ut6beS(13484) + "B", Clipboard.GetText());
+			Assert.Equal("A" + StringTable.StringTable.Get(13484) + "B", Clipboard.GetText());
 		}
 	}
 
@@ -165,7 +165,7 @@ public class DownloadListTests
 			View(main).SelectedItems.Add(View(main).Items[0]);
 			View(main).SelectedItems.Add(View(main).Items[1]);
 			Click(main, "copyUrlsMenuItem");
-			Assert.Equal("file:///a.mp4" + StringTable.StringTable.Rxx9ut6beS(13492) + "file:///b.mp4", Clipboard.GetText());
+			Assert.Equal("file:///a.mp4" + StringTable.StringTable.Get(13492) + "file:///b.mp4", Clipboard.GetText());
 		}
 	}
 
@@ -208,7 +208,7 @@ public class DownloadListTests
 			Field<SaveFileDialog>(main, "saveDialog").FileName = exported;
 			AnsweringDialogs(() => Click(main, "exportMenuItem"));
 			// Each row goes through the hidden format, which here is its placeholder.
-			Assert.Equal(string.Concat(Enumerable.Repeat(StringTable.StringTable.Rxx9ut6beS(13570), 2)), File.ReadAllText(exported));
+			Assert.Equal(string.Concat(Enumerable.Repeat(StringTable.StringTable.Get(13570), 2)), File.ReadAllText(exported));
 
 			string imported = Path.Combine(folder, "links.txt");
 			File.WriteAllText(imported, "file:///c.mp4\nfile:///a.mp4\n");

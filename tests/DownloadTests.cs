@@ -76,7 +76,7 @@ public class DownloadTests
 			Assert.Equal("clip", item.Title);
 			Assert.Equal(100f, progress);
 			// The file name comes from a hidden format: here its placeholder.
-			Assert.Equal(Path.Combine(folder, "out", StringTable.StringTable.Rxx9ut6beS(59114)), info.OutputFileNameAfterDownloading);
+			Assert.Equal(Path.Combine(folder, "out", StringTable.StringTable.Get(59114)), info.OutputFileNameAfterDownloading);
 			Assert.Equal(File.ReadAllBytes(media), File.ReadAllBytes(info.OutputFileNameAfterDownloading));
 
 			// The Downloads menu now offers the history and the output folder.

@@ -33,18 +33,18 @@ namespace DownloadHelpers {
         private static object SpecialPresetParams;
 
         static DownloadHelper() {
-            DefaultPlaceholder = StringTable.StringTable.Rxx9ut6beS(59992);
-            SecondaryLabel = StringTable.StringTable.Rxx9ut6beS(60040);
-            LabelText = StringTable.StringTable.Rxx9ut6beS(60096);
+            DefaultPlaceholder = StringTable.StringTable.Get(59992);
+            SecondaryLabel = StringTable.StringTable.Get(60040);
+            LabelText = StringTable.StringTable.Get(60096);
             List<string> terms = new List<string>();
-            terms.Add(StringTable.StringTable.Rxx9ut6beS(60166));
-            terms.Add(StringTable.StringTable.Rxx9ut6beS(60236));
-            terms.Add(StringTable.StringTable.Rxx9ut6beS(60290));
-            terms.Add(StringTable.StringTable.Rxx9ut6beS(60338));
-            terms.Add(StringTable.StringTable.Rxx9ut6beS(60386));
+            terms.Add(StringTable.StringTable.Get(60166));
+            terms.Add(StringTable.StringTable.Get(60236));
+            terms.Add(StringTable.StringTable.Get(60290));
+            terms.Add(StringTable.StringTable.Get(60338));
+            terms.Add(StringTable.StringTable.Get(60386));
             BlockedTerms = terms;
-            TitleSuffix = StringTable.StringTable.Rxx9ut6beS(60438);
-            SpecialPresetParams = StringTable.StringTable.Rxx9ut6beS(60476);
+            TitleSuffix = StringTable.StringTable.Get(60438);
+            SpecialPresetParams = StringTable.StringTable.Get(60476);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -134,13 +134,13 @@ namespace DownloadHelpers {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int CleanTemporaryFiles(object directory, bool recursive = false) {
-            string pattern = StringTable.StringTable.Rxx9ut6beS(58338);
+            string pattern = StringTable.StringTable.Get(58338);
             return DeleteMatchingFiles(pattern, directory, recursive);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int CleanDownloadFolder(object directory, bool recursive = false) {
-            string pattern = StringTable.StringTable.Rxx9ut6beS(58364);
+            string pattern = StringTable.StringTable.Get(58364);
             return DeleteMatchingFiles(pattern, directory, recursive);
         }
 
@@ -191,11 +191,11 @@ namespace DownloadHelpers {
             } else if((format.FrameHeight != 0 && format.FrameWidth != 0) || format.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_JPEG) {
                 extension = MediaFormatHelper.fileExtensionByFormat(format.VideoFormat);
             } else {
-                extension = StringTable.StringTable.Rxx9ut6beS(58392);
+                extension = StringTable.StringTable.Get(58392);
             }
             string separator = FreeAllDownload.OptionsForm.GetSeparatorChar(((PropsProvider) settings).getInt(((object) AlnoZa.AppFxApi.Defs.PN.SeparatorIndex).ToString()));
             string name = ((PropsProvider) settings).getString(((object) AlnoZa.AppFxApi.Defs.PN.NamePrefix).ToString());
-            string[] nameParts = (string[]) SplitString(((PropsProvider) settings).getString(((object) PreferenceKeys.NameFormatOrder).ToString()), StringToChars(StringTable.StringTable.Rxx9ut6beS(58404)), StringSplitOptions.RemoveEmptyEntries);
+            string[] nameParts = (string[]) SplitString(((PropsProvider) settings).getString(((object) PreferenceKeys.NameFormatOrder).ToString()), StringToChars(StringTable.StringTable.Get(58404)), StringSplitOptions.RemoveEmptyEntries);
             if(nameParts.Length == 0) {
                 nameParts = new string[] {
                     "0",
@@ -217,10 +217,10 @@ namespace DownloadHelpers {
                                 }
                                 string number = index.ToString();
                                 if(index < 10) {
-                                    number = string.Concat(StringTable.StringTable.Rxx9ut6beS(58414), number);
+                                    number = string.Concat(StringTable.StringTable.Get(58414), number);
                                 }
                                 if(index < 100) {
-                                    number = string.Concat(StringTable.StringTable.Rxx9ut6beS(58420), number);
+                                    number = string.Concat(StringTable.StringTable.Get(58420), number);
                                 }
                                 if(!IsNullOrEmptyString(name)) {
                                     name = string.Concat(name, separator);
@@ -293,7 +293,7 @@ namespace DownloadHelpers {
                                     58770, 58800, 58828, 58870, 58908, 58954, 58986, 59026, 59056, 59070, 59084
                                 };
                                 foreach(int id in removedTextIds) {
-                                    name = name.Replace(StringTable.StringTable.Rxx9ut6beS(id), "");
+                                    name = name.Replace(StringTable.StringTable.Get(id), "");
                                 }
                             }
                             break;
@@ -311,7 +311,7 @@ namespace DownloadHelpers {
             if(IsNullOrEmptyString(name)) {
                 name = title;
             }
-            if(!IsNullOrEmptyString(name) && EndsWithText(name, StringTable.StringTable.Rxx9ut6beS(59096))) {
+            if(!IsNullOrEmptyString(name) && EndsWithText(name, StringTable.StringTable.Get(59096))) {
                 name = (string) RemoveFromIndex(name, GetLength(name) - 1);
             }
             if(((PropsProvider) settings).getBool(((object) PreferenceKeys.ConversionNeeded).ToString()) && !useDefaultExtension) {
@@ -339,10 +339,10 @@ namespace DownloadHelpers {
             if(((PropsProvider) settings).getBool(((object) PreferenceKeys.ReplaceUmlauts).ToString())) {
                 name = FormattingFunctions.ReplaceUmlauts(name);
             }
-            if(!StartsWithText(extension, StringTable.StringTable.Rxx9ut6beS(59102))) {
-                extension = string.Concat(StringTable.StringTable.Rxx9ut6beS(59108), extension);
+            if(!StartsWithText(extension, StringTable.StringTable.Get(59102))) {
+                extension = string.Concat(StringTable.StringTable.Get(59108), extension);
             }
-            return FileUtils.MakeSafeName(string.Format(StringTable.StringTable.Rxx9ut6beS(59114), name, extension));
+            return FileUtils.MakeSafeName(string.Format(StringTable.StringTable.Get(59114), name, extension));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -440,29 +440,29 @@ namespace DownloadHelpers {
         internal static string GetErrorMessage(uint errorCode) {
             if(errorCode >= FreeAllDownload.VssErrCodes.WinInetErrorCodeBase) {
                 if(errorCode == 12002u) {
-                    return StringTable.StringTable.Rxx9ut6beS(59130);
+                    return StringTable.StringTable.Get(59130);
                 }
                 if(errorCode == 103006u) {
-                    return StringTable.StringTable.Rxx9ut6beS(59178);
+                    return StringTable.StringTable.Get(59178);
                 }
                 if(errorCode == 103007u) {
-                    return StringTable.StringTable.Rxx9ut6beS(59246);
+                    return StringTable.StringTable.Get(59246);
                 }
                 if(errorCode == 12015u) {
-                    return StringTable.StringTable.Rxx9ut6beS(59308);
+                    return StringTable.StringTable.Get(59308);
                 }
                 if(errorCode == 12030u) {
-                    return StringTable.StringTable.Rxx9ut6beS(59368);
+                    return StringTable.StringTable.Get(59368);
                 }
             }
             if(errorCode <= 1008u) {
                 switch(errorCode) {
                     case 1001:
-                        return (string) FormatText(StringTable.StringTable.Rxx9ut6beS(59540), GetVerificationRequiredMessage(), GetSignInAgainMessage());
+                        return (string) FormatText(StringTable.StringTable.Get(59540), GetVerificationRequiredMessage(), GetSignInAgainMessage());
                     case 1005:
                         return (string) GetUrlNotSupportedMessage();
                     case 1006:
-                        return (string) FormatText(StringTable.StringTable.Rxx9ut6beS(59558), GetProxyFromOtherCountriesMessage(), GetConfigureProxyMessage());
+                        return (string) FormatText(StringTable.StringTable.Get(59558), GetProxyFromOtherCountriesMessage(), GetConfigureProxyMessage());
                     case 1008:
                         return (string) GetPrivateVideoMessage();
                 }
@@ -470,13 +470,13 @@ namespace DownloadHelpers {
             }
             switch(errorCode) {
                 case 3000:
-                    return (string) ReplaceText(GetVerifyAgeMessage(), StringTable.StringTable.Rxx9ut6beS(59576), StringTable.StringTable.Rxx9ut6beS(59584));
+                    return (string) ReplaceText(GetVerifyAgeMessage(), StringTable.StringTable.Get(59576), StringTable.StringTable.Get(59584));
                 case 3001:
                     return (string) GetBrowserVerificationMessage();
                 case 4001:
                     return (string) GetRtmpPremiumMessage();
                 case 4002:
-                    return StringTable.StringTable.Rxx9ut6beS(59496);
+                    return StringTable.StringTable.Get(59496);
             }
             return null;
         }
@@ -487,7 +487,7 @@ namespace DownloadHelpers {
             ((DliItem) item).IsFailedFatally = false;
             if(errorCode >= FreeAllDownload.VssErrCodes.HttpErrorCodeBase && errorCode < FreeAllDownload.VssErrCodes.BrareniaErrorCodeBase) {
                 if(errorCode == 404ul) {
-                    status = StringTable.StringTable.Rxx9ut6beS(59590);
+                    status = StringTable.StringTable.Get(59590);
                 }
             } else if(errorCode >= FreeAllDownload.VssErrCodes.WinInetErrorCodeBase) {
                 if(errorCode == 12002ul || errorCode == 103007ul) {
@@ -507,7 +507,7 @@ namespace DownloadHelpers {
                         status = (string) GetRequestedNotAvailableMessage();
                         break;
                     case 1003:
-                        status = StringTable.StringTable.Rxx9ut6beS(59710);
+                        status = StringTable.StringTable.Get(59710);
                         break;
                     case 1006:
                         status = (string) GetNotAvailableInCountryMessage();
@@ -534,7 +534,7 @@ namespace DownloadHelpers {
                         status = (string) GetRtmpPremiumMessage();
                         break;
                     case 4002:
-                        status = StringTable.StringTable.Rxx9ut6beS(59666);
+                        status = StringTable.StringTable.Get(59666);
                         break;
                     default:
                         status = (string) defaultStatus;
@@ -577,8 +577,8 @@ namespace DownloadHelpers {
             double megabytes = RoundDouble(size / 1048576.0, 1);
             double gigabytes = megabytes / 1024d;
             bool useGigabytes = gigabytes >= 1;
-            string format = string.Format(StringTable.StringTable.Rxx9ut6beS(59826), approximate && size > 0 ? StringTable.StringTable.Rxx9ut6beS(59868) : "", (useGigabytes ? gigabytes : megabytes) % 1 == 0 ? 0 : 1);
-            return string.Format(format, useGigabytes ? gigabytes : megabytes, useGigabytes ? StringTable.StringTable.Rxx9ut6beS(59884) : StringTable.StringTable.Rxx9ut6beS(59876));
+            string format = string.Format(StringTable.StringTable.Get(59826), approximate && size > 0 ? StringTable.StringTable.Get(59868) : "", (useGigabytes ? gigabytes : megabytes) % 1 == 0 ? 0 : 1);
+            return string.Format(format, useGigabytes ? gigabytes : megabytes, useGigabytes ? StringTable.StringTable.Get(59884) : StringTable.StringTable.Get(59876));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -598,13 +598,13 @@ namespace DownloadHelpers {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void OpenForumPage(object keywords) {
-            string url = (string) ConcatThreeStrings(BrareniaUrls.CompanyRootUrl, BrareniaUrls.ForumsUrlPart, StringTable.StringTable.Rxx9ut6beS(59892));
+            string url = (string) ConcatThreeStrings(BrareniaUrls.CompanyRootUrl, BrareniaUrls.ForumsUrlPart, StringTable.StringTable.Get(59892));
             List<string> keywordList = SplitList(keywords);
             int index = 0;
             foreach(string keyword in keywordList) {
                 url = url + keyword;
                 if(index++ < GetListCount(keywordList) - 1) {
-                    url = url + StringTable.StringTable.Rxx9ut6beS(59922);
+                    url = url + StringTable.StringTable.Get(59922);
                 }
             }
             NetUtils.OpenUrlInBrowser(url);
@@ -612,7 +612,7 @@ namespace DownloadHelpers {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<string> SplitList(object keywords) {
-            string separators = StringTable.StringTable.Rxx9ut6beS(59928);
+            string separators = StringTable.StringTable.Get(59928);
             return new List<string>(((string) keywords).Split(separators.ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
         }
 
@@ -657,7 +657,7 @@ namespace DownloadHelpers {
             if(StringEquals(((Preset) preset).AdditionalParams, SpecialPresetParams) || ((Preset) preset).VideoHeight == 0 || ((Preset) preset).VideoWidth == 0) {
                 return -2;
             }
-            if(ContainsText(ToLowerText(((Preset) preset).Category), StringTable.StringTable.Rxx9ut6beS(59960))) {
+            if(ContainsText(ToLowerText(((Preset) preset).Category), StringTable.StringTable.Get(59960))) {
                 if((height = ((Preset) preset).VideoHeight) > 720) {
                     if(height == 1080) {
                         return 137;
@@ -673,14 +673,14 @@ namespace DownloadHelpers {
                         return 136;
                     }
                 }
-            } else if(ContainsText(ToLowerText(((Preset) preset).Category), StringTable.StringTable.Rxx9ut6beS(59970))) {
+            } else if(ContainsText(ToLowerText(((Preset) preset).Category), StringTable.StringTable.Get(59970))) {
                 if((height = ((Preset) preset).VideoHeight) == 240) {
                     return 5;
                 }
                 if(height == 480) {
                     return 35;
                 }
-            } else if(ContainsText(ToLowerText(((Preset) preset).Category), StringTable.StringTable.Rxx9ut6beS(59980))) {
+            } else if(ContainsText(ToLowerText(((Preset) preset).Category), StringTable.StringTable.Get(59980))) {
                 if((height = ((Preset) preset).VideoHeight) == 720) {
                     return 45;
                 }

@@ -15,38 +15,38 @@ namespace DownloadListStorage
 {
 	internal class DownloadListStore
 	{
-		public static readonly string RootElement = TextTable.Rxx9ut6beS(69902);
-		public static readonly string VersionAttribute = TextTable.Rxx9ut6beS(69920);
-		public static readonly string ItemElement = TextTable.Rxx9ut6beS(69938);
-		public static readonly string VideoElement = TextTable.Rxx9ut6beS(69964);
-		public static readonly string PlaylistElement = TextTable.Rxx9ut6beS(69978);
-		public static readonly string SubItemsElement = TextTable.Rxx9ut6beS(69998);
-		public static readonly string ImageElement = TextTable.Rxx9ut6beS(70024);
-		public static readonly string ThumbnailElement = TextTable.Rxx9ut6beS(70054);
-		public static readonly string FormatElement = TextTable.Rxx9ut6beS(70080);
-		public static readonly string ChildElement = TextTable.Rxx9ut6beS(70096);
-		public static readonly string DescriptionElement = TextTable.Rxx9ut6beS(70118);
-		public static readonly string VideoCountAttribute = TextTable.Rxx9ut6beS(70134);
-		public static readonly string CheckedCountAttribute = TextTable.Rxx9ut6beS(70172);
-		public static readonly string EstimatedSizeAttribute = TextTable.Rxx9ut6beS(70212);
-		public static readonly string DefaultFormatAttribute = TextTable.Rxx9ut6beS(70242);
-		public static readonly string ItemTypeAttribute = TextTable.Rxx9ut6beS(70298);
-		public static readonly string StateAttribute = TextTable.Rxx9ut6beS(70310);
-		public static readonly string StatusAttribute = TextTable.Rxx9ut6beS(70324);
-		public static readonly string UrlAttribute = TextTable.Rxx9ut6beS(70340);
-		public static readonly string TitleAttribute = TextTable.Rxx9ut6beS(70350);
-		public static readonly string DurationAttribute = TextTable.Rxx9ut6beS(70364);
-		public static readonly string FormatAttribute = TextTable.Rxx9ut6beS(70384);
-		public static readonly string ImagePathAttribute = TextTable.Rxx9ut6beS(70400);
-		public static readonly string OutputFileAttribute = TextTable.Rxx9ut6beS(70422);
-		public static readonly string CheckedAttribute = TextTable.Rxx9ut6beS(70446);
-		public static readonly string LastErrorAttribute = TextTable.Rxx9ut6beS(70464);
-		public static readonly string LastErrorMessageAttribute = TextTable.Rxx9ut6beS(70486);
-		public static readonly string DownloadDateAttribute = TextTable.Rxx9ut6beS(70514);
-		public static readonly string CultureAttribute = TextTable.Rxx9ut6beS(70542);
-		public static readonly string GroupIdAttribute = TextTable.Rxx9ut6beS(70574);
-		public static readonly string ImageResourceAttribute = TextTable.Rxx9ut6beS(70592);
-		public static readonly string CategoryAttribute = TextTable.Rxx9ut6beS(70624);
+		public static readonly string RootElement = TextTable.Get(69902);
+		public static readonly string VersionAttribute = TextTable.Get(69920);
+		public static readonly string ItemElement = TextTable.Get(69938);
+		public static readonly string VideoElement = TextTable.Get(69964);
+		public static readonly string PlaylistElement = TextTable.Get(69978);
+		public static readonly string SubItemsElement = TextTable.Get(69998);
+		public static readonly string ImageElement = TextTable.Get(70024);
+		public static readonly string ThumbnailElement = TextTable.Get(70054);
+		public static readonly string FormatElement = TextTable.Get(70080);
+		public static readonly string ChildElement = TextTable.Get(70096);
+		public static readonly string DescriptionElement = TextTable.Get(70118);
+		public static readonly string VideoCountAttribute = TextTable.Get(70134);
+		public static readonly string CheckedCountAttribute = TextTable.Get(70172);
+		public static readonly string EstimatedSizeAttribute = TextTable.Get(70212);
+		public static readonly string DefaultFormatAttribute = TextTable.Get(70242);
+		public static readonly string ItemTypeAttribute = TextTable.Get(70298);
+		public static readonly string StateAttribute = TextTable.Get(70310);
+		public static readonly string StatusAttribute = TextTable.Get(70324);
+		public static readonly string UrlAttribute = TextTable.Get(70340);
+		public static readonly string TitleAttribute = TextTable.Get(70350);
+		public static readonly string DurationAttribute = TextTable.Get(70364);
+		public static readonly string FormatAttribute = TextTable.Get(70384);
+		public static readonly string ImagePathAttribute = TextTable.Get(70400);
+		public static readonly string OutputFileAttribute = TextTable.Get(70422);
+		public static readonly string CheckedAttribute = TextTable.Get(70446);
+		public static readonly string LastErrorAttribute = TextTable.Get(70464);
+		public static readonly string LastErrorMessageAttribute = TextTable.Get(70486);
+		public static readonly string DownloadDateAttribute = TextTable.Get(70514);
+		public static readonly string CultureAttribute = TextTable.Get(70542);
+		public static readonly string GroupIdAttribute = TextTable.Get(70574);
+		public static readonly string ImageResourceAttribute = TextTable.Get(70592);
+		public static readonly string CategoryAttribute = TextTable.Get(70624);
 
 		public List<DliItem> Items;
 		public List<DliItem> CompletedItems;
@@ -54,10 +54,10 @@ namespace DownloadListStorage
 
 		private bool m_changed;
 		private static ILogWriter p_log;
-		private static readonly string ListName = TextTable.Rxx9ut6beS(70666);
-		private static readonly string PopularListName = TextTable.Rxx9ut6beS(70684);
-		private static readonly string FileVersion = TextTable.Rxx9ut6beS(70702);
-		private static readonly string DateFormat = TextTable.Rxx9ut6beS(70712);
+		private static readonly string ListName = TextTable.Get(70666);
+		private static readonly string PopularListName = TextTable.Get(70684);
+		private static readonly string FileVersion = TextTable.Get(70702);
+		private static readonly string DateFormat = TextTable.Get(70712);
 		private string m_folder;
 		private string m_listFilePath;
 		private string m_popularFilePath;
@@ -128,9 +128,9 @@ namespace DownloadListStorage
 
 			m_model = model;
 			m_folder = Path.Combine(folder, ListName);
-			m_listFilePath = Path.Combine(m_folder, ListName + TextTable.Rxx9ut6beS(66358));
-			m_popularFilePath = Path.Combine(m_folder, PopularListName + TextTable.Rxx9ut6beS(66370));
-			m_savedFilePath = Path.Combine(m_folder, ListName + TextTable.Rxx9ut6beS(66382));
+			m_listFilePath = Path.Combine(m_folder, ListName + TextTable.Get(66358));
+			m_popularFilePath = Path.Combine(m_folder, PopularListName + TextTable.Get(66370));
+			m_savedFilePath = Path.Combine(m_folder, ListName + TextTable.Get(66382));
 
 			// When no list exists in the current folder, a list folder from the older AppData
 			// layout is moved here whole. Directory.Move fails if the target folder already
@@ -139,12 +139,12 @@ namespace DownloadListStorage
 			{
 				try
 				{
-					var oldRoot = FileUtils.GetDvsPath(FileUtils.DvsFolderType.AppData, TextTable.Rxx9ut6beS(66402)) + TextTable.Rxx9ut6beS(66418);
-					var baseFolder = folder.EndsWith(TextTable.Rxx9ut6beS(66424))
-						? folder.TrimEnd(TextTable.Rxx9ut6beS(66430).ToCharArray())
+					var oldRoot = FileUtils.GetDvsPath(FileUtils.DvsFolderType.AppData, TextTable.Get(66402)) + TextTable.Get(66418);
+					var baseFolder = folder.EndsWith(TextTable.Get(66424))
+						? folder.TrimEnd(TextTable.Get(66430).ToCharArray())
 						: folder;
 					var oldFolder = Path.Combine(Path.Combine(oldRoot, Path.GetFileName(baseFolder)), ListName);
-					var oldListFile = Path.Combine(oldFolder, ListName + TextTable.Rxx9ut6beS(66436));
+					var oldListFile = Path.Combine(oldFolder, ListName + TextTable.Get(66436));
 					if (File.Exists(oldListFile))
 					{
 						Directory.Move(oldFolder, m_folder);
@@ -152,7 +152,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception ex)
 				{
-					p_log.Error(TextTable.Rxx9ut6beS(66448) + ex.Message);
+					p_log.Error(TextTable.Get(66448) + ex.Message);
 				}
 			}
 
@@ -162,12 +162,12 @@ namespace DownloadListStorage
 			{
 				try
 				{
-					var oldRoot = FileUtils.GetDvsPath(FileUtils.DvsFolderType.AppData, TextTable.Rxx9ut6beS(66524)) + TextTable.Rxx9ut6beS(66540);
-					var baseFolder = folder.EndsWith(TextTable.Rxx9ut6beS(66546))
-						? folder.TrimEnd(TextTable.Rxx9ut6beS(66552).ToCharArray())
+					var oldRoot = FileUtils.GetDvsPath(FileUtils.DvsFolderType.AppData, TextTable.Get(66524)) + TextTable.Get(66540);
+					var baseFolder = folder.EndsWith(TextTable.Get(66546))
+						? folder.TrimEnd(TextTable.Get(66552).ToCharArray())
 						: folder;
 					var oldFolder = Path.Combine(Path.Combine(oldRoot, Path.GetFileName(baseFolder)), ListName);
-					var oldPopularFile = Path.Combine(oldFolder, PopularListName + TextTable.Rxx9ut6beS(66558));
+					var oldPopularFile = Path.Combine(oldFolder, PopularListName + TextTable.Get(66558));
 					if (File.Exists(oldPopularFile))
 					{
 						Directory.Move(oldFolder, m_folder);
@@ -175,7 +175,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception ex)
 				{
-					p_log.Error(TextTable.Rxx9ut6beS(66570) + ex.Message);
+					p_log.Error(TextTable.Get(66570) + ex.Message);
 				}
 			}
 		}
@@ -200,7 +200,7 @@ namespace DownloadListStorage
 			{
 				if (!string.IsNullOrEmpty(result))
 				{
-					result = result + TextTable.Rxx9ut6beS(66646);
+					result = result + TextTable.Get(66646);
 				}
 				result = result + tag;
 			}
@@ -217,7 +217,7 @@ namespace DownloadListStorage
 
 		public void EmptyDownloadFolder()
 		{
-			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Rxx9ut6beS(66652));
+			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Get(66652));
 
 			FileUtils.EmptyDirectory(m_folder, (IList<string>)null);
 			m_changed = false;
@@ -229,7 +229,7 @@ namespace DownloadListStorage
 		/// </summary>
 		public void LoadFromXml()
 		{
-			if (p_log.IsDebugEnabled) p_log.Debug(TextTable.Rxx9ut6beS(66694));
+			if (p_log.IsDebugEnabled) p_log.Debug(TextTable.Get(66694));
 
 			if (!File.Exists(m_savedFilePath))
 			{
@@ -247,7 +247,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception ex)
 				{
-					if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(66746), ex.Message));
+					if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(66746), ex.Message));
 				}
 
 				try
@@ -260,12 +260,12 @@ namespace DownloadListStorage
 					}
 					catch (XmlException ex)
 					{
-						if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(66904), ex.Message));
+						if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(66904), ex.Message));
 						CompletedItems.Clear();
 					}
 					catch (Exception ex)
 					{
-						if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(67062), ex.Message));
+						if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(67062), ex.Message));
 						CompletedItems.Clear();
 					}
 				}
@@ -282,7 +282,7 @@ namespace DownloadListStorage
 		/// </summary>
 		public void LoadFromFile()
 		{
-			if (p_log.IsDebugEnabled) p_log.Debug(TextTable.Rxx9ut6beS(67184));
+			if (p_log.IsDebugEnabled) p_log.Debug(TextTable.Get(67184));
 
 			if (!File.Exists(m_popularFilePath))
 			{
@@ -296,7 +296,7 @@ namespace DownloadListStorage
 			}
 			catch (Exception ex)
 			{
-				if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(67236), ex.Message));
+				if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(67236), ex.Message));
 			}
 
 			try
@@ -316,19 +316,19 @@ namespace DownloadListStorage
 							}
 							else
 							{
-								throw new XmlException(TextTable.Rxx9ut6beS(67394) + m_reader.Name);
+								throw new XmlException(TextTable.Get(67394) + m_reader.Name);
 							}
 						}
 					}
 				}
 				catch (XmlException ex)
 				{
-					if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(67448), ex.Message));
+					if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(67448), ex.Message));
 					PopularFormats.Clear();
 				}
 				catch (Exception ex)
 				{
-					if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(67606), ex.Message));
+					if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(67606), ex.Message));
 					PopularFormats.Clear();
 				}
 			}
@@ -345,7 +345,7 @@ namespace DownloadListStorage
 		/// </summary>
 		public void ImportList()
 		{
-			if (p_log.IsDebugEnabled) p_log.Debug(TextTable.Rxx9ut6beS(67728));
+			if (p_log.IsDebugEnabled) p_log.Debug(TextTable.Get(67728));
 
 			lock (m_lock)
 			{
@@ -356,7 +356,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception ex)
 				{
-					if (p_log.IsErrorEnabled) p_log.Error(string.Format(TextTable.Rxx9ut6beS(67780), ex.Message));
+					if (p_log.IsErrorEnabled) p_log.Error(string.Format(TextTable.Get(67780), ex.Message));
 				}
 
 				try
@@ -373,12 +373,12 @@ namespace DownloadListStorage
 					}
 					catch (XmlException ex)
 					{
-						if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Rxx9ut6beS(67938), ex.Message));
+						if (p_log.IsWarningEnabled) p_log.Warning(string.Format(TextTable.Get(67938), ex.Message));
 						CompletedItems.Clear();
 					}
 					catch
 					{
-						if (p_log.IsWarningEnabled) p_log.Warning(TextTable.Rxx9ut6beS(68096));
+						if (p_log.IsWarningEnabled) p_log.Warning(TextTable.Get(68096));
 						CompletedItems.Clear();
 					}
 				}
@@ -394,7 +394,7 @@ namespace DownloadListStorage
 			m_reader.Read();
 			if (m_reader.NodeType != XmlNodeType.XmlDeclaration)
 			{
-				throw new XmlException(TextTable.Rxx9ut6beS(68178));
+				throw new XmlException(TextTable.Get(68178));
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace DownloadListStorage
 			m_reader.Read();
 			if (!m_reader.IsStartElement(name))
 			{
-				throw new XmlException(TextTable.Rxx9ut6beS(68240) + name);
+				throw new XmlException(TextTable.Get(68240) + name);
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace DownloadListStorage
 						}
 						else if (!m_reader.Name.Equals(ItemElement))
 						{
-							throw new XmlException(TextTable.Rxx9ut6beS(68310) + m_reader.Name);
+							throw new XmlException(TextTable.Get(68310) + m_reader.Name);
 						}
 						break;
 					case XmlNodeType.Comment:
@@ -442,13 +442,13 @@ namespace DownloadListStorage
 						{
 							if (!m_reader.Name.Equals(RootElement))
 							{
-								throw new XmlException(TextTable.Rxx9ut6beS(68364) + m_reader.Name);
+								throw new XmlException(TextTable.Get(68364) + m_reader.Name);
 							}
 							rootClosed = true;
 						}
 						break;
 					default:
-						throw new XmlException(TextTable.Rxx9ut6beS(68414) + m_reader.NodeType.ToString());
+						throw new XmlException(TextTable.Get(68414) + m_reader.NodeType.ToString());
 				}
 				// Lets the UI keep handling messages while a long list loads, because this runs on
 				// the UI thread; event handlers can run between reads.
@@ -457,7 +457,7 @@ namespace DownloadListStorage
 
 			if (!rootClosed)
 			{
-				throw new XmlException(TextTable.Rxx9ut6beS(68460));
+				throw new XmlException(TextTable.Get(68460));
 			}
 		}
 
@@ -506,7 +506,7 @@ namespace DownloadListStorage
 			var title = m_reader.GetAttribute(TitleAttribute);
 			// Popular entries whose lowercased title contains this marker are dropped while
 			// loading.
-			if (title.ToLower().Contains(TextTable.Rxx9ut6beS(68558)))
+			if (title.ToLower().Contains(TextTable.Get(68558)))
 			{
 				return;
 			}
@@ -533,7 +533,7 @@ namespace DownloadListStorage
 		{
 			if (string.IsNullOrEmpty(text))
 			{
-				p_log.Debug(TextTable.Rxx9ut6beS(68580));
+				p_log.Debug(TextTable.Get(68580));
 				return DateTime.Now;
 			}
 
@@ -541,18 +541,18 @@ namespace DownloadListStorage
 			var culture = System.Globalization.CultureInfo.InvariantCulture;
 			// These replacements normalise the stored date text before parsing it with the fixed
 			// DateFormat.
-			text = text.Replace(TextTable.Rxx9ut6beS(68684), TextTable.Rxx9ut6beS(68690));
-			text = text.Replace(TextTable.Rxx9ut6beS(68696), TextTable.Rxx9ut6beS(68702));
-			text = text.Replace(TextTable.Rxx9ut6beS(68708), TextTable.Rxx9ut6beS(68714));
-			text = text.Replace(TextTable.Rxx9ut6beS(68720), TextTable.Rxx9ut6beS(68726));
-			text = text.Replace(TextTable.Rxx9ut6beS(68732), TextTable.Rxx9ut6beS(68738));
+			text = text.Replace(TextTable.Get(68684), TextTable.Get(68690));
+			text = text.Replace(TextTable.Get(68696), TextTable.Get(68702));
+			text = text.Replace(TextTable.Get(68708), TextTable.Get(68714));
+			text = text.Replace(TextTable.Get(68720), TextTable.Get(68726));
+			text = text.Replace(TextTable.Get(68732), TextTable.Get(68738));
 			try
 			{
 				result = DateTime.ParseExact(text, DateFormat, culture);
 			}
 			catch (Exception ex)
 			{
-				p_log.Debug(TextTable.Rxx9ut6beS(68744) + text + TextTable.Rxx9ut6beS(68806) + ex.ToString());
+				p_log.Debug(TextTable.Get(68744) + text + TextTable.Get(68806) + ex.ToString());
 			}
 			return result;
 		}
@@ -636,11 +636,11 @@ namespace DownloadListStorage
 					case XmlNodeType.Element:
 						if (!IsKnownElement(m_reader.Name))
 						{
-							throw new XmlException(TextTable.Rxx9ut6beS(68822) + m_reader.Name);
+							throw new XmlException(TextTable.Get(68822) + m_reader.Name);
 						}
 						// Sub-items take their URL from a fixed attribute name instead of
 						// UrlAttribute, so the writer and reader must agree on that name.
-						var subItem = new DliItem(m_reader.GetAttribute(TextTable.Rxx9ut6beS(68812)));
+						var subItem = new DliItem(m_reader.GetAttribute(TextTable.Get(68812)));
 						ReadItemAttributes(subItem, true);
 						info.AddSubItem(subItem);
 						break;
@@ -656,11 +656,11 @@ namespace DownloadListStorage
 						}
 						if (m_reader.Name != VideoElement)
 						{
-							throw new XmlException(TextTable.Rxx9ut6beS(68876) + m_reader.Name);
+							throw new XmlException(TextTable.Get(68876) + m_reader.Name);
 						}
 						break;
 					default:
-						throw new XmlException(TextTable.Rxx9ut6beS(68926) + m_reader.NodeType.ToString());
+						throw new XmlException(TextTable.Get(68926) + m_reader.NodeType.ToString());
 				}
 				System.Windows.Forms.Application.DoEvents();
 			}
@@ -745,7 +745,7 @@ namespace DownloadListStorage
 					case XmlNodeType.Element:
 						if (m_reader.Name != VideoElement)
 						{
-							throw new XmlException(TextTable.Rxx9ut6beS(68972) + m_reader.Name);
+							throw new XmlException(TextTable.Get(68972) + m_reader.Name);
 						}
 						break;
 					case XmlNodeType.Comment:
@@ -756,13 +756,13 @@ namespace DownloadListStorage
 						{
 							break;
 						}
-						if (m_reader.Name == TextTable.Rxx9ut6beS(69038))
+						if (m_reader.Name == TextTable.Get(69038))
 						{
 							return;
 						}
-						throw new XmlException(TextTable.Rxx9ut6beS(69058) + m_reader.Name);
+						throw new XmlException(TextTable.Get(69058) + m_reader.Name);
 					default:
-						throw new XmlException(TextTable.Rxx9ut6beS(69124) + m_reader.NodeType.ToString());
+						throw new XmlException(TextTable.Get(69124) + m_reader.NodeType.ToString());
 				}
 			}
 		}
@@ -822,15 +822,15 @@ namespace DownloadListStorage
 			}
 			catch (Exception)
 			{
-				throw new XmlException(TextTable.Rxx9ut6beS(69170) + text);
+				throw new XmlException(TextTable.Get(69170) + text);
 			}
 		}
 
 		public void SaveList()
 		{
-			p_log.Debug(TextTable.Rxx9ut6beS(69208));
+			p_log.Debug(TextTable.Get(69208));
 			WriteToFile(false);
-			p_log.Debug(TextTable.Rxx9ut6beS(69264));
+			p_log.Debug(TextTable.Get(69264));
 		}
 
 		public void DeleteSavedFile()
@@ -841,13 +841,13 @@ namespace DownloadListStorage
 			}
 			catch (Exception)
 			{
-				if (p_log.IsErrorEnabled) p_log.Error(TextTable.Rxx9ut6beS(69322) + m_savedFilePath);
+				if (p_log.IsErrorEnabled) p_log.Error(TextTable.Get(69322) + m_savedFilePath);
 			}
 		}
 
 		public void SaveItems()
 		{
-			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Rxx9ut6beS(69374));
+			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Get(69374));
 
 			if (!Directory.Exists(m_folder))
 			{
@@ -857,7 +857,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception)
 				{
-					if (p_log.IsErrorEnabled) p_log.Error(TextTable.Rxx9ut6beS(69416) + m_folder);
+					if (p_log.IsErrorEnabled) p_log.Error(TextTable.Get(69416) + m_folder);
 					return;
 				}
 			}
@@ -888,10 +888,10 @@ namespace DownloadListStorage
 			}
 			catch (Exception ex)
 			{
-				if (p_log.IsErrorEnabled) p_log.Error(TextTable.Rxx9ut6beS(69448) + ex.Message);
+				if (p_log.IsErrorEnabled) p_log.Error(TextTable.Get(69448) + ex.Message);
 			}
 
-			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Rxx9ut6beS(69508));
+			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Get(69508));
 		}
 
 		/// <summary>
@@ -900,7 +900,7 @@ namespace DownloadListStorage
 		/// </summary>
 		public void WriteToFile(bool history = false)
 		{
-			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Rxx9ut6beS(69550));
+			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Get(69550));
 
 			if (!Directory.Exists(m_folder))
 			{
@@ -910,7 +910,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception)
 				{
-					if (p_log.IsErrorEnabled) p_log.Error(TextTable.Rxx9ut6beS(69570) + m_folder);
+					if (p_log.IsErrorEnabled) p_log.Error(TextTable.Get(69570) + m_folder);
 					return;
 				}
 			}
@@ -975,10 +975,10 @@ namespace DownloadListStorage
 			}
 			catch (Exception ex)
 			{
-				if (p_log.IsErrorEnabled) p_log.Error(TextTable.Rxx9ut6beS(69602) + ex.Message);
+				if (p_log.IsErrorEnabled) p_log.Error(TextTable.Get(69602) + ex.Message);
 			}
 
-			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Rxx9ut6beS(69662));
+			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Get(69662));
 		}
 
 		private bool WriteItem(XmlTextWriter xmlWriter, DliItem item)
@@ -990,7 +990,7 @@ namespace DownloadListStorage
 			if (item.State == DliItem.ItemState.Opening)
 			{
 				xmlWriter.WriteStartElement(VideoElement);
-				xmlWriter.WriteAttributeString(ItemTypeAttribute, TextTable.Rxx9ut6beS(69806));
+				xmlWriter.WriteAttributeString(ItemTypeAttribute, TextTable.Get(69806));
 				xmlWriter.WriteAttributeString(StateAttribute, DliItem.ItemState.Ready.ToString());
 				xmlWriter.WriteAttributeString(UrlAttribute, item.Url);
 				xmlWriter.WriteAttributeString(TitleAttribute, item.Title);
@@ -1010,7 +1010,7 @@ namespace DownloadListStorage
 			}
 
 			xmlWriter.WriteStartElement(item.IsMultiItem ? PlaylistElement : VideoElement);
-			xmlWriter.WriteAttributeString(ItemTypeAttribute, item.IsMultiItem ? TextTable.Rxx9ut6beS(69818) : TextTable.Rxx9ut6beS(69812));
+			xmlWriter.WriteAttributeString(ItemTypeAttribute, item.IsMultiItem ? TextTable.Get(69818) : TextTable.Get(69812));
 			xmlWriter.WriteAttributeString(StateAttribute, item.State.ToString());
 			xmlWriter.WriteAttributeString(UrlAttribute, item.Url);
 			xmlWriter.WriteAttributeString(TitleAttribute, item.Title);
@@ -1033,7 +1033,7 @@ namespace DownloadListStorage
 			// stored back on the item so the next save reuses it instead of writing another copy.
 			if ((string.IsNullOrEmpty(item.ImagePath) || !File.Exists(item.ImagePath)) && item.Thumbnail != null)
 			{
-				var strFileName = string.Format(TextTable.Rxx9ut6beS(69824), FileUtils.MakeSafeName(item.Title), TextTable.Rxx9ut6beS(69840));
+				var strFileName = string.Format(TextTable.Get(69824), FileUtils.MakeSafeName(item.Title), TextTable.Get(69840));
 				var strFileNameToUse = Path.Combine(m_folder, strFileName);
 				// An existing file of the same name gets an index appended instead of being
 				// overwritten, since two items can share a title.
@@ -1052,7 +1052,7 @@ namespace DownloadListStorage
 				}
 				catch (Exception e)
 				{
-					p_log.Error(TextTable.Rxx9ut6beS(69852) + e.ToString());
+					p_log.Error(TextTable.Get(69852) + e.ToString());
 				}
 			}
 			else

@@ -82,13 +82,13 @@ namespace FreeAllDownload
             ulong num2;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17086));
+                Log.Debug(StringTable.StringTable.Get(17086));
             }
             // Space is checked before any state changes, so a rejected item is neither queued nor
             // added to downloadItems.
             if (!CheckOutputFolderSpace(e, out num2))
             {
-                ShowMessageWithCaption(FormatWithTwoValues(ReplaceText(GetNotEnoughSpaceText(), StringTable.StringTable.Rxx9ut6beS(17120), StringTable.StringTable.Rxx9ut6beS(17128)), FormatFileSize(num2, false), GetPathRoot(getOutputFolder())),
+                ShowMessageWithCaption(FormatWithTwoValues(ReplaceText(GetNotEnoughSpaceText(), StringTable.StringTable.Get(17120), StringTable.StringTable.Get(17128)), FormatFileSize(num2, false), GetPathRoot(getOutputFolder())),
                     GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 CleanupOutputFiles(null);
                 return;
@@ -114,7 +114,7 @@ namespace FreeAllDownload
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17134));
+                Log.Debug(StringTable.StringTable.Get(17134));
             }
             // The parent is marked Enqueued even when it has no sub items or its info can't be
             // read.
@@ -139,7 +139,7 @@ namespace FreeAllDownload
             int num2;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17194));
+                Log.Debug(StringTable.StringTable.Get(17194));
             }
             num2 = GetVideoDownloadHelper().PauseItem(e);
             // Sub item states change only when PauseItem returns 0; any other result leaves them
@@ -155,7 +155,7 @@ namespace FreeAllDownload
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17246));
+                Log.Debug(StringTable.StringTable.Get(17246));
             }
             // An itemId of 0 means the whole item. A nonzero id pauses only the matching sub item
             // of a multi item, and the item itself is left alone even when no sub item matches.
@@ -181,7 +181,7 @@ namespace FreeAllDownload
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17312));
+                Log.Debug(StringTable.StringTable.Get(17312));
             }
             if ((e.State == DliItem.ItemState.Downloading) || (e.State == DliItem.ItemState.Processing) || (e.State == DliItem.ItemState.Enqueued))
             {
@@ -209,14 +209,14 @@ namespace FreeAllDownload
             int num;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17366));
+                Log.Debug(StringTable.StringTable.Get(17366));
             }
             // RequeueItem runs whatever ResumeItem returns; a nonzero result is only logged.
             num = GetVideoDownloadHelper().ResumeItem(e);
             RequeueItem(e);
             if (num != 0)
             {
-                Log.Debug((string)ConcatText(StringTable.StringTable.Rxx9ut6beS(17420), num));
+                Log.Debug((string)ConcatText(StringTable.StringTable.Get(17420), num));
             }
         }
 
@@ -225,7 +225,7 @@ namespace FreeAllDownload
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17470));
+                Log.Debug(StringTable.StringTable.Get(17470));
             }
             // Same rule as in UpdateDownloadState: a nonzero itemId resumes only a matching Paused
             // sub item.
@@ -251,7 +251,7 @@ namespace FreeAllDownload
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.StringTable.Rxx9ut6beS(17538));
+                Log.Debug(StringTable.StringTable.Get(17538));
             }
             if (e.Kind == DliItem.ItemKind.File)
             {

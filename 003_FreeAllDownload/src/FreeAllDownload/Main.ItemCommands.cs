@@ -14,7 +14,7 @@ namespace FreeAllDownload {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateItemsView(bool updateList = true) {
             if (Log.IsInfoEnabled) {
-                Log.Info(StringTable.StringTable.Rxx9ut6beS(13408));
+                Log.Info(StringTable.StringTable.Get(13408));
             }
 
             ReloadQueue(downloadQueue);
@@ -32,7 +32,7 @@ namespace FreeAllDownload {
             downloadView.Refresh(true);
 
             if (Log.IsInfoEnabled) {
-                Log.Info(StringTable.StringTable.Rxx9ut6beS(13442));
+                Log.Info(StringTable.StringTable.Get(13442));
             }
         }
 
@@ -102,7 +102,7 @@ namespace FreeAllDownload {
                 // A separator goes in only between entries, so a single selection gives a bare URL
                 // with nothing before or after it.
                 if (!String.IsNullOrEmpty(url)) {
-                    url = String.Concat(url, StringTable.StringTable.Rxx9ut6beS(13476));
+                    url = String.Concat(url, StringTable.StringTable.Get(13476));
                 }
 
                 url = String.Concat(url, item.Url);
@@ -123,7 +123,7 @@ namespace FreeAllDownload {
 
                 foreach (DliItem item in downloadView.SelectedItems) {
                     if (!String.IsNullOrEmpty(titles)) {
-                        titles = String.Concat(titles, StringTable.StringTable.Rxx9ut6beS(13484));
+                        titles = String.Concat(titles, StringTable.StringTable.Get(13484));
                     }
 
                     titles = String.Concat(titles, item.Title);
@@ -148,7 +148,7 @@ namespace FreeAllDownload {
 
                 foreach (DliItem item in downloadView.SelectedItems) {
                     if (!String.IsNullOrEmpty(urls)) {
-                        urls = String.Concat(urls, StringTable.StringTable.Rxx9ut6beS(13492));
+                        urls = String.Concat(urls, StringTable.StringTable.Get(13492));
                     }
 
                     urls = String.Concat(urls, item.Url);
@@ -175,7 +175,7 @@ namespace FreeAllDownload {
                 }
 
                 if (NetUtils.OpenUrlInBrowser(url) != 0) {
-                    Log.Error(String.Concat(StringTable.StringTable.Rxx9ut6beS(13500), url, StringTable.StringTable.Rxx9ut6beS(13542)));
+                    Log.Error(String.Concat(StringTable.StringTable.Get(13500), url, StringTable.StringTable.Get(13542)));
                 }
             }
         }
@@ -271,7 +271,7 @@ namespace FreeAllDownload {
             // Walks the rows from last to first, so the exported file lists the links in reverse
             // view order; each link goes through the same format string.
             for (int i = nItemCount - 1; i >= 0; i--) {
-                sbUrls.AppendFormat(StringTable.StringTable.Rxx9ut6beS(13570), downloadView.Items[i].Url);
+                sbUrls.AppendFormat(StringTable.StringTable.Get(13570), downloadView.Items[i].Url);
             }
 
             // If Write throws, the writer is not closed and the file may stay locked until the

@@ -185,10 +185,10 @@ namespace FreeAllDownload
 		{
 			Preset preset = (Preset)obj;
 			string name = preset.Name;
-			if (preset.Extension.ToLower().Contains(StringTable.StringTable.Rxx9ut6beS(13302)))
-				name = name + StringTable.StringTable.Rxx9ut6beS(13312);
+			if (preset.Extension.ToLower().Contains(StringTable.StringTable.Get(13302)))
+				name = name + StringTable.StringTable.Get(13312);
 
-			return string.Format(StringTable.StringTable.Rxx9ut6beS(13320), name, preset.Description);
+			return string.Format(StringTable.StringTable.Get(13320), name, preset.Description);
 		}
 
 		private void OnPresetMenuClick(object sender, EventArgs e)
@@ -273,7 +273,7 @@ namespace FreeAllDownload
 
 		private void AddUrlToQueue(string theUrl, bool browser = false, bool showUi = false)
 		{
-			DvsMain.Log.Debug(StringTable.StringTable.Rxx9ut6beS(13344) + theUrl);
+			DvsMain.Log.Debug(StringTable.StringTable.Get(13344) + theUrl);
 			string text = (string)ReadFileText(theUrl);
 			RememberClipboardText(text);
 			// An empty result is not queued.
@@ -282,7 +282,7 @@ namespace FreeAllDownload
 				AddUrlsToQueue(text, browser, showUi, true, false, false);
 			}
 
-			DvsMain.Log.Debug(StringTable.StringTable.Rxx9ut6beS(13380));
+			DvsMain.Log.Debug(StringTable.StringTable.Get(13380));
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace FreeAllDownload
             for (int i = 0; i < keys.Count; i++)
             {
                 string value = provider.getAsString(keys[i]);
-                string line = keys[i] + StringTable.StringTable.Rxx9ut6beS(14334) + value + StringTable.StringTable.Rxx9ut6beS(14340);
+                string line = keys[i] + StringTable.StringTable.Get(14334) + value + StringTable.StringTable.Get(14340);
                 result = result + line;
             }
 
@@ -31,7 +31,7 @@ namespace FreeAllDownload
         {
             if (DvsMain.Log.IsDebugEnabled)
             {
-                DvsMain.Log.Debug(StringTable.StringTable.Rxx9ut6beS(14346));
+                DvsMain.Log.Debug(StringTable.StringTable.Get(14346));
             }
 
             // Values read here are snapshots taken before the dialog; after OK they are compared
@@ -177,7 +177,7 @@ namespace FreeAllDownload
 
             if (DvsMain.Log.IsDebugEnabled)
             {
-                DvsMain.Log.Debug(StringTable.StringTable.Rxx9ut6beS(14390));
+                DvsMain.Log.Debug(StringTable.StringTable.Get(14390));
             }
         }
 

@@ -176,7 +176,7 @@ namespace FreeAllDownload
                 if (!isPaused && this.pauseAction != null)
                     this.pauseAction(this.currentItem, info.Id);
 
-                string question = string.Format(StringTable.StringTable.Rxx9ut6beS(39722),
+                string question = string.Format(StringTable.StringTable.Get(39722),
                     this.GetUrlIsProcessingString(), this.GetStopProcessQuestion());
 
                 // If this check holds, the item is unchecked and left as it is. Otherwise a

@@ -39,7 +39,7 @@ namespace Launcher
 			string assemblyName = ( string ) GetSimpleName ( GetAssemblyNameObject ( GetExecutingAssembly ( ) ) ) ;
 			FreeAllDownload. Main mainForm = null ;
 			Splash splash = null ;
-			string mutexName = ( string ) ConcatTwoStrings ( assemblyName , StringTable. StringTable. Rxx9ut6beS ( 43264 ) ) ;
+			string mutexName = ( string ) ConcatTwoStrings ( assemblyName , StringTable. StringTable. Get ( 43264 ) ) ;
 			bool createdNew ;
 			// createdNew is true only for the first copy to create this name. Later copies open
 			// the same mutex and take the hand-off path below.
@@ -48,7 +48,7 @@ namespace Launcher
 			{
 				try
 				{
-					Bitmap prestart = new Bitmap ( ( Stream ) GetManifestResourceStream2 ( typeof ( CommonData ). Assembly , StringTable. StringTable. Rxx9ut6beS ( 43278 ) ) ) ;
+					Bitmap prestart = new Bitmap ( ( Stream ) GetManifestResourceStream2 ( typeof ( CommonData ). Assembly , StringTable. StringTable. Get ( 43278 ) ) ) ;
 					splash = AlnoZa.Utils.Splash. ShowSplash ( assemblyName , prestart ) ;
 				}
 				catch
@@ -65,7 +65,7 @@ namespace Launcher
 						// Both checks are "not at position 0", so a link that contains either
 						// marker later on, or none, is kept; an argument that starts with either
 						// marker is dropped.
-						if ( IndexOfText ( url , StringTable. StringTable. Rxx9ut6beS ( 43368 ) ) != 0 && IndexOfText ( url , StringTable. StringTable. Rxx9ut6beS ( 43394 ) ) != 0 )
+						if ( IndexOfText ( url , StringTable. StringTable. Get ( 43368 ) ) != 0 && IndexOfText ( url , StringTable. StringTable. Get ( 43394 ) ) != 0 )
 						{
 							mainForm . m_sUrlFromTheCommandLine = url ;
 						}
@@ -86,7 +86,7 @@ namespace Launcher
 					{
 						CloseForm ( splash ) ;
 					}
-					string message = ( string ) ConcatThreeStrings ( GetSystemErrorCaption ( ) , StringTable. StringTable. Rxx9ut6beS ( 43414 ) , GetExceptionMessage ( typeLoadException ) ) ;
+					string message = ( string ) ConcatThreeStrings ( GetSystemErrorCaption ( ) , StringTable. StringTable. Get ( 43414 ) , GetExceptionMessage ( typeLoadException ) ) ;
 					ShowRetCodeForm errorForm = new ShowRetCodeForm ( AlnoZa.Utils.Programs. GetHumanName ( assemblyName ) , message , ShowRetCodeForm. Mode. SystemError ) ;
 					SetFormIcon ( errorForm , FreeAllDownload.Properties.Resources.main_icon ) ;
 					errorForm . ShowModal ( null ) ;
@@ -134,7 +134,7 @@ namespace Launcher
 				string data = "" ;
 				foreach ( string arg in args )
 				{
-					data = ( string ) ConcatThreeStrings ( data , arg , StringTable. StringTable. Rxx9ut6beS ( 43420 ) ) ;
+					data = ( string ) ConcatThreeStrings ( data , arg , StringTable. StringTable. Get ( 43420 ) ) ;
 				}
 				byte [ ] bytes = ( byte [ ] ) GetEncodedBytes ( GetDefaultEncoding ( ) , data ) ;
 

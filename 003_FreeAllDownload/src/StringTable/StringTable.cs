@@ -6,10 +6,8 @@ namespace StringTable
 	/// </summary>
 	public static class StringTable
 	{
-		public static string Rxx9ut6beS(int id) { return "s" + id; }
+		public static string Get(int id) { return "s" + id; }
 
-		public static string Get(int id) { return Rxx9ut6beS(id); }
-
-		public static string GetString(int id) { return Rxx9ut6beS(id); }
+		public static string GetString(int id) { return Get(id); }
 	}
 }
