@@ -147,11 +147,11 @@ namespace DownloadHelpers {
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void DeleteItemArtwork(object item) {
             ConversionItem conversionItem = (((DliItem) item).UserData as DliItemInfo).ConvItem;
-            if((object) conversionItem == null) {
+            if(conversionItem == null) {
                 return;
             }
             ConversionInfo conversionInfo = conversionItem.Info as ConversionInfo;
-            if((object) conversionInfo == null) {
+            if(conversionInfo == null) {
                 return;
             }
             IList<string> imagePaths = new List<string>();
@@ -186,16 +186,16 @@ namespace DownloadHelpers {
             string title = ((DliItem) item).Title;
             AlnoZa.Utils.VssHelpers.StreamDef format = (((DliItem) item).UserData as DliItemInfo).GetSelectedFormat();
             string extension;
-            if((object) format == null || (((PropsProvider) settings).getBool(((object) PreferenceKeys.ConversionNeeded).ToString()) && useDefaultExtension)) {
+            if(format == null || (((PropsProvider) settings).getBool(PreferenceKeys.ConversionNeeded.ToString()) && useDefaultExtension)) {
                 extension = (string) defaultExtension;
             } else if((format.FrameHeight != 0 && format.FrameWidth != 0) || format.VideoFormat == dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_JPEG) {
                 extension = MediaFormatHelper.fileExtensionByFormat(format.VideoFormat);
             } else {
                 extension = StringTable.StringTable.Get(58392);
             }
-            string separator = FreeAllDownload.OptionsForm.GetSeparatorChar(((PropsProvider) settings).getInt(((object) AlnoZa.AppFxApi.Defs.PN.SeparatorIndex).ToString()));
-            string name = ((PropsProvider) settings).getString(((object) AlnoZa.AppFxApi.Defs.PN.NamePrefix).ToString());
-            string[] nameParts = (string[]) SplitString(((PropsProvider) settings).getString(((object) PreferenceKeys.NameFormatOrder).ToString()), StringToChars(StringTable.StringTable.Get(58404)), StringSplitOptions.RemoveEmptyEntries);
+            string separator = FreeAllDownload.OptionsForm.GetSeparatorChar(((PropsProvider) settings).getInt(AlnoZa.AppFxApi.Defs.PN.SeparatorIndex.ToString()));
+            string name = ((PropsProvider) settings).getString(AlnoZa.AppFxApi.Defs.PN.NamePrefix.ToString());
+            string[] nameParts = (string[]) SplitString(((PropsProvider) settings).getString(PreferenceKeys.NameFormatOrder.ToString()), StringToChars(StringTable.StringTable.Get(58404)), StringSplitOptions.RemoveEmptyEntries);
             if(nameParts.Length == 0) {
                 nameParts = new string[] {
                     "0",
@@ -210,7 +210,7 @@ namespace DownloadHelpers {
                     FreeAllDownload.OptionsForm.NamePart part = (FreeAllDownload.OptionsForm.NamePart) int.Parse(namePart);
                     switch(part) {
                         case FreeAllDownload.OptionsForm.NamePart.Numbering:
-                            if(((PropsProvider) settings).getBool(((object) PreferenceKeys.EnumerateOutputFileNames).ToString())) {
+                            if(((PropsProvider) settings).getBool(PreferenceKeys.EnumerateOutputFileNames.ToString())) {
                                 int index = (((DliItem) item).UserData as DliItemInfo).IndexToAddToFileName;
                                 if(indexOffset >= 0) {
                                     index += indexOffset;
@@ -229,7 +229,7 @@ namespace DownloadHelpers {
                             }
                             break;
                         case FreeAllDownload.OptionsForm.NamePart.Title:
-                            if(((PropsProvider) settings).getBool(((object) AlnoZa.AppFxApi.Defs.PN.IncludeOriginalFileName).ToString())) {
+                            if(((PropsProvider) settings).getBool(AlnoZa.AppFxApi.Defs.PN.IncludeOriginalFileName.ToString())) {
                                 if(!IsNullOrEmptyString(title)) {
                                     if(!IsNullOrEmptyString(name)) {
                                         name = string.Concat(name, separator);
@@ -239,7 +239,7 @@ namespace DownloadHelpers {
                             }
                             break;
                         case FreeAllDownload.OptionsForm.NamePart.Author:
-                            if(((PropsProvider) settings).getBool(((object) PreferenceKeys.IncludeAuthorName).ToString())) {
+                            if(((PropsProvider) settings).getBool(PreferenceKeys.IncludeAuthorName.ToString())) {
                                 if(!IsNullOrEmptyString(((DliItem) item).User)) {
                                     if(!IsNullOrEmptyString(name)) {
                                         name = string.Concat(name, separator);
@@ -249,8 +249,8 @@ namespace DownloadHelpers {
                             }
                             break;
                         case FreeAllDownload.OptionsForm.NamePart.ResolutionStandard:
-                            if(((PropsProvider) settings).getBool(((object) PreferenceKeys.IncludeResolutionStandard).ToString())) {
-                                if((object) format != null) {
+                            if(((PropsProvider) settings).getBool(PreferenceKeys.IncludeResolutionStandard.ToString())) {
+                                if(format != null) {
                                     if(!IsNullOrEmptyString(format.GetStreamDRStandardStr())) {
                                         if(!IsNullOrEmptyString(name)) {
                                             name = string.Concat(name, separator);
@@ -261,19 +261,19 @@ namespace DownloadHelpers {
                             }
                             break;
                         case FreeAllDownload.OptionsForm.NamePart.DownloadDate:
-                            if(((PropsProvider) settings).getBool(((object) AlnoZa.AppFxApi.Defs.PN.IncludeDownloadDate).ToString())) {
+                            if(((PropsProvider) settings).getBool(AlnoZa.AppFxApi.Defs.PN.IncludeDownloadDate.ToString())) {
                                 if(!IsNullOrEmptyString(name)) {
                                     name = string.Concat(name, separator);
                                 }
                                 try {
-                                    name = string.Concat(name, DateTime.Now.ToString(((PropsProvider) settings).@get<string>(((object) PreferenceKeys.DateFormat).ToString(), FreeAllDownload.Main.DEFAULT_DATE_FORMAT)));
+                                    name = string.Concat(name, DateTime.Now.ToString(((PropsProvider) settings).@get<string>(PreferenceKeys.DateFormat.ToString(), FreeAllDownload.Main.DEFAULT_DATE_FORMAT)));
                                 } catch(Exception) {
                                     name = string.Concat(name, DateTime.Now.ToString(FreeAllDownload.Main.DEFAULT_DATE_FORMAT));
                                 }
                             }
                             break;
                         case FreeAllDownload.OptionsForm.NamePart.UploadDate:
-                            if(((PropsProvider) settings).getBool(((object) AlnoZa.AppFxApi.Defs.PN.IncludeUploadDate).ToString())) {
+                            if(((PropsProvider) settings).getBool(AlnoZa.AppFxApi.Defs.PN.IncludeUploadDate.ToString())) {
                                 if(!IsNullOrEmptyString(name)) {
                                     name = string.Concat(name, separator);
                                 }
@@ -281,9 +281,9 @@ namespace DownloadHelpers {
                                     string uploadDate = (((DliItem) item).UserData as DliItemInfo).UploadDateStr;
                                     name = string.Concat(name, uploadDate);
                                 } else {
-                                    ((PropsProvider) settings).@get<string>(((object) PreferenceKeys.DateFormat).ToString(), FreeAllDownload.Main.DEFAULT_DATE_FORMAT);
+                                    ((PropsProvider) settings).@get<string>(PreferenceKeys.DateFormat.ToString(), FreeAllDownload.Main.DEFAULT_DATE_FORMAT);
                                     try {
-                                        name = string.Concat(name, (((DliItem) item).UserData as DliItemInfo).UploadDate.ToString(((PropsProvider) settings).@get<string>(((object) PreferenceKeys.DateFormat).ToString(), FreeAllDownload.Main.DEFAULT_DATE_FORMAT)));
+                                        name = string.Concat(name, (((DliItem) item).UserData as DliItemInfo).UploadDate.ToString(((PropsProvider) settings).@get<string>(PreferenceKeys.DateFormat.ToString(), FreeAllDownload.Main.DEFAULT_DATE_FORMAT)));
                                     } catch(Exception) {
                                         name = string.Concat(name, (((DliItem) item).UserData as DliItemInfo).UploadDate.ToString(FreeAllDownload.Main.DEFAULT_DATE_FORMAT));
                                     }
@@ -301,7 +301,7 @@ namespace DownloadHelpers {
                 } catch(Exception) {
                 }
             }
-            string postfix = ((PropsProvider) settings).getString(((object) AlnoZa.AppFxApi.Defs.PN.NamePostfix).ToString());
+            string postfix = ((PropsProvider) settings).getString(AlnoZa.AppFxApi.Defs.PN.NamePostfix.ToString());
             if(!IsNullOrEmptyString(postfix)) {
                 if(!IsNullOrEmptyString(name)) {
                     name = string.Concat(name, separator);
@@ -314,11 +314,11 @@ namespace DownloadHelpers {
             if(!IsNullOrEmptyString(name) && EndsWithText(name, StringTable.StringTable.Get(59096))) {
                 name = (string) RemoveFromIndex(name, GetLength(name) - 1);
             }
-            if(((PropsProvider) settings).getBool(((object) PreferenceKeys.ConversionNeeded).ToString()) && !useDefaultExtension) {
+            if(((PropsProvider) settings).getBool(PreferenceKeys.ConversionNeeded.ToString()) && !useDefaultExtension) {
                 name = string.Concat(name, TitleSuffix);
             }
-            if(((PropsProvider) settings).getBool(((object) PreferenceKeys.LimitTitleSize).ToString())) {
-                int maxLength = ((PropsProvider) settings).getInt(((object) PreferenceKeys.MaxTitleLength).ToString()) - GetLength(extension);
+            if(((PropsProvider) settings).getBool(PreferenceKeys.LimitTitleSize.ToString())) {
+                int maxLength = ((PropsProvider) settings).getInt(PreferenceKeys.MaxTitleLength.ToString()) - GetLength(extension);
                 if(maxLength > 0 && GetLength(name) > maxLength) {
                     int titleIndex = IndexOfText(name, title);
                     if(titleIndex < 0) {
@@ -336,7 +336,7 @@ namespace DownloadHelpers {
                     }
                 }
             }
-            if(((PropsProvider) settings).getBool(((object) PreferenceKeys.ReplaceUmlauts).ToString())) {
+            if(((PropsProvider) settings).getBool(PreferenceKeys.ReplaceUmlauts.ToString())) {
                 name = FormattingFunctions.ReplaceUmlauts(name);
             }
             if(!StartsWithText(extension, StringTable.StringTable.Get(59102))) {
@@ -410,7 +410,7 @@ namespace DownloadHelpers {
                 try {
                     weight = 1f / ((DliItem) item).CheckedVideoCount;
                 } catch(Exception) {
-                    weight = (float) info.SubItems.IndexOf(subItem) / (float) ((DliItem) item).CheckedVideoCount;
+                    weight = info.SubItems.IndexOf(subItem) / (float) ((DliItem) item).CheckedVideoCount;
                 }
                 float subProgress = 0f;
                 if(subItem.State == DliItem.ItemState.Completed) {
@@ -710,7 +710,7 @@ namespace DownloadHelpers {
                     return;
                 }
                 var bestAudio = info.GetBestAudioStream();
-                audioSize = (object) bestAudio == null ? (ulong) 0 : bestAudio.Size;
+                audioSize = bestAudio == null ? 0 : bestAudio.Size;
             }
             if(presetIndex < 0 || presetIndex >= presets.Count) {
                 if(info.StreamDefs.Count > 0) {

@@ -123,7 +123,7 @@ namespace DownloadListStorage
 
 			if (p_log == null)
 			{
-				p_log = (ILogWriter)AlnoZa.AppFx.Logger.GetLogger(typeof(DownloadListStore).Name);
+				p_log = AlnoZa.AppFx.Logger.GetLogger(typeof(DownloadListStore).Name);
 			}
 
 			m_model = model;
@@ -219,7 +219,7 @@ namespace DownloadListStorage
 		{
 			if (p_log.IsInfoEnabled) p_log.Info(TextTable.Get(66652));
 
-			FileUtils.EmptyDirectory(m_folder, (IList<string>)null);
+			FileUtils.EmptyDirectory(m_folder, null);
 			m_changed = false;
 		}
 

@@ -166,7 +166,7 @@ namespace FreeAllDownload
             this.RestoreWindow();
             checkedMessageBox = new CheckedMessageBox(this);
             dontAskAgain = false;
-            checkedMessageBox.Show((string) this.GetInformationText(), ((string) this.GetUnsupportedItunesFilesMessage()).Replace(StringTable.Get(6058), StringTable.Get(6066)), (string) this.GetDontAskAgainText(), ref dontAskAgain, CheckedMessageBox.BtnsMode.SingleBtn);
+            checkedMessageBox.Show(this.GetInformationText(), ((string) this.GetUnsupportedItunesFilesMessage()).Replace(StringTable.Get(6058), StringTable.Get(6066)), this.GetDontAskAgainText(), ref dontAskAgain, CheckedMessageBox.BtnsMode.SingleBtn);
             // Stored inverted: a ticked "don't ask again" saves false, which makes the check above
             // return early next time.
             GetProvider().set(PreferenceKeys.AskAboutItunesUnsupportedFiles.ToString(), !dontAskAgain);

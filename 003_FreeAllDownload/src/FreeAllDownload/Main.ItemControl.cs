@@ -301,7 +301,7 @@ namespace FreeAllDownload {
 				lConvInfo.AttachPicture = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString());
 
 				TagsFormStateData lState = new TagsFormStateData();
-				ConversionItem lConvItem = new ConversionItem("", "", lConvInfo, (TrackSet)null, lState);
+				ConversionItem lConvItem = new ConversionItem("", "", lConvInfo, null, lState);
 				(e.UserData as LItemInfo).ConvItem = lConvItem;
 			}
 		}

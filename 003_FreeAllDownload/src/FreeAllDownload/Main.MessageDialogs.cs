@@ -42,8 +42,8 @@ namespace FreeAllDownload
             // returns true without asking, so callers treat an empty selection as confirmed.
             sMsg = String.Format(StringTable.StringTable.GetString(15768), GetConfirmMessageArg1(), GetConfirmMessageArg2());
             DialogResult dr = MessageBoxEx.Show(this, 
-                sMsg, 
-                (string)GetConfirmText(), 
+                sMsg,
+                GetConfirmText(), 
                 MessageBoxButtons.YesNo, 
                 MessageBoxIcon.Question, 
                 MessageBoxDefaultButton.Button1);
@@ -141,7 +141,7 @@ namespace FreeAllDownload
             // Adds 50 pixels to the widest text for the left margin and border; a 300.7-pixel line
             // gives a width of 350, since the cast truncates.
             msgBox.Size = new Size((int)fMaxWidth + 50, 235);
-            msgBox.Text = (string)GetInformationText();
+            msgBox.Text = GetInformationText();
             msgBox.onBtnOkClicked += new EventHandler(OnOkClicked);
             // Clicking OK opens the browser and then exits the application; the later button only
             // closes the box.

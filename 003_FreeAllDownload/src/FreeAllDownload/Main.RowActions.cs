@@ -145,7 +145,7 @@ namespace FreeAllDownload
 				{
 					// Stopping the parser needs explicit confirmation; any answer other than Yes
 					// leaves it running.
-					DialogResult dialogResult = MessageBoxEx.Show(this, StringTable.StringTable.GetString(13926), (string)this.GetInformationText(), MessageBoxButtons.YesNo);
+					DialogResult dialogResult = MessageBoxEx.Show(this, StringTable.StringTable.GetString(13926), this.GetInformationText(), MessageBoxButtons.YesNo);
 					if (dialogResult == DialogResult.Yes)
 					{
 						this.StopPlaylistParser(e.Item);
@@ -188,7 +188,7 @@ namespace FreeAllDownload
 			// still format.
 			if (itemInfo.GetBestAudioStream() != null)
 			{
-				num = (ulong)itemInfo.GetBestAudioStream().Size;
+				num = itemInfo.GetBestAudioStream().Size;
 			}
 			foreach (VssHelpers.StreamDef streamDef in itemInfo.StreamDefs)
 			{
@@ -261,7 +261,7 @@ namespace FreeAllDownload
 			{
 				return;
 			}
-			string text = (string)this.GetClipboardText();
+			string text = this.GetClipboardText();
 			this.RememberClipboardText(text);
 			this.AddUrlsToQueue(text, false, false, true, false, false);
 		}
@@ -294,7 +294,7 @@ namespace FreeAllDownload
 				return;
 			}
 			VssHelpers.StreamDef bestAudioStream = itemInfo.GetBestAudioStream();
-			ulong num = (ulong)((bestAudioStream != null) ? bestAudioStream.Size : 0L);
+			ulong num = (bestAudioStream != null) ? bestAudioStream.Size : 0L;
 			// Multi-items keep their format, so the selection is not stored for them.
 			if (dliItem.IsMultiItem)
 			{

@@ -101,7 +101,7 @@ namespace FreeAllDownload
 			// the worker calls CloseForm in CheckShowTagsForm.
 			Thread thr = new Thread(RunAnalysisThread);
 			thr.Start(convItm);
-			tagsForm = new GettingTagsForm((Form)GetMainForm());
+			tagsForm = new GettingTagsForm(GetMainForm());
 			tagsForm.ShowModal(Path.GetFileName(convItm.OutFilePath));
 		}
 
@@ -152,11 +152,11 @@ namespace FreeAllDownload
 			// result shows the not-found text. All of these are logged.
 			if (res == 1287)
 			{
-				MessageBox.Show((Form)GetMainForm(), GetTagsServiceErrorText(), GetInformationText());
+				MessageBox.Show(GetMainForm(), GetTagsServiceErrorText(), GetInformationText());
 			}
 			else if ((res != 1289) && (res != 1288))
 			{
-				MessageBox.Show((Form)GetMainForm(), GetTagsNotFoundText(), GetInformationText());
+				MessageBox.Show(GetMainForm(), GetTagsNotFoundText(), GetInformationText());
 			}
 			Log.Error("Failed to get tags for " + info.Title + ", result: " + res);
 		}

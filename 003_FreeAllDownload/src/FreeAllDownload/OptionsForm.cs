@@ -72,7 +72,7 @@ namespace FreeAllDownload
             // e.g. "Hardware_acceleration_AMD_" plus that name and ".png". A value with no enum
             // name yields just "_" before the extension.
             GpuLogoPictureBox.Image = new Bitmap(typeof (CommonData).Assembly.GetManifestResourceStream(@"Icons\Hardware_acceleration_" + vendor + 
-                                                                ((int)transcoderAvailability == 0 ? "" : "_" + Enum.GetName(typeof(SystemHelper.ETranscoderAvailability), transcoderAvailability)) 
+                                                                (transcoderAvailability == 0 ? "" : "_" + Enum.GetName(typeof(SystemHelper.ETranscoderAvailability), transcoderAvailability)) 
                                                                 + ".png"));
             
         }

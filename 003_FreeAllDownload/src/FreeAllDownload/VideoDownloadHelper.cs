@@ -343,7 +343,7 @@ namespace FreeAllDownload
             sTitle.Length = 0;
             // sTitle is reused as an output buffer of MEDIA_INFO_SIZE characters, so it is cleared
             // before each call.
-            error = dlhpr.addJob_raw(it.Url, sTitle, (uint)MEDIA_INFO_SIZE, ref urlType, ref audioId, ref videoId);
+            error = dlhpr.addJob_raw(it.Url, sTitle, MEDIA_INFO_SIZE, ref urlType, ref audioId, ref videoId);
             if (error != 0)
             {
                 log.Error("Error in AddJobByIndex: " + error);
@@ -513,7 +513,7 @@ namespace FreeAllDownload
                 {
                     log.Debug("Trying to get media info");
                     Main.WriteExtraDebugLogDBG("Calling getMediaUrlInfo_raw", task);
-                    int ret = dlhpr.getMediaUrlInfo_raw(info.Id, GetGUID(), (uint)GUID_LENGTH);
+                    int ret = dlhpr.getMediaUrlInfo_raw(info.Id, GetGUID(), GUID_LENGTH);
                     Main.WriteExtraDebugLogDBG("", task);
                     log.Debug("getMediaUrlInfo_raw returned");
                     info.LastError = VssErrCodes.ComponentErrorToInternalError((uint)ret);
@@ -1023,8 +1023,8 @@ namespace FreeAllDownload
             // to audio. Example: audio 10 MB and video 90 MB give audioPart 0.1+0.4=0.5 and
             // videoPart 0.9-0.4=0.5, so each step fills half the bar. If both sizes are zero, the
             // division yields NaN, and every progress value built from these parts is NaN too.
-            double audioPart = (double)aSize / (double)(aSize + vSize) + 0.4;
-            double videoPart = (double)vSize / (double)(aSize + vSize) - 0.4;
+            double audioPart = aSize / (double)(aSize + vSize) + 0.4;
+            double videoPart = vSize / (double)(aSize + vSize) - 0.4;
             // Once the video step has succeeded, the audio job is polled. Otherwise the video job
             // is polled.
             uint jobId = state == State.DownloadVideoSuccessful ? data.DownloadAudioId : data.DownloadVideoId;
@@ -1077,12 +1077,12 @@ namespace FreeAllDownload
                     if (hasVideoStreamOnly)
                     {
                         if (isAudioStep)
-                            currDownloadProgress = (double)currSize / (double)aSize * 100d * audioPart + videoPart * 100d;
+                            currDownloadProgress = currSize / (double)aSize * 100d * audioPart + videoPart * 100d;
                         else
-                            currDownloadProgress = (double)currSize / (double)vSize * 100d * videoPart;
+                            currDownloadProgress = currSize / (double)vSize * 100d * videoPart;
                     }
                     else
-                        currDownloadProgress = (double)currSize / (double)vSize * 100d;
+                        currDownloadProgress = currSize / (double)vSize * 100d;
 
                     if (!stop && progressEventHandler != null)
                         progressEventHandler(curTaskID, CurSubId(), new DownloadProgressData(currDownloadProgress, speed));
