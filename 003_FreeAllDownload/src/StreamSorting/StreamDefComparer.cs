@@ -1,4 +1,4 @@
-namespace rOgGvTpBALUNd6A00o
+namespace StreamSorting
 {
     using AlnoZa.dlhpr_extern;
     using AlnoZa.Utils.VssHelpers;
