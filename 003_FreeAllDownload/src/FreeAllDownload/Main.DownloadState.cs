@@ -18,7 +18,7 @@ namespace FreeAllDownload
         private bool CheckOutputFolderSpace(DliItem newItem, out ulong totalSize)
         {
             DliItemInfo node = null;
-            ulong num;
+            ulong freeSpace;
             totalSize = 0uL;
             if (newItem != null)
             {
@@ -40,12 +40,12 @@ namespace FreeAllDownload
                     {
                         continue;
                     }
-                    DliItemInfo info2;
+                    DliItemInfo itemInfo;
                     // Items whose info can't be read add nothing, so the total may be lower than
                     // the real need.
-                    if (DownloadHelper.TryGetItemInfo(item, out info2))
+                    if (DownloadHelper.TryGetItemInfo(item, out itemInfo))
                     {
-                        totalSize += info2.SelectedVideosSize;
+                        totalSize += itemInfo.SelectedVideosSize;
                     }
                 }
             }
@@ -53,23 +53,23 @@ namespace FreeAllDownload
             // when all items are checked the current output folder setting is used.
             if (node != null)
             {
-                num = FileUtils.GetFreeSpaceOnDriveEx(node.OutputFolder);
+                freeSpace = FileUtils.GetFreeSpaceOnDriveEx(node.OutputFolder);
             }
             else
             {
-                num = FileUtils.GetFreeSpaceOnDriveEx(getOutputFolder());
+                freeSpace = FileUtils.GetFreeSpaceOnDriveEx(getOutputFolder());
             }
             // A result of 0 is treated as an unreadable drive rather than a full one; the output
             // folder setting is reset to the default and the space is read again from there.
-            if (num == 0)
+            if (freeSpace == 0)
             {
                 // Fall back to the default output folder
                 GetProvider().set(Defs.PN.OutputFolder.ToString(), defaultOutputFolder);
-                num = FileUtils.GetFreeSpaceOnDriveEx(getOutputFolder());
+                freeSpace = FileUtils.GetFreeSpaceOnDriveEx(getOutputFolder());
             }
             // The check is strict, so free space exactly equal to the total counts as not enough.
             // A total of 0 (size unknown) passes whenever the drive reports any free space.
-            return num > totalSize;
+            return freeSpace > totalSize;
         }
 
         private bool IsInfoAccepted(DliItemInfo node)
@@ -77,39 +77,39 @@ namespace FreeAllDownload
             return true;
         }
 
-        private void EnqueueItem(DliItem e)
+        private void EnqueueItem(DliItem item)
         {
-            ulong num2;
+            ulong totalSize;
             if (Log.IsDebugEnabled)
             {
                 Log.Debug(StringTable.StringTable.Get(17086));
             }
             // Space is checked before any state changes, so a rejected item is neither queued nor
             // added to downloadItems.
-            if (!CheckOutputFolderSpace(e, out num2))
+            if (!CheckOutputFolderSpace(item, out totalSize))
             {
-                ShowMessageWithCaption(FormatWithTwoValues(ReplaceText(GetNotEnoughSpaceText(), StringTable.StringTable.Get(17120), StringTable.StringTable.Get(17128)), FormatFileSize(num2, false), GetPathRoot(getOutputFolder())),
+                ShowMessageWithCaption(FormatWithTwoValues(ReplaceText(GetNotEnoughSpaceText(), StringTable.StringTable.Get(17120), StringTable.StringTable.Get(17128)), FormatFileSize(totalSize, false), GetPathRoot(getOutputFolder())),
                     GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 CleanupOutputFiles(null);
                 return;
             }
             // Only items that are PreReady or Ready are queued; a Paused item is registered in its
             // paused state, and items in any other state are only added to the list.
-            if ((e.State == DliItem.ItemState.PreReady) || (e.State == DliItem.ItemState.Ready))
+            if ((item.State == DliItem.ItemState.PreReady) || (item.State == DliItem.ItemState.Ready))
             {
-                EnqueueSubItems(e);
-                QueueDownload(e, false);
+                EnqueueSubItems(item);
+                QueueDownload(item, false);
             }
-            else if (e.State == DliItem.ItemState.Paused)
+            else if (item.State == DliItem.ItemState.Paused)
             {
-                PauseItem2(e);
+                PauseItem2(item);
             }
             // Every item that passes the space check is added here, whatever its state.
-            downloadItems.Add(e);
-            ApplyDownloadProgress(e);
+            downloadItems.Add(item);
+            ApplyDownloadProgress(item);
         }
 
-        private void EnqueueSubItems(DliItem e)
+        private void EnqueueSubItems(DliItem item)
         {
             DliItemInfo node;
             if (Log.IsDebugEnabled)
@@ -118,9 +118,9 @@ namespace FreeAllDownload
             }
             // The parent is marked Enqueued even when it has no sub items or its info can't be
             // read.
-            e.State = DliItem.ItemState.Enqueued;
+            item.State = DliItem.ItemState.Enqueued;
             // Change all checked sub items state to enqueued
-            if (e.IsMultiItem && DownloadHelper.TryGetItemInfo(e, out node) && node.SubItems != null)
+            if (item.IsMultiItem && DownloadHelper.TryGetItemInfo(item, out node) && node.SubItems != null)
             {
                 foreach (DliItem child in node.CheckedSubItems)
                 {
@@ -134,23 +134,23 @@ namespace FreeAllDownload
             }
         }
 
-        private void PauseDownload(DliItem e)
+        private void PauseDownload(DliItem item)
         {
-            int num2;
+            int result;
             if (Log.IsDebugEnabled)
             {
                 Log.Debug(StringTable.StringTable.Get(17194));
             }
-            num2 = GetVideoDownloadHelper().PauseItem(e);
+            result = GetVideoDownloadHelper().PauseItem(item);
             // Sub item states change only when PauseItem returns 0; any other result leaves them
             // as they were.
-            if (num2 == 0)
+            if (result == 0)
             {
-                PauseSubItems(e);
+                PauseSubItems(item);
             }
         }
 
-        private void UpdateDownloadState(DliItem e, ulong itemId)
+        private void UpdateDownloadState(DliItem item, ulong itemId)
         {
             DliItemInfo node;
             if (Log.IsDebugEnabled)
@@ -159,7 +159,7 @@ namespace FreeAllDownload
             }
             // An itemId of 0 means the whole item. A nonzero id pauses only the matching sub item
             // of a multi item, and the item itself is left alone even when no sub item matches.
-            if ((itemId > 0) && DownloadHelper.TryGetItemInfo(e, out node) && e.IsMultiItem)
+            if ((itemId > 0) && DownloadHelper.TryGetItemInfo(item, out node) && item.IsMultiItem)
             {
                 DliItem subItem;
                 if (DownloadHelper.TryFindItemById(itemId, node.SubItems, out subItem) && (subItem.State == DliItem.ItemState.Downloading))
@@ -169,58 +169,58 @@ namespace FreeAllDownload
                 }
                 return;
             }
-            if (e.State == DliItem.ItemState.Downloading)
+            if (item.State == DliItem.ItemState.Downloading)
             {
-                e.State = DliItem.ItemState.Paused;
-                PauseDownload(e);
+                item.State = DliItem.ItemState.Paused;
+                PauseDownload(item);
             }
         }
 
-        private void PauseSubItems(DliItem e)
+        private void PauseSubItems(DliItem item)
         {
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
                 Log.Debug(StringTable.StringTable.Get(17312));
             }
-            if ((e.State == DliItem.ItemState.Downloading) || (e.State == DliItem.ItemState.Processing) || (e.State == DliItem.ItemState.Enqueued))
+            if ((item.State == DliItem.ItemState.Downloading) || (item.State == DliItem.ItemState.Processing) || (item.State == DliItem.ItemState.Enqueued))
             {
-                e.State = DliItem.ItemState.Paused;
+                item.State = DliItem.ItemState.Paused;
             }
-            if ((e.Kind != DliItem.ItemKind.File) && DownloadHelper.TryGetItemInfo(e, out node) && (node.SubItems != null))
+            if ((item.Kind != DliItem.ItemKind.File) && DownloadHelper.TryGetItemInfo(item, out node) && (node.SubItems != null))
             {
-                foreach (DliItem node2 in node.CheckedSubItems)
+                foreach (DliItem child in node.CheckedSubItems)
                 {
-                    if (node2.State == DliItem.ItemState.Downloading)
+                    if (child.State == DliItem.ItemState.Downloading)
                     {
-                        node2.State = DliItem.ItemState.Paused;
+                        child.State = DliItem.ItemState.Paused;
                     }
-                    else if (node2.State == DliItem.ItemState.Enqueued)
+                    else if (child.State == DliItem.ItemState.Enqueued)
                     {
                         // Set actual state to Ready if item was still queued
-                        node2.State = DliItem.ItemState.Ready;
+                        child.State = DliItem.ItemState.Ready;
                     }
                 }
             }
         }
 
-        private void ResumeDownload(DliItem e)
+        private void ResumeDownload(DliItem item)
         {
-            int num;
+            int result;
             if (Log.IsDebugEnabled)
             {
                 Log.Debug(StringTable.StringTable.Get(17366));
             }
             // RequeueItem runs whatever ResumeItem returns; a nonzero result is only logged.
-            num = GetVideoDownloadHelper().ResumeItem(e);
-            RequeueItem(e);
-            if (num != 0)
+            result = GetVideoDownloadHelper().ResumeItem(item);
+            RequeueItem(item);
+            if (result != 0)
             {
-                Log.Debug((string)ConcatText(StringTable.StringTable.Get(17420), num));
+                Log.Debug((string)ConcatText(StringTable.StringTable.Get(17420), result));
             }
         }
 
-        private void ResumeDownloadState(DliItem e, ulong itemId)
+        private void ResumeDownloadState(DliItem item, ulong itemId)
         {
             DliItemInfo node;
             if (Log.IsDebugEnabled)
@@ -229,7 +229,7 @@ namespace FreeAllDownload
             }
             // Same rule as in UpdateDownloadState: a nonzero itemId resumes only a matching Paused
             // sub item.
-            if ((itemId > 0) && DownloadHelper.TryGetItemInfo(e, out node) && e.IsMultiItem)
+            if ((itemId > 0) && DownloadHelper.TryGetItemInfo(item, out node) && item.IsMultiItem)
             {
                 DliItem subItem;
                 if (DownloadHelper.TryFindItemById(itemId, node.SubItems, out subItem) && (subItem.State == DliItem.ItemState.Paused))
@@ -239,47 +239,47 @@ namespace FreeAllDownload
                 }
                 return;
             }
-            if (e.State == DliItem.ItemState.Paused)
+            if (item.State == DliItem.ItemState.Paused)
             {
-                e.State = DliItem.ItemState.Downloading;
-                ResumeDownload(e);
+                item.State = DliItem.ItemState.Downloading;
+                ResumeDownload(item);
             }
         }
 
-        private void RequeueItem(DliItem e)
+        private void RequeueItem(DliItem item)
         {
             DliItemInfo node;
             if (Log.IsDebugEnabled)
             {
                 Log.Debug(StringTable.StringTable.Get(17538));
             }
-            if (e.Kind == DliItem.ItemKind.File)
+            if (item.Kind == DliItem.ItemKind.File)
             {
-                if (e.State == DliItem.ItemState.Paused)
+                if (item.State == DliItem.ItemState.Paused)
                 {
-                    e.State = DliItem.ItemState.Downloading;
+                    item.State = DliItem.ItemState.Downloading;
                 }
-                else if (e.State == DliItem.ItemState.Ready)
+                else if (item.State == DliItem.ItemState.Ready)
                 {
-                    e.State = DliItem.ItemState.Enqueued;
+                    item.State = DliItem.ItemState.Enqueued;
                 }
                 return;
             }
             // A container item is always set to Processing, whatever its previous state.
-            e.State = DliItem.ItemState.Processing;
-            if (DownloadHelper.TryGetItemInfo(e, out node) && (node.SubItems != null))
+            item.State = DliItem.ItemState.Processing;
+            if (DownloadHelper.TryGetItemInfo(item, out node) && (node.SubItems != null))
             {
-                foreach (DliItem node2 in node.CheckedSubItems)
+                foreach (DliItem child in node.CheckedSubItems)
                 {
                     // Sub items paused mid-download go back to Downloading, and those that never
                     // started go to Enqueued, matching the states PauseSubItems set.
-                    if (node2.State == DliItem.ItemState.Paused)
+                    if (child.State == DliItem.ItemState.Paused)
                     {
-                        node2.State = DliItem.ItemState.Downloading;
+                        child.State = DliItem.ItemState.Downloading;
                     }
-                    else if (node2.State == DliItem.ItemState.Ready)
+                    else if (child.State == DliItem.ItemState.Ready)
                     {
-                        node2.State = DliItem.ItemState.Enqueued;
+                        child.State = DliItem.ItemState.Enqueued;
                     }
                 }
             }
