@@ -29,7 +29,7 @@ namespace FreeAllDownload
         private void ProcessDownloadedItem(ulong id)
         {
             DliItem item;
-            bool flag;
+            bool allFinished;
 
             Log.Debug(StringTable.Get(5646));
             this.m_bShowOfferScreen = true;
@@ -46,13 +46,13 @@ namespace FreeAllDownload
             Log.Debug(string.Concat(StringTable.Get(5804), GetProvider().getBool(Defs.PN.CreateITunesPlaylist.ToString())));
             // Each finished download re-checks the whole list; the iTunes playlist is started only
             // by the call that sees every item ended.
-            flag = this.AreAllItemsFinished();
-            Log.Debug(string.Concat(StringTable.Get(5884), flag.ToString()));
-            if (iTunesHelper.IsITtunesInstalled && GetProvider().getBool(Defs.PN.CreateITunesPlaylist.ToString()) && flag)
+            allFinished = this.AreAllItemsFinished();
+            Log.Debug(string.Concat(StringTable.Get(5884), allFinished.ToString()));
+            if (iTunesHelper.IsITtunesInstalled && GetProvider().getBool(Defs.PN.CreateITunesPlaylist.ToString()) && allFinished)
             {
                 this.StartItunesPlaylistCreation();
             }
-            if (!flag)
+            if (!allFinished)
             {
                 return;
             }
@@ -104,20 +104,20 @@ namespace FreeAllDownload
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AddTrackToPlaylist(DliItem e)
+        private void AddTrackToPlaylist(DliItem item)
         {
             DliItemInfo info;
             // Sub-items may be incomplete or lack info, and the file may have been removed since
             // downloading; any of these simply leaves the track out.
-            if (e == null)
+            if (item == null)
             {
                 return;
             }
-            if (e.State != DliItem.ItemState.Completed)
+            if (item.State != DliItem.ItemState.Completed)
             {
                 return;
             }
-            info = e.UserData as DliItemInfo;
+            info = item.UserData as DliItemInfo;
             if (info == null)
             {
                 return;
@@ -138,7 +138,7 @@ namespace FreeAllDownload
         private void StartItunesPlaylistCreation()
         {
             IList<string> fileNames;
-            bool flag;
+            bool hasUnsupportedFiles;
             Thread thread;
             CheckedMessageBox checkedMessageBox;
             bool dontAskAgain;
@@ -148,12 +148,12 @@ namespace FreeAllDownload
                 Log.Debug(StringTable.Get(5968));
             }
             fileNames = new List<string>();
-            flag = this.CollectCompletedFiles(fileNames);
+            hasUnsupportedFiles = this.CollectCompletedFiles(fileNames);
             // The worker is started before the warning dialog, so playlist creation runs while the
             // user reads the message.
             thread = new Thread(new ParameterizedThreadStart(this.CreateItunesPlaylistWorker));
             StartThread(thread, fileNames);
-            if (!flag)
+            if (!hasUnsupportedFiles)
             {
                 return;
             }
@@ -182,18 +182,18 @@ namespace FreeAllDownload
             Log.Debug(StringTable.Get(6072));
             try
             {
-                IList<string> t = state as IList<string>;
+                IList<string> fileNames = state as IList<string>;
                 StringBuilder sb = new StringBuilder(StringTable.Get(6146));
                 AppendFormatted(sb, StringTable.Get(6168), DateTime.Now.ToShortDateString());
                 // A null or empty file list skips iTunes entirely, so no empty playlist is
                 // created.
-                if ((t != null) && (t.Count > 0))
+                if ((fileNames != null) && (fileNames.Count > 0))
                 {
                     // Playlist creation is serialized on lockObject, so two batches finishing
                     // close together do not write to iTunes at once.
                     lock (this.lockObject)
                     {
-                        VideoFunctions.CreateITunesPlaylist(t, sb.ToString());
+                        VideoFunctions.CreateITunesPlaylist(fileNames, sb.ToString());
                     }
                 }
             }
@@ -214,7 +214,7 @@ namespace FreeAllDownload
         {
             // True once any collected item had a file with an extension iTunes does not take;
             // collection still continues past it.
-            bool flag = false;
+            bool hasUnsupportedFiles = false;
             DliItemInfo userData;
             foreach (DliItem current in this.downloadView.Items)
             {
@@ -226,61 +226,61 @@ namespace FreeAllDownload
                     userData = current.UserData as DliItemInfo;
                     if (!current.IsMultiItem)
                     {
-                        flag = this.CollectFile(current, fileNames) ? true : flag;
+                        hasUnsupportedFiles = this.CollectFile(current, fileNames) ? true : hasUnsupportedFiles;
                     }
                     else
                     {
                         foreach (DliItem item in userData.CheckedSubItems)
                         {
-                            flag = this.CollectFile(item, fileNames) ? true : flag;
+                            hasUnsupportedFiles = this.CollectFile(item, fileNames) ? true : hasUnsupportedFiles;
                         }
                     }
                 }
             }
-            return flag;
+            return hasUnsupportedFiles;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool CollectFile(DliItem current, IList<string> fileNames)
         {
-            bool flag = false;
+            bool isUnsupported = false;
             DliItemInfo userData = current.UserData as DliItemInfo;
             // A sub-item without item info has no file to collect.
             if (userData == null)
             {
-                return flag;
+                return isUnsupported;
             }
             // The converted file is preferred when it exists on disk; otherwise the downloaded
             // file name is used even if that file is missing.
-            string item = File.Exists(userData.OutputFileNameAfterConversion) ? userData.OutputFileNameAfterConversion : userData.OutputFileNameAfterDownloading;
+            string filePath = File.Exists(userData.OutputFileNameAfterConversion) ? userData.OutputFileNameAfterConversion : userData.OutputFileNameAfterDownloading;
             if ((current.Kind == DliItem.ItemKind.OneLinkOneVideo) && (current.State == DliItem.ItemState.Completed))
             {
                 // Only .mp3, .mp4 and .m4a are passed on, compared case-insensitively, so
                 // "Song.MP3" is accepted and "clip.flv" marks the item as unsupported.
-                if ((String.Compare(Path.GetExtension(item), ".mp3", true) == 0) || (String.Compare(Path.GetExtension(item), ".mp4", true) == 0) || (String.Compare(Path.GetExtension(item), ".m4a", true) == 0))
+                if ((String.Compare(Path.GetExtension(filePath), ".mp3", true) == 0) || (String.Compare(Path.GetExtension(filePath), ".mp4", true) == 0) || (String.Compare(Path.GetExtension(filePath), ".m4a", true) == 0))
                 {
-                    fileNames.Add(item);
+                    fileNames.Add(filePath);
                 }
                 else
                 {
-                    flag = true;
+                    isUnsupported = true;
                 }
             }
-            return flag;
+            return isUnsupported;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AreAllItemsFinished()
         {
             // Starts true so an empty download list counts as all finished.
-            bool flag = true;
+            bool allFinished = true;
             foreach (DliItem item in this.downloadView.Items)
             {
                 Log.Debug(string.Concat(StringTable.Get(6384), item.Url, StringTable.Get(6394), item.State.ToString()));
                 // Uses &= without stopping early so every item's state is still logged.
-                flag &= (item.State == DliItem.ItemState.Cancelled) || (item.State == DliItem.ItemState.Completed) || (item.State == DliItem.ItemState.Failed);
+                allFinished &= (item.State == DliItem.ItemState.Cancelled) || (item.State == DliItem.ItemState.Completed) || (item.State == DliItem.ItemState.Failed);
             }
-            return flag;
+            return allFinished;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
