@@ -177,65 +177,65 @@ namespace FreeAllDownload
 
 		private void OpenSupportLink(object sender, EventArgs e)
 		{
-			string text;
-			string text2;
-			string text3;
-			string text4;
+			string urlCultureName;
+			string rootUrl;
+			string pageUrl;
+			string cultureName;
 			// The culture name is read twice: one copy is compared against the table, and the
 			// other is the default that goes into the URL.
-			text = Thread.CurrentThread.CurrentUICulture.Name;
-			text4 = Thread.CurrentThread.CurrentUICulture.Name;
-			if (text4 != null)
+			urlCultureName = Thread.CurrentThread.CurrentUICulture.Name;
+			cultureName = Thread.CurrentThread.CurrentUICulture.Name;
+			if (cultureName != null)
 			{
 				// Three culture names share one substitute name in the URL. Every other culture,
 				// and a null name, goes into the URL unchanged.
-				if (StringTable.Get(22050).Equals(text4) || StringTable.Get(22064).Equals(text4) || StringTable.Get(22078).Equals(text4))
+				if (StringTable.Get(22050).Equals(cultureName) || StringTable.Get(22064).Equals(cultureName) || StringTable.Get(22078).Equals(cultureName))
 				{
-					text = StringTable.Get(22092);
+					urlCultureName = StringTable.Get(22092);
 				}
 			}
-			text2 = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.CompanyWwwRootUrlLangTemplate, text, false, 0);
+			rootUrl = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.CompanyWwwRootUrlLangTemplate, urlCultureName, false, 0);
 			// The page path is appended below, so a separator is added first if the formatted root
 			// lacks one.
-			if (!text2.EndsWith(StringTable.Get(22106)))
+			if (!rootUrl.EndsWith(StringTable.Get(22106)))
 			{
-				text2 = text2 + StringTable.Get(22112);
+				rootUrl = rootUrl + StringTable.Get(22112);
 			}
-			text3 = text2 + StringTable.Get(22118);
+			pageUrl = rootUrl + StringTable.Get(22118);
 			// A nonzero result means the browser could not be opened. It is only logged, and the
 			// user sees no message.
-			if (NetUtils.OpenUrlInBrowser(text3) != 0)
+			if (NetUtils.OpenUrlInBrowser(pageUrl) != 0)
 			{
-				DvsMain.Log.Error(StringTable.Get(22136) + text3 + StringTable.Get(22178));
+				DvsMain.Log.Error(StringTable.Get(22136) + pageUrl + StringTable.Get(22178));
 			}
 		}
 
 		private void OpenHelpLink(object sender, EventArgs e)
 		{
-			string text;
-			string text2;
-			string text3;
-			string text4;
+			string urlCultureName;
+			string rootUrl;
+			string pageUrl;
+			string cultureName;
 			// Same culture mapping and URL building as the support link, but it uses a different
 			// page path and log text.
-			text = Thread.CurrentThread.CurrentUICulture.Name;
-			text4 = Thread.CurrentThread.CurrentUICulture.Name;
-			if (text4 != null)
+			urlCultureName = Thread.CurrentThread.CurrentUICulture.Name;
+			cultureName = Thread.CurrentThread.CurrentUICulture.Name;
+			if (cultureName != null)
 			{
-				if (StringTable.Get(22206).Equals(text4) || StringTable.Get(22220).Equals(text4) || StringTable.Get(22234).Equals(text4))
+				if (StringTable.Get(22206).Equals(cultureName) || StringTable.Get(22220).Equals(cultureName) || StringTable.Get(22234).Equals(cultureName))
 				{
-					text = StringTable.Get(22248);
+					urlCultureName = StringTable.Get(22248);
 				}
 			}
-			text2 = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.CompanyWwwRootUrlLangTemplate, text, false, 0);
-			if (!text2.EndsWith(StringTable.Get(22262)))
+			rootUrl = LocaleUtils.FormatDvsStringWithCultureName(DvsUrls.CompanyWwwRootUrlLangTemplate, urlCultureName, false, 0);
+			if (!rootUrl.EndsWith(StringTable.Get(22262)))
 			{
-				text2 = text2 + StringTable.Get(22268);
+				rootUrl = rootUrl + StringTable.Get(22268);
 			}
-			text3 = text2 + StringTable.Get(22274);
-			if (NetUtils.OpenUrlInBrowser(text3) != 0)
+			pageUrl = rootUrl + StringTable.Get(22274);
+			if (NetUtils.OpenUrlInBrowser(pageUrl) != 0)
 			{
-				DvsMain.Log.Error(StringTable.Get(22350) + text3 + StringTable.Get(22392));
+				DvsMain.Log.Error(StringTable.Get(22350) + pageUrl + StringTable.Get(22392));
 			}
 		}
 
