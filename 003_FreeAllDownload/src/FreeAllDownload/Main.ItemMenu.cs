@@ -181,9 +181,9 @@ namespace FreeAllDownload
 				presetsMenuItem.Enabled = false;
 		}
 
-		private static string BuildPresetLabel(object obj)
+		private static string BuildPresetLabel(object value)
 		{
-			Preset preset = (Preset)obj;
+			Preset preset = (Preset)value;
 			string name = preset.Name;
 			if (preset.Extension.ToLower().Contains(StringTable.StringTable.Get(13302)))
 				name = name + StringTable.StringTable.Get(13312);
@@ -199,8 +199,8 @@ namespace FreeAllDownload
 			{
 				// The preset travels as its position in presets2.Presets, so a preset no longer in
 				// that list gives -1 and AssignPresetToItems does nothing.
-				int num = presets2.Presets.IndexOf(preset);
-				AssignPresetToItems(downloadView.SelectedItems, num);
+				int presetIndex = presets2.Presets.IndexOf(preset);
+				AssignPresetToItems(downloadView.SelectedItems, presetIndex);
 			}
 		}
 

@@ -82,12 +82,12 @@ namespace FreeAllDownload
 					// The menu is shown only when at least one stream has a known video format; if
 					// all are unknown the entries could not be told apart, so the view is just
 					// reactivated instead.
-					bool flag = dliItemInfo.StreamDefs[0].VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_UNKNOWN;
+					bool allFormatsUnknown = dliItemInfo.StreamDefs[0].VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_UNKNOWN;
 					foreach (VssHelpers.StreamDef streamDef in dliItemInfo.StreamDefs)
 					{
-						flag &= (streamDef.VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_UNKNOWN);
+						allFormatsUnknown &= (streamDef.VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_UNKNOWN);
 					}
-					if (!flag)
+					if (!allFormatsUnknown)
 					{
 						this.ShowItemContextMenu(e.Item);
 						return;
@@ -183,21 +183,21 @@ namespace FreeAllDownload
 			// the click handler reads back.
 			this.contextMenu.Items.Clear();
 			this.contextMenu.Tag = itemInfo;
-			ulong num = 0UL;
+			ulong audioSize = 0UL;
 			// Audio size defaults to zero when there is no best audio stream, so stream labels
 			// still format.
 			if (itemInfo.GetBestAudioStream() != null)
 			{
-				num = itemInfo.GetBestAudioStream().Size;
+				audioSize = itemInfo.GetBestAudioStream().Size;
 			}
 			foreach (VssHelpers.StreamDef streamDef in itemInfo.StreamDefs)
 			{
 				// Only the stream equal to the currently selected format gets a check mark.
-				bool flag = streamDef.Equals(itemInfo.GetSelectedFormat());
-				ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(VssHelpers.StreamDefToLongString(streamDef, num));
+				bool isSelected = streamDef.Equals(itemInfo.GetSelectedFormat());
+				ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(VssHelpers.StreamDefToLongString(streamDef, audioSize));
 				toolStripMenuItem.Click += this.OnStreamMenuItemClick;
 				toolStripMenuItem.Tag = streamDef;
-				toolStripMenuItem.Checked = flag;
+				toolStripMenuItem.Checked = isSelected;
 				this.contextMenu.Items.Add(toolStripMenuItem);
 			}
 			this.contextMenu.Items.Add(new ToolStripSeparator());
@@ -294,7 +294,7 @@ namespace FreeAllDownload
 				return;
 			}
 			VssHelpers.StreamDef bestAudioStream = itemInfo.GetBestAudioStream();
-			ulong num = (bestAudioStream != null) ? bestAudioStream.Size : 0L;
+			ulong audioSize = (bestAudioStream != null) ? bestAudioStream.Size : 0L;
 			// Multi-items keep their format, so the selection is not stored for them.
 			if (dliItem.IsMultiItem)
 			{
@@ -303,8 +303,8 @@ namespace FreeAllDownload
 			// The id must be stored before the label and size are recomputed, since both read the
 			// selected format.
 			itemInfo.SelectedItemFileId = streamId;
-			dliItem.SelectedFormat = VssHelpers.StreamDefToLongString(itemInfo.GetSelectedFormat(), num);
-			dliItem.EstimatedSize = VssHelpers.GetStreamSizeStr(itemInfo.GetSelectedFormat(), num);
+			dliItem.SelectedFormat = VssHelpers.StreamDefToLongString(itemInfo.GetSelectedFormat(), audioSize);
+			dliItem.EstimatedSize = VssHelpers.GetStreamSizeStr(itemInfo.GetSelectedFormat(), audioSize);
 			if (DvsMain.Log.IsDebugEnabled)
 			{
 				DvsMain.Log.Debug(StringTable.StringTable.GetString(14244));
