@@ -21,14 +21,14 @@ namespace FreeAllDownload
         // Processing of adding items to list to detect/parse
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ProcessPlaylistUrls(DliItem e, IList<string> urls, Image m)
+        private void ProcessPlaylistUrls(DliItem playlistItem, IList<string> urls, Image thumbnail)
         {
             // Expands a playlist item into one checked video sub-item per url, all sharing the
             // playlist's output folder, then starts background detection. Each url entry is split
             // on '^' into id or url, title, duration in seconds and thumbnail, and every field
             // after the first is optional.
             DliItemInfo item;
-            if (!DownloadHelpers.DownloadHelper.TryGetItemInfo(e, out item))
+            if (!DownloadHelpers.DownloadHelper.TryGetItemInfo(playlistItem, out item))
             { return; };
 
             //get quality
@@ -36,7 +36,7 @@ namespace FreeAllDownload
             item.DefaultFormatForPlaylist = quality;
 
             //set playlist output folder
-            string playlistFolderName = FileUtils.MakeSafeName(e.Title);
+            string playlistFolderName = FileUtils.MakeSafeName(playlistItem.Title);
             // A trailing word "Playlist" is removed as a unit, so a title "Best Hits Playlist"
             // becomes "Best Hits " and other titles keep their letters.
             if (playlistFolderName.EndsWith("Playlist"))
@@ -48,8 +48,8 @@ namespace FreeAllDownload
                ? Path.Combine(GetProvider().getString(Defs.PN.OutputFolder.ToString()), playlistFolderName)
                : GetProvider().getString(Defs.PN.OutputFolder.ToString());
 
-            AssignConversionTags(e);
-            DliItemInfo playItemInfo = (DliItemInfo)e.UserData;
+            AssignConversionTags(playlistItem);
+            DliItemInfo playItemInfo = (DliItemInfo)playlistItem.UserData;
 
             for (int i = 0, n = urls.Count; i < n; i++)
             {
@@ -111,16 +111,16 @@ namespace FreeAllDownload
             // The counts and total duration are read after the loop so that they include every
             // sub-item added; the total comes from SelectedVideosDuration, which here is every
             // sub-item because all are checked.
-            e.VideoCount = item.SubItems == null ? 0 : item.SubItems.Count;
-            e.CheckedVideoCount = e.VideoCount;
-            e.Duration = (int)item.SelectedVideosDuration;
+            playlistItem.VideoCount = item.SubItems == null ? 0 : item.SubItems.Count;
+            playlistItem.CheckedVideoCount = playlistItem.VideoCount;
+            playlistItem.Duration = (int)item.SelectedVideosDuration;
 
-            ((DliItemInfo)e.UserData).ItemsReadyToDownload = false;
+            ((DliItemInfo)playlistItem.UserData).ItemsReadyToDownload = false;
             {
                 // The detection thread takes pendingState and walks a copy of the sub-items, so
                 // this method returns without waiting for it.
                 var thread = new Thread(new ParameterizedThreadStart(RunDetectionThread));
-                thread.Start(e);
+                thread.Start(playlistItem);
                 //For fast testing
                 if (GetProvider().get<int>(Main.PreferenceKeys.EnableTestLogs.ToString(), 0) == 1 && CommandLineHelper.Fast)
                 {
@@ -133,17 +133,17 @@ namespace FreeAllDownload
                         {
                             // A failure while removing the item is still logged, with the result
                             // marked as unsuccessful, and is not rethrown.
-                            RemoveItems(new List<DliItem>() { e });
-                            WriteTestLog(e, se, true);
+                            RemoveItems(new List<DliItem>() { playlistItem });
+                            WriteTestLog(playlistItem, se, true);
                         }
                         catch (Exception)
                         {
-                            WriteTestLog(e, se, false);
+                            WriteTestLog(playlistItem, se, false);
                         }
                     }
                     else
                     {
-                        WriteTestLog(e, se, true);
+                        WriteTestLog(playlistItem, se, true);
                     }
                     if (!HasActiveItems() && CommandLineHelper.Exit)
                         Application.Exit();
@@ -162,13 +162,13 @@ namespace FreeAllDownload
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void RunDetectionThread(object e)
+        private void RunDetectionThread(object state)
         {
             Log.Debug(StringTable.StringTable.GetString(12854));
             // Holding pendingState makes concurrent detection threads run one at a time.
             lock (this.pendingState)
             {
-                DliItem ip = e as DliItem;
+                DliItem ip = state as DliItem;
                 if (ip != null)
                 {
                     DliItemInfo itemInfo = ip.UserData as DliItemInfo;
@@ -272,7 +272,7 @@ namespace FreeAllDownload
         /// failed, otherwise Cancelled.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void UpdateItemState(DliItem e)
+        private void UpdateItemState(DliItem dliItem)
         {
             if (Log.IsDebugEnabled)
             {
@@ -280,12 +280,12 @@ namespace FreeAllDownload
             }
             DliItemInfo item;
 
-            if (!DownloadHelpers.DownloadHelper.TryGetItemInfo(e, out item))
+            if (!DownloadHelpers.DownloadHelper.TryGetItemInfo(dliItem, out item))
             {
                 return;
             }
 
-            if (e.IsMultiItem)
+            if (dliItem.IsMultiItem)
             {
                 string str = "";
                 bool hasCompleted = false, hasFailed = false;
@@ -318,12 +318,12 @@ namespace FreeAllDownload
                 {
                     // The failure status is shown only when nothing completed; a partly completed
                     // item does not show it.
-                    e.Status = str;
+                    dliItem.Status = str;
                 }
-                e.State = hasCompleted ? DliItem.ItemState.Completed : hasFailed ? DliItem.ItemState.Failed : DliItem.ItemState.Cancelled;
+                dliItem.State = hasCompleted ? DliItem.ItemState.Completed : hasFailed ? DliItem.ItemState.Failed : DliItem.ItemState.Cancelled;
                 if (hasCompleted)
                 {
-                    RefreshItem(e);
+                    RefreshItem(dliItem);
                 }
             }
 
@@ -339,47 +339,47 @@ namespace FreeAllDownload
         /// unless only the size is being updated.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void SetItemProgress(DliItem e, float fProgress, bool bUpdateSizeOnly = false)
+        private void SetItemProgress(DliItem item, float fProgress, bool bUpdateSizeOnly = false)
         {
-            if (e.State == DliItem.ItemState.Downloading)
+            if (item.State == DliItem.ItemState.Downloading)
             {
-                e.Progress = fProgress > 1f ? fProgress : 1f;
+                item.Progress = fProgress > 1f ? fProgress : 1f;
                 return;
             }
-            if (e.State == DliItem.ItemState.Converting)
+            if (item.State == DliItem.ItemState.Converting)
             {
-                e.Progress = fProgress > 1f ? fProgress : 1f;
+                item.Progress = fProgress > 1f ? fProgress : 1f;
                 return;
             }
-            if (e.State == DliItem.ItemState.Processing)
+            if (item.State == DliItem.ItemState.Processing)
             {
-                e.Progress = fProgress > 1f ? fProgress : 1f;
+                item.Progress = fProgress > 1f ? fProgress : 1f;
                 return;
             }
-            if (e.IsMultiItem)
+            if (item.IsMultiItem)
             {
-                if (e.State == DliItem.ItemState.Opening && !bUpdateSizeOnly)
+                if (item.State == DliItem.ItemState.Opening && !bUpdateSizeOnly)
                 {
-                    e.Progress = fProgress > 1f ? fProgress : 1f;
+                    item.Progress = fProgress > 1f ? fProgress : 1f;
                 }
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ApplyDownloadProgress(DliItem e)
+        private void ApplyDownloadProgress(DliItem item)
         {
             float fProgress = 0;
 
-            if (!e.IsMultiItem)
+            if (!item.IsMultiItem)
             {
                 return;
             };
 
             // The value is clamped at 0 for progress but shown unclamped in the status text, so -2
             // gives a progress of 0 and a status of "-2MB".
-            fProgress = GetNativeScaleFactor(e, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
-            e.Progress = fProgress > 0f ? fProgress : 0f;
-            e.Status = string.Format("{0}MB", fProgress);
+            fProgress = GetNativeScaleFactor(item, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
+            item.Progress = fProgress > 0f ? fProgress : 0f;
+            item.Status = string.Format("{0}MB", fProgress);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -428,7 +428,7 @@ namespace FreeAllDownload
         /// ends the check with false, even if later items would match.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private bool AnySelectedItemMatchesPreset(Preset e)
+        private bool AnySelectedItemMatchesPreset(Preset preset)
         {
             DliItemInfo item;
 
@@ -445,14 +445,14 @@ namespace FreeAllDownload
                         foreach (DliItem id in item.SubItems)
                         {
                             DliItemInfo subItemInfo;
-                            if (DownloadHelpers.DownloadHelper.TryGetItemInfo(id, out subItemInfo) && IsPresetCompatible(e, subItemInfo))
+                            if (DownloadHelpers.DownloadHelper.TryGetItemInfo(id, out subItemInfo) && IsPresetCompatible(preset, subItemInfo))
                             {
                                 return true;
                             }
                         }
                         continue;
                     }
-                    if (IsPresetCompatible(e, item))
+                    if (IsPresetCompatible(preset, item))
                     {
                         return true;
                     }

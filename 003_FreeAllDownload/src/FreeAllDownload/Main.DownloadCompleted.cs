@@ -25,26 +25,26 @@ namespace FreeAllDownload
         /// history exactly once per call, so calling this twice for the same item duplicates the
         /// history entry.
         /// </summary>
-        private void ProcessDliItem(DliItem e)
+        private void ProcessDliItem(DliItem item)
         {
-            UpdateItemState(e);
-            UpdateItemView(e);
+            UpdateItemState(item);
+            UpdateItemView(item);
             RefreshToolbarState();
 
             if (playlistForm != null)
-                playlistForm.DisableControls((e.UserData as DliItemInfo).Id);
+                playlistForm.DisableControls((item.UserData as DliItemInfo).Id);
 
-            if (e.State == DliItem.ItemState.Completed)
-                historyItems.Add(e);
+            if (item.State == DliItem.ItemState.Completed)
+                historyItems.Add(item);
 
             downloadView.Refresh(true);
             UpdateEmptyState();
             UpdateItemStatus();
         }
 
-        private void DownloadSubtitles(DliItem e)
+        private void DownloadSubtitles(DliItem item)
         {
-            DliItemInfo info = e.UserData as DliItemInfo;
+            DliItemInfo info = item.UserData as DliItemInfo;
 
             if (info.CcUrls == null || info.CcUrls.Length == 0)
                 return;

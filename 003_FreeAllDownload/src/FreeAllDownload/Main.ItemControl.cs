@@ -289,20 +289,20 @@ namespace FreeAllDownload {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void AssignConversionTags(DliItem e) {
+		private void AssignConversionTags(DliItem item) {
 			// Default tags are built only once; an existing ConvItem is kept as it is.
-			if ((e.UserData as LItemInfo).ConvItem == null) {
+			if ((item.UserData as LItemInfo).ConvItem == null) {
 				LConversionInfo lConvInfo = new LConversionInfo();
 				lConvInfo.Comment = GetProvider().getString(AlnoZa.AppFxApi.Defs.PN.DefaultComment.ToString());
 				// The year and the title are left empty when their preferences are off.
 				lConvInfo.Year = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags.ToString()) ? GetCurrentTime().Year.ToString() : "";
 				lConvInfo.Track = 1;
-				lConvInfo.Title = GetProvider().getBool(Main.PreferenceKeys.UseYTTitle.ToString()) ? e.Title : "";
+				lConvInfo.Title = GetProvider().getBool(Main.PreferenceKeys.UseYTTitle.ToString()) ? item.Title : "";
 				lConvInfo.AttachPicture = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString());
 
 				TagsFormStateData lState = new TagsFormStateData();
 				ConversionItem lConvItem = new ConversionItem("", "", lConvInfo, null, lState);
-				(e.UserData as LItemInfo).ConvItem = lConvItem;
+				(item.UserData as LItemInfo).ConvItem = lConvItem;
 			}
 		}
 	}
