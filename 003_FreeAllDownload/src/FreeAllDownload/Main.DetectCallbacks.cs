@@ -313,16 +313,16 @@ namespace FreeAllDownload
         /// Marks a playlist's detection as finished without starting any downloads. When called off
         /// the UI thread, it re-dispatches to itself.
         /// </summary>
-        private void ProcessPlaylistCompleted(ulong m)
+        private void ProcessPlaylistCompleted(ulong itemId)
         {
             if (InvokeRequired)
             {
                 VideoDownloadHelper.OnPlaylistCompletedEventHandler handler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(ProcessPlaylistCompleted);
-                InvokeOnControl(this, handler, new object[] { m });
+                InvokeOnControl(this, handler, new object[] { itemId });
                 return;
             }
 
-            if (!TryGetTopItemById(m, out DliItem item))
+            if (!TryGetTopItemById(itemId, out DliItem item))
             {
                 return;
             }
@@ -343,16 +343,16 @@ namespace FreeAllDownload
         /// Does the same as ProcessPlaylistCompleted, then starts processing the playlist once no
         /// checked entry is still pending.
         /// </summary>
-        private void OnPlaylistCompleted(ulong m)
+        private void OnPlaylistCompleted(ulong itemId)
         {
             if (InvokeRequired)
             {
                 VideoDownloadHelper.OnPlaylistCompletedEventHandler handler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(OnPlaylistCompleted);
-                InvokeOnControl(this, handler, new object[] { m });
+                InvokeOnControl(this, handler, new object[] { itemId });
                 return;
             }
 
-            if (!TryGetTopItemById(m, out DliItem item))
+            if (!TryGetTopItemById(itemId, out DliItem item))
             {
                 return;
             }
@@ -388,7 +388,7 @@ namespace FreeAllDownload
             }
             DliItemInfo info = item.UserData as DliItemInfo;
 
-            bool r = default;
+            bool anyPending = default;
             if (info != null)
             {
                 if (info.CheckedSubItems == null)
@@ -409,11 +409,11 @@ namespace FreeAllDownload
                     if (_item.State == DliItem.ItemState.Cancelled)
                         continue;
 
-                    r = true;
+                    anyPending = true;
                 }
             }
 
-            return r;
+            return anyPending;
         }
     }
 }
