@@ -19,9 +19,9 @@ namespace FreeAllDownload
 		/// Runs on the worker thread started by OnDownloadClick. The argument must be an
 		/// IList&lt;DliItem&gt;: anything else makes convItems null and the loop throws.
 		/// </summary>
-		private void ProcessItemsInBackground(object e)
+		private void ProcessItemsInBackground(object state)
 		{
-			IList<DliItem> convItems = e as IList<DliItem>;
+			IList<DliItem> convItems = state as IList<DliItem>;
 
 			if (Log.IsDebugEnabled)
 				Log.Debug(@"зззззззззззззззззззз ззззззззззззззззззз");
@@ -52,7 +52,7 @@ namespace FreeAllDownload
 				Log.Debug(@"ззззззззззззззззззз ззззззззззззззззззз");
 		}
 
-		private void OnDownloadClick(object d, EventArgs e)
+		private void OnDownloadClick(object sender, EventArgs e)
 		{
 			if (AlnoZa.AppFx.DvsMain.Log.IsDebugEnabled)
 			{
@@ -98,7 +98,7 @@ namespace FreeAllDownload
 			StartThread(thr, downloadView.SelectedItems);
 		}
 
-		private void OnOpenOutputClick(object d, EventArgs e)
+		private void OnOpenOutputClick(object sender, EventArgs e)
 		{
 			if (AlnoZa.AppFx.DvsMain.Log.IsDebugEnabled)
 				AlnoZa.AppFx.DvsMain.Log.Debug(@"Opening output folder.");
@@ -155,7 +155,7 @@ namespace FreeAllDownload
 			}
 		}
 
-		private void OnChooseFolderClick(object d, EventArgs m)
+		private void OnChooseFolderClick(object sender, EventArgs e)
 		{
 			if (Log.IsDebugEnabled)
 				Log.Debug(@"Starting change folder.");
@@ -177,7 +177,7 @@ namespace FreeAllDownload
 			dlg.Dispose();
 		}
 
-		private void OnStatisticsClick(object e, EventArgs m)
+		private void OnStatisticsClick(object sender, EventArgs e)
 		{
 			using (StatisticsForm sf = new StatisticsForm(this))
 			{
@@ -338,7 +338,7 @@ namespace FreeAllDownload
 			changeProgressState(AlnoZa.Utils.UIProgressState.Paused);
 		}
 
-		private void OnSupportLinkClicked(object e, LinkLabelLinkClickedEventArgs f)
+		private void OnSupportLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			string caption = @"Download2";
 
