@@ -70,10 +70,10 @@ namespace FreeAllDownload
                     {
                         dlhpr.playAudioFile(diResultSubItemInfo.OutputFileNameAfterDownloading);
                     }
-                    catch (Exception exc2)
+                    catch (Exception ex)
                     {
                         AlnoZa.AppFx.DvsMain.Log.Debug("Exception playAudioFile. FFileName: " + diResultSubItemInfo.OutputFileNameAfterDownloading);
-                        AlnoZa.AppFx.DvsMain.Log.Debug(exc2.ToString());
+                        AlnoZa.AppFx.DvsMain.Log.Debug(ex.ToString());
                     }
                 }
 
@@ -106,10 +106,10 @@ namespace FreeAllDownload
                     {
                         dlhpr.playAudioFile(diResultItemInfo.OutputFileNameAfterDownloading);
                     }
-                    catch (Exception exc2)
+                    catch (Exception ex)
                     {
                         AlnoZa.AppFx.DvsMain.Log.Debug("Exception playAudioFile. FFileName: " + diResultItemInfo.OutputFileNameAfterDownloading);
-                        AlnoZa.AppFx.DvsMain.Log.Debug(exc2.ToString());
+                        AlnoZa.AppFx.DvsMain.Log.Debug(ex.ToString());
                     }
                 }
             }
@@ -359,11 +359,11 @@ namespace FreeAllDownload
             extracted_urls.Length = 0; extracted_urls.Capacity = 0;
 
             this.Cursor = Cursors.Default;
-            List<string> baseLines2 = new List<string>();
+            List<string> urls = new List<string>();
             if (!string.IsNullOrEmpty(outerLink))
             {
                 string[] splitTokens = new List<string> { StringTable.StringTable.GetString(11860) }.ToArray();
-                baseLines2 = new List<string>(outerLink.Split(splitTokens, StringSplitOptions.RemoveEmptyEntries));
+                urls = new List<string>(outerLink.Split(splitTokens, StringSplitOptions.RemoveEmptyEntries));
             }
 
             AlnoZa.AppFx.DvsMain.Log.Debug("EPFF:: strFileName.Length " + strFileName.Length.ToString());
@@ -373,21 +373,21 @@ namespace FreeAllDownload
             // When the input ends within 3 characters after the prefix, at most the first 10 links
             // are kept.
             if (prefixIndex >= 0 && strFileName.Length <= prefixIndex + secondLineItemPrefix.Length + 3)
-                if (baseLines2.Count > 10)
+                if (urls.Count > 10)
                     // Hard coded limit: 10 items
-                    baseLines2.RemoveRange(10, baseLines2.Count - 10);
+                    urls.RemoveRange(10, urls.Count - 10);
 
             // With playlist parsing turned off, only the first link is kept for prefixed input.
             if (prefixIndex >= 0 && !GetProvider().getBool(PreferenceKeys.ParseDMPlaylists.ToString()))
-                if (baseLines2.Count > 1)
+                if (urls.Count > 1)
                     // Hard coded limit: single playlist entry only
-                    baseLines2.RemoveRange(1, baseLines2.Count - 1);
+                    urls.RemoveRange(1, urls.Count - 1);
 
             // Prefixed input returns its links in reverse order.
-            if (prefixIndex >= 0 && baseLines2.Count > 1)
-                baseLines2.Reverse();
+            if (prefixIndex >= 0 && urls.Count > 1)
+                urls.Reverse();
 
-            return baseLines2;
+            return urls;
         }
     }
 }

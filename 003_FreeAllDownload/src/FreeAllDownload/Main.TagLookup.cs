@@ -217,13 +217,13 @@ namespace FreeAllDownload
 					info.Year = (dt.Year.ToString());
 			}
 			var trackNumber = dict.FindEntry(RockIdEntryIds.TrackNumber.ToString()).GetValue();
-			int v = 0;
+			int track = 0;
 			// TryParse fails on null or non-numeric text. A zero or negative number also leaves
 			// the existing track unchanged.
-			if (Int32.TryParse(trackNumber, out v))
+			if (Int32.TryParse(trackNumber, out track))
 			{
-				if (v > 0)
-					info.Track = v;
+				if (track > 0)
+					info.Track = track;
 			}
 			var artworkUrl = dict.FindEntry(RockIdEntryIds.ReleaseArtworkUrl.ToString()).GetValue();
 			if (!String.IsNullOrEmpty(artworkUrl))
@@ -262,12 +262,12 @@ namespace FreeAllDownload
 				{
 					foreach (DliItem item in dii.SubItems)
 					{
-						var dii2 = item.UserData as DliItemInfo;
-						if (dii2.ConvItem != null)
+						var subItemInfo = item.UserData as DliItemInfo;
+						if (subItemInfo.ConvItem != null)
 						{
-							if (dii2.ConvItem.OutFilePath == convOutFilePath)
+							if (subItemInfo.ConvItem.OutFilePath == convOutFilePath)
 							{
-								return dii2.ConvItem.Info as TagsInfo;
+								return subItemInfo.ConvItem.Info as TagsInfo;
 							}
 						}
 					}

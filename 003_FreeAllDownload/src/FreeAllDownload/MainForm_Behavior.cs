@@ -131,10 +131,10 @@ namespace FreeAllDownload
                 // Presets whose name contains "audio" (case-sensitive) use the audio caption key;
                 // all others use the video key.
                 string key = p.Name.Contains("audio") ? "id_CategoryHighlightingAudio" : "id_CategoryHighlightingVideo";
-                string convertFormatName2 = string.Format("{0}.{1}", p.Category, key);
+                string resourceName = string.Format("{0}.{1}", p.Category, key);
                 // A missing resource gives null, and then the generated "Action - category - name"
                 // text is shown.
-                string highlighting = presetsRM.GetString(convertFormatName2);
+                string highlighting = presetsRM.GetString(resourceName);
                 comboBoxPresets.Items.Add(
                     new ComboBoxItem<Preset>(p, string.IsNullOrEmpty(highlighting) ? description : highlighting));
             }
