@@ -185,8 +185,8 @@ namespace FreeAllDownload
 		void HandleDownloadError(DliItem item)
 		{
 			DliItemInfo info = item.UserData as DliItemInfo;
-			string text = info != null && !string.IsNullOrEmpty(info.LastErrorMessage) ? info.LastErrorMessage : item.Status;
-			MessageBoxEx.Show(this, text, GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			string message = info != null && !string.IsNullOrEmpty(info.LastErrorMessage) ? info.LastErrorMessage : item.Status;
+			MessageBoxEx.Show(this, message, GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 		}
 
 		void RefreshItem(DliItem item) { downloadView.Refresh(true); }

@@ -274,12 +274,12 @@ namespace FreeAllDownload
 		private void AddUrlToQueue(string theUrl, bool browser = false, bool showUi = false)
 		{
 			DvsMain.Log.Debug(StringTable.StringTable.Get(13344) + theUrl);
-			string text = (string)ReadFileText(theUrl);
-			RememberClipboardText(text);
+			string fileText = (string)ReadFileText(theUrl);
+			RememberClipboardText(fileText);
 			// An empty result is not queued.
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(fileText))
 			{
-				AddUrlsToQueue(text, browser, showUi, true, false, false);
+				AddUrlsToQueue(fileText, browser, showUi, true, false, false);
 			}
 
 			DvsMain.Log.Debug(StringTable.StringTable.Get(13380));

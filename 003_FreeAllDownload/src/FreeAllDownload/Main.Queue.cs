@@ -69,19 +69,19 @@ namespace FreeAllDownload
             }
             CheckedMessageBox checkedMessageBox = new CheckedMessageBox(this);
             bool check = false;
-            string text = "";
+            string message = "";
             // Chooses the message that lists the extra links when there are any, otherwise the one
             // naming only the pasted link.
             if (!string.IsNullOrEmpty(addedUrls))
             {
-                text = string.Format(StringTable.StringTable.GetString(12018), GetProgramName(), addedUrls, url, GetShortSystemDownloadManagerName(), GetSystemDownloadManagerName());
+                message = string.Format(StringTable.StringTable.GetString(12018), GetProgramName(), addedUrls, url, GetShortSystemDownloadManagerName(), GetSystemDownloadManagerName());
             }
             else
             {
-                text = string.Format(StringTable.StringTable.GetString(11980), GetProgramName(), url, GetShortSystemDownloadManagerName(), GetSystemDownloadManagerName());
+                message = string.Format(StringTable.StringTable.GetString(11980), GetProgramName(), url, GetShortSystemDownloadManagerName(), GetSystemDownloadManagerName());
             }
             RestoreWindow();
-            DialogResult dialogresult = checkedMessageBox.Show(GetConfirmText(), text, Localizable.TextDoNotShowThisDialogAgain, ref check);
+            DialogResult dialogresult = checkedMessageBox.Show(GetConfirmText(), message, Localizable.TextDoNotShowThisDialogAgain, ref check);
             GetProvider().set(PreferenceKeys.PasteAddedUrls.ToString(), dialogresult == DialogResult.Yes);
             GetProvider().set(PreferenceKeys.AskToPasteAddedUrls.ToString(), !check);
         }

@@ -261,9 +261,9 @@ namespace FreeAllDownload
 			{
 				return;
 			}
-			string text = this.GetClipboardText();
-			this.RememberClipboardText(text);
-			this.AddUrlsToQueue(text, false, false, true, false, false);
+			string clipboardText = this.GetClipboardText();
+			this.RememberClipboardText(clipboardText);
+			this.AddUrlsToQueue(clipboardText, false, false, true, false, false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -89,8 +89,8 @@ namespace FreeAllDownload
 
 		bool MatchesSearch(DliItem item)
 		{
-			string text = this.searchBox.Text.Trim();
-			return text.Length == 0 || (item.Title ?? item.Url ?? "").IndexOf(text, StringComparison.CurrentCultureIgnoreCase) >= 0;
+			string searchText = this.searchBox.Text.Trim();
+			return searchText.Length == 0 || (item.Title ?? item.Url ?? "").IndexOf(searchText, StringComparison.CurrentCultureIgnoreCase) >= 0;
 		}
 
 		void UpdateSearchResults() { this.UpdateControls(); }
