@@ -203,8 +203,8 @@ namespace FreeAllDownload
             // Files, in contrast, are queued one by one.
             if (files == null)
             {
-                string s = (string)e.Data.GetData(DataFormats.Text);
-                AddUrlsToQueue(s, false, false, true, false, false);
+                string droppedText = (string)e.Data.GetData(DataFormats.Text);
+                AddUrlsToQueue(droppedText, false, false, true, false, false);
                 return;
             }
 

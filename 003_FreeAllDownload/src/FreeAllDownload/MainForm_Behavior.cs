@@ -77,7 +77,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ApplySelectedPreset()
         {
-            Preset p = null;
+            Preset preset = null;
             // Only row 0 carries a placeholder preset; any other row already holds its own preset.
             if (comboBoxPresets.SelectedIndex != 0)
             {
@@ -93,18 +93,18 @@ namespace FreeAllDownload
 
             IList<Preset> list = presets2.Presets;
 
-            int i = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
+            int presetIndex = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
             // A stored quality index outside presets2, including the negative case, leaves the
             // placeholder with a null preset rather than throwing.
-            if (i < 0 || i >= list.Count)
+            if (presetIndex < 0 || presetIndex >= list.Count)
             {
-                p = null;
+                preset = null;
             }
             else
             {
-                p = list[i];
+                preset = list[presetIndex];
             }
-            (comboBoxPresets.Items[0] as ComboBoxItem<Preset>).Value = p;
+            (comboBoxPresets.Items[0] as ComboBoxItem<Preset>).Value = preset;
         }
 
         /// <summary>
