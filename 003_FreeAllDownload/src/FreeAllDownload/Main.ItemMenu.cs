@@ -181,9 +181,9 @@ namespace FreeAllDownload
 				presetsMenuItem.Enabled = false;
 		}
 
-		private static string BuildPresetLabel(object obj)
+		private static string BuildPresetLabel(object value)
 		{
-			Preset preset = (Preset)obj;
+			Preset preset = (Preset)value;
 			string name = preset.Name;
 			if (preset.Extension.ToLower().Contains(StringTable.StringTable.Get(13302)))
 				name = name + StringTable.StringTable.Get(13312);
@@ -199,8 +199,8 @@ namespace FreeAllDownload
 			{
 				// The preset travels as its position in presets2.Presets, so a preset no longer in
 				// that list gives -1 and AssignPresetToItems does nothing.
-				int num = presets2.Presets.IndexOf(preset);
-				AssignPresetToItems(downloadView.SelectedItems, num);
+				int presetIndex = presets2.Presets.IndexOf(preset);
+				AssignPresetToItems(downloadView.SelectedItems, presetIndex);
 			}
 		}
 
@@ -274,12 +274,12 @@ namespace FreeAllDownload
 		private void AddUrlToQueue(string theUrl, bool browser = false, bool showUi = false)
 		{
 			DvsMain.Log.Debug(StringTable.StringTable.Get(13344) + theUrl);
-			string text = (string)ReadFileText(theUrl);
-			RememberClipboardText(text);
+			string fileText = (string)ReadFileText(theUrl);
+			RememberClipboardText(fileText);
 			// An empty result is not queued.
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(fileText))
 			{
-				AddUrlsToQueue(text, browser, showUi, true, false, false);
+				AddUrlsToQueue(fileText, browser, showUi, true, false, false);
 			}
 
 			DvsMain.Log.Debug(StringTable.StringTable.Get(13380));
