@@ -93,8 +93,8 @@ namespace FreeAllDownload
                 CleanupOutputFiles(null);
                 return;
             }
-            // Only items that are PreReady or Ready are queued; a Paused item is registered in its
-            // paused state, and items in any other state are only added to the list.
+            // Only items that are PreReady or Ready are queued; a Paused item is resumed, and items
+            // in any other state are only added to the list.
             if ((e.State == DliItem.ItemState.PreReady) || (e.State == DliItem.ItemState.Ready))
             {
                 EnqueueSubItems(e);
@@ -102,7 +102,7 @@ namespace FreeAllDownload
             }
             else if (e.State == DliItem.ItemState.Paused)
             {
-                PauseItem2(e);
+                ResumeItem(e);
             }
             // Every item that passes the space check is added here, whatever its state.
             downloadItems.Add(e);

@@ -234,28 +234,27 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleRemoveClicked(object sender, EventArgs e) {
+        private void HandlePauseClicked(object sender, EventArgs e) {
             if (downloadView.SelectedItems.Count == 0) {
-                // With nothing selected, the button acts on all items by passing null instead of
-                // removing rows.
-                CancelDownload(null);
+                // With nothing selected, the command acts on all items by passing null.
+                PauseItem(null);
                 ResumePausedItems();
 
                 return;
             }
 
-            RemoveSelectedItems(sender, e);
+            PauseSelectedItems(sender, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleSelectionChanged(object sender, EventArgs e) {
+        private void HandleResumeClicked(object sender, EventArgs e) {
             if (downloadView.SelectedItems.Count == 0) {
-                PauseItem2(null);
+                ResumeItem(null);
 
                 return;
             }
 
-            StopSelectedItems(sender, e);
+            ResumeSelectedItems(sender, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

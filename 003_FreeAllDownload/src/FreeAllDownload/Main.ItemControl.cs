@@ -15,12 +15,12 @@ namespace FreeAllDownload {
 
 	public partial class Main : BrareniaMain {
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ResumeItems() {
+		private void CancelActiveItems() {
 			if (Log.IsDebugEnabled) {
 				Log.Debug(StringTable.StringTable.GetString(12378));
 			}
 
-			// Copied into a separate list first because RefreshItemState may change
+			// Copied into a separate list first because CancelItem may change
 			// downloadView.Items, and changing a collection while enumerating it throws.
 			IList<DliItem> items = new List<DliItem>();
 			foreach (DliItem itm in downloadView.Items) {
@@ -30,7 +30,7 @@ namespace FreeAllDownload {
 			}
 
 			foreach (DliItem itm in items) {
-				RefreshItemState(itm, true);
+				CancelItem(itm, true);
 			}
 
 			// Runs only after every active item has been refreshed, so the playlist helper is
@@ -43,7 +43,7 @@ namespace FreeAllDownload {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void PauseItem2(DliItem item) {
+		private void ResumeItem(DliItem item) {
 			if (Log.IsDebugEnabled) {
 				Log.Debug(StringTable.StringTable.GetString(12446));
 			}
@@ -70,7 +70,7 @@ namespace FreeAllDownload {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void CancelDownload(DliItem item) {
+		private void PauseItem(DliItem item) {
 			if (Log.IsDebugEnabled) {
 				Log.Debug(StringTable.StringTable.GetString(12530));
 			}

@@ -59,30 +59,30 @@ namespace FreeAllDownload
 			this.menuItemHasItems.Enabled = this.downloadView.Items.Count > 0;
 		}
 
-		private void RemoveSelectedItems(object sender, EventArgs e)
+		private void PauseSelectedItems(object sender, EventArgs e)
 		{
 			DliItem dliItem;
-			// Each selected item is cancelled one at a time through CancelDownload.
+			// Each selected item is paused one at a time through PauseItem.
 			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					dliItem = enumerator.Current;
-					CancelDownload(dliItem);
+					PauseItem(dliItem);
 				}
 			}
 		}
 
-		private void StopSelectedItems(object sender, EventArgs e)
+		private void ResumeSelectedItems(object sender, EventArgs e)
 		{
 			DliItem dliItem;
-			// Each selected item is paused one at a time; nothing is removed from the view.
+			// Each selected item is resumed one at a time; nothing is removed from the view.
 			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					dliItem = enumerator.Current;
-					PauseItem2(dliItem);
+					ResumeItem(dliItem);
 				}
 			}
 		}

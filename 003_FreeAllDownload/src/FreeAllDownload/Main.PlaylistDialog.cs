@@ -172,7 +172,7 @@ namespace FreeAllDownload
                 Log.Debug("Cancel action clicked, id: " + id);
             }
 
-            RefreshItemState(item, false);
+            CancelItem(item, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -22,7 +22,7 @@ namespace FreeAllDownload
   public partial class Main : DvsMain
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void RefreshItemState(DliItem item, bool flag)
+    private void CancelItem(DliItem item, bool flag)
     {
       DliItemInfo info;
 

@@ -126,7 +126,7 @@ namespace FreeAllDownload
 				this.CleanupOutputFiles(e.Item);
 				return;
 			case ListItemActionType.PauseButtonClicked:
-				this.CancelDownload(e.Item);
+				this.PauseItem(e.Item);
 				return;
 			case ListItemActionType.RemoveButtonClicked:
 				// Guards against a null item before removing it; toolbar and empty-state refresh
