@@ -183,7 +183,7 @@ public class DownloadTests
 				// Resume acts on the selected rows: the Downloads menu enables it, as it opens, for a selected paused row.
 				View(main).SelectedItems.Add(item);
 				Field<ToolStripMenuItem>(main, "downloadsMenu").ShowDropDown();
-				Field<ToolStripMenuItem>(main, "resumeMenuItem2").PerformClick();
+				Field<ToolStripMenuItem>(main, "menuItemResumeSelected").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
 				Assert.Equal(File.ReadAllBytes(media), File.ReadAllBytes(output));
 				main.Close();
@@ -210,22 +210,22 @@ public class DownloadTests
 				DliItem item = Row(main, new Uri(media).AbsoluteUri);
 				View(main).SelectItem(item);
 				UpdateItemMenu(main);
-				Assert.False(Field<ToolStripMenuItem>(main, "formatMenuItem").Available);
-				Field<ToolStripMenuItem>(main, "playMenuItem").PerformClick();
+				Assert.False(Field<ToolStripMenuItem>(main, "openFileMenuItem").Available);
+				Field<ToolStripMenuItem>(main, "downloadMenuItem").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
 				Field<ToolStripMenuItem>(main, "cancelMenuItem").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Paused));
 				// The helper takes a paused row off its queue on a thread of its own; resume comes after that.
 				WaitFor(() => false, 1);
 				UpdateItemMenu(main);
-				Field<ToolStripMenuItem>(main, "retryAllMenuItem").PerformClick();
+				Field<ToolStripMenuItem>(main, "resumeMenuItem").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Completed));
 
 				// The downloaded file is offered and opened with what opens it: here it is a script that the system runs.
 				string output = ((DliItemInfo)item.UserData).OutputFileNameAfterDownloading;
 				System.Diagnostics.Process.Start("chmod", "+x " + output).WaitForExit();
 				UpdateItemMenu(main);
-				Field<ToolStripMenuItem>(main, "formatMenuItem").PerformClick();
+				Field<ToolStripMenuItem>(main, "openFileMenuItem").PerformClick();
 				Assert.True(WaitFor(() => File.Exists(Path.Combine(folder, "opened"))));
 				Field<ToolStripMenuItem>(main, "deleteMenuItem").PerformClick();
 				Assert.Empty(View(main).Items);
@@ -246,7 +246,7 @@ public class DownloadTests
 				DliItem item = AddedLink(main, folder, 400000);
 				Field<Button>(main, "actionButton").PerformClick();
 				Assert.True(WaitFor(() => item.State == DliItem.ItemState.Downloading && item.Progress > 0));
-				ToolStripMenuItem pause = Field<ToolStripMenuItem>(main, "startMenuItem2"), resume = Field<ToolStripMenuItem>(main, "pauseMenuItem");
+				ToolStripMenuItem pause = Field<ToolStripMenuItem>(main, "menuItemPause"), resume = Field<ToolStripMenuItem>(main, "menuItemResume");
 				Open(main, "downloadsMenu");
 				Assert.True(pause.Enabled);
 				Assert.False(resume.Enabled);

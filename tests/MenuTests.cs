@@ -142,14 +142,14 @@ public class MenuTests
 			// Not activated: Activate can be chosen and Buy shows; Clear list needs rows.
 			Open(main, "helpMenu");
 			Assert.True(Field<ToolStripMenuItem>(main, "menuItemActivated").Enabled);
-			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHasItems").Enabled);
+			Assert.False(Field<ToolStripMenuItem>(main, "menuItemClearList").Enabled);
 			Field<AlnoZa.Controls.Dl2View>(main, "downloadView").Items.Add(new DliItem("http://localhost/a") { Title = "a", UserData = new DliItemInfo() });
 			Open(main, "helpMenu");
-			Assert.True(Field<ToolStripMenuItem>(main, "menuItemHasItems").Enabled);
+			Assert.True(Field<ToolStripMenuItem>(main, "menuItemClearList").Enabled);
 
 			// Nothing selected, nothing downloaded: the selection and history items are off.
 			Open(main, "downloadsMenu");
-			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHasSelection").Enabled);
+			Assert.False(Field<ToolStripMenuItem>(main, "menuItemSelectAll").Enabled);
 			Assert.False(Field<ToolStripMenuItem>(main, "menuItemHistory").Enabled);
 		}
 	}

@@ -109,7 +109,7 @@ public class StartTests
 			File.WriteAllBytes(media, new byte[3000]);
 			File.WriteAllBytes(Path.Combine(folder, "halted.mp4"), new byte[3000]);
 			// The list's Retry failed.
-			Field<ToolStripMenuItem>(main, "resumeMenuItem").PerformClick();
+			Field<ToolStripMenuItem>(main, "retryFailedMenuItem").PerformClick();
 			Assert.True(WaitFor(() => row.State == DliItem.ItemState.Completed));
 			Assert.Equal(DliItem.ItemState.Failed, haltedRow.State);
 			main.Close();

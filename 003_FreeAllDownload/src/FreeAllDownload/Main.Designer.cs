@@ -92,13 +92,13 @@ namespace FreeAllDownload
 			ProgramMenuItem15, ProgramMenuItem16, ProgramMenuItem17, ProgramMenuItem18, ProgramMenuItem19, ProgramMenuItem20,
 			ProgramMenuItem21, ProgramMenuItem22, ProgramMenuItem23, ProgramMenuItem24, ProgramMenuItem25, ProgramMenuItem26,
 			ProgramMenuItem27, ProgramMenuItem28, ProgramMenuItem06, ProgramMenuItem09, ProgramMenuItem10;
-		ToolStripMenuItem startMenuItem2, pauseMenuItem, stopMenuItem, resumeMenuItem2, removeMenuItem2, retryMenuItem,
-			openFolderMenuItem2, menuItemHistory, menuItemHasItems, menuItemDelete, menuItemHasSelection, menuItemOpenFolder;
+		ToolStripMenuItem menuItemPause, menuItemResume, stopMenuItem, menuItemResumeSelected, menuItemPauseSelected, retryMenuItem,
+			openFolderMenuItem2, menuItemHistory, menuItemClearList, menuItemDelete, menuItemSelectAll, menuItemOpenFolder;
 		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, menuItemSkipDownloading;
 		ToolStripMenuItem menuItemActivated, menuItemBuy;
 		ContextMenuStrip itemMenu, contextMenu;
-		ToolStripMenuItem startMenuItem, retryAllMenuItem, moveUpMenuItem, moveDownMenuItem, resumeMenuItem, clearMenuItem,
-			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, formatMenuItem, playMenuItem, queueMenuItem,
+		ToolStripMenuItem pasteMenuItem, resumeMenuItem, moveUpMenuItem, moveDownMenuItem, retryFailedMenuItem, clearMenuItem,
+			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, openFileMenuItem, downloadMenuItem, queueMenuItem,
 			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
@@ -156,16 +156,16 @@ namespace FreeAllDownload
 				this.ProgramMenuItem19, this.ProgramMenuItem20, this.ProgramMenuItem21, this.ProgramMenuItem22, this.ProgramMenuItem23,
 				this.ProgramMenuItem24, this.ProgramMenuItem25, this.ProgramMenuItem26, this.ProgramMenuItem27, this.ProgramMenuItem28);
 
-			this.startMenuItem2 = NewItem("Pause"); this.pauseMenuItem = NewItem("Resume"); this.stopMenuItem = NewItem("Stop");
-			this.resumeMenuItem2 = NewItem("Resume selected"); this.removeMenuItem2 = NewItem("Pause selected"); this.retryMenuItem = NewItem("Retry failed");
+			this.menuItemPause = NewItem("Pause"); this.menuItemResume = NewItem("Resume"); this.stopMenuItem = NewItem("Stop");
+			this.menuItemResumeSelected = NewItem("Resume selected"); this.menuItemPauseSelected = NewItem("Pause selected"); this.retryMenuItem = NewItem("Retry failed");
 			this.openFolderMenuItem2 = NewItem("Open folder"); this.menuItemHistory = NewItem("History");
-			this.menuItemHasItems = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
-			this.menuItemHasSelection = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
+			this.menuItemClearList = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
+			this.menuItemSelectAll = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
 			this.clearHistoryMenuItem = NewItem("Clear history"); this.exportMenuItem = NewItem("Export list...");
 			this.importMenuItem = NewItem("Import list..."); this.exitMenuItem = NewItem("Exit");
-			this.downloadsMenu = NewItem("Downloads", this.startMenuItem2, this.pauseMenuItem, this.stopMenuItem, this.resumeMenuItem2,
-				this.removeMenuItem2, this.retryMenuItem, new ToolStripSeparator(), this.openFolderMenuItem2, this.menuItemOpenFolder,
-				this.menuItemHasSelection, this.menuItemHasItems, this.menuItemDelete, this.menuItemHistory, this.clearHistoryMenuItem,
+			this.downloadsMenu = NewItem("Downloads", this.menuItemPause, this.menuItemResume, this.stopMenuItem, this.menuItemResumeSelected,
+				this.menuItemPauseSelected, this.retryMenuItem, new ToolStripSeparator(), this.openFolderMenuItem2, this.menuItemOpenFolder,
+				this.menuItemSelectAll, this.menuItemClearList, this.menuItemDelete, this.menuItemHistory, this.clearHistoryMenuItem,
 				new ToolStripSeparator(), this.exportMenuItem, this.importMenuItem, new ToolStripSeparator(), this.exitMenuItem);
 
 			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
@@ -185,18 +185,18 @@ namespace FreeAllDownload
 			this.mainMenu.Items.AddRange(new ToolStripItem[] { this.downloadsMenu, this.settingsMenu, this.popularMenu, this.moreProgramsMenu, this.helpMenu });
 			this.MainMenuStrip = this.mainMenu;
 
-			this.startMenuItem = NewItem("Paste"); this.retryAllMenuItem = NewItem("Resume");
+			this.pasteMenuItem = NewItem("Paste"); this.resumeMenuItem = NewItem("Resume");
 			this.moveUpMenuItem = NewItem("Move up"); this.moveDownMenuItem = NewItem("Move down");
-			this.resumeMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
+			this.retryFailedMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
 			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
-			this.redetectMenuItem = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
+			this.redetectMenuItem = NewItem("Redetect"); this.openFileMenuItem = NewItem("Format"); this.downloadMenuItem = NewItem("Download");
 			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
 			this.copyTitlesMenuItem = NewItem("Copy titles"); this.copyUrlsMenuItem = NewItem("Copy links");
 			this.browserMenuItem = NewItem("Open in browser");
 			this.itemMenu = new ContextMenuStrip(this.components);
-			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.cancelMenuItem, this.retryAllMenuItem,
-				this.resumeMenuItem, this.redetectMenuItem, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
-				this.formatMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
+			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.pasteMenuItem, this.cancelMenuItem, this.resumeMenuItem,
+				this.retryFailedMenuItem, this.redetectMenuItem, this.queueMenuItem, new ToolStripSeparator(), this.downloadMenuItem,
+				this.openFileMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
 				new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
 			this.contextMenu = new ContextMenuStrip(this.components);
@@ -204,22 +204,22 @@ namespace FreeAllDownload
 			// The download list's commands (Main.ItemCommands).
 			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
 			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
-			this.playMenuItem.Click += new EventHandler(this.OnFormLoad);
-			this.formatMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
+			this.downloadMenuItem.Click += new EventHandler(this.OnFormLoad);
+			this.openFileMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
 			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
 			this.copyTitlesMenuItem.Click += new EventHandler(this.CopySelectedTitles);
 			this.copyUrlsMenuItem.Click += new EventHandler(this.CopySelectedUrls);
-			this.startMenuItem.Click += new EventHandler(this.OnDownloadButtonClick);
+			this.pasteMenuItem.Click += new EventHandler(this.OnDownloadButtonClick);
 			this.cancelMenuItem.Click += new EventHandler(this.HandlePauseClicked);
-			this.retryAllMenuItem.Click += new EventHandler(this.HandleResumeClicked);
+			this.resumeMenuItem.Click += new EventHandler(this.HandleResumeClicked);
 			this.removeMenuItem.Click += new EventHandler(this.HandleItemActivated);
 			this.deleteMenuItem.Click += new EventHandler(this.HandleItemActivated);
 			this.clearMenuItem.Click += new EventHandler(this.HandleClearAllClicked);
-			this.removeMenuItem2.Click += new EventHandler(this.PauseSelectedItems);
-			this.menuItemHasItems.Click += new EventHandler(this.HandleClearAllClicked);
-			this.startMenuItem2.Click += new EventHandler(this.HandlePauseClicked);
-			this.pauseMenuItem.Click += new EventHandler(this.HandleResumeClicked);
-			this.resumeMenuItem2.Click += new EventHandler(this.ResumeSelectedItems);
+			this.menuItemPauseSelected.Click += new EventHandler(this.PauseSelectedItems);
+			this.menuItemClearList.Click += new EventHandler(this.HandleClearAllClicked);
+			this.menuItemPause.Click += new EventHandler(this.HandlePauseClicked);
+			this.menuItemResume.Click += new EventHandler(this.HandleResumeClicked);
+			this.menuItemResumeSelected.Click += new EventHandler(this.ResumeSelectedItems);
 			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleDownloadsChanged);
 			this.exportMenuItem.Click += new EventHandler(this.ExportItemList);
 			this.importMenuItem.Click += new EventHandler(this.ImportFromFile);
@@ -382,7 +382,7 @@ namespace FreeAllDownload
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
 			// The window's start and layout (Main.WindowEvents).
-			this.resumeMenuItem.Click += new EventHandler(this.OnRetryClick);
+			this.retryFailedMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.Shown += new EventHandler(this.HandleFormShown);
 			this.HelpRequested += new HelpEventHandler(this.HandleHelpRequested);

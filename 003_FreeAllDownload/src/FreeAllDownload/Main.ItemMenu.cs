@@ -53,11 +53,11 @@ namespace FreeAllDownload
 			//Updating commands states
 			int selectedCount = downloadView.SelectedItems.Count;
 
-			startMenuItem.Enabled = downloadButton.Enabled;
-			retryAllMenuItem.Enabled = HasActiveItems();
+			pasteMenuItem.Enabled = downloadButton.Enabled;
+			resumeMenuItem.Enabled = HasActiveItems();
 			moveUpMenuItem.Enabled = (selectedCount > 0);
 			moveDownMenuItem.Enabled = (selectedCount > 0);
-			resumeMenuItem.Enabled = HasFailedItems() && !isCancelled;
+			retryFailedMenuItem.Enabled = HasFailedItems() && !isCancelled;
 			clearMenuItem.Enabled = (selectedCount > 0);
 			removeMenuItem.Enabled = (selectedCount > 0);
 			deleteMenuItem.Enabled = (selectedCount > 0);
@@ -68,20 +68,20 @@ namespace FreeAllDownload
 			if (selectedCount == 1)
 			{
 				DliItemInfo dliItemInfo = downloadView.SelectedItems[0].UserData as DliItemInfo;
-				// The format command is shown only for a single completed item whose output path
+				// The open-file command is shown only for a single completed item whose output path
 				// has a file name; its text depends on whether that file is a video format.
 				if (dliItemInfo != null && !string.IsNullOrEmpty(Path.GetFileName(dliItemInfo.OutputFileNameAfterDownloading)))
 				{
 					isCompleted = downloadView.SelectedItems[0].State == DliItem.ItemState.Completed;
 					if (VideoDefs.IsVideoFormat(dliItemInfo.OutputFileNameAfterDownloading))
-						formatMenuItem.Text = (string)GetPlayVideoText();
+						openFileMenuItem.Text = (string)GetPlayVideoText();
 					else
-						formatMenuItem.Text = (string)GetPlayAudioText();
+						openFileMenuItem.Text = (string)GetPlayAudioText();
 				}
 			}
 
-			formatMenuItem.Visible = isCompleted;
-			playMenuItem.Enabled = HasStartableSelection();
+			openFileMenuItem.Visible = isCompleted;
+			downloadMenuItem.Enabled = HasStartableSelection();
 			// Rebuilding runs on every state update, so the submenu always reflects the current
 			// selection.
 			presetsMenuItem.Enabled = SelectionNeedsPreset();

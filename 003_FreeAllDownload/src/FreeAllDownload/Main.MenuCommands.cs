@@ -56,7 +56,7 @@ namespace FreeAllDownload
 			this.menuItemActivated.Checked = m_bActivated;
 			this.menuItemBuy.Visible = !m_bActivated;
 			// Enabled only while the view holds at least one item.
-			this.menuItemHasItems.Enabled = this.downloadView.Items.Count > 0;
+			this.menuItemClearList.Enabled = this.downloadView.Items.Count > 0;
 		}
 
 		private void PauseSelectedItems(object sender, EventArgs e)
@@ -108,10 +108,10 @@ namespace FreeAllDownload
 		private void UpdateSelectionMenus(object sender, EventArgs e)
 		{
 			UpdateMenuStates();
-			// Delete needs active items, and the selection item needs at least one selected row.
+			// Delete needs active items, and Select all needs at least one selected row.
 			// Folder and history follow the queue's state.
 			this.menuItemDelete.Enabled = HasActiveItems();
-			this.menuItemHasSelection.Enabled = this.downloadView.SelectedItems.Count > 0;
+			this.menuItemSelectAll.Enabled = this.downloadView.SelectedItems.Count > 0;
 			this.menuItemOpenFolder.Enabled = this.downloadQueue.HasItems;
 			this.menuItemHistory.Enabled = this.downloadQueue.HasHistory;
 		}

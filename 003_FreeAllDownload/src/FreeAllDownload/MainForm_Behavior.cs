@@ -304,11 +304,11 @@ namespace FreeAllDownload
                 }
             }
 
-            // Set from all items; the remove and resume items further down look only at the
+            // Set from all items; the pause and resume items for the selection further down look only at the
             // selected items.
-            startMenuItem2.Enabled = isActiveEnabled;
+            menuItemPause.Enabled = isActiveEnabled;
             openFolderMenuItem2.Enabled = isActiveEnabled;
-            pauseMenuItem.Enabled = isPausedEnabled;
+            menuItemResume.Enabled = isPausedEnabled;
             stopMenuItem.Enabled = isPausedEnabled;
 
             isActiveEnabled = false;
@@ -334,8 +334,8 @@ namespace FreeAllDownload
                 }
             }
 
-            removeMenuItem2.Enabled = isActiveEnabled;
-            resumeMenuItem2.Enabled = isPausedEnabled;
+            menuItemPauseSelected.Enabled = isActiveEnabled;
+            menuItemResumeSelected.Enabled = isPausedEnabled;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
