@@ -355,7 +355,7 @@ public class DownloadTests
 				}
 			};
 			answer.Start();
-			try { Field<Button>(main, "downloadButton").PerformClick(); }
+			try { Field<Button>(main, "pasteButton").PerformClick(); }
 			finally { answer.Dispose(); }
 
 			// The separator an address must hold is a hidden string; with its placeholder no link passes, and the

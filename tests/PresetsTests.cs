@@ -193,7 +193,7 @@ public class PresetsTests
 			{
 				dialog.Controls.Find("artistBox", false)[0].Text = "Band";
 				((Button)dialog.Controls.Find("okButton", false)[0]).PerformClick();
-			}, () => Field<Button>(main, "downloadButton2").PerformClick());
+			}, () => Field<Button>(main, "tagsButton").PerformClick());
 			// The tags are written on a thread of their own.
 			string[] performers = null;
 			for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end && (performers == null || performers.Length == 0); Application.DoEvents())

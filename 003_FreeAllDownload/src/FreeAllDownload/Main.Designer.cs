@@ -106,9 +106,9 @@ namespace FreeAllDownload
 		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
 		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem, getTagsMenuItem;
 		PictureBox logoPictureBox;
-		Button downloadButton, actionButton, pauseButton;
+		Button pasteButton, actionButton, pauseButton;
 		ComboBox comboBoxPresets;
-		ImageButton menuButton, downloadButton2, helpButton, closeButton;
+		ImageButton menuButton, tagsButton, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
 		Panel emptyPanel, contentPanel, statusPanel;
 		Label emptyLabel, titleLabel, statusLabel;
@@ -204,30 +204,30 @@ namespace FreeAllDownload
 			// The download list's commands (Main.ItemCommands).
 			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
 			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
-			this.downloadMenuItem.Click += new EventHandler(this.OnFormLoad);
+			this.downloadMenuItem.Click += new EventHandler(this.OnDownloadAllClick);
 			this.openFileMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
 			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
 			this.copyTitlesMenuItem.Click += new EventHandler(this.CopySelectedTitles);
 			this.copyUrlsMenuItem.Click += new EventHandler(this.CopySelectedUrls);
-			this.pasteMenuItem.Click += new EventHandler(this.OnDownloadButtonClick);
+			this.pasteMenuItem.Click += new EventHandler(this.OnPasteClick);
 			this.cancelMenuItem.Click += new EventHandler(this.HandlePauseClicked);
 			this.resumeMenuItem.Click += new EventHandler(this.HandleResumeClicked);
-			this.removeMenuItem.Click += new EventHandler(this.HandleItemActivated);
-			this.deleteMenuItem.Click += new EventHandler(this.HandleItemActivated);
+			this.removeMenuItem.Click += new EventHandler(this.HandleRemoveSelectedClicked);
+			this.deleteMenuItem.Click += new EventHandler(this.HandleRemoveSelectedClicked);
 			this.clearMenuItem.Click += new EventHandler(this.HandleClearAllClicked);
 			this.menuItemPauseSelected.Click += new EventHandler(this.PauseSelectedItems);
 			this.menuItemClearList.Click += new EventHandler(this.HandleClearAllClicked);
 			this.menuItemPause.Click += new EventHandler(this.HandlePauseClicked);
 			this.menuItemResume.Click += new EventHandler(this.HandleResumeClicked);
 			this.menuItemResumeSelected.Click += new EventHandler(this.ResumeSelectedItems);
-			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleDownloadsChanged);
+			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleClearHistoryClicked);
 			this.exportMenuItem.Click += new EventHandler(this.ExportItemList);
 			this.importMenuItem.Click += new EventHandler(this.ImportFromFile);
 			this.exitMenuItem.Click += new EventHandler(this.OnCloseRequested);
 			this.downloadsMenu.DropDownOpening += new EventHandler(this.OnViewRefreshRequested);
 
 			this.logoPictureBox = new PictureBox { Location = new Point(12, 32), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
-			this.downloadButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
+			this.pasteButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
 			this.actionButton = new Button { Text = "Download", Location = new Point(166, 40), Size = new Size(90, 30) };
 			this.pauseButton = new Button { Text = "Pause", Location = new Point(166, 40), Size = new Size(90, 30), Visible = false };
 			this.comboBoxPresets = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
@@ -235,7 +235,7 @@ namespace FreeAllDownload
 			AnchorStyles topRight = AnchorStyles.Top | AnchorStyles.Right;
 			this.helpLink2 = new LinkLabel { Text = "Help", Location = new Point(740, 48), AutoSize = true, Anchor = topRight };
 			this.helpButton = new ImageButton { Text = "?", Location = new Point(697, 40), Size = new Size(30, 30), Anchor = topRight };
-			this.downloadButton2 = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
+			this.tagsButton = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
 			this.menuButton = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
 
 			this.downloadView = new Dl2View { Location = new Point(12, 88), Size = new Size(776, 350),
@@ -272,13 +272,13 @@ namespace FreeAllDownload
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			// The hint lies over the list, centred on it by LayoutControls2 (Main.WindowEvents).
-			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.downloadButton,
-				this.actionButton, this.pauseButton, this.comboBoxPresets, this.menuButton, this.downloadButton2, this.helpButton,
+			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.pasteButton,
+				this.actionButton, this.pauseButton, this.comboBoxPresets, this.menuButton, this.tagsButton, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.Queue, Main.ItemControl, Main.RowActions).
-			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
-			this.actionButton.Click += new EventHandler(this.OnFormLoad);
-			this.stopMenuItem.Click += new EventHandler(this.OnDownloadFinished);
+			this.pasteButton.Click += new EventHandler(this.OnPasteClick);
+			this.actionButton.Click += new EventHandler(this.OnDownloadAllClick);
+			this.stopMenuItem.Click += new EventHandler(this.OnStopClick);
 			this.retryMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.OnRowAction);
 			this.refreshTimer.Tick += new EventHandler(this.OnTimerTick2);
@@ -351,7 +351,7 @@ namespace FreeAllDownload
 			this.helpMenu.DropDownItems.Insert(this.helpMenu.DropDownItems.IndexOf(this.sysReportMenuItem) + 1, this.getTagsMenuItem);
 			this.getTagsMenuItem.Click += new EventHandler(this.OnGetTagsClick);
 			// The tags button: the tags dialog for the selected downloaded files, then the tags written (MainForm.cs).
-			this.downloadButton2.Click += new EventHandler(this.OnDownloadClick);
+			this.tagsButton.Click += new EventHandler(this.OnTagsButtonClick);
 
 			// The popular list (Main.StartupSettings, Main.PopularAndDrop): its menu's last item edits it, each item added queues its link.
 			this.footerMenuItem.Click += new EventHandler(this.ShowPopularListDialog);

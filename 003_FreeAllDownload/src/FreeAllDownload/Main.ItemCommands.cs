@@ -37,12 +37,12 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleDownloadsChanged(object sender, EventArgs e) {
-            RefreshDownloadList();
+        private void HandleClearHistoryClicked(object sender, EventArgs e) {
+            ClearDownloadHistory();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RefreshDownloadList() {
+        private void ClearDownloadHistory() {
             // Every queued item is released, but only those still shown in the view are also
             // removed from the view, history and download lists.
             foreach (DliItem item in downloadQueue.Items) {
@@ -204,7 +204,7 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleItemActivated(object sender, EventArgs e) {
+        private void HandleRemoveSelectedClicked(object sender, EventArgs e) {
             if (downloadView.IsEditing) {
                 return;
             }

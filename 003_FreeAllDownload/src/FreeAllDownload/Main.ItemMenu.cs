@@ -53,7 +53,7 @@ namespace FreeAllDownload
 			//Updating commands states
 			int selectedCount = downloadView.SelectedItems.Count;
 
-			pasteMenuItem.Enabled = downloadButton.Enabled;
+			pasteMenuItem.Enabled = pasteButton.Enabled;
 			resumeMenuItem.Enabled = HasActiveItems();
 			moveUpMenuItem.Enabled = (selectedCount > 0);
 			moveDownMenuItem.Enabled = (selectedCount > 0);

@@ -63,7 +63,7 @@ namespace FreeAllDownload
 
 			this.menuButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(1992));
 			this.helpButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2012));
-			this.downloadButton2.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2028));
+			this.tagsButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2028));
 			this.closeButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2046));
 			this.logoPictureBox.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2068));
 

@@ -195,7 +195,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReloadPlaylistState()
         {
-            RefreshDownloadList();
+            ClearDownloadHistory();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

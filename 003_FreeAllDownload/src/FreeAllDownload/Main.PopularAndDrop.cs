@@ -62,7 +62,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnCleanupTimerTick(object sender, EventArgs e)
         {
-            RefreshDownloadList();
+            ClearDownloadHistory();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

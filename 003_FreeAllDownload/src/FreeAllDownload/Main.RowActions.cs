@@ -112,11 +112,11 @@ namespace FreeAllDownload
 					return;
 				}
 			case ListItemActionType.StartButtonClicked:
-				// For this program the start button runs the whole form-load path while the pause
+				// For this program the start button runs the whole Download command while the pause
 				// button is hidden, instead of processing only the clicked item.
 				if (Programs.GetProgramID(base.Id) == Programs.ID.FreeYouTubeToDVDConverter && !this.pauseButton.Visible)
 				{
-					this.OnFormLoad(sender, null);
+					this.OnDownloadAllClick(sender, null);
 					return;
 				}
 				this.getBannerParamsAndShowBannerInThread(100);
@@ -229,7 +229,7 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnFormLoad(object sender, EventArgs e)
+		private void OnDownloadAllClick(object sender, EventArgs e)
 		{
 			if (DvsMain.Log.IsDebugEnabled)
 			{
@@ -249,11 +249,11 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnDownloadButtonClick(object sender, EventArgs e)
+		private void OnPasteClick(object sender, EventArgs e)
 		{
 			// Also reached from paths other than the enabled button, so the enabled state is
 			// checked here; without text on the clipboard nothing is queued.
-			if (!this.downloadButton.Enabled)
+			if (!this.pasteButton.Enabled)
 			{
 				return;
 			}
@@ -267,14 +267,14 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnDownloadFinished(object sender, EventArgs e)
+		private void OnStopClick(object sender, EventArgs e)
 		{
 			if (DvsMain.Log.IsDebugEnabled)
 			{
 				DvsMain.Log.Debug(StringTable.StringTable.GetString(14118));
 			}
-			// Clears the pending flag set in OnFormLoad and resets progress before cleaning up
-			// output for all items.
+			// Clears the pending flag set in OnDownloadAllClick and resets progress before cleaning
+			// up output for all items.
 			this.autoDownloadPending = false;
 			this.changeProgressState(UIProgressState.NoProgress);
 			this.CleanupOutputFiles(null);

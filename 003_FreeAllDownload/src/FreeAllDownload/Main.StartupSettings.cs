@@ -26,7 +26,7 @@ namespace FreeAllDownload
 		{
 			// The download and action buttons stay disabled until the queue, the menu and the
 			// command-line links are set up. Only the download button is re-enabled at line 92.
-			downloadButton.Enabled = false;
+			pasteButton.Enabled = false;
 			actionButton.Enabled = false;
 			AlnoZa.Utils.SysUtils.DisableClickSounds();
 			UpdateProxySettings();
@@ -102,8 +102,8 @@ namespace FreeAllDownload
 				UpdateItemsView(string.IsNullOrEmpty(CommandLineHelper.Urls) && string.IsNullOrEmpty(CommandLineHelper.UrlsFilePath));
 			}
 
-			downloadButton.Enabled = true;
-			downloadButton.Focus();
+			pasteButton.Enabled = true;
+			pasteButton.Focus();
 			RefreshToolbarState();
 			UpdateEmptyState();
 

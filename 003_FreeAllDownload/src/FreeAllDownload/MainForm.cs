@@ -16,7 +16,7 @@ namespace FreeAllDownload
 	public partial class Main : DvsMain
 	{
 		/// <summary>
-		/// Runs on the worker thread started by OnDownloadClick. The argument must be an
+		/// Runs on the worker thread started by OnTagsButtonClick. The argument must be an
 		/// IList&lt;DliItem&gt;: anything else makes convItems null and the loop throws.
 		/// </summary>
 		private void ProcessItemsInBackground(object e)
@@ -52,7 +52,7 @@ namespace FreeAllDownload
 				Log.Debug(@"ззззззззззззззззззз ззззззззззззззззззз");
 		}
 
-		private void OnDownloadClick(object d, EventArgs e)
+		private void OnTagsButtonClick(object d, EventArgs e)
 		{
 			if (AlnoZa.AppFx.DvsMain.Log.IsDebugEnabled)
 			{
@@ -326,9 +326,9 @@ namespace FreeAllDownload
 
 			SetControlLeft(helpButton, GetControlLeft(helpLink2) - GetControlWidth(helpButton) - 17);
 
-			SetControlLeft(downloadButton2, GetControlLeft(helpButton) - GetControlWidth(downloadButton2) - 6);
+			SetControlLeft(tagsButton, GetControlLeft(helpButton) - GetControlWidth(tagsButton) - 6);
 
-			SetControlLeft(menuButton, GetControlLeft(downloadButton2) - GetControlWidth(menuButton) - 6);
+			SetControlLeft(menuButton, GetControlLeft(tagsButton) - GetControlWidth(menuButton) - 6);
 
 			SetControlTop(accountLink, GetControlTop(helpLink));
 		}
