@@ -37,7 +37,7 @@ namespace FreeAllDownload
 		/// <summary>Set once the program is closing; callbacks that come after do nothing.</summary>
 		readonly ManualResetEvent appExitRequestedEvent = new ManualResetEvent(false);
 		int processedCount, nextFileIndex = 1;
-		bool isCancelled, autoDownloadPending, cookieRetryPending, m_bShowOfferScreen, bAuthRequired;
+		bool downloadsRunning, autoDownloadPending, cookieRetryPending, m_bShowOfferScreen, bAuthRequired;
 		/// <summary>The playlist dialog, while it is open, and the "please wait" window, while a link is looked at.</summary>
 		PlaylistForm playlistForm;
 		AlnoZa.DialogForms.PleaseWaitForm pleaseWaitForm;
@@ -201,7 +201,7 @@ namespace FreeAllDownload
 		/// <summary>Every row has ended (downloaded, cancelled or failed).</summary>
 		void OnAllDownloadsFinished()
 		{
-			isCancelled = false;
+			downloadsRunning = false;
 			SysUtils.ActivateSystemSleep();
 			// After the download's own step has ended: OK in the warning ends the program.
 			BeginInvoke(new MethodInvoker(ShowShutdownWarning));

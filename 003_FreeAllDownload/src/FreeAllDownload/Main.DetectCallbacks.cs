@@ -148,7 +148,7 @@ namespace FreeAllDownload
                 if (GetProvider().getBool(PreferenceKeys.AutoDownload.ToString()) || (hasUrls && CommandLineHelper.AutoDownload) || autoDownloadPending)
                 {
                     AssignOutputIndex(item);
-                    ProcessSelectedItems(item);
+                    StartDownloads(item);
                 }
             }
 

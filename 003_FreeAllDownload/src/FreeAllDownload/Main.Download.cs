@@ -383,7 +383,7 @@ namespace FreeAllDownload
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ResumePausedItems()
+        private void NotifyIfNoActiveItems()
         {
             // OnNoActiveItems is called only when every active item is paused or no item is active
             // at all.

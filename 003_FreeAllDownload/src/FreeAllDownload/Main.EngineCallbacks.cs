@@ -316,7 +316,7 @@ namespace FreeAllDownload
             if (autoDownload)
             {
                 AssignOutputIndex(diItem);
-                ProcessSelectedItems(diItem);
+                StartDownloads(diItem);
             }
 
             // The dummy extender receives no size update.

@@ -76,7 +76,7 @@ namespace FreeAllDownload
 				Log.Error("Could not open the store page");
 		}
 
-		// Main.Download: ResumePausedItems' call once no item is downloading: the toolbar shows it.
+		// Main.Download: NotifyIfNoActiveItems' call once no item is downloading: the toolbar shows it.
 		void OnNoActiveItems() { RefreshToolbarState(); }
 
 		// MainForm.cs.

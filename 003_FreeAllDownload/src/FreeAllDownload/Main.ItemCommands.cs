@@ -238,7 +238,7 @@ namespace FreeAllDownload {
             if (downloadView.SelectedItems.Count == 0) {
                 // With nothing selected, the command acts on all items by passing null.
                 PauseItem(null);
-                ResumePausedItems();
+                NotifyIfNoActiveItems();
 
                 return;
             }

@@ -251,8 +251,8 @@ namespace FreeAllDownload {
 
 			// When the pause button is hidden nothing is downloading, so system sleep is allowed
 			// again.
-			isCancelled = pauseButton.Visible;
-			if (!isCancelled) {
+			downloadsRunning = pauseButton.Visible;
+			if (!downloadsRunning) {
 				int sleepResult = AlnoZa.Utils.SysUtils.ActivateSystemSleep();
 				Log.Debug(StringTable.StringTable.GetString(12674) + sleepResult);
 			}

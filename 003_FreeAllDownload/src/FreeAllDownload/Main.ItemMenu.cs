@@ -57,7 +57,7 @@ namespace FreeAllDownload
 			resumeMenuItem.Enabled = HasActiveItems();
 			moveUpMenuItem.Enabled = (selectedCount > 0);
 			moveDownMenuItem.Enabled = (selectedCount > 0);
-			retryFailedMenuItem.Enabled = HasFailedItems() && !isCancelled;
+			retryFailedMenuItem.Enabled = HasFailedItems() && !downloadsRunning;
 			clearMenuItem.Enabled = (selectedCount > 0);
 			removeMenuItem.Enabled = (selectedCount > 0);
 			deleteMenuItem.Enabled = (selectedCount > 0);

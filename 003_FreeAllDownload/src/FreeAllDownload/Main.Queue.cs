@@ -99,7 +99,7 @@ namespace FreeAllDownload
             AddUrlsToQueue(inputVideoUrl, true, false, false, false, false);
         }
 
-        private void ProcessSelectedItems(DliItem item)
+        private void StartDownloads(DliItem item)
         {
             Log.Info(StringTable.StringTable.GetString(12064));
 
@@ -181,12 +181,12 @@ namespace FreeAllDownload
 
             // Sleep is blocked only on the first start; the flag is then set so later calls do not
             // block it again.
-            if (!this.isCancelled)
+            if (!this.downloadsRunning)
             {
                 int result = SysUtils.DeactivateSystemSleep();
                 Log.Debug(StringTable.StringTable.GetString(12136) + result);
             }
-            this.isCancelled = true;
+            this.downloadsRunning = true;
             UpdateMenuStates();
             RefreshToolbarState();
             Log.Debug(StringTable.StringTable.GetString(12204));
@@ -382,13 +382,13 @@ namespace FreeAllDownload
 
             UpdateMenuStates();
             RefreshToolbarState();
-            // Cancelled state follows whether pausing is still possible; the combo box is enabled
+            // The running flag follows whether pausing is still possible; the combo box is enabled
             // only when it is not.
-            this.isCancelled = this.pauseButton.Enabled;
+            this.downloadsRunning = this.pauseButton.Enabled;
             SetComboEnabled(!this.pauseButton.Enabled);
 
             // Sleep is allowed again only once nothing is left running.
-            if (!this.isCancelled)
+            if (!this.downloadsRunning)
             {
                 int result = SysUtils.ActivateSystemSleep();
                 Log.Debug(StringTable.StringTable.GetString(12284) + result);

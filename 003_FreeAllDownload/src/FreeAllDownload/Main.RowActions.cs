@@ -120,7 +120,7 @@ namespace FreeAllDownload
 					return;
 				}
 				this.getBannerParamsAndShowBannerInThread(100);
-				this.ProcessSelectedItems(e.Item);
+				this.StartDownloads(e.Item);
 				return;
 			case ListItemActionType.StopButtonClicked:
 				this.CleanupOutputFiles(e.Item);
@@ -242,10 +242,10 @@ namespace FreeAllDownload
 			{
 				return;
 			}
-			// Passing null processes the selection as a whole rather than a single row.
+			// Passing null queues every valid row of the list rather than a single row.
 			this.autoDownloadPending = true;
 			this.getBannerParamsAndShowBannerInThread(100);
-			this.ProcessSelectedItems(null);
+			this.StartDownloads(null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
