@@ -112,7 +112,7 @@ namespace FreeAllDownload
 						ShowMessageWithCaption(FormatFourValues(Strings.GetString(10182), shortUrl, GetTooManyVideosMessage(), GetChooseVideosMessage()), GetInformationText(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					}
 					else if (!IsSupportedUrl(url)) { hasInvalidUrl = true; }
-					else if (!checkDuplicates || IsUrlAlreadyListed(url)) {
+					else if (!checkDuplicates || ShouldAddUrl(url)) {
 						DliItem item = null;
 						try {
 							item = CreateItem(url);
@@ -340,7 +340,7 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private bool IsUrlAlreadyListed(string url) {
+		private bool ShouldAddUrl(string url) {
 			if (Log.IsDebugEnabled)
 				Log.Debug(Strings.GetString(10620));
 
