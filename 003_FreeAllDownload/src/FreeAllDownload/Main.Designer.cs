@@ -64,9 +64,9 @@ namespace FreeAllDownload
 			appId = AlnoZa.Utils.Programs.GetProgramID(Id);
 			presets = PresetCollection.Load("Conversion");
 			presets2 = PresetCollection.Load("Quality");
-			// LoadSettings sets the slot and connection counts that SaveSettings registers as defaults.
+			// LoadSettings sets the slot and connection counts that RegisterDefaultSettings stores as defaults.
 			LoadSettings();
-			SaveSettings();
+			RegisterDefaultSettings();
 			CreateDownloadQueue();
 			updateChecker = new UpdateChecker(this);
 			InitializeMainView();

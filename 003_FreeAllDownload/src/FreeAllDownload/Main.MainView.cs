@@ -76,7 +76,7 @@ namespace FreeAllDownload
 			// LayoutControls, so layout sees the finished menus.
 			this.RebuildPresetMenu();
 			this.BuildTopMenu();
-			this.LocalizeMenuItems();
+			this.SetProgramMenuImages();
 			this.LayoutControls();
 			this.SetComboEnabled(true);
 
@@ -96,7 +96,7 @@ namespace FreeAllDownload
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void LocalizeMenuItems()
+		private void SetProgramMenuImages()
 		{
 			this.ProgramMenuItem23.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2108));
 			this.ProgramMenuItem24.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2132));

@@ -14,7 +14,7 @@ namespace FreeAllDownload
     public partial class Main : BrareniaMain
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SaveSettings()
+        private void RegisterDefaultSettings()
         {
             // The application title is copied from propman into the provider before any defaults
             // are registered.
