@@ -358,7 +358,7 @@ namespace FreeAllDownload
 			// The history clean-up, the end of the loading look, the tray icon and the start-up panel (Main.PopularAndDrop).
 			this.cleanupTimer.Tick += new EventHandler(this.OnCleanupTimerTick);
 			this.refreshTimer3.Tick += new EventHandler(this.ResetLoadingState);
-			this.trayIcon.MouseClick += new MouseEventHandler(this.OnTitleMouseClick);
+			this.trayIcon.MouseClick += new MouseEventHandler(this.OnTrayIconMouseClick);
 			this.downloadView.MouseMove += new MouseEventHandler(this.OnStartupMouseMove);
 			// A link or a file dropped on the window (or its list) is added (Main.PopularAndDrop).
 			this.AllowDrop = true;
@@ -389,7 +389,7 @@ namespace FreeAllDownload
 			this.Resize += new EventHandler(this.HandleResize);
 			this.Activated += new EventHandler(this.HandleActivated);
 			this.Move += new EventHandler(this.HandleWindowMove);
-			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
+			this.FormClosed += new FormClosedEventHandler(this.HandleFormClosed);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

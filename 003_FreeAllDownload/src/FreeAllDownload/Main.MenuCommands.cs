@@ -36,11 +36,11 @@ namespace FreeAllDownload
 			AddUrlsToQueue(StringTable.Get(21722), false, false, false, false, false);
 		}
 
-		private void ResetRefreshFlag(object sender, EventArgs e)
+		private void OnExitClick(object sender, EventArgs e)
 		{
-			// The refresh flag is cleared before exiting so no pending refresh is carried into
-			// shutdown.
-			isRefreshPending = false;
+			// The minimize-to-tray flag (the MinimizeToSystemTray option) is cleared before
+			// exiting.
+			minimizeToTray = false;
 			ExitApplication();
 		}
 

@@ -157,7 +157,7 @@ namespace FreeAllDownload
             ExitApplication();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CloseDialog(object sender, EventArgs e)
+        private void HandleFormClosed(object sender, EventArgs e)
         {
             ReleaseResources();
             ExitApplication();

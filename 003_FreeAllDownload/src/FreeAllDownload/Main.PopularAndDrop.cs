@@ -316,13 +316,13 @@ namespace FreeAllDownload
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnRefreshRequested2(object sender, EventArgs e)
+        private void OnExitRequested(object sender, EventArgs e)
         {
-            ResetRefreshFlag(sender, e);
+            OnExitClick(sender, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnTitleMouseClick(object sender, MouseEventArgs e)
+        private void OnTrayIconMouseClick(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {

@@ -19,7 +19,7 @@ namespace FreeAllDownload
 		int slotCountLimit = 10;
 
 		/// <summary>Set after OK when the window goes to the tray when minimised; the preset combo's handler waits while a conversion is set up.</summary>
-		bool isRefreshPending, isConversionPending;
+		bool minimizeToTray, isConversionPending;
 
 		UpdateChecker updateChecker;
 

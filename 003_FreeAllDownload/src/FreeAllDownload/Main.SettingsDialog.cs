@@ -148,7 +148,7 @@ namespace FreeAllDownload
                 }
 
                 cookieRetryPending = true;
-                isRefreshPending = GetProvider().getBool(PreferenceKeys.MinimizeToSystemTray.ToString());
+                minimizeToTray = GetProvider().getBool(PreferenceKeys.MinimizeToSystemTray.ToString());
 
                 CheckProxy(true);
 
