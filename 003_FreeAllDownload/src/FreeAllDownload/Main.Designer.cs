@@ -170,9 +170,9 @@ namespace FreeAllDownload
 
 			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
 			this.menuItemDownloadSubtitles = NewItem("Download subtitles"); this.menuItemFullDetection = NewItem("Full detection");
-			this.menuItemSkipDownloading = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
+			this.menuItemSkipDownloading = NewItem("Skip downloading"); this.languageMenu = NewItem("Language");
 			this.settingsMenu = NewItem("Settings", this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles,
-				this.menuItemFullDetection, this.menuItemSkipDownloading, new ToolStripSeparator(), this.formatMenu);
+				this.menuItemFullDetection, this.menuItemSkipDownloading, new ToolStripSeparator(), this.languageMenu);
 
 			this.footerMenuItem = NewItem("Edit list");
 			this.popularMenuSeparator = new ToolStripSeparator();

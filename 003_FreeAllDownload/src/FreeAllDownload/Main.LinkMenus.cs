@@ -153,12 +153,12 @@ namespace FreeAllDownload
 			retryMenuItem.Enabled = retryMenuItem.Enabled && downloadQueue.Items.Count > 0 && downloadQueue.HasFailedItems;
 		}
 
-		private void miPriority_Click(object sender, EventArgs e)
+		private void OnLanguageMenuItemClick(object sender, EventArgs e)
 		{
 			// If the sender is not a ToolStripMenuItem this throws; a missing or non-string Tag
 			// passes null on as the key.
 			string key = (sender as ToolStripMenuItem).Tag as string;
-			ApplyFormatSelection(key);
+			ApplyLanguage(key);
 		}
 
 		private ToolStripMenuItem BuildPresetMenu()

@@ -22,11 +22,11 @@ namespace FreeAllDownload
 	{
 		private GettingTagsForm tagsForm;
 		private Dl2View downloadView;
-		private ToolStripMenuItem formatMenu;
+		private ToolStripMenuItem languageMenu;
 		private ToolStripMenuItem popularMenu;
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		private void ApplyFormatSelection(string culture)
+		private void ApplyLanguage(string culture)
 		{
 			if (Log.IsTraceEnabled)
 			{
@@ -43,24 +43,24 @@ namespace FreeAllDownload
 			int curSelectedIndex = -1;
 			// Both indices are found in one pass. Either stays -1 when no item carries that
 			// culture tag, and its check mark is then left alone.
-			for (i = 0; i < formatMenu.DropDownItems.Count; i++)
+			for (i = 0; i < languageMenu.DropDownItems.Count; i++)
 			{
-				if ((formatMenu.DropDownItems[i].Tag as string) == selectedCulture)
+				if ((languageMenu.DropDownItems[i].Tag as string) == selectedCulture)
 				{
 					selectedIndex = i;
 				}
-				if ((formatMenu.DropDownItems[i].Tag as string) == culture)
+				if ((languageMenu.DropDownItems[i].Tag as string) == culture)
 				{
 					curSelectedIndex = i;
 				}
 			}
 			if (selectedIndex >= 0)
 			{
-				(formatMenu.DropDownItems[selectedIndex] as ToolStripMenuItem).Checked = false;
+				(languageMenu.DropDownItems[selectedIndex] as ToolStripMenuItem).Checked = false;
 			}
 			if (curSelectedIndex >= 0)
 			{
-				(formatMenu.DropDownItems[curSelectedIndex] as ToolStripMenuItem).Checked = true;
+				(languageMenu.DropDownItems[curSelectedIndex] as ToolStripMenuItem).Checked = true;
 			}
 			RefreshPopularMenu(culture);
 			locMgr.WriteCurrentCulture();
