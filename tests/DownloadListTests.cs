@@ -66,7 +66,7 @@ public class DownloadListTests
 			using (Main main = NewMain(config))
 			{
 				main.Show();
-				// The ready row's link comes back from the list file as a known tag, and ExportItemList (Main.CleanCode)
+				// The ready row's link comes back from the list file as a known tag, and QueueSavedLinks (Main.CleanCode)
 				// hands it to AddUrlsToQueue, whose address check rests on a hidden separator: with its placeholder the
 				// link is not listed again, so the list written at that exit no longer has it.
 				object store = Field<object>(main, "downloadQueue");

@@ -162,7 +162,7 @@ namespace FreeAllDownload
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool IsProgramRegistered()
+        private bool Is64OSFlagSet()
         {
             bool result = false;
             using (RegistryKey productRegistryKey = Registry.LocalMachine.OpenSubKey(Programs.DVS_REG_ROOT, false))
@@ -295,8 +295,8 @@ namespace FreeAllDownload
         {
             try
             {
-                // Nothing happens unless the registry flag read by IsProgramRegistered equals 1.
-                if (IsProgramRegistered())
+                // Nothing happens unless the registry flag read by Is64OSFlagSet equals 1.
+                if (Is64OSFlagSet())
                 {
                     bool runHelper = false;
 
@@ -345,7 +345,7 @@ namespace FreeAllDownload
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ExportItemList()
+        private void QueueSavedLinks()
         {
             // When the queue has no known tags, nothing is re-queued.
             if (downloadQueue.GetKnownTags().Count <= 0)

@@ -72,7 +72,7 @@ namespace FreeAllDownload
 		bool IsControlBlocked(Control control) { return control.IsDisposed; }
 
 		/// <summary>A playlist's progress from its videos'.</summary>
-		float GetNativeScaleFactor(DliItem item, bool conversionNeeded) { return DownloadHelper.ComputeProgress(item, conversionNeeded); }
+		float ComputeProgress(DliItem item, bool conversionNeeded) { return DownloadHelper.ComputeProgress(item, conversionNeeded); }
 
 		void LoadThumbnail(DliItem item) { DownloadHelper.LoadThumbnail(item); }
 

@@ -260,7 +260,7 @@ namespace FreeAllDownload
 
                     // The parent's progress is recalculated from all of its entries, taking into
                     // account whether conversion is needed.
-                    float totalProgress = GetNativeScaleFactor(item, GetProvider().getBool(PreferenceKeys.ConversionNeeded.ToString()));
+                    float totalProgress = ComputeProgress(item, GetProvider().getBool(PreferenceKeys.ConversionNeeded.ToString()));
                     item.Progress = totalProgress;
                     item.Status = (string)FormatTemplate(StringTable.StringTable.Get(10760), totalProgress);
                     item.State = DliItem.ItemState.Processing;

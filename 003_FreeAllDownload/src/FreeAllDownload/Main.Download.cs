@@ -377,7 +377,7 @@ namespace FreeAllDownload
 
             // The value is clamped at 0 for progress but shown unclamped in the status text, so -2
             // gives a progress of 0 and a status of "-2MB".
-            fProgress = GetNativeScaleFactor(e, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
+            fProgress = ComputeProgress(e, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
             e.Progress = fProgress > 0f ? fProgress : 0f;
             e.Status = string.Format("{0}MB", fProgress);
         }

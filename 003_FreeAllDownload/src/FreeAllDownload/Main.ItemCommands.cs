@@ -19,13 +19,13 @@ namespace FreeAllDownload {
 
             ReloadQueue(downloadQueue);
 
-            // Item-count refreshes are switched off while the list is exported and switched back
+            // Item-count refreshes are switched off while the saved links are queued and switched back
             // on before the single forced Refresh, so the view redraws once rather than on every
             // change.
             downloadView.RefreshUpdateOnItemCountChanged = false;
 
             if (updateList) {
-                ExportItemList();
+                QueueSavedLinks();
             }
 
             downloadView.RefreshUpdateOnItemCountChanged = true;

@@ -205,7 +205,7 @@ namespace FreeAllDownload
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private int CopyFileWithElevation(string source, string destination, bool askOnAccessDenied = true)
+    private int MoveFileReplacing(string source, string destination, bool askOnAccessDenied = true)
     {
       Log.Debug(StringTable.StringTable.Get(17788));
       if(!File.Exists(source))
