@@ -491,7 +491,7 @@ public class DownloadTests
 		using (Main main = NewMain(NewFolder()))
 		{
 			Assert.Empty(View(main).Items);
-			Call(main, "UpdateTooltip", null, EventArgs.Empty);
+			Call(main, "RequeueFirstItem", null, EventArgs.Empty);
 			main.Close();
 		}
 	}

@@ -102,7 +102,7 @@ namespace FreeAllDownload
 				bool hasInvalidUrl = false;
 				for (int i = 0; i < GetListCount(urls); i++) {
 					string url = urls[i];
-					if (!IsNativeStateValid(url)) {
+					if (!IsUrlShortEnough(url)) {
 						// Long addresses are cut to 70 characters, with a suffix added only when
 						// something was cut.
 						string shortUrl = (string)SubstringRange(url, 0, GetMinimum(GetTextLength(url), 70));

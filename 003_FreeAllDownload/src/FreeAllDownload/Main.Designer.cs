@@ -99,7 +99,7 @@ namespace FreeAllDownload
 		ContextMenuStrip itemMenu, contextMenu;
 		ToolStripMenuItem pasteMenuItem, resumeMenuItem, moveUpMenuItem, moveDownMenuItem, retryFailedMenuItem, clearMenuItem,
 			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, openFileMenuItem, downloadMenuItem, queueMenuItem,
-			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
+			presetsMenuItem, qualityMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
 		LinkLabel proxyLink;
@@ -203,7 +203,7 @@ namespace FreeAllDownload
 
 			// The download list's commands (Main.ItemCommands).
 			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
-			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
+			this.queueMenuItem.Click += new EventHandler(this.QueueSelectedUrls);
 			this.downloadMenuItem.Click += new EventHandler(this.OnDownloadAllClick);
 			this.openFileMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
 			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);

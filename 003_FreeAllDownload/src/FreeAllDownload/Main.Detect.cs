@@ -112,7 +112,7 @@ namespace FreeAllDownload
 		string GetSystemDownloadManagerName() { return Strings.GetString("SystemDownloadManagerName"); }
 
 		/// <summary>An address the engine can take: it fits its 4000-character buffer.</summary>
-		bool IsNativeStateValid(string url) { return url.Length < 4000; }
+		bool IsUrlShortEnough(string url) { return url.Length < 4000; }
 
 		int GetItemCount(ComboBox combo) { return combo.Items.Count; }
 
@@ -207,7 +207,7 @@ namespace FreeAllDownload
 			BeginInvoke(new MethodInvoker(ShowShutdownWarning));
 		}
 
-		void HideRemoveALLTimer(System.Windows.Forms.Timer timer, bool show) { timer.Enabled = show; }
+		void SetTimerEnabled(System.Windows.Forms.Timer timer, bool show) { timer.Enabled = show; }
 
 		DateTime GetCurrentTime() { return DateTime.Now; }
 

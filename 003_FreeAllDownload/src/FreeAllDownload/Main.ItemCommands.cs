@@ -52,7 +52,7 @@ namespace FreeAllDownload {
                     continue;
                 }
 
-                ApplyNativeAction(item);
+                DeleteCoverImage(item);
                 downloadView.Items.Remove(item, false);
                 historyItems.Remove(item);
                 downloadItems.Remove(item);
@@ -91,7 +91,7 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OpenSelectedUrls(object sender, EventArgs e) {
+        private void QueueSelectedUrls(object sender, EventArgs e) {
             if (downloadView.SelectedItems.Count == 0) {
                 return;
             }
@@ -303,7 +303,7 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateTooltip(object sender, EventArgs e) {
+        private void RequeueFirstItem(object sender, EventArgs e) {
             if (!CanStartNextItem()) {
                 return;
             }

@@ -109,7 +109,7 @@ namespace FreeAllDownload {
 			}
 
 			if (!GetProvider().getBool(Main.PreferenceKeys.SaveCover.ToString())) {
-				ApplyNativeAction(item);
+				DeleteCoverImage(item);
 			}
 
 			ReleaseItem(item);
@@ -272,7 +272,7 @@ namespace FreeAllDownload {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnTimerTick(object sender, EventArgs e) {
-			HideRemoveALLTimer(sender as Timer, false);
+			SetTimerEnabled(sender as Timer, false);
 			CollectGarbage();
 		}
 

@@ -163,9 +163,9 @@ namespace FreeAllDownload
 
 		private ToolStripMenuItem BuildPresetMenu()
 		{
-			bestAudioMenuItem = new ToolStripMenuItem(subItemPriority());
-			bestAudioMenuItem.DropDownItemClicked += new ToolStripItemClickedEventHandler(OnPresetMenuItemClicked);
-			bestAudioMenuItem.DropDownOpening += new EventHandler(RefreshPresetMenu);
+			qualityMenuItem = new ToolStripMenuItem(subItemPriority());
+			qualityMenuItem.DropDownItemClicked += new ToolStripItemClickedEventHandler(OnPresetMenuItemClicked);
+			qualityMenuItem.DropDownOpening += new EventHandler(RefreshPresetMenu);
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager(StringTable.StringTable.GetString(25270), typeof(AlnoZa.Resources.CommonData).Assembly);
 			foreach (Preset preset in presets2.Presets)
 			{
@@ -174,12 +174,12 @@ namespace FreeAllDownload
 
 				// Falls back to the raw preset name when the resource table has no entry or an
 				// empty one for it.
-				menuItem = bestAudioMenuItem.DropDownItems.Add(string.IsNullOrEmpty(key) ? preset.Name : key);
+				menuItem = qualityMenuItem.DropDownItems.Add(string.IsNullOrEmpty(key) ? preset.Name : key);
 				// The Tag holds the Preset object, which RefreshPresetMenu reads back to test its
 				// video height.
 				menuItem.Tag = preset;
 			}
-			return bestAudioMenuItem;
+			return qualityMenuItem;
 		}
 
 		private ToolStripMenuItem BuildOptionsMenu()
@@ -192,7 +192,7 @@ namespace FreeAllDownload
 		private void RefreshPresetMenu(object sender, EventArgs e)
 		{
 			int videoQuality = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
-			foreach (ToolStripItem item in bestAudioMenuItem.DropDownItems)
+			foreach (ToolStripItem item in qualityMenuItem.DropDownItems)
 			{
 				(item as ToolStripMenuItem).Checked = false;
 				AlnoZa.Presets.Preset preset = item.Tag as AlnoZa.Presets.Preset;
@@ -201,9 +201,9 @@ namespace FreeAllDownload
 				// enabled.
 				item.Enabled = Programs.GetProgramID(Id) != Programs.ID.FreeYTVDownloaderClassic || preset.VideoHeight != 0 || comboBoxPresets.Items.Count == 0;
 			}
-			if (bestAudioMenuItem.DropDownItems.Count > videoQuality)
+			if (qualityMenuItem.DropDownItems.Count > videoQuality)
 			{
-				(bestAudioMenuItem.DropDownItems[videoQuality] as ToolStripMenuItem).Checked = true;
+				(qualityMenuItem.DropDownItems[videoQuality] as ToolStripMenuItem).Checked = true;
 			}
 		}
 
@@ -218,7 +218,7 @@ namespace FreeAllDownload
 			// Stores the clicked entry's position, not the preset itself, so the menu order built
 			// from presets2.Presets must stay stable for the saved setting to keep meaning the
 			// same preset.
-			GetProvider().set(Defs.PN.DesiredVideoQuality.ToString(), bestAudioMenuItem.DropDownItems.IndexOf(e.ClickedItem));
+			GetProvider().set(Defs.PN.DesiredVideoQuality.ToString(), qualityMenuItem.DropDownItems.IndexOf(e.ClickedItem));
 			ApplySelectedPreset();
 			CollectDownloadableItems();
 		}

@@ -74,7 +74,7 @@ namespace FreeAllDownload
 		}
 
 		/// <summary>Deletes the item's saved cover image.</summary>
-		void ApplyNativeAction(DliItem item)
+		void DeleteCoverImage(DliItem item)
 		{
 			if (!string.IsNullOrEmpty(item.ImagePath) && File.Exists(item.ImagePath))
 			{

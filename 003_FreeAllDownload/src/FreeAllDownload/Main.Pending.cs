@@ -1,8 +1,8 @@
 namespace FreeAllDownload
 {
 	/// <summary>
-	/// Stand-ins for the two Main members that Main.ItemCommands's UpdateTooltip calls and no file declares; nothing subscribes
-	/// UpdateTooltip, so they never run.
+	/// Stand-ins for the two Main members that Main.ItemCommands's RequeueFirstItem calls and no file declares; nothing subscribes
+	/// RequeueFirstItem, so they never run.
 	/// </summary>
 	public partial class Main
 	{

@@ -114,7 +114,7 @@ namespace FreeAllDownload
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateItemCounts(DliItem info)
+        private void ShowPlaylistDialog(DliItem info)
         {
             // Counts and duration change only when the playlist dialog closes with OK; a cancelled
             // dialog leaves the item as it was.

@@ -40,10 +40,10 @@ namespace FreeAllDownload
 					return;
 				}
 				// A multi-item that is still opening falls through so a completed state can still
-				// open its output; otherwise only its counts are refreshed.
+				// open its output; otherwise its playlist dialog is shown.
 				if (e.Item.IsMultiItem && e.Item.State != DliItem.ItemState.Opening)
 				{
-					this.UpdateItemCounts(e.Item);
+					this.ShowPlaylistDialog(e.Item);
 					return;
 				}
 				if (e.Item.State == DliItem.ItemState.Completed)
@@ -71,7 +71,7 @@ namespace FreeAllDownload
 			case ListItemActionType.FormatButtonClicked:
 				if (e.Item.IsMultiItem)
 				{
-					this.UpdateItemCounts(e.Item);
+					this.ShowPlaylistDialog(e.Item);
 					return;
 				}
 				DliItemInfo dliItemInfo;
@@ -201,7 +201,7 @@ namespace FreeAllDownload
 				this.contextMenu.Items.Add(toolStripMenuItem);
 			}
 			this.contextMenu.Items.Add(new ToolStripSeparator());
-			this.contextMenu.Items.Add(this.bestAudioMenuItem);
+			this.contextMenu.Items.Add(this.qualityMenuItem);
 			this.contextMenu.Items.Add(new ToolStripSeparator());
 			this.contextMenu.Items.Add(this.openFolderMenuItem);
 		}
