@@ -224,7 +224,7 @@ namespace FreeAllDownload
 			this.exportMenuItem.Click += new EventHandler(this.ExportItemList);
 			this.importMenuItem.Click += new EventHandler(this.ImportFromFile);
 			this.exitMenuItem.Click += new EventHandler(this.OnCloseRequested);
-			this.downloadsMenu.DropDownOpening += new EventHandler(this.OnViewRefreshRequested);
+			this.downloadsMenu.DropDownOpening += new EventHandler(this.OnDownloadsMenuOpening);
 
 			this.logoPictureBox = new PictureBox { Location = new Point(12, 32), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
 			this.pasteButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };

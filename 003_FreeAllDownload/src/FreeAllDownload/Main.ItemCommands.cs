@@ -86,7 +86,7 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnViewRefreshRequested(object sender, EventArgs e) {
+        private void OnDownloadsMenuOpening(object sender, EventArgs e) {
             UpdateMenuStates();
         }
 
