@@ -64,9 +64,9 @@ namespace FreeAllDownload
 			appId = AlnoZa.Utils.Programs.GetProgramID(Id);
 			presets = PresetCollection.Load("Conversion");
 			presets2 = PresetCollection.Load("Quality");
-			// LoadSettings sets the slot and connection counts that SaveSettings registers as defaults.
+			// LoadSettings sets the slot and connection counts that RegisterDefaultSettings stores as defaults.
 			LoadSettings();
-			SaveSettings();
+			RegisterDefaultSettings();
 			CreateDownloadQueue();
 			updateChecker = new UpdateChecker(this);
 			InitializeMainView();
@@ -92,23 +92,23 @@ namespace FreeAllDownload
 			ProgramMenuItem15, ProgramMenuItem16, ProgramMenuItem17, ProgramMenuItem18, ProgramMenuItem19, ProgramMenuItem20,
 			ProgramMenuItem21, ProgramMenuItem22, ProgramMenuItem23, ProgramMenuItem24, ProgramMenuItem25, ProgramMenuItem26,
 			ProgramMenuItem27, ProgramMenuItem28, ProgramMenuItem06, ProgramMenuItem09, ProgramMenuItem10;
-		ToolStripMenuItem startMenuItem2, pauseMenuItem, stopMenuItem, resumeMenuItem2, removeMenuItem2, retryMenuItem,
-			openFolderMenuItem2, menuItemHistory, menuItemHasItems, menuItemDelete, menuItemHasSelection, menuItemOpenFolder;
+		ToolStripMenuItem menuItemPause, menuItemResume, stopMenuItem, menuItemResumeSelected, menuItemPauseSelected, retryMenuItem,
+			openFolderMenuItem2, menuItemHistory, menuItemClearList, menuItemDelete, menuItemSelectAll, menuItemOpenFolder;
 		ToolStripMenuItem menuItemAutoDownload, menuItemShutDown, menuItemDownloadSubtitles, menuItemFullDetection, menuItemSkipDownloading;
 		ToolStripMenuItem menuItemActivated, menuItemBuy;
 		ContextMenuStrip itemMenu, contextMenu;
-		ToolStripMenuItem startMenuItem, retryAllMenuItem, moveUpMenuItem, moveDownMenuItem, resumeMenuItem, clearMenuItem,
-			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, formatMenuItem, playMenuItem, queueMenuItem,
-			presetsMenuItem, bestAudioMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
+		ToolStripMenuItem pasteMenuItem, resumeMenuItem, moveUpMenuItem, moveDownMenuItem, retryFailedMenuItem, clearMenuItem,
+			removeMenuItem, deleteMenuItem, cancelMenuItem, redetectMenuItem, openFileMenuItem, downloadMenuItem, queueMenuItem,
+			presetsMenuItem, qualityMenuItem, openFolderMenuItem, copyTitlesMenuItem, copyUrlsMenuItem, browserMenuItem;
 		ToolStripMenuItem exportMenuItem, importMenuItem, clearHistoryMenuItem, exitMenuItem;
 		ToolStripMenuItem optionsMenuItem, homePageMenuItem, supportMenuItem, twitterMenuItem, facebookMenuItem, googlePlusMenuItem, donateMenuItem;
 		LinkLabel proxyLink;
 		ToolStripMenuItem exportUrlsMenuItem, webPageMenuItem, reportLogMenuItem, sysReportMenuItem;
 		ToolStripMenuItem troubleshooterMenuItem, renameMenuItem, statisticsMenuItem, getTagsMenuItem;
 		PictureBox logoPictureBox;
-		Button downloadButton, actionButton, pauseButton;
+		Button pasteButton, actionButton, pauseButton;
 		ComboBox comboBoxPresets;
-		ImageButton menuButton, downloadButton2, helpButton, closeButton;
+		ImageButton menuButton, tagsButton, helpButton, closeButton;
 		LinkLabel helpLink, helpLink2, accountLink;
 		Panel emptyPanel, contentPanel, statusPanel;
 		Label emptyLabel, titleLabel, statusLabel;
@@ -156,23 +156,23 @@ namespace FreeAllDownload
 				this.ProgramMenuItem19, this.ProgramMenuItem20, this.ProgramMenuItem21, this.ProgramMenuItem22, this.ProgramMenuItem23,
 				this.ProgramMenuItem24, this.ProgramMenuItem25, this.ProgramMenuItem26, this.ProgramMenuItem27, this.ProgramMenuItem28);
 
-			this.startMenuItem2 = NewItem("Pause"); this.pauseMenuItem = NewItem("Resume"); this.stopMenuItem = NewItem("Stop");
-			this.resumeMenuItem2 = NewItem("Resume selected"); this.removeMenuItem2 = NewItem("Pause selected"); this.retryMenuItem = NewItem("Retry failed");
+			this.menuItemPause = NewItem("Pause"); this.menuItemResume = NewItem("Resume"); this.stopMenuItem = NewItem("Stop");
+			this.menuItemResumeSelected = NewItem("Resume selected"); this.menuItemPauseSelected = NewItem("Pause selected"); this.retryMenuItem = NewItem("Retry failed");
 			this.openFolderMenuItem2 = NewItem("Open folder"); this.menuItemHistory = NewItem("History");
-			this.menuItemHasItems = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
-			this.menuItemHasSelection = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
+			this.menuItemClearList = NewItem("Clear list"); this.menuItemDelete = NewItem("Delete files");
+			this.menuItemSelectAll = NewItem("Select all"); this.menuItemOpenFolder = NewItem("Open output folder");
 			this.clearHistoryMenuItem = NewItem("Clear history"); this.exportMenuItem = NewItem("Export list...");
 			this.importMenuItem = NewItem("Import list..."); this.exitMenuItem = NewItem("Exit");
-			this.downloadsMenu = NewItem("Downloads", this.startMenuItem2, this.pauseMenuItem, this.stopMenuItem, this.resumeMenuItem2,
-				this.removeMenuItem2, this.retryMenuItem, new ToolStripSeparator(), this.openFolderMenuItem2, this.menuItemOpenFolder,
-				this.menuItemHasSelection, this.menuItemHasItems, this.menuItemDelete, this.menuItemHistory, this.clearHistoryMenuItem,
+			this.downloadsMenu = NewItem("Downloads", this.menuItemPause, this.menuItemResume, this.stopMenuItem, this.menuItemResumeSelected,
+				this.menuItemPauseSelected, this.retryMenuItem, new ToolStripSeparator(), this.openFolderMenuItem2, this.menuItemOpenFolder,
+				this.menuItemSelectAll, this.menuItemClearList, this.menuItemDelete, this.menuItemHistory, this.clearHistoryMenuItem,
 				new ToolStripSeparator(), this.exportMenuItem, this.importMenuItem, new ToolStripSeparator(), this.exitMenuItem);
 
 			this.menuItemAutoDownload = NewItem("Download automatically"); this.menuItemShutDown = NewItem("Shut down when done");
 			this.menuItemDownloadSubtitles = NewItem("Download subtitles"); this.menuItemFullDetection = NewItem("Full detection");
-			this.menuItemSkipDownloading = NewItem("Skip downloading"); this.formatMenu = NewItem("Language");
+			this.menuItemSkipDownloading = NewItem("Skip downloading"); this.languageMenu = NewItem("Language");
 			this.settingsMenu = NewItem("Settings", this.menuItemAutoDownload, this.menuItemShutDown, this.menuItemDownloadSubtitles,
-				this.menuItemFullDetection, this.menuItemSkipDownloading, new ToolStripSeparator(), this.formatMenu);
+				this.menuItemFullDetection, this.menuItemSkipDownloading, new ToolStripSeparator(), this.languageMenu);
 
 			this.footerMenuItem = NewItem("Edit list");
 			this.popularMenuSeparator = new ToolStripSeparator();
@@ -185,49 +185,49 @@ namespace FreeAllDownload
 			this.mainMenu.Items.AddRange(new ToolStripItem[] { this.downloadsMenu, this.settingsMenu, this.popularMenu, this.moreProgramsMenu, this.helpMenu });
 			this.MainMenuStrip = this.mainMenu;
 
-			this.startMenuItem = NewItem("Paste"); this.retryAllMenuItem = NewItem("Resume");
+			this.pasteMenuItem = NewItem("Paste"); this.resumeMenuItem = NewItem("Resume");
 			this.moveUpMenuItem = NewItem("Move up"); this.moveDownMenuItem = NewItem("Move down");
-			this.resumeMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
+			this.retryFailedMenuItem = NewItem("Retry failed"); this.cancelMenuItem = NewItem("Cancel");
 			this.clearMenuItem = NewItem("Clear"); this.removeMenuItem = NewItem("Remove"); this.deleteMenuItem = NewItem("Delete");
-			this.redetectMenuItem = NewItem("Redetect"); this.formatMenuItem = NewItem("Format"); this.playMenuItem = NewItem("Download");
+			this.redetectMenuItem = NewItem("Redetect"); this.openFileMenuItem = NewItem("Format"); this.downloadMenuItem = NewItem("Download");
 			this.queueMenuItem = NewItem("Download again"); this.presetsMenuItem = NewItem("Convert to");
 			this.copyTitlesMenuItem = NewItem("Copy titles"); this.copyUrlsMenuItem = NewItem("Copy links");
 			this.browserMenuItem = NewItem("Open in browser");
 			this.itemMenu = new ContextMenuStrip(this.components);
-			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.startMenuItem, this.cancelMenuItem, this.retryAllMenuItem,
-				this.resumeMenuItem, this.redetectMenuItem, this.queueMenuItem, new ToolStripSeparator(), this.playMenuItem,
-				this.formatMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
+			this.itemMenu.Items.AddRange(new ToolStripItem[] { this.pasteMenuItem, this.cancelMenuItem, this.resumeMenuItem,
+				this.retryFailedMenuItem, this.redetectMenuItem, this.queueMenuItem, new ToolStripSeparator(), this.downloadMenuItem,
+				this.openFileMenuItem, this.presetsMenuItem, this.browserMenuItem, this.copyTitlesMenuItem, this.copyUrlsMenuItem,
 				new ToolStripSeparator(), this.moveUpMenuItem, this.moveDownMenuItem,
 				new ToolStripSeparator(), this.removeMenuItem, this.deleteMenuItem, this.clearMenuItem });
 			this.contextMenu = new ContextMenuStrip(this.components);
 
 			// The download list's commands (Main.ItemCommands).
 			this.itemMenu.Opening += new CancelEventHandler(this.OnItemMenuOpening);
-			this.queueMenuItem.Click += new EventHandler(this.OpenSelectedUrls);
-			this.playMenuItem.Click += new EventHandler(this.OnFormLoad);
-			this.formatMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
+			this.queueMenuItem.Click += new EventHandler(this.QueueSelectedUrls);
+			this.downloadMenuItem.Click += new EventHandler(this.OnDownloadAllClick);
+			this.openFileMenuItem.Click += new EventHandler(this.OpenSelectedFiles);
 			this.browserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
 			this.copyTitlesMenuItem.Click += new EventHandler(this.CopySelectedTitles);
 			this.copyUrlsMenuItem.Click += new EventHandler(this.CopySelectedUrls);
-			this.startMenuItem.Click += new EventHandler(this.OnDownloadButtonClick);
-			this.cancelMenuItem.Click += new EventHandler(this.HandleRemoveClicked);
-			this.retryAllMenuItem.Click += new EventHandler(this.HandleSelectionChanged);
-			this.removeMenuItem.Click += new EventHandler(this.HandleItemActivated);
-			this.deleteMenuItem.Click += new EventHandler(this.HandleItemActivated);
+			this.pasteMenuItem.Click += new EventHandler(this.OnPasteClick);
+			this.cancelMenuItem.Click += new EventHandler(this.HandlePauseClicked);
+			this.resumeMenuItem.Click += new EventHandler(this.HandleResumeClicked);
+			this.removeMenuItem.Click += new EventHandler(this.HandleRemoveSelectedClicked);
+			this.deleteMenuItem.Click += new EventHandler(this.HandleRemoveSelectedClicked);
 			this.clearMenuItem.Click += new EventHandler(this.HandleClearAllClicked);
-			this.removeMenuItem2.Click += new EventHandler(this.RemoveSelectedItems);
-			this.menuItemHasItems.Click += new EventHandler(this.HandleClearAllClicked);
-			this.startMenuItem2.Click += new EventHandler(this.HandleRemoveClicked);
-			this.pauseMenuItem.Click += new EventHandler(this.HandleSelectionChanged);
-			this.resumeMenuItem2.Click += new EventHandler(this.StopSelectedItems);
-			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleDownloadsChanged);
+			this.menuItemPauseSelected.Click += new EventHandler(this.PauseSelectedItems);
+			this.menuItemClearList.Click += new EventHandler(this.HandleClearAllClicked);
+			this.menuItemPause.Click += new EventHandler(this.HandlePauseClicked);
+			this.menuItemResume.Click += new EventHandler(this.HandleResumeClicked);
+			this.menuItemResumeSelected.Click += new EventHandler(this.ResumeSelectedItems);
+			this.clearHistoryMenuItem.Click += new EventHandler(this.HandleClearHistoryClicked);
 			this.exportMenuItem.Click += new EventHandler(this.ExportItemList);
 			this.importMenuItem.Click += new EventHandler(this.ImportFromFile);
 			this.exitMenuItem.Click += new EventHandler(this.OnCloseRequested);
-			this.downloadsMenu.DropDownOpening += new EventHandler(this.OnViewRefreshRequested);
+			this.downloadsMenu.DropDownOpening += new EventHandler(this.OnDownloadsMenuOpening);
 
 			this.logoPictureBox = new PictureBox { Location = new Point(12, 32), Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
-			this.downloadButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
+			this.pasteButton = new Button { Text = "Paste", Location = new Point(70, 40), Size = new Size(90, 30) };
 			this.actionButton = new Button { Text = "Download", Location = new Point(166, 40), Size = new Size(90, 30) };
 			this.pauseButton = new Button { Text = "Pause", Location = new Point(166, 40), Size = new Size(90, 30), Visible = false };
 			this.comboBoxPresets = new ComboBox { Location = new Point(262, 45), Size = new Size(220, 21), DropDownStyle = ComboBoxStyle.DropDownList };
@@ -235,7 +235,7 @@ namespace FreeAllDownload
 			AnchorStyles topRight = AnchorStyles.Top | AnchorStyles.Right;
 			this.helpLink2 = new LinkLabel { Text = "Help", Location = new Point(740, 48), AutoSize = true, Anchor = topRight };
 			this.helpButton = new ImageButton { Text = "?", Location = new Point(697, 40), Size = new Size(30, 30), Anchor = topRight };
-			this.downloadButton2 = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
+			this.tagsButton = new ImageButton { Text = "↓", Location = new Point(661, 40), Size = new Size(30, 30), Anchor = topRight };
 			this.menuButton = new ImageButton { Text = "≡", Location = new Point(625, 40), Size = new Size(30, 30), Anchor = topRight };
 
 			this.downloadView = new Dl2View { Location = new Point(12, 88), Size = new Size(776, 350),
@@ -272,13 +272,13 @@ namespace FreeAllDownload
 			this.Icon = Properties.Resources.main_icon;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			// The hint lies over the list, centred on it by LayoutControls2 (Main.WindowEvents).
-			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.downloadButton,
-				this.actionButton, this.pauseButton, this.comboBoxPresets, this.menuButton, this.downloadButton2, this.helpButton,
+			this.Controls.AddRange(new Control[] { this.emptyPanel, this.downloadView, this.webBanner, this.statusPanel, this.logoPictureBox, this.pasteButton,
+				this.actionButton, this.pauseButton, this.comboBoxPresets, this.menuButton, this.tagsButton, this.helpButton,
 				this.helpLink2, this.mainMenu });
 			// Adding links, detection and download (Main.Queue, Main.ItemControl, Main.RowActions).
-			this.downloadButton.Click += new EventHandler(this.OnDownloadButtonClick);
-			this.actionButton.Click += new EventHandler(this.OnFormLoad);
-			this.stopMenuItem.Click += new EventHandler(this.OnDownloadFinished);
+			this.pasteButton.Click += new EventHandler(this.OnPasteClick);
+			this.actionButton.Click += new EventHandler(this.OnDownloadAllClick);
+			this.stopMenuItem.Click += new EventHandler(this.OnStopClick);
 			this.retryMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.OnRowAction);
 			this.refreshTimer.Tick += new EventHandler(this.OnTimerTick2);
@@ -351,14 +351,14 @@ namespace FreeAllDownload
 			this.helpMenu.DropDownItems.Insert(this.helpMenu.DropDownItems.IndexOf(this.sysReportMenuItem) + 1, this.getTagsMenuItem);
 			this.getTagsMenuItem.Click += new EventHandler(this.OnGetTagsClick);
 			// The tags button: the tags dialog for the selected downloaded files, then the tags written (MainForm.cs).
-			this.downloadButton2.Click += new EventHandler(this.OnDownloadClick);
+			this.tagsButton.Click += new EventHandler(this.OnTagsButtonClick);
 
 			// The popular list (Main.StartupSettings, Main.PopularAndDrop): its menu's last item edits it, each item added queues its link.
 			this.footerMenuItem.Click += new EventHandler(this.ShowPopularListDialog);
 			// The history clean-up, the end of the loading look, the tray icon and the start-up panel (Main.PopularAndDrop).
 			this.cleanupTimer.Tick += new EventHandler(this.OnCleanupTimerTick);
 			this.refreshTimer3.Tick += new EventHandler(this.ResetLoadingState);
-			this.trayIcon.MouseClick += new MouseEventHandler(this.OnTitleMouseClick);
+			this.trayIcon.MouseClick += new MouseEventHandler(this.OnTrayIconMouseClick);
 			this.downloadView.MouseMove += new MouseEventHandler(this.OnStartupMouseMove);
 			// A link or a file dropped on the window (or its list) is added (Main.PopularAndDrop).
 			this.AllowDrop = true;
@@ -382,14 +382,14 @@ namespace FreeAllDownload
 			this.updateLink.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnLinkClicked);
 
 			// The window's start and layout (Main.WindowEvents).
-			this.resumeMenuItem.Click += new EventHandler(this.OnRetryClick);
+			this.retryFailedMenuItem.Click += new EventHandler(this.OnRetryClick);
 			this.Load += new EventHandler(this.HandleFormLoad);
 			this.Shown += new EventHandler(this.HandleFormShown);
 			this.HelpRequested += new HelpEventHandler(this.HandleHelpRequested);
 			this.Resize += new EventHandler(this.HandleResize);
 			this.Activated += new EventHandler(this.HandleActivated);
 			this.Move += new EventHandler(this.HandleWindowMove);
-			this.FormClosed += new FormClosedEventHandler(this.CloseDialog);
+			this.FormClosed += new FormClosedEventHandler(this.HandleFormClosed);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

@@ -37,7 +37,7 @@ namespace FreeAllDownload
 		/// <summary>Set once the program is closing; callbacks that come after do nothing.</summary>
 		readonly ManualResetEvent appExitRequestedEvent = new ManualResetEvent(false);
 		int processedCount, nextFileIndex = 1;
-		bool isCancelled, autoDownloadPending, cookieRetryPending, m_bShowOfferScreen, bAuthRequired;
+		bool downloadsRunning, autoDownloadPending, cookieRetryPending, m_bShowOfferScreen, bAuthRequired;
 		/// <summary>The playlist dialog, while it is open, and the "please wait" window, while a link is looked at.</summary>
 		PlaylistForm playlistForm;
 		AlnoZa.DialogForms.PleaseWaitForm pleaseWaitForm;
@@ -72,7 +72,7 @@ namespace FreeAllDownload
 		bool IsControlBlocked(Control control) { return control.IsDisposed; }
 
 		/// <summary>A playlist's progress from its videos'.</summary>
-		float GetNativeScaleFactor(DliItem item, bool conversionNeeded) { return DownloadHelper.ComputeProgress(item, conversionNeeded); }
+		float ComputeProgress(DliItem item, bool conversionNeeded) { return DownloadHelper.ComputeProgress(item, conversionNeeded); }
 
 		void LoadThumbnail(DliItem item) { DownloadHelper.LoadThumbnail(item); }
 
@@ -112,7 +112,7 @@ namespace FreeAllDownload
 		string GetSystemDownloadManagerName() { return Strings.GetString("SystemDownloadManagerName"); }
 
 		/// <summary>An address the engine can take: it fits its 4000-character buffer.</summary>
-		bool IsNativeStateValid(string url) { return url.Length < 4000; }
+		bool IsUrlShortEnough(string url) { return url.Length < 4000; }
 
 		int GetItemCount(ComboBox combo) { return combo.Items.Count; }
 
@@ -201,13 +201,13 @@ namespace FreeAllDownload
 		/// <summary>Every row has ended (downloaded, cancelled or failed).</summary>
 		void OnAllDownloadsFinished()
 		{
-			isCancelled = false;
+			downloadsRunning = false;
 			SysUtils.ActivateSystemSleep();
 			// After the download's own step has ended: OK in the warning ends the program.
 			BeginInvoke(new MethodInvoker(ShowShutdownWarning));
 		}
 
-		void HideRemoveALLTimer(System.Windows.Forms.Timer timer, bool show) { timer.Enabled = show; }
+		void SetTimerEnabled(System.Windows.Forms.Timer timer, bool show) { timer.Enabled = show; }
 
 		DateTime GetCurrentTime() { return DateTime.Now; }
 

@@ -377,13 +377,13 @@ namespace FreeAllDownload
 
             // The value is clamped at 0 for progress but shown unclamped in the status text, so -2
             // gives a progress of 0 and a status of "-2MB".
-            fProgress = GetNativeScaleFactor(item, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
+            fProgress = ComputeProgress(item, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
             item.Progress = fProgress > 0f ? fProgress : 0f;
             item.Status = string.Format("{0}MB", fProgress);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ResumePausedItems()
+        private void NotifyIfNoActiveItems()
         {
             // OnNoActiveItems is called only when every active item is paused or no item is active
             // at all.

@@ -19,13 +19,13 @@ namespace FreeAllDownload {
 
             ReloadQueue(downloadQueue);
 
-            // Item-count refreshes are switched off while the list is exported and switched back
+            // Item-count refreshes are switched off while the saved links are queued and switched back
             // on before the single forced Refresh, so the view redraws once rather than on every
             // change.
             downloadView.RefreshUpdateOnItemCountChanged = false;
 
             if (updateList) {
-                ExportItemList();
+                QueueSavedLinks();
             }
 
             downloadView.RefreshUpdateOnItemCountChanged = true;
@@ -37,12 +37,12 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleDownloadsChanged(object sender, EventArgs e) {
-            RefreshDownloadList();
+        private void HandleClearHistoryClicked(object sender, EventArgs e) {
+            ClearDownloadHistory();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RefreshDownloadList() {
+        private void ClearDownloadHistory() {
             // Every queued item is released, but only those still shown in the view are also
             // removed from the view, history and download lists.
             foreach (DliItem item in downloadQueue.Items) {
@@ -52,7 +52,7 @@ namespace FreeAllDownload {
                     continue;
                 }
 
-                ApplyNativeAction(item);
+                DeleteCoverImage(item);
                 downloadView.Items.Remove(item, false);
                 historyItems.Remove(item);
                 downloadItems.Remove(item);
@@ -86,12 +86,12 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnViewRefreshRequested(object sender, EventArgs e) {
+        private void OnDownloadsMenuOpening(object sender, EventArgs e) {
             UpdateMenuStates();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OpenSelectedUrls(object sender, EventArgs e) {
+        private void QueueSelectedUrls(object sender, EventArgs e) {
             if (downloadView.SelectedItems.Count == 0) {
                 return;
             }
@@ -204,7 +204,7 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleItemActivated(object sender, EventArgs e) {
+        private void HandleRemoveSelectedClicked(object sender, EventArgs e) {
             if (downloadView.IsEditing) {
                 return;
             }
@@ -234,28 +234,27 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleRemoveClicked(object sender, EventArgs e) {
+        private void HandlePauseClicked(object sender, EventArgs e) {
             if (downloadView.SelectedItems.Count == 0) {
-                // With nothing selected, the button acts on all items by passing null instead of
-                // removing rows.
-                CancelDownload(null);
-                ResumePausedItems();
+                // With nothing selected, the command acts on all items by passing null.
+                PauseItem(null);
+                NotifyIfNoActiveItems();
 
                 return;
             }
 
-            RemoveSelectedItems(sender, e);
+            PauseSelectedItems(sender, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleSelectionChanged(object sender, EventArgs e) {
+        private void HandleResumeClicked(object sender, EventArgs e) {
             if (downloadView.SelectedItems.Count == 0) {
-                PauseItem2(null);
+                ResumeItem(null);
 
                 return;
             }
 
-            StopSelectedItems(sender, e);
+            ResumeSelectedItems(sender, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -304,7 +303,7 @@ namespace FreeAllDownload {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateTooltip(object sender, EventArgs e) {
+        private void RequeueFirstItem(object sender, EventArgs e) {
             if (!CanStartNextItem()) {
                 return;
             }

@@ -63,7 +63,7 @@ namespace FreeAllDownload
 
 			this.menuButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(1992));
 			this.helpButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2012));
-			this.downloadButton2.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2028));
+			this.tagsButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2028));
 			this.closeButton.ImageNorm = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2046));
 			this.logoPictureBox.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2068));
 
@@ -76,7 +76,7 @@ namespace FreeAllDownload
 			// LayoutControls, so layout sees the finished menus.
 			this.RebuildPresetMenu();
 			this.BuildTopMenu();
-			this.LocalizeMenuItems();
+			this.SetProgramMenuImages();
 			this.LayoutControls();
 			this.SetComboEnabled(true);
 
@@ -96,7 +96,7 @@ namespace FreeAllDownload
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void LocalizeMenuItems()
+		private void SetProgramMenuImages()
 		{
 			this.ProgramMenuItem23.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2108));
 			this.ProgramMenuItem24.Image = AlnoZa.Resources.ResourceMgr.GetImage(StringTable.StringTable.Get(2132));

@@ -36,11 +36,11 @@ namespace FreeAllDownload
 			AddUrlsToQueue(StringTable.Get(21722), false, false, false, false, false);
 		}
 
-		private void ResetRefreshFlag(object sender, EventArgs e)
+		private void OnExitClick(object sender, EventArgs e)
 		{
-			// The refresh flag is cleared before exiting so no pending refresh is carried into
-			// shutdown.
-			isRefreshPending = false;
+			// The minimize-to-tray flag (the MinimizeToSystemTray option) is cleared before
+			// exiting.
+			minimizeToTray = false;
 			ExitApplication();
 		}
 
@@ -56,33 +56,33 @@ namespace FreeAllDownload
 			this.menuItemActivated.Checked = m_bActivated;
 			this.menuItemBuy.Visible = !m_bActivated;
 			// Enabled only while the view holds at least one item.
-			this.menuItemHasItems.Enabled = this.downloadView.Items.Count > 0;
+			this.menuItemClearList.Enabled = this.downloadView.Items.Count > 0;
 		}
 
-		private void RemoveSelectedItems(object sender, EventArgs e)
+		private void PauseSelectedItems(object sender, EventArgs e)
 		{
 			DliItem dliItem;
-			// Each selected item is cancelled one at a time through CancelDownload.
+			// Each selected item is paused one at a time through PauseItem.
 			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					dliItem = enumerator.Current;
-					CancelDownload(dliItem);
+					PauseItem(dliItem);
 				}
 			}
 		}
 
-		private void StopSelectedItems(object sender, EventArgs e)
+		private void ResumeSelectedItems(object sender, EventArgs e)
 		{
 			DliItem dliItem;
-			// Each selected item is paused one at a time; nothing is removed from the view.
+			// Each selected item is resumed one at a time; nothing is removed from the view.
 			using (IEnumerator<DliItem> enumerator = this.downloadView.SelectedItems.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					dliItem = enumerator.Current;
-					PauseItem2(dliItem);
+					ResumeItem(dliItem);
 				}
 			}
 		}
@@ -108,10 +108,10 @@ namespace FreeAllDownload
 		private void UpdateSelectionMenus(object sender, EventArgs e)
 		{
 			UpdateMenuStates();
-			// Delete needs active items, and the selection item needs at least one selected row.
+			// Delete needs active items, and Select all needs at least one selected row.
 			// Folder and history follow the queue's state.
 			this.menuItemDelete.Enabled = HasActiveItems();
-			this.menuItemHasSelection.Enabled = this.downloadView.SelectedItems.Count > 0;
+			this.menuItemSelectAll.Enabled = this.downloadView.SelectedItems.Count > 0;
 			this.menuItemOpenFolder.Enabled = this.downloadQueue.HasItems;
 			this.menuItemHistory.Enabled = this.downloadQueue.HasHistory;
 		}

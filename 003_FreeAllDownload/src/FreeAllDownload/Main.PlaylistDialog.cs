@@ -114,7 +114,7 @@ namespace FreeAllDownload
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateItemCounts(DliItem info)
+        private void ShowPlaylistDialog(DliItem info)
         {
             // Counts and duration change only when the playlist dialog closes with OK; a cancelled
             // dialog leaves the item as it was.
@@ -172,7 +172,7 @@ namespace FreeAllDownload
                 Log.Debug("Cancel action clicked, id: " + id);
             }
 
-            RefreshItemState(item, false);
+            CancelItem(item, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -195,7 +195,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReloadPlaylistState()
         {
-            RefreshDownloadList();
+            ClearDownloadHistory();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -40,10 +40,10 @@ namespace FreeAllDownload
 					return;
 				}
 				// A multi-item that is still opening falls through so a completed state can still
-				// open its output; otherwise only its counts are refreshed.
+				// open its output; otherwise its playlist dialog is shown.
 				if (e.Item.IsMultiItem && e.Item.State != DliItem.ItemState.Opening)
 				{
-					this.UpdateItemCounts(e.Item);
+					this.ShowPlaylistDialog(e.Item);
 					return;
 				}
 				if (e.Item.State == DliItem.ItemState.Completed)
@@ -71,7 +71,7 @@ namespace FreeAllDownload
 			case ListItemActionType.FormatButtonClicked:
 				if (e.Item.IsMultiItem)
 				{
-					this.UpdateItemCounts(e.Item);
+					this.ShowPlaylistDialog(e.Item);
 					return;
 				}
 				DliItemInfo dliItemInfo;
@@ -112,21 +112,21 @@ namespace FreeAllDownload
 					return;
 				}
 			case ListItemActionType.StartButtonClicked:
-				// For this program the start button runs the whole form-load path while the pause
+				// For this program the start button runs the whole Download command while the pause
 				// button is hidden, instead of processing only the clicked item.
 				if (Programs.GetProgramID(base.Id) == Programs.ID.FreeYouTubeToDVDConverter && !this.pauseButton.Visible)
 				{
-					this.OnFormLoad(sender, null);
+					this.OnDownloadAllClick(sender, null);
 					return;
 				}
 				this.getBannerParamsAndShowBannerInThread(100);
-				this.ProcessSelectedItems(e.Item);
+				this.StartDownloads(e.Item);
 				return;
 			case ListItemActionType.StopButtonClicked:
 				this.CleanupOutputFiles(e.Item);
 				return;
 			case ListItemActionType.PauseButtonClicked:
-				this.CancelDownload(e.Item);
+				this.PauseItem(e.Item);
 				return;
 			case ListItemActionType.RemoveButtonClicked:
 				// Guards against a null item before removing it; toolbar and empty-state refresh
@@ -201,7 +201,7 @@ namespace FreeAllDownload
 				this.contextMenu.Items.Add(toolStripMenuItem);
 			}
 			this.contextMenu.Items.Add(new ToolStripSeparator());
-			this.contextMenu.Items.Add(this.bestAudioMenuItem);
+			this.contextMenu.Items.Add(this.qualityMenuItem);
 			this.contextMenu.Items.Add(new ToolStripSeparator());
 			this.contextMenu.Items.Add(this.openFolderMenuItem);
 		}
@@ -229,7 +229,7 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnFormLoad(object sender, EventArgs e)
+		private void OnDownloadAllClick(object sender, EventArgs e)
 		{
 			if (DvsMain.Log.IsDebugEnabled)
 			{
@@ -242,18 +242,18 @@ namespace FreeAllDownload
 			{
 				return;
 			}
-			// Passing null processes the selection as a whole rather than a single row.
+			// Passing null queues every valid row of the list rather than a single row.
 			this.autoDownloadPending = true;
 			this.getBannerParamsAndShowBannerInThread(100);
-			this.ProcessSelectedItems(null);
+			this.StartDownloads(null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnDownloadButtonClick(object sender, EventArgs e)
+		private void OnPasteClick(object sender, EventArgs e)
 		{
 			// Also reached from paths other than the enabled button, so the enabled state is
 			// checked here; without text on the clipboard nothing is queued.
-			if (!this.downloadButton.Enabled)
+			if (!this.pasteButton.Enabled)
 			{
 				return;
 			}
@@ -267,14 +267,14 @@ namespace FreeAllDownload
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnDownloadFinished(object sender, EventArgs e)
+		private void OnStopClick(object sender, EventArgs e)
 		{
 			if (DvsMain.Log.IsDebugEnabled)
 			{
 				DvsMain.Log.Debug(StringTable.StringTable.GetString(14118));
 			}
-			// Clears the pending flag set in OnFormLoad and resets progress before cleaning up
-			// output for all items.
+			// Clears the pending flag set in OnDownloadAllClick and resets progress before cleaning
+			// up output for all items.
 			this.autoDownloadPending = false;
 			this.changeProgressState(UIProgressState.NoProgress);
 			this.CleanupOutputFiles(null);
