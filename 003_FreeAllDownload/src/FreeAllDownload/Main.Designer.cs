@@ -47,7 +47,7 @@ namespace FreeAllDownload
 		AlnoZa.Utils.Programs.ID appId;
 		int defaultSlots, defaultConnections, slotsForInfoDownload, slotsForConversion;
 		LicenseHelper.LicenseState cachedLicenseState;
-		PresetCollection presets, presets2;
+		PresetCollection presets, qualityPresets;
 		/// <summary>Layout numbers: 0 the normal client width, 1 the widest the window gets when maximised.</summary>
 		LayoutStore layoutStore = new LayoutStore(800, 1024);
 		// Static: the WM_GETMINMAXINFO routine (Main.CleanCode) is static.
@@ -63,7 +63,7 @@ namespace FreeAllDownload
 			InitializeComponent();
 			appId = AlnoZa.Utils.Programs.GetProgramID(Id);
 			presets = PresetCollection.Load("Conversion");
-			presets2 = PresetCollection.Load("Quality");
+			qualityPresets = PresetCollection.Load("Quality");
 			// LoadSettings sets the slot and connection counts that RegisterDefaultSettings stores as defaults.
 			LoadSettings();
 			RegisterDefaultSettings();

@@ -71,7 +71,7 @@ namespace FreeAllDownload
 
                 // Playlist entries take the playlist's default format rather than the global
                 // quality preference that single items use.
-                DownloadHelper.ApplyPresetFormat(presets2.Presets, iteminfo.DefaultFormatForPlaylist, subitem, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));
+                DownloadHelper.ApplyPresetFormat(qualityPresets.Presets, iteminfo.DefaultFormatForPlaylist, subitem, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));
 
                 item.Duration = (int)iteminfo.SelectedVideosDuration;
 
@@ -119,7 +119,7 @@ namespace FreeAllDownload
 
                 var presetId = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
 
-                DownloadHelper.ApplyPresetFormat(presets2.Presets, presetId, item, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));
+                DownloadHelper.ApplyPresetFormat(qualityPresets.Presets, presetId, item, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));
 
                 // Stream definitions are taken from the detection result and then sorted in place.
                 // The sorted list is what later format choices use.

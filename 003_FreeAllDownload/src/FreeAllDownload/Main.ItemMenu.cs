@@ -156,7 +156,7 @@ namespace FreeAllDownload
 			presetsMenuItem.DropDownItems.Clear();
 			List<Preset> addedPresets = new List<Preset>();
 
-			foreach (Preset preset in presets2.Presets)
+			foreach (Preset preset in qualityPresets.Presets)
 			{
 				if (!AnySelectedItemMatchesPreset(preset))
 					continue;
@@ -197,9 +197,9 @@ namespace FreeAllDownload
 			AlnoZa.Presets.Preset preset = (sender as ToolStripMenuItem).Tag as AlnoZa.Presets.Preset;
 			if (preset != null)
 			{
-				// The preset travels as its position in presets2.Presets, so a preset no longer in
+				// The preset travels as its position in qualityPresets.Presets, so a preset no longer in
 				// that list gives -1 and AssignPresetToItems does nothing.
-				int presetIndex = presets2.Presets.IndexOf(preset);
+				int presetIndex = qualityPresets.Presets.IndexOf(preset);
 				AssignPresetToItems(downloadView.SelectedItems, presetIndex);
 			}
 		}
@@ -214,7 +214,7 @@ namespace FreeAllDownload
 				// Items that DownloadHelper reports as active keep their current format.
 				if (!DownloadHelper.IsItemActive(dliItem))
 				{
-					DownloadHelper.ApplyPresetFormat(presets2.Presets, index, dliItem, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));
+					DownloadHelper.ApplyPresetFormat(qualityPresets.Presets, index, dliItem, GetProvider().getBool(PreferenceKeys.PreferMP4.ToString()));
 					DliItemInfo itemInfo;
 					if (dliItem.IsMultiItem && DownloadHelper.TryGetItemInfo(dliItem, out itemInfo))
 					{

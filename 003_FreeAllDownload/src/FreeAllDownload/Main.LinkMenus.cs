@@ -167,7 +167,7 @@ namespace FreeAllDownload
 			qualityMenuItem.DropDownItemClicked += new ToolStripItemClickedEventHandler(OnPresetMenuItemClicked);
 			qualityMenuItem.DropDownOpening += new EventHandler(RefreshPresetMenu);
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager(StringTable.StringTable.GetString(25270), typeof(AlnoZa.Resources.CommonData).Assembly);
-			foreach (Preset preset in presets2.Presets)
+			foreach (Preset preset in qualityPresets.Presets)
 			{
 				string key = rm.GetString(preset.Name);
 				ToolStripItem menuItem = null;
@@ -216,7 +216,7 @@ namespace FreeAllDownload
 				return;
 			}
 			// Stores the clicked entry's position, not the preset itself, so the menu order built
-			// from presets2.Presets must stay stable for the saved setting to keep meaning the
+			// from qualityPresets.Presets must stay stable for the saved setting to keep meaning the
 			// same preset.
 			GetProvider().set(Defs.PN.DesiredVideoQuality.ToString(), qualityMenuItem.DropDownItems.IndexOf(e.ClickedItem));
 			ApplySelectedPreset();

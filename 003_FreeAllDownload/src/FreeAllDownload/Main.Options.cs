@@ -16,7 +16,7 @@ namespace FreeAllDownload
 		public OptionsForm GetOptionsForm()
 		{
 			if (optionsForm == null || optionsForm.IsDisposed)
-				optionsForm = new OptionsForm(this, presets2.Presets, ActivateSubscription, null);
+				optionsForm = new OptionsForm(this, qualityPresets.Presets, ActivateSubscription, null);
 			return optionsForm;
 		}
 	}

@@ -118,7 +118,7 @@ namespace FreeAllDownload
         {
             // Counts and duration change only when the playlist dialog closes with OK; a cancelled
             // dialog leaves the item as it was.
-            if (EnsurePlaylistForm().ShowDialog(info, GetProvider().getString(Defs.PN.OutputFolder.ToString()), presets2.Presets, GetSelectedPreset()) == DialogResult.OK)
+            if (EnsurePlaylistForm().ShowDialog(info, GetProvider().getString(Defs.PN.OutputFolder.ToString()), qualityPresets.Presets, GetSelectedPreset()) == DialogResult.OK)
             {
                 DliItemInfo idata;
                 if (!DownloadHelper.TryGetItemInfo(info, out idata)) return;

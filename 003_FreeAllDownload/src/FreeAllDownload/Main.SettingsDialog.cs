@@ -279,12 +279,12 @@ namespace FreeAllDownload
             if (Programs.GetProgramID(Id) == Programs.ID.FreeYTVDownloaderClassic && index > 0)
             {
                 // In the classic program, choosing any preset after the first while the quality
-                // sits at the last entry of presets2 resets the quality to the default preset and
+                // sits at the last entry of qualityPresets resets the quality to the default preset and
                 // collects the items again. For example, with five presets a stored quality of 4
                 // is replaced.
-                if (GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString()) == presets2.Presets.Length - 1)
+                if (GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString()) == qualityPresets.Presets.Length - 1)
                 {
-                    GetProvider().set(Defs.PN.DesiredVideoQuality.ToString(), presets2.DefaultPreset);
+                    GetProvider().set(Defs.PN.DesiredVideoQuality.ToString(), qualityPresets.DefaultPreset);
                     CollectDownloadableItems();
                 }
             }

@@ -49,7 +49,7 @@ namespace FreeAllDownload
 
 			if (CommandLineHelper.ReadCmdArgs())
 			{
-				if (CommandLineHelper.PresetDIndex > 0 && CommandLineHelper.PresetDIndex <= presets2.Presets.Length)
+				if (CommandLineHelper.PresetDIndex > 0 && CommandLineHelper.PresetDIndex <= qualityPresets.Presets.Length)
 				{
 					// Preset indexes from the command line count from 1, with 0 meaning none was
 					// given. A value of 3 stores quality index 2.
@@ -57,7 +57,7 @@ namespace FreeAllDownload
 				}
 				else if (!GetProvider().containsKey(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString()))
 				{
-					GetProvider().@set(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString(), presets2.DefaultPreset);
+					GetProvider().@set(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString(), qualityPresets.DefaultPreset);
 				}
 
 				if (CommandLineHelper.PresetCIndex > 0 && CommandLineHelper.PresetCIndex <= presets.Presets.Length)

@@ -138,7 +138,7 @@ namespace FreeAllDownload
             provm.addStorableValue(Defs.PN.LastCategoryIndex.ToString(), (nValue < 0) ? 0 : nValue);
 
             provm.addStorableValue(Defs.PN.LastPresetIndex.ToString(), presets.DefaultPreset);
-            provm.addStorableValue(Defs.PN.DesiredVideoQuality.ToString(), presets2.DefaultPreset);
+            provm.addStorableValue(Defs.PN.DesiredVideoQuality.ToString(), qualityPresets.DefaultPreset);
 
             // This runs after the quality default is registered. Any stored quality below zero is
             // replaced with the preset default, so a reader never gets a negative index back.
@@ -148,7 +148,7 @@ namespace FreeAllDownload
                 int nQuality = GetProvider().get<int>(key);
                 if (nQuality < 0)
                 {
-                    GetProvider().set(key, presets2.DefaultPreset);
+                    GetProvider().set(key, qualityPresets.DefaultPreset);
                 }
             }
 

@@ -91,10 +91,10 @@ namespace FreeAllDownload
                 return;
             }
 
-            IList<Preset> list = presets2.Presets;
+            IList<Preset> list = qualityPresets.Presets;
 
             int presetIndex = GetProvider().getInt(Defs.PN.DesiredVideoQuality.ToString());
-            // A stored quality index outside presets2, including the negative case, leaves the
+            // A stored quality index outside qualityPresets, including the negative case, leaves the
             // placeholder with a null preset rather than throwing.
             if (presetIndex < 0 || presetIndex >= list.Count)
             {
